@@ -1,0 +1,18 @@
+using System;
+using System.Data.SqlServerCe;
+
+using Obtato.Seikyu.Converter.Utilities;
+using Obtato.Seikyu.Converter.Seikyu20.Model;
+using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource;
+using Obtato.Seikyu.Converter.Seikyu21.Data.DataSource;
+using Obtato.Seikyu.PresentationCore.DataConvert;
+
+namespace Obtato.Seikyu.Converter.DataConvert.To21
+{
+    /// <summary>
+    /// QuoteDeliveryPlaceクラスのコンバートクラス
+    /// </summary>
+    internal class ConvertQuoteDeliveryPlace : To21ConvertBasicBaseTemplate<Seikyu20.Model.GeneralInput, IQuoteDeliveryPlaceDao, Model.GeneralInput, BizLogic.Data.DataSource.IQuoteDeliveryPlaceDao>
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Data.SqlServerCe;
+
+using Obtato.Seikyu.Converter.Utilities;
+using Obtato.Seikyu.Converter.Seikyu20.Model;
+using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource;
+using Obtato.Seikyu.Converter.Seikyu21.Data.DataSource;
+using Obtato.Seikyu.PresentationCore.DataConvert;
+
+namespace Obtato.Seikyu.Converter.DataConvert.To21
+{
+    /// <summary>
+    /// Settingクラスのコンバートクラス
+    /// </summary>
+    internal class ConvertSetting : To21ConvertBasicBaseTemplate<Seikyu20.Model.Setting, ISettingDao, Model.Setting, BizLogic.Data.DataSource.ISettingDao>
+    {
+
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using Obtato.Seikyu.Model;
+using Obtato.Seikyu.PresentationCore.DataConvert;
+
+namespace Obtato.Seikyu.Converter.FileHistoryConvert
+{
+    /**
+     * <summary>
+     * バージョン 18 用履歴データ変換
+     * </summary>
+     */
+    public class FileHistoryConvertTo18 : FileHistoryConvertBase, IFileHistoryConvertTo18
+    {
+        /// <summary>
+        /// バージョン 17 データファイルのパス
+        /// </summary>
+        private readonly string HISTORY_FILE_PATH_17 = Path.Combine(ElvevioEnvironment.SeikyuWorkDirectory, String.Format(HISTORY_FILE_NAME, 17));
+
+        /// <summary>
+        /// バージョン 18 データファイルのパス
+        /// </summary>
+        private readonly string HISTORY_FILE_PATH_18 = Path.Combine(ElvevioEnvironment.SeikyuWorkDirectory, String.Format(HISTORY_FILE_NAME, 18));
+
+        /// <summary>
+        /// 前バージョン
+        /// </summary>
+        private const int FROM_VERSION = 17;
+
+        /// <summary>
+        /// 更新バージョン
+        /// </summary>
+        private const int TO_VERSION = 18;
+
+        /**
+         * <summary>
+         * バージョン 18 用履歴データ変換
+         * </summary>
+         */
+        public void ConvertTo18()
+        {
+            try
+            {
+                // With no version 17 history there is nothing to carry forward.
+                if (!FileSystemService.FileExists(HISTORY_FILE_PATH_17))
+                {
+                    return;
+                }
+
+                if (!FileSystemService.FileExists(HISTORY_FILE_PATH_18))
+                {
+                    // When no version 18 file exists yet, the version 17 file is copied as is,
+                    // which skips the merge.
+                    FileSystemService.Copy(HISTORY_FILE_PATH_17, HISTORY_FILE_PATH_18);
+                    return;
+                }
+
+                var fromData = FileHistoryService.GetFileHistoryListWithVersion(FROM_VERSION);
+                var toData = FileHistoryService.GetFileHistoryListWithVersion(TO_VERSION);
+
+                foreach (var item in fromData)
+                {
+                    // Entries are matched on folder and file name without regard to case. Only
+                    // entries with no match in version 18 are added.
+                    if (!toData.Where(
+                        x => x.FileName.ToUpperInvariant() == item.FileName.ToUpperInvariant() &&
+                             x.Folder.ToUpperInvariant() == item.Folder.ToUpperInvariant()).Any())
+                    {
+                        FileHistoryService.UpdateFileHistory(item.Folder, item.FileName, false);
+                    }
+
+                    // The timestamp is refreshed for every version 17 entry, matched or not.
+                    FileHistoryService.UpdateTimestamp(item);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, Properties.Resources.FileHistoryConvertErrorMessage);
+                // Only the message is kept in the new exception. The full exception is logged just
+                // above.
+                throw new ConverterException(ex.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,292 @@
+using System;
+namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
+{
+	/// <summary>
+	/// Gives each MenuItemType its display name and a ready MenuItem with icon, action and action
+	/// arguments.
+	/// </summary>
+	public static class MenuItemTypeHelper
+	{
+		/// <summary>
+		/// FormTemplateList and FavoriteSearchList use the same text as the FormTemplate and
+		/// FavoriteSearch categories. Any value without a case throws NotSupportedException naming
+		/// it.
+		/// </summary>
+		public static string ToDisplayString(this MenuItemType type)
+		{
+			MenuItemType menuItemType = type;
+			string result;
+			switch (menuItemType)
+			{
+			case MenuItemType.CreateQuote:
+				result = "見積書の作成";
+				return result;
+			case MenuItemType.CreateDeliveryInvoice:
+				result = "納品書・請求書の作成";
+				return result;
+			case MenuItemType.CreateReciept:
+				result = "領収証の作成";
+				return result;
+			case MenuItemType.ViewQuote:
+				result = "見積書の一覧";
+				return result;
+			case MenuItemType.ViewDeliveryInvoice:
+				result = "納品書・請求書の一覧";
+				return result;
+			case MenuItemType.ViewReciept:
+				result = "領収証の一覧";
+				return result;
+			case MenuItemType.Customers:
+				result = "得意先台帳";
+				return result;
+			case MenuItemType.Products:
+				result = "商品台帳";
+				return result;
+			case MenuItemType.Setting:
+				result = "設定";
+				return result;
+			case MenuItemType.CSVImport:
+				result = "CSVインポート";
+				return result;
+			case MenuItemType.DataManagementCreate:
+				result = "新規作成";
+				return result;
+			case MenuItemType.DataManagementBackup:
+				result = "バックアップ";
+				return result;
+			case MenuItemType.DataManagementSelect:
+				result = "データの選択";
+				return result;
+			case MenuItemType.DataManagementRestore:
+				result = "データの復元";
+				return result;
+			case MenuItemType.FormTemplateList:
+				result = "帳票テンプレート";
+				return result;
+			case MenuItemType.FavoriteSearchList:
+				result = "お気に入り検索";
+				return result;
+			case MenuItemType.Custom:
+				result = "カスタム";
+				return result;
+			case MenuItemType.VersionInfo:
+				result = "バージョン情報";
+				return result;
+			case MenuItemType.InvokeObtatoDrive:
+				result = "弥生ドライブを開く";
+				return result;
+			default:
+				throw new NotSupportedException(type.ToString());
+			}
+		}
+
+		/// <summary>
+		/// The items follow three patterns. Create items open FormEdit on DataSourceType.Data with
+		/// the matching FormType. View items open FormList bound to their own SystemID favorite ID.
+		/// All the others take ActionArgument.Empty, and their icon and action share the item
+		/// type's name. A new item type needs a case both here and in ToDisplayString, or it
+		/// throws.
+		/// </summary>
+		public static MenuItem CreateMenuItem(this MenuItemType itemType)
+		{
+			MenuItemType menuItemType = itemType;
+			switch (menuItemType)
+			{
+			case MenuItemType.CreateQuote:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.CreateQuote,
+					ActionType = MenuActionType.FormEdit,
+					Args = new FormEditActionArgument
+					{
+						DataSourceType = DataSourceType.Data,
+						FormType = new FormType?(FormType.Quote)
+					}
+				};
+			case MenuItemType.CreateDeliveryInvoice:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.CreateDeliveryInvoice,
+					ActionType = MenuActionType.FormEdit,
+					Args = new FormEditActionArgument
+					{
+						DataSourceType = DataSourceType.Data,
+						FormType = new FormType?(FormType.DeliveryInvoice)
+					}
+				};
+			case MenuItemType.CreateReciept:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.CreateReciept,
+					ActionType = MenuActionType.FormEdit,
+					Args = new FormEditActionArgument
+					{
+						DataSourceType = DataSourceType.Data,
+						FormType = new FormType?(FormType.Reciept)
+					}
+				};
+			// Each list item has a fixed favorite ID of its own; nothing here builds or checks it.
+			case MenuItemType.ViewQuote:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.ViewQuote,
+					ActionType = MenuActionType.FormList,
+					Args = new FormListActionArgument
+					{
+						FavoriteID = SystemID.FavoriteIDViewQuote
+					}
+				};
+			case MenuItemType.ViewDeliveryInvoice:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.ViewDeliveryInvoice,
+					ActionType = MenuActionType.FormList,
+					Args = new FormListActionArgument
+					{
+						FavoriteID = SystemID.FavoriteIDViewDeliveryInvoice
+					}
+				};
+			case MenuItemType.ViewReciept:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.ViewReciept,
+					ActionType = MenuActionType.FormList,
+					Args = new FormListActionArgument
+					{
+						FavoriteID = SystemID.FavoriteIDViewReciept
+					}
+				};
+			case MenuItemType.Customers:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.Customers,
+					ActionType = MenuActionType.Customers,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.Products:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.Products,
+					ActionType = MenuActionType.Products,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.Setting:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.Setting,
+					ActionType = MenuActionType.Setting,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.CSVImport:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.CSVImport,
+					ActionType = MenuActionType.CSVImport,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.DataManagementCreate:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.DataManagementCreate,
+					ActionType = MenuActionType.DataManagementCreate,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.DataManagementRestore:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.DataManagementRestore,
+					ActionType = MenuActionType.DataManagementRestore,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.DataManagementSelect:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.DataManagementSelect,
+					ActionType = MenuActionType.DataManagementSelect,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.DataManagementBackup:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.DataManagementBackup,
+					ActionType = MenuActionType.DataManagementBackup,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.FormTemplateList:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.FormTemplateList,
+					ActionType = MenuActionType.FormTemplateList,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.FavoriteSearchList:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.FavoriteSearchList,
+					ActionType = MenuActionType.FavoriteSearchList,
+					Args = ActionArgument.Empty
+				};
+			// Custom is the only item without Name, IconType or ActionType. Those stay at whatever
+			// MenuItem sets them to by default.
+			case MenuItemType.Custom:
+				return new MenuItem
+				{
+					ItemType = itemType,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.VersionInfo:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.VersionInfo,
+					ActionType = MenuActionType.VersionInfo,
+					Args = ActionArgument.Empty
+				};
+			case MenuItemType.InvokeObtatoDrive:
+				return new MenuItem
+				{
+					Name = itemType.ToDisplayString(),
+					ItemType = itemType,
+					IconType = MenuIconType.InvokeObtatoDrive,
+					ActionType = MenuActionType.InvokeObtatoDrive,
+					Args = ActionArgument.Empty
+				};
+			default:
+				throw new NotSupportedException();
+			}
+		}
+	}
+}

@@ -1,0 +1,104 @@
+using System;
+using System.Globalization;
+namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
+{
+	public static class NumberHelper
+	{
+		/// <summary>
+		/// Rounds the magnitude, then restores the sign, so RoundDown moves toward zero and RoundUp
+		/// moves away from it. For example, -1.5 gives -1, -2 and -2 for RoundDown, RoundUp and
+		/// RoundOff.
+		/// </summary>
+		public static decimal Round(this FractionHandling fraction, decimal dec)
+		{
+			bool flag = dec < 0m;
+			decimal num = flag ? Math.Abs(dec) : dec;
+			decimal d;
+			switch (fraction)
+			{
+			case FractionHandling.RoundDown:
+				d = Math.Floor(num);
+				break;
+			case FractionHandling.RoundUp:
+				d = Math.Ceiling(num);
+				break;
+			case FractionHandling.RoundOff:
+				d = Math.Round(num, MidpointRounding.AwayFromZero);
+				break;
+			default:
+				throw new NotSupportedException();
+			}
+			if (!flag)
+			{
+				return d;
+			}
+			return d * -1m;
+		}
+
+		/// <summary>
+		/// Scales by 10^digits, rounds, then scales back. For example, 1.234 with 2 digits under
+		/// RoundDown gives 123.4, then 123, then 1.23. A very large digits value overflows decimal
+		/// and throws OverflowException.
+		/// </summary>
+		public static decimal Round(this FractionHandling fraction, decimal dec, int digits)
+		{
+			decimal num = (decimal)Math.Pow(10.0, (double)digits);
+			dec *= num;
+			decimal d = fraction.Round(dec);
+			return d / num;
+		}
+
+		/// <summary>
+		/// decimal == ignores scale, so 1.0 equals 1.00. The invariant string comparison also
+		/// requires the same trailing zeros.
+		/// </summary>
+		public static bool EqualExactly(this decimal d1, decimal d2)
+		{
+			if (d1 != d2)
+			{
+				return false;
+			}
+			return d1.ToString(CultureInfo.InvariantCulture) == d2.ToString(CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Two nulls are equal; one null is not.
+		/// </summary>
+		public static bool EqualExactly(this decimal? d1, decimal? d2)
+		{
+			decimal? num = d1;
+			decimal? num2 = d2;
+			if ((num.GetValueOrDefault() != num2.GetValueOrDefault() | (num.HasValue != num2.HasValue)) != false)
+			{
+				return false;
+			}
+			if (!d1.HasValue && !d2.HasValue)
+			{
+				return true;
+			}
+			if (!d2.HasValue)
+			{
+				return false;
+			}
+			decimal? num3 = d1;
+			return num3.GetValueOrDefault().ToString(CultureInfo.InvariantCulture) == d2.Value.ToString(CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Counts the digits after a single '.'. For example, "1.25" gives 2; no dot, or more than
+		/// one dot, gives 0.
+		/// </summary>
+		public static int NumberDecimalPlaces(string str)
+		{
+			string[] array = str.Split(new char[]
+			{
+				'.'
+			});
+			if (array.Length == 2)
+			{
+				return array[1].Length;
+			}
+			return 0;
+		}
+	}
+}

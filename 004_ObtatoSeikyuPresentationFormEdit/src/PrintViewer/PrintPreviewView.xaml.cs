@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Practices.Unity;
+using Obtato.Common.Core;
+using Obtato.Common.Utility;
+using Obtato.Seikyu.BizLogic.DI;
+using Obtato.Seikyu.PresentationCore.Services;
+
+namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
+{
+     /// <summary>
+     /// PrintPreviewView.xaml の相互作用ロジック
+     /// </summary>
+     [CoverageExclusive("Viewクラスのため")]
+     public partial class PrintPreviewView : UserControl
+     {
+          /// <summary>
+          /// Only loads the XAML; the preview page gets its content from its data context.
+          /// </summary>
+          public PrintPreviewView()
+          {
+               InitializeComponent();
+          }
+
+     }
+}

@@ -1,0 +1,843 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using Obtato.Seikyu.Model;
+using Obtato.Seikyu.Presentation.FormEdit.Common;
+using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
+using Obtato.Seikyu.Presentation.FormEdit.DataEditor;
+using Obtato.Seikyu.Presentation.FormEdit.Helpers;
+using Obtato.Seikyu.PresentationCore.Controls;
+using LayoutControlType = Obtato.Seikyu.Model.LayoutControlType;
+
+namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.PrintViewer
+{
+	public class ViewModelToControlHelper
+	{
+        private static readonly Slf.ILogger _logger = Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Slf.ILogger>(
+            BizLogic.DI.UnitySingleton.Instance.Container);
+
+        //定数
+        private static readonly NumFormatWithTaxCountingToDisplayTextConverter _numFormatWithTaxCountinToDisplayTextConverter = new NumFormatWithTaxCountingToDisplayTextConverter();
+        private static readonly NumFormatToDisplayTextConverter _numFormatToDisplayTextConverter = new NumFormatToDisplayTextConverter();
+        private static readonly Thickness _adjustTextMargin = new Thickness(5d, 0d, 5d, 0d);
+        private static readonly DisplayStringToDisplayTextConverter _displayStringToDisplayTextConverter = new DisplayStringToDisplayTextConverter();
+
+        //明細除外文字列
+        private const string ExcludedDetailedString = "請求時に合算";
+
+        //サプライフォームかどうか
+        public bool IsSupplyForm(LayoutControlViewModel control)
+        {
+            if (control == null)
+                return false;
+
+            return control.IsSupplyForm;
+        }
+
+		//源泉徴収対象表示形式の判定
+		public bool IsVisibleGensenZeigakuTypeStyle(FormItemViewModel item)
+		{
+			var data = item as IData;
+			// Items that are not IData, or that do not ask to hide when withholding is empty, are
+			// always visible.
+			if (data == null || data.HideIfGensenEmpty == false)
+				return true;
+
+			// Assumes the parent content is a FormViewModel; otherwise the cast yields null and
+			// the access throws.
+			var parent = item.ParentContent as FormViewModel;
+			return parent.GensenZeigakuType.Value != GensenZeigakuType.NoTask;
+		}
+
+		//ページ限定表示形式の判定
+		public bool IsVisiblePageOnlyStyle(FormItemViewModel item)
+		{
+			if (item.IsFirstPageOnly == false &&
+				item.IsLastPageOnly == false)
+				return true;
+
+			PageViewModel itemParent;
+			// A cell's page is reached through its table, because the cell's direct parent is not
+			// the page.
+			if (IsInTableCell(item))
+				itemParent = ((TableContentViewModel)item.Parent).Table.Parent as PageViewModel;
+			else
+				itemParent = item.Parent as PageViewModel;
+
+
+			if (item.IsFirstPageOnly)
+				return itemParent.PageIndex == 0;
+
+			if (item.IsLastPageOnly)
+				return itemParent.PageIndex == (item.ParentContent.PageCount - 1);
+
+
+			return true;
+		}
+
+		/// <summary>
+		/// 枠線を使用しているかどうか
+		/// </summary>
+		/// <returns></returns>
+		public bool IsUseBorder(IBoxBorder boxBorder)
+		{
+			if (boxBorder == null || boxBorder.BoxBorder == null) return false;
+
+			// A line counts as drawn only when it exists, has a line type and a non-transparent
+			// brush.
+			Func<LineArgsViewModel, bool> LineStyleAndOpacityEnable = (LineArgsViewModel l) =>
+			{
+				if (l == null) return false;
+				if (l.LineType == LineType.None) return false;
+				if (l.LineBrush.Opacity == 0d) return false;
+				return true;
+			};
+
+			if (LineStyleAndOpacityEnable(boxBorder.BoxBorder.LeftLineArgs)) return true;
+			if (LineStyleAndOpacityEnable(boxBorder.BoxBorder.RightLineArgs)) return true;
+			if (LineStyleAndOpacityEnable(boxBorder.BoxBorder.TopLineArgs)) return true;
+			// Checks stop at the first drawn line; any one side, corner or the vertical line is
+			// enough.
+			if (LineStyleAndOpacityEnable(boxBorder.BoxBorder.ButtomLineArgs)) return true;
+			if (LineStyleAndOpacityEnable(boxBorder.BoxBorder.TopLeftCornerLineArgs)) return true;
+			if (LineStyleAndOpacityEnable(boxBorder.BoxBorder.TopRightCornerLineArgs)) return true;
+			if (LineStyleAndOpacityEnable(boxBorder.BoxBorder.ButtomRightCornerLineArgs)) return true;
+			if (LineStyleAndOpacityEnable(boxBorder.BoxBorder.ButtomLeftCornerLineArgs)) return true;
+			if (LineStyleAndOpacityEnable(boxBorder.BoxBorder.VerticalLineArgs)) return true;
+
+			return false;
+		}
+
+		/// <summary>
+		/// 左詰パネルに属しているかどうか
+		/// </summary>
+		public bool IsInLeftAlignPanel(FormChildViewModel viewModel)
+		{
+			if (viewModel == null)
+				return false;
+
+			return viewModel.Parent is LeftAlignPanelViewModel;
+		}
+
+		/// <summary>
+		/// 表形式に属しているかどうか
+		/// </summary>
+		public bool IsInTableCell(FormChildViewModel viewModel)
+		{
+			if (viewModel == null)
+				return false;
+
+			return viewModel.Parent is TableCellViewModel;
+		}
+
+		/// <summary>
+		/// 見出しかどうか
+		/// </summary>
+		/// <param name="viewModel"></param>
+		/// <returns></returns>
+		public bool IsLabel(LayoutControlViewModel viewModel)
+		{
+			if (viewModel == null)
+				return false;
+
+			return LayoutControlTypeHelper.IsLabel(viewModel.LayoutControlType);
+		}
+
+		/// <summary>
+		/// ValueConverterで使用できるコントロールの値を取得する
+		/// </summary>
+		/// <returns></returns>
+		public object GetValue(object dataContext)
+		{
+			// このメソッドでGetValueが取得できないレイアウトを除外
+			LayoutControlViewModel layout = dataContext as LayoutControlViewModel;
+			if (layout == null)
+				return null;
+
+			//商品情報取得用メソッド
+			Func<FormItemRowDataViewModel> getRowInfo = () =>
+			{
+				TableCellViewModel parent = layout.Parent as TableCellViewModel;
+				TableItemRowViewModel row = parent.Row as TableItemRowViewModel;
+				return row.Data as FormItemRowDataViewModel;
+			};
+
+			switch (layout.LayoutControlType)
+			{
+				case LayoutControlType.productCode:
+					return getRowInfo().ProductCode;
+				case LayoutControlType.productName:
+					return getRowInfo().ProductName;
+				case LayoutControlType.unit:
+					return getRowInfo().Unit;
+				case LayoutControlType.remark:
+					return getRowInfo().Note;
+				case LayoutControlType.taxType:
+					return getRowInfo().TaxTypeString;
+				case LayoutControlType.formNo:
+					// Form number and detail date exist only on detailed row data; a plain item
+					// row makes these casts yield null and the access throws.
+					var tempRow = getRowInfo() as FormDetailedItemRowDataViewModel;
+					return tempRow.FormNo;
+				case LayoutControlType.each:
+					return getRowInfo().Each;
+				case LayoutControlType.quantity:
+					return getRowInfo().Quantity;
+				case LayoutControlType.price:
+					return getRowInfo().Price;
+				case LayoutControlType.detailDate:
+					var tempRow2 = getRowInfo() as FormDetailedItemRowDataViewModel;
+					return tempRow2.FormDate;
+
+                ////文字列の場合
+                case LayoutControlType.NoticeLetter:
+				case LayoutControlType.Purpose:
+					var iData2 = dataContext as IData;
+					return iData2.DisplayString;
+
+				// Types are tried in order string, number, date; the first interface the context
+				// implements supplies the value.
+				default:
+					// stringFormatger型で取得できない型を除外
+					//文字列 
+					var stringFormatger = dataContext as IStringFormat;
+					if (stringFormatger != null) return stringFormatger.Data.Value;
+
+					//数値
+					var numFormatger = dataContext as INumFormat;
+					if (numFormatger != null)
+						return numFormatger.Data.Value;
+
+					//日付
+					var dateGormatger = dataContext as IDateFormat;
+					if (dateGormatger != null)
+						return dateGormatger.Data.Value;
+					break;
+			}
+			// Null is returned for non-layout contexts and for types with no matching format
+			// interface.
+			return null;
+		}
+
+		/// <summary>
+		/// 外円形枠を作成する
+		/// </summary>
+		/// <returns></returns>
+		public Border CreateOuterBorder(object dataContext)
+		{
+			// The style carries only visibility triggers; types with no visibility flag get an
+			// empty style.
+			Style style = new Style(typeof(Border));
+
+			Border result = new Border();
+			result.DataContext = dataContext;
+
+			//表示形式スタイルの追加
+			AddVisibleFormatStyle(style, result.DataContext);
+			result.Style = style;
+
+			return result;
+		}
+
+		/// <summary>
+		/// 枠コントロールを作成する
+		/// </summary>
+		/// <returns></returns>
+		public RichBorder CreateRichBorder(object dataContext)
+		{
+			Style border_style = new Style(typeof(RichBorder));
+
+			RichBorder result = new RichBorder();
+			result.DataContext = dataContext;
+			result.Focusable = false;
+			result.IsTabStop = false;
+			result.ContentFitting = AdjustMode.Shrink;
+			result.Background = Brushes.Transparent;
+
+			var layout = dataContext as ILayout;
+			if (layout != null)
+			{
+				result.Height = layout.Height;
+				result.Width = layout.Width;
+			}
+
+			var boxBorder = dataContext as IBoxBorder;
+			if (boxBorder != null)
+			{
+				BoxBorderArgsViewModel args = boxBorder.BoxBorder;
+
+				// All eight line args are read without null checks, so every side and corner must
+				// be set when BoxBorder is used.
+				result.LeftLineBrush = args.LeftLineArgs.LineBrush;
+				result.TopLineBrush = args.TopLineArgs.LineBrush;
+				result.RightLineBrush = args.RightLineArgs.LineBrush;
+				result.BottomLineBrush = args.ButtomLineArgs.LineBrush;
+				result.TopLeftCornerBrush = args.TopLeftCornerLineArgs.LineBrush;
+				result.TopRightCornerBrush = args.TopRightCornerLineArgs.LineBrush;
+				result.BottomRightCornerBrush = args.ButtomRightCornerLineArgs.LineBrush;
+				result.BottomLeftCornerBrush = args.ButtomLeftCornerLineArgs.LineBrush;
+
+				result.LeftLineStyle = args.LeftLineArgs.LineType;
+				result.TopLineStyle = args.TopLineArgs.LineType;
+				result.RightLineStyle = args.RightLineArgs.LineType;
+				result.BottomLineStyle = args.ButtomLineArgs.LineType;
+				result.TopLeftCornerStyle = args.TopLeftCornerLineArgs.LineType;
+				result.TopRightCornerStyle = args.TopRightCornerLineArgs.LineType;
+				result.BottomRightCornerStyle = args.ButtomRightCornerLineArgs.LineType;
+				result.BottomLeftCornerStyle = args.ButtomLeftCornerLineArgs.LineType;
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// AdjustTextを生成する
+		/// </summary>
+		/// <returns></returns>
+		public AdjustText CreateAdjustText(object dataContext)
+		{
+			Style style = new Style();
+
+			AdjustText result = new AdjustText();
+			result.DataContext = dataContext;
+
+			result.IsTabStop = false;
+			result.Focusable = false;
+			result.TextMargin = _adjustTextMargin;
+
+			//レイアウトの設定
+			var layout = dataContext as ILayout;
+			// Table cells skip the fixed layout size here because their height comes from the row
+			// layout below.
+			if (layout != null && !IsInTableCell(dataContext as FormChildViewModel))
+			{
+				result.Height = layout.Height;
+				result.Width = layout.Width;
+			}
+
+			//左詰パネルに属しているかどうか
+			if (IsInLeftAlignPanel(dataContext as FormChildViewModel))
+			{
+				// NaN makes the height automatic, so the text grows to its content within a
+				// left-align panel instead of keeping the fixed layout height.
+				result.Height = double.NaN;
+			}
+
+			//商品明細表に属しているかどうか
+			if (IsInTableCell(dataContext as FormChildViewModel))
+			{
+				TableCellViewModel cell = (dataContext as FormChildViewModel).Parent as TableCellViewModel;
+				// Each row section gets an equal share of the row height; for example a RowHeight
+				// of 30 with SectionCount 3 gives each text 10. This overrides the NaN set for
+				// left-align panels, because cell membership is tested last.
+				double h = (cell.Row.TableRowLayout.RowHeight / cell.Row.TableRowLayout.SectionCount);
+				result.Height = h;
+			}
+
+			//背景情報の設定
+			var background = dataContext as IBackground;
+			if (background != null)
+			{
+				result.DrawingBackground = background.Background;
+			}
+
+			//テキストスタイルの設定
+			var textStyler = dataContext as ITextStyle;
+			if (textStyler != null)
+			{
+				result.FontSize = textStyler.FontSize;
+				result.FontFamily = textStyler.FontFamily;
+				result.Foreground = textStyler.Foreground;
+				result.FontWeight = textStyler.IsBold ? FontWeights.Bold : FontWeights.Normal;
+				result.FontStyle = textStyler.IsItalic ? FontStyles.Italic : FontStyles.Normal;
+				result.IsUnderLine = textStyler.IsUnderline;
+				result.TextVerticalAlignment = textStyler.VerticalAlignment;
+				result.TextHorizontalAlignment = textStyler.HorizontalAlignment;
+			}
+
+			//テキストバインディング
+			SetDisplayText(result);
+
+			//表示形式スタイルの追加
+			if (IsInTableCell(dataContext as FormChildViewModel))
+			{
+				// Table cells are not collapsed; a false visibility flag turns the text
+				// transparent instead, so the cell keeps its row slot. The text is also cleared
+				// here whenever either display-setting check returns true, and that check runs
+				// after SetDisplayText, so clearing overwrites any literal value already assigned.
+				AddVisibleFormatStyle(style, result.DataContext);
+				if (IsVisibleGensenZeigakuTypeStyle(dataContext as FormItemViewModel) ||
+					IsVisiblePageOnlyStyle(dataContext as FormItemViewModel)
+					)
+				{
+					//テキストをクリア
+					result.Text = string.Empty;
+				}
+			}
+			result.Style = style;
+
+			return result;
+		}
+
+		//AdjastTextのテキストにバインド
+		private void SetDisplayText(AdjustText adjustText)
+		{
+			//ビューモデルのレイアウトユーザーコントロールではない場合は処理しない
+			LayoutControlViewModel viewModel = adjustText.DataContext as LayoutControlViewModel;
+			if (viewModel == null) return;
+
+			switch (viewModel.LayoutControlType)
+			{
+				/*
+				 * 静的テキスト
+				 */
+				case LayoutControlType.None:
+
+				case LayoutControlType.productCode:
+				case LayoutControlType.productName:
+				case LayoutControlType.unit:
+				case LayoutControlType.remark:
+				case LayoutControlType.staticText:
+				case LayoutControlType.address1:
+				case LayoutControlType.address2:
+				case LayoutControlType.address3:
+				case LayoutControlType.address4:
+				case LayoutControlType.address5:
+				case LayoutControlType.address6:
+				case LayoutControlType.mailingHouseLayout1:
+				case LayoutControlType.mailingHouseLayout2:
+				case LayoutControlType.mailingHouseLayout3:
+				case LayoutControlType.mailingHouseLayout4:
+				case LayoutControlType.mailingHouseLayout5:
+				case LayoutControlType.mailingHouseLayout6:
+				case LayoutControlType.mailingHouseLayout7:
+				case LayoutControlType.mailingHouseLayout8:
+				case LayoutControlType.mailingHouseLayout9:
+				case LayoutControlType.mailingHouseLayout10:
+				case LayoutControlType.partner:
+				case LayoutControlType.customerCode:
+				case LayoutControlType.customerZip:
+				case LayoutControlType.customerAddress1:
+				case LayoutControlType.customerAddress2:
+				case LayoutControlType.customerAddress3:
+				case LayoutControlType.customerTel:
+				case LayoutControlType.customerFax:
+				case LayoutControlType.customerPosition:
+				case LayoutControlType.customerDepartment:
+				case LayoutControlType.customerName:
+				case LayoutControlType.customerTitle:
+				case LayoutControlType.totalConsumptionTax10:
+				case LayoutControlType.detailTotalWithoutTax8:
+				case LayoutControlType.detailTotalWithoutTax10:
+				case LayoutControlType.detailTotalConsumptionTax8:
+				case LayoutControlType.detailTotalConsumptionTax10:
+					adjustText.Text = CreateStringText(adjustText.DataContext);
+					break;
+
+				case LayoutControlType.formNo:
+				case LayoutControlType.recieptNo:
+					adjustText.Text = CreateFormNoText(adjustText.DataContext);
+					break;
+
+				/*
+				 * 文字列指定可能なテキスト
+				 */
+				case LayoutControlType.NoticeLetter:
+				case LayoutControlType.Purpose:
+				case LayoutControlType.taxType:
+				case LayoutControlType.formType:
+				case LayoutControlType.others:
+                    // These types bind rather than take a one-time value, so later changes to
+                    // DisplayString show up in the text.
+                    adjustText.SetBinding(AdjustText.TextProperty, CreateDisplayTextBinding(adjustText.DataContext));
+                    break;
+
+				/*
+				 * 数値テキスト
+				 */
+				case LayoutControlType.saleWithoutTax:
+				case LayoutControlType.quantity:
+				case LayoutControlType.each:
+				case LayoutControlType.price:
+				case LayoutControlType.totalWithoutTax:
+				case LayoutControlType.prevBillingAmount:
+				case LayoutControlType.recieptIncludedTax:
+				case LayoutControlType.recieptAmount:
+				case LayoutControlType.recieptAmountSub:
+				case LayoutControlType.totalSaleWithoutTax8:
+				case LayoutControlType.totalSaleWithoutTax10:
+				case LayoutControlType.totalConsumptionTax8:
+					adjustText.Text = CreateNumText(adjustText.DataContext);
+					break;
+				//単純なテキストバインド
+				case LayoutControlType.Discount:
+					// Discount and the tax totals are bound rather than set once, so they follow
+					// changes to the amount and format settings.
+					adjustText.SetBinding(AdjustText.TextProperty, CreateNumTextBinding(adjustText.DataContext));
+					break;
+				case LayoutControlType.ConsumptionTax:
+				case LayoutControlType.TotalWithTax:
+					adjustText.SetBinding(AdjustText.TextProperty, CreateNumTextBindingWithTaxCounting(adjustText.DataContext));
+					break;
+
+				case LayoutControlType.issuedDate:
+				case LayoutControlType.detailDate:
+				case LayoutControlType.recieptDate:
+					adjustText.Text = CreateDateText(adjustText.DataContext);
+					break;
+
+				case LayoutControlType.pageIndex:
+					adjustText.Text = CreatePageNumText(adjustText.DataContext);
+					break;
+			}
+		}
+
+		//文字列の生成
+		private string CreateStringText(object dataContext)
+		{
+			var data = dataContext as IStringFormat;
+            var value = (string)GetValue(dataContext);
+
+            return FormatHelper.StringFormatToDisplayString(value, data.StringPrefix, data.StringSuffix);
+		}
+
+		//伝票番号の文字列の生成
+		private string CreateFormNoText(object dataContext)
+		{
+			var data = dataContext as IStringFormat;
+			var value = GetValue(dataContext).ToString();
+			string text;
+
+			// Null prefix or suffix are treated as empty so concatenation does not add text for
+			// them.
+			var prefix = data.StringPrefix ?? "";
+			var suffix = data.StringSuffix ?? "";
+
+			// An empty number yields empty text, so no prefix or suffix is shown.
+			if (string.IsNullOrEmpty(value))
+				text = string.Empty;
+			else
+				text = prefix + string.Format("{0:00000000}", int.Parse(value.ToString())) + suffix;
+
+			return text;
+		}
+
+		//数値の文字列生成
+		private string CreateNumText(object dataContext)
+		{
+			var data = dataContext as INumFormat;
+			// The cast requires GetValue to return a decimal or null for these types; any other
+			// boxed type throws.
+			var value = (decimal?)GetValue(dataContext);
+			var item = dataContext as LayoutControlViewModel;
+
+			if (item.LayoutControlType == LayoutControlType.Discount || item.LayoutControlType == LayoutControlType.totalSaleWithoutTax10)
+			{
+                //桁数オーバー
+				if (value >= 1000000000 || value <= -1000000000)
+					return "*********";
+			}
+			// When the parent form's tax counting is Excluded, tax and tax-included totals show
+			// the fixed "combined at billing" text instead of a number.
+			if (item.LayoutControlType == LayoutControlType.ConsumptionTax || item.LayoutControlType == LayoutControlType.TotalWithTax)
+			{
+				var form = item.ParentContent as FormViewModel;
+				if (form != null && form.TaxCounting.Value == TaxCounting.Excluded)
+					return ExcludedDetailedString;
+			}
+
+			return FormatHelper.NumFormatToDisplayString(value, data.IsDisplayComma, data.NumberPrefix, data.NumberSuffix, data.NumberNegate);
+		}
+
+
+		//数値テキストのテキストバインディング
+		private BindingBase CreateNumTextBinding(object dataContext)
+		{
+			Binding valueBinding = new Binding();
+			valueBinding.Source = dataContext;
+			valueBinding.Mode = BindingMode.OneWay;
+			valueBinding.Path = new PropertyPath(GetTextBindingPath(dataContext));
+
+			Binding isDisplayCommaValueBinding = new Binding();
+			isDisplayCommaValueBinding.Source = dataContext;
+			isDisplayCommaValueBinding.Mode = BindingMode.OneWay;
+			isDisplayCommaValueBinding.Path = new PropertyPath("IsDisplayComma"); //変換フォーマットに指定なし
+
+			Binding prefixValueBinding = new Binding();
+			prefixValueBinding.Source = dataContext;
+			prefixValueBinding.Mode = BindingMode.OneWay;
+			prefixValueBinding.Path = new PropertyPath("NumberPrefix"); //変換フォーマットに指定なし
+
+			Binding suffixValueBinding = new Binding();
+			suffixValueBinding.Source = dataContext;
+			suffixValueBinding.Mode = BindingMode.OneWay;
+			suffixValueBinding.Path = new PropertyPath("NumberSuffix"); //変換フォーマットに指定なし
+
+			Binding negateValueBinding = new Binding();
+			negateValueBinding.Source = dataContext;
+			negateValueBinding.Mode = BindingMode.OneWay;
+			negateValueBinding.Path = new PropertyPath("NumberNegate"); //変換フォーマットに指定なし
+
+			MultiBinding result = new MultiBinding();
+			result.Converter = _numFormatToDisplayTextConverter;
+			// The control type is passed so the converter can apply type-specific rules. The
+			// binding order (value, comma, prefix, suffix, negate) is the order the converter
+			// reads its values in, so it must not change.
+			result.ConverterParameter = ((LayoutControlViewModel)dataContext).LayoutControlType;
+			result.Bindings.Add(valueBinding);
+			result.Bindings.Add(isDisplayCommaValueBinding);
+			result.Bindings.Add(prefixValueBinding);
+			result.Bindings.Add(suffixValueBinding);
+			result.Bindings.Add(negateValueBinding);
+			return result;
+		}
+
+
+		//数値テキストのテキストバインディング（税計算方針を参照）
+		private BindingBase CreateNumTextBindingWithTaxCounting(object dataContext)
+		{
+
+			Binding valueBinding = new Binding();
+			valueBinding.Source = dataContext;
+			valueBinding.Mode = BindingMode.OneWay;
+			valueBinding.Path = new PropertyPath(GetTextBindingPath(dataContext));
+
+			Binding isDisplayCommaValueBinding = new Binding();
+			isDisplayCommaValueBinding.Source = dataContext;
+			isDisplayCommaValueBinding.Mode = BindingMode.OneWay;
+			isDisplayCommaValueBinding.Path = new PropertyPath("IsDisplayComma"); //変換フォーマットに指定なし
+
+			Binding prefixValueBinding = new Binding();
+			prefixValueBinding.Source = dataContext;
+			prefixValueBinding.Mode = BindingMode.OneWay;
+			prefixValueBinding.Path = new PropertyPath("NumberPrefix"); //変換フォーマットに指定なし
+
+			Binding suffixValueBinding = new Binding();
+			suffixValueBinding.Source = dataContext;
+			suffixValueBinding.Mode = BindingMode.OneWay;
+			suffixValueBinding.Path = new PropertyPath("NumberSuffix"); //変換フォーマットに指定なし
+
+			Binding negateValueBinding = new Binding();
+			negateValueBinding.Source = dataContext;
+			negateValueBinding.Mode = BindingMode.OneWay;
+			negateValueBinding.Path = new PropertyPath("NumberNegate"); //変換フォーマットに指定なし
+
+			MultiBinding result = new MultiBinding();
+			result.Converter = _numFormatWithTaxCountinToDisplayTextConverter;
+			result.ConverterParameter = ((LayoutControlViewModel)dataContext).LayoutControlType;
+			result.Bindings.Add(valueBinding);
+			result.Bindings.Add(isDisplayCommaValueBinding);
+			result.Bindings.Add(prefixValueBinding);
+			result.Bindings.Add(suffixValueBinding);
+			result.Bindings.Add(negateValueBinding);
+
+			Binding taxCountingBinding = new Binding();
+			taxCountingBinding.Source = dataContext;
+			taxCountingBinding.Mode = BindingMode.OneWay;
+			// The tax counting setting is bound as an extra sixth value so the text updates when
+			// the form's tax policy changes, not only when the amount changes.
+			taxCountingBinding.Path = new PropertyPath("ParentContent.TaxCounting.Value");
+			result.Bindings.Add(taxCountingBinding);
+
+			return result;
+		}
+
+		/// <summary>
+		/// レイアウトコントロールのViewModelから値を取得する場所を記載します。
+		/// 静的文字列してのバインドや生成に利用されます。
+		/// </summary>
+		/// <param name="dataContext"></param>
+		/// <returns></returns>
+		public string GetTextBindingPath(object dataContext)
+		{
+			LayoutControlViewModel viewModel = dataContext as LayoutControlViewModel;
+			if (viewModel == null)
+				return null;
+
+
+			switch (viewModel.LayoutControlType)
+			{
+				case LayoutControlType.productCode:
+					return "Parent.Row.Data.ProductCode";
+				case LayoutControlType.productName:
+					return "Parent.Row.Data.ProductName";
+				case LayoutControlType.unit:
+					return "Parent.Row.Data.Unit";
+				case LayoutControlType.remark:
+					return "Parent.Row.Data.Note";
+				case LayoutControlType.taxType:
+					return "Parent.Row.Data.TaxTypeString";
+				case LayoutControlType.formNo:
+					return "Parent.Row.Data.FormNo";
+				case LayoutControlType.each:
+					return "Parent.Row.Data.Each";
+				case LayoutControlType.quantity:
+					return "Parent.Row.Data.Quantity";
+				case LayoutControlType.price:
+					return "Parent.Row.Data.Price";
+				case LayoutControlType.detailDate:
+					return "Parent.Row.Data.FormDate";
+
+                ////文字列の場合
+                case LayoutControlType.NoticeLetter:
+				case LayoutControlType.Purpose:
+					return "DisplayString";
+
+				default:
+					// Every type not listed reads its value from Data.Value.
+					return "Data.Value";
+			}
+		}
+
+		//日付文字列の作成
+		private string CreateDateText(object dataContext)
+		{
+			var data = dataContext as IDateFormat;
+			var value = (DateTime?)GetValue(dataContext);
+			// A null date gives empty text before the era is looked up.
+			if (value == null)
+				return string.Empty;
+
+			// The era comes from the founder so dates follow its calendar setting.
+			Era era = ((FormChildViewModel)dataContext).Founder.Era;
+
+			if (value.HasValue)
+				return FormatHelper.DateFormatToDisplayString(value.Value, era, data.FormatString);
+			else
+				return string.Empty;
+		}
+
+		//ページ番号文字列の作成
+		private string CreatePageNumText(object dataContext)
+		{
+
+
+			var dataControl = dataContext as LayoutControlViewModel;
+			var data = dataContext as IPageFormat;
+			int pageIndex;
+			int count = dataControl.ParentContent.PageCount;
+
+			if (IsInTableCell(dataControl))
+			{
+				var parentCell = dataControl.Parent as TableCellViewModel;
+				var parentPage = parentCell.Table.Parent as PageViewModel;
+				// Page numbers shown are one-based; PageIndex 0 displays as page 1 of PageCount.
+				pageIndex = parentPage.PageIndex + 1;
+			}
+			else
+			{
+				var parentPage = dataControl.Parent as PageViewModel;
+				pageIndex = parentPage.PageIndex + 1;
+			}
+
+			return FormatHelper.PageFormatToDisplayString(pageIndex, count, data.NumberOfPagesFormat);
+		}
+
+		//表示文字列のバインディング
+		private BindingBase CreateDisplayTextBinding(object dataContext)
+		{
+			Binding result = new Binding();
+			result.Source = dataContext;
+			// Two-way so edits in the text flow back into DisplayString through the converter.
+			result.Mode = BindingMode.TwoWay;
+			result.Path = new PropertyPath("DisplayString");
+
+			result.Converter = _displayStringToDisplayTextConverter;
+			result.ConverterParameter = null;
+
+			return result;
+		}
+
+
+		//表示形式スタイル追加
+		private void AddVisibleFormatStyle(Style style, object dataContext)
+		{
+			LayoutControlViewModel layout = dataContext as LayoutControlViewModel;
+			if (layout == null)
+				return;
+
+			string layoutVisibilityValue;
+			switch (layout.LayoutControlType)
+			{
+				case LayoutControlType.customerCode:
+					layoutVisibilityValue = "ParentContent.IsCustomerCodeVisible";
+					break;
+				case LayoutControlType.customerDepartment:
+					layoutVisibilityValue = "ParentContent.IsCustomerDepartmentVisible";
+					break;
+				case LayoutControlType.customerPosition:
+					layoutVisibilityValue = "ParentContent.IsCustomerPositionVisible";
+					break;
+				case LayoutControlType.customerTitle:
+					layoutVisibilityValue = "ParentContent.IsCustomerTitleVisible";
+					break;
+				case LayoutControlType.customerTel:
+					layoutVisibilityValue = "ParentContent.IsCustomerTelVisible";
+					break;
+				case LayoutControlType.customerFax:
+					layoutVisibilityValue = "ParentContent.IsCustomerFaxVisible";
+					break;
+				case LayoutControlType.productCode:
+					layoutVisibilityValue = "ParentContent.IsProductCodeVisible";
+					break;
+				case LayoutControlType.taxType:
+					layoutVisibilityValue = "ParentContent.IsTaxTypeStringVisible";
+					break;
+				case LayoutControlType.pageIndex:
+					layoutVisibilityValue = "ParentContent.IsPageIndexVisible";
+					break;
+				case LayoutControlType.address1:
+				case LayoutControlType.address2:
+				case LayoutControlType.address3:
+				case LayoutControlType.address4:
+				case LayoutControlType.address5:
+				case LayoutControlType.address6:
+				case LayoutControlType.mailingHouseLayout1:
+				case LayoutControlType.mailingHouseLayout2:
+				case LayoutControlType.mailingHouseLayout3:
+				case LayoutControlType.mailingHouseLayout4:
+				case LayoutControlType.mailingHouseLayout5:
+				case LayoutControlType.mailingHouseLayout6:
+				case LayoutControlType.mailingHouseLayout7:
+				case LayoutControlType.mailingHouseLayout8:
+				case LayoutControlType.mailingHouseLayout9:
+				case LayoutControlType.mailingHouseLayout10:
+					layoutVisibilityValue = "ParentContent.IsMailingHouseVisible";
+					break;
+				case LayoutControlType.ConsumptionTax:
+					layoutVisibilityValue = "ParentContent.IsConsumptionTaxVisible";
+					break;
+				case LayoutControlType.totalWithoutTax:
+					layoutVisibilityValue = "ParentContent.IsTotalWithoutTaxVisible";
+					break;
+				case LayoutControlType.recieptIncludedTax:
+					layoutVisibilityValue = "ParentContent.IsRecieptIncludedTaxVisible";
+					break;
+
+				// Types not listed get no visibility trigger and are always shown.
+				default:
+					return;
+			}
+
+			Binding valueBinding = new Binding();
+			valueBinding.Source = dataContext;
+			valueBinding.Path = new PropertyPath(layoutVisibilityValue);
+
+			DataTrigger trigger = new DataTrigger();
+			trigger.Binding = valueBinding;
+			trigger.Value = false;
+
+			// Inside a table cell the element stays in place and only its text becomes
+			// transparent; elsewhere it is collapsed and takes no space. The trigger fires only
+			// when the bound flag is exactly false.
+			if (IsInTableCell(layout))
+				trigger.Setters.Add(new Setter(AdjustText.ForegroundProperty, Brushes.Transparent));
+			else
+				trigger.Setters.Add(new Setter(UIElement.VisibilityProperty, Visibility.Collapsed));
+
+			style.Triggers.Add(trigger);
+		}
+	}
+}
