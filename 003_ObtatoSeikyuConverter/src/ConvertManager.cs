@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Slf;
 
@@ -712,7 +712,7 @@ namespace Obtato.Seikyu.Converter
                 // A new container with the older release's DAO registrations is built for reading
                 // the source. This keeps its registrations separate from the application's own
                 // container.
-                var seikyu15Container = new Microsoft.Practices.Unity.UnityContainer();
+                var seikyu15Container = new Unity.UnityContainer();
                 var daoInitializer = new Obtato.Seikyu.Converter.Seikyu16.Data.BizLogicDataDIInitializer();
                 daoInitializer.Initialize(seikyu15Container);
                 Obtato.Seikyu.Converter.Seikyu16.Model.ElvevioEnvironment.Initialize(seikyu15Container);
@@ -772,12 +772,12 @@ namespace Obtato.Seikyu.Converter
             {
                 // The reader and the writer each get their own container, built by the DAO
                 // initializer for the layout they handle.
-                var seikyu16Container = new Microsoft.Practices.Unity.UnityContainer();
+                var seikyu16Container = new Unity.UnityContainer();
                 var daoInitializer = new Obtato.Seikyu.Converter.Seikyu16.Data.BizLogicDataDIInitializer();
                 daoInitializer.Initialize(seikyu16Container);
 
                 // The target container for 17 is filled by the Seikyu18 initializer.
-                var seikyu17Container = new Microsoft.Practices.Unity.UnityContainer();
+                var seikyu17Container = new Unity.UnityContainer();
                 var daoInitializer2 = new Obtato.Seikyu.Converter.Seikyu18.Data.BizLogicDataDIInitializer();
                 daoInitializer2.Initialize(seikyu17Container);
 
@@ -834,11 +834,11 @@ namespace Obtato.Seikyu.Converter
             {
                 // Both the source and target containers here are filled by the same Seikyu18
                 // initializer.
-                var seikyu17Container = new Microsoft.Practices.Unity.UnityContainer();
+                var seikyu17Container = new Unity.UnityContainer();
                 var daoInitializer1 = new Obtato.Seikyu.Converter.Seikyu18.Data.BizLogicDataDIInitializer();
                 daoInitializer1.Initialize(seikyu17Container);
 
-                var seikyu18Container = new Microsoft.Practices.Unity.UnityContainer();
+                var seikyu18Container = new Unity.UnityContainer();
                 var daoInitializer2 = new Obtato.Seikyu.Converter.Seikyu18.Data.BizLogicDataDIInitializer();
                 daoInitializer2.Initialize(seikyu18Container);
 
@@ -893,7 +893,7 @@ namespace Obtato.Seikyu.Converter
             var converter = this.ConverterContainer.Resolve<IDataConvertTo19>();
             try
             {
-                var seikyu18Container = new Microsoft.Practices.Unity.UnityContainer();
+                var seikyu18Container = new Unity.UnityContainer();
                 var daoInitializer1 = new Obtato.Seikyu.Converter.Seikyu18.Data.BizLogicDataDIInitializer();
                 daoInitializer1.Initialize(seikyu18Container);
                 // The target for 19 is filled by the Seikyu20 initializer.
@@ -994,7 +994,7 @@ namespace Obtato.Seikyu.Converter
             var converter = this.ConverterContainer.Resolve<IDataConvertTo21>();
             try
             {
-                var seikyu20Container = new Microsoft.Practices.Unity.UnityContainer();
+                var seikyu20Container = new Unity.UnityContainer();
                 var daoInitializer1 = new Obtato.Seikyu.Converter.Seikyu20.Data.BizLogicDataDIInitializer();
                 daoInitializer1.Initialize(seikyu20Container);
                 // The target for 21 is the application's own container, while the source still

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data.DataSource.Core;
 using Obtato.Seikyu.Presentation.Dialog;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Win32;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.DataManagement.Common;

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Remoting.Channels.Ipc;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.BizLogic.ElvevioEnvironment;
 using Obtato.Seikyu.Presentation.Arguments;

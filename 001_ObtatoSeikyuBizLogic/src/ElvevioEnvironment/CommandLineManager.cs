@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.BizLogic.Properties;
 using System.Text.RegularExpressions;

@@ -1,7 +1,7 @@
 using System;
 using System.Security.Permissions;
 using System.Diagnostics;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.CommonApp.CCProxy;
 using Obtato.Common.Core;
 using Slf;

@@ -2,7 +2,7 @@ using System;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.Converter.Seikyu16;
 using Obtato.Seikyu.Converter.Seikyu17;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.IO;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Converter.DataConvert.To18;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.BizLogic.DI;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using System.Data.SqlServerCe;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Converter.DataConvert.To19;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;

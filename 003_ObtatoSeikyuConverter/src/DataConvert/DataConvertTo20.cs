@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.PresentationCore.DataConvert;
 using Obtato.Seikyu.Converter.DataConvert.To20;

@@ -1,6 +1,6 @@
 using Obtato.Seikyu.PresentationCore.DataConvert;
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Converter.RegistryConvert {
     /// <summary>

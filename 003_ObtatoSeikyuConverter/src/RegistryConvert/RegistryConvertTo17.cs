@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.PresentationCore.DataConvert;
 
 namespace Obtato.Seikyu.Converter.RegistryConvert

@@ -1,6 +1,6 @@
 using System;
 using Obtato.Seikyu.PresentationCore.DataConvert;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Converter.RegistryConvert {
     /// <summary>

@@ -2,7 +2,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common {
     using System;
     using System.Linq;
     using System.Windows.Input;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Obtato.Seikyu.BizLogic.Data;
     using Obtato.Seikyu.BizLogic.Data.DataSource;
     using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;

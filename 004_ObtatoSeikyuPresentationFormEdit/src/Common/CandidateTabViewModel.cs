@@ -15,7 +15,7 @@ using Obtato.Seikyu.Presentation.FormEdit.DataEditor;
 using Obtato.Seikyu.Presentation.ViewModel;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.PresentationCore.Commands;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using System.Globalization;

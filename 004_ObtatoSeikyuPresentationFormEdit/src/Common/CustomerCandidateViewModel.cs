@@ -4,7 +4,7 @@ using System.Linq;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Linq.Expressions;
 using System.ComponentModel;
 

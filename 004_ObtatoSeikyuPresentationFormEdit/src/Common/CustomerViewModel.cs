@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.Dialog;

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using Obtato.Seikyu.BizLogic.DI;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.ObjectBuilder2;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.Presentation.Dialog;

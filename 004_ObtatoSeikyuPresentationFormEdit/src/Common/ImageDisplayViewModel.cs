@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Slf;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;

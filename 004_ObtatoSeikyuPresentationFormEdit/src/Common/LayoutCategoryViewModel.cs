@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Collections.Generic;

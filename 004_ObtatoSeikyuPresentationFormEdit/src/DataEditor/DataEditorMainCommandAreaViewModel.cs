@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Presentation.FormEdit.Common;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.Dialog.SelectReportDialog;

@@ -1,5 +1,5 @@
 using Infragistics.Windows.DataPresenter;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

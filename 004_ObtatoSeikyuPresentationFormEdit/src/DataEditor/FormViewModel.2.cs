@@ -5,7 +5,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
     using System.Windows;
     using System.Linq;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Obtato.Seikyu.BizLogic.DI;
     using Obtato.Seikyu.BizLogic.Undo;
@@ -25,14 +25,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         /// 税率設定の標準値を取るためのものです。
         /// DIで自動で設定されます。
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public Obtato.Seikyu.BizLogic.Data.DataSourceUtlities.ITaxRateTypeUtility TaxRateTypeUtility { get; set; }
 
         /// <summary>
         /// 税情報を取得するのに使います。
         /// DIで自動で設定されます。
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public Obtato.Seikyu.BizLogic.Data.DataSourceUtlities.ITaxTypeUtility TaxTypeUtility { get; set; }
         
         /// <summary>

@@ -7,7 +7,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
     using System.Windows;
     using System.Windows.Input;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Obtato.Seikyu.BizLogic.Data.DataSource;
     using Obtato.Seikyu.BizLogic.DI;

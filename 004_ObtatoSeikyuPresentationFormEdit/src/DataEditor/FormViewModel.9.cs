@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.DI;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obtato.Seikyu.BizLogic.LayoutEditor;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.PresentationCore;
 using Obtato.Seikyu.Presentation.FormEdit.Resources;
 using Obtato.Seikyu.Model;

@@ -4,7 +4,7 @@ using Obtato.Seikyu.PresentationCore;
 using Obtato.Seikyu.Presentation.FormEdit.Resources;
 using Obtato.Seikyu.Presentation.FormEdit.UIComponents;
 using Obtato.Seikyu.BizLogic.LayoutEditor;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Common.Core;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor

@@ -1,5 +1,5 @@
 using CommonApp.WPF.Control.Misc;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Linq;
 using System.Collections;

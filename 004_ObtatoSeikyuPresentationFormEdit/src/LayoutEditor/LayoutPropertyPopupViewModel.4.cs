@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Conversion;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Presentation;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.Model;

@@ -12,7 +12,7 @@ using Obtato.Seikyu.Model;
 using Obtato.Seikyu.BizLogic.DI;
 using System.Windows;
 using Obtato.Seikyu.Presentation.ViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 {

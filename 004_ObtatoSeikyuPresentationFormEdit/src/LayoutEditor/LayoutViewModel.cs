@@ -13,7 +13,7 @@ using Obtato.Seikyu.Presentation.FormEdit.Helpers;
 using Obtato.Seikyu.Presentation.Properties;
 using System.Windows;
 using System.ComponentModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Model.Helpers;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;

@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.CommonApp.Print.OutputDevice;
 using Obtato.CommonApp.Print.OutputDevice.Controls;
 using Obtato.CommonApp.Print.OutputDevice.PDF;

@@ -1,6 +1,6 @@
 using Obtato.Seikyu.Presentation.FormEdit.Common;
 using Obtato.Seikyu.BizLogic.DI;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer

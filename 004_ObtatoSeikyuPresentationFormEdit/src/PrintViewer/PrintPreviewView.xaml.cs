@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Common.Core;
 using Obtato.Common.Utility;
 using Obtato.Seikyu.BizLogic.DI;

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
@@ -679,7 +679,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
         /// </summary>
         private bool ComboBoxSelectionError(ComboBoxIndex Index, string daichoName)
         {
-            var dialogService = Microsoft.Practices.Unity.UnityContainerExtensions
+            var dialogService = Unity.UnityContainerExtensions
                 .Resolve<IDialogService>(UnitySingleton.Instance.Container);
             string cseText = string.Empty;
 
@@ -724,7 +724,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
             Dictionary<string, string> codeDic = new Dictionary<string, string>();
             Dictionary<string, string> nameDic = new Dictionary<string, string>();
 
-            var daoManager = Microsoft.Practices.Unity.UnityContainerExtensions
+            var daoManager = Unity.UnityContainerExtensions
                 .Resolve<IDaoManager>(UnitySingleton.Instance.Container);
 
             IQueryable<Customer> customerEntity = daoManager.GetDao<ICustomerDao>().GetQuery();
@@ -760,7 +760,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
             Dictionary<string, string> nameDic = new Dictionary<string, string>();
             Dictionary<string, string> idDic = new Dictionary<string, string>();
 
-            var daoManager = Microsoft.Practices.Unity.UnityContainerExtensions
+            var daoManager = Unity.UnityContainerExtensions
                 .Resolve<IDaoManager>(UnitySingleton.Instance.Container);
 
             IQueryable<Customer> customerEntity = daoManager.GetDao<ICustomerDao>().GetQuery();
@@ -1231,7 +1231,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
             Dictionary<string, string> nameDic = new Dictionary<string, string>();
 
             var productComboIndex = Index;          // 製品用のコンボボックスのインデックスを作成
-            var daoManager = Microsoft.Practices.Unity.UnityContainerExtensions
+            var daoManager = Unity.UnityContainerExtensions
                 .Resolve<IDaoManager>(UnitySingleton.Instance.Container);
             IQueryable<Product> productEntity = daoManager.GetDao<IProductDao>().GetQuery();
 

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.ViewModels;

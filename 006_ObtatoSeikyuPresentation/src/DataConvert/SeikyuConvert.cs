@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Slf;
 using Obtato.CommonApp.WPF.Control.Misc;
 using Obtato.Seikyu.Converter.Seikyu20;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Practices.Unity;
+using Unity;
 using Slf;
 using Obtato.CommonApp.Navi.Navigation;
 using Obtato.Seikyu.BizLogic;

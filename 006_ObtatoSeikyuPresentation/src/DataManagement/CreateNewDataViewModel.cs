@@ -3,7 +3,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
     using System;
     using System.IO;
     using System.Linq;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Properties;
     using System.Windows.Threading;
     using System.Windows.Input;

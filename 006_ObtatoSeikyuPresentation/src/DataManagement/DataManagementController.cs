@@ -5,7 +5,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
     using System.Windows;
     using System.Windows.Threading;
     using Microsoft.Practices.ObjectBuilder2;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Slf;
     using Obtato.Seikyu.BizLogic.Data.DataSource;
     using Obtato.Seikyu.BizLogic.Data.ServiceAgent;

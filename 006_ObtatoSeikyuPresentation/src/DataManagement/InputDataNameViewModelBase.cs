@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
-using Microsoft.Practices.Unity;
+using Unity;
 using Slf;
 using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.PresentationCore.Commands;
 using System.ComponentModel;
 using System.Linq.Expressions;

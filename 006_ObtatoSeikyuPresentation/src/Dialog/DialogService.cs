@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using Obtato.Seikyu.Presentation.Dialog;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Presentation.Setting;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Presentation.CsvImport;

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Input;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Presentation.DataManagement.Common;

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Common.Core;
 using Obtato.Seikyu.BizLogic.DI;
 using Microsoft.Practices.Unity.Utility;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Commands;

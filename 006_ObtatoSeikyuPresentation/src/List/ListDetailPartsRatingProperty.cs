@@ -3,7 +3,7 @@ namespace Obtato.Seikyu.Presentation.List
     using System;
     using System.ComponentModel;
     using System.Windows;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Obtato.Seikyu.BizLogic.DI;
     using Obtato.Seikyu.Presentation.Dialog;
     using Obtato.Seikyu.Presentation.PresentationUtil;

@@ -4,7 +4,7 @@ namespace Obtato.Seikyu.Presentation.List
     using Obtato.Seikyu.Presentation.ViewModels;
     using Obtato.Seikyu.Model;
     using Obtato.Seikyu.PresentationCore.Commands;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// 一覧詳細に対応するビュー・モデル基底クラス

@@ -9,7 +9,7 @@ using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.PresentationCore.Commands;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Infragistics.Windows.DataPresenter;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.Presentation.DataManagement.Common;

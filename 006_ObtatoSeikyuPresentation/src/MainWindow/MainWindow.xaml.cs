@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Common.Core;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.BizLogic.DI;

@@ -4,7 +4,7 @@ namespace Obtato.Seikyu.Presentation.Menu
 	using System.Linq;
 	using System.Collections.ObjectModel;
 	using System.Windows.Input;
-	using Microsoft.Practices.Unity;
+	using Unity;
 	using Obtato.Seikyu.Model;
 	using Obtato.Seikyu.Model.Helpers;
 	using Obtato.Seikyu.BizLogic;

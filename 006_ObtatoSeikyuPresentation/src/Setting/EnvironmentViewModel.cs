@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Input;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.BizLogic.DI;

@@ -9,7 +9,7 @@ using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.PresentationCore.Commands;
 using Obtato.Seikyu.PresentationCore.Dialog;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Diagnostics.CodeAnalysis;
 using Obtato.Seikyu.BizLogic.Data;
 

@@ -5,7 +5,7 @@ using System.Windows.Media.Animation;
 using Slf;
 using Obtato.Seikyu.PresentationCore.Dialog;
 using Obtato.Seikyu.Presentation.Dialog;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Presentation.ViewModels
 {

@@ -3,7 +3,7 @@ using System.Data;
 
 using System.Data.SqlServerCe;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Obtato.Seikyu.Converter.Seikyu16;
 using Obtato.Seikyu.Converter.Seikyu17;

@@ -3,7 +3,9 @@ namespace Obtato.Seikyu.Converter.Seikyu16.Data
     using System;
     using System.Data.SqlServerCe;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Lifetime;
+    using Unity.Injection;
     using Microsoft.Practices.Unity.InterceptionExtension;
     using Obtato.Common;
     using Common = Obtato.Seikyu.BizLogic.Data;

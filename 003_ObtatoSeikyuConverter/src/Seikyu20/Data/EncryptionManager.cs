@@ -1,6 +1,6 @@
 using System;
 using Obtato.Seikyu.Converter.Resources.Errors;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;

@@ -1,6 +1,6 @@
 using Obtato.Seikyu.Presentation.FormEdit.Arguments;
 using Obtato.Seikyu.Presentation.FormEdit.Helpers;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.ComponentModel;
 using Obtato.Seikyu.Presentation.Dialog;

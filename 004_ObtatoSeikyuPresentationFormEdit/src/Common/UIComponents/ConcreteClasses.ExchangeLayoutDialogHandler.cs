@@ -2,7 +2,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 {
 	using System.Diagnostics.CodeAnalysis;
 	using System.Windows.Forms;
-	using Microsoft.Practices.Unity;
+	using Unity;
 	using Obtato.Seikyu.Presentation.Dialog;
 
 	/// <summary>

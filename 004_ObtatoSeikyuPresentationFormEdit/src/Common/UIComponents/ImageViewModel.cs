@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Media;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.PresentationCore.Commands;

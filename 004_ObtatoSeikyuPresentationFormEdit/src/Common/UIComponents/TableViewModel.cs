@@ -9,7 +9,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     using Obtato.Seikyu.Presentation.FormEdit.Helpers;
     using Obtato.Seikyu.Presentation.FormList.Common;
     using Obtato.Seikyu.PresentationCore.Commands;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Common.Core;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.PresentationCore.Utilities;

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Slf;
 using Obtato.CommonApp.WPF.Control.Misc;
 using Obtato.Seikyu.BizLogic.Data;

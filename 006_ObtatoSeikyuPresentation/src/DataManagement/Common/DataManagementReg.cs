@@ -3,7 +3,7 @@ using Obtato.Seikyu.BizLogic.Commands.Management;
 using Obtato.Seikyu.ModelCore;
 using Obtato.Seikyu.BizLogic.Commands;
 using Obtato.Seikyu.PresentationCore.Datas;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Presentation.DataManagement.Common
 {

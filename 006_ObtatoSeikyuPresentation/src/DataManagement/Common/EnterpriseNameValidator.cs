@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.Properties;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.BizLogic.DI;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Presentation.Properties;
 
 namespace Obtato.Seikyu.Presentation.DataManagement.Common

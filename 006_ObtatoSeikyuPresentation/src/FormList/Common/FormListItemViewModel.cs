@@ -7,7 +7,7 @@ using Obtato.Seikyu.Presentation.FormList.DetailList;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Presentation.FormList.Common
 {

@@ -8,7 +8,7 @@ using Obtato.Seikyu.Model;
 using log4net;
 using Obtato.Seikyu.Presentation.FormList.Common;
 using Obtato.Seikyu.Presentation.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;

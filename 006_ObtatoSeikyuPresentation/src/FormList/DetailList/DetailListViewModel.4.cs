@@ -10,7 +10,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.CommonApp.Navi;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.Converter;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.DI;

@@ -21,7 +21,7 @@ using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.Presentation.Utilities;
 using Obtato.Seikyu.Presentation.ViewModels;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Presentation.FormList.DetailList
 {

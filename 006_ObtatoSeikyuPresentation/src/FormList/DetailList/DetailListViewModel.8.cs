@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Slf;
 

@@ -3,7 +3,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Practices.Unity;
+using Unity;
 using Slf;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;

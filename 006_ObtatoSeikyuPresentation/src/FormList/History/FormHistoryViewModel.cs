@@ -10,7 +10,7 @@ namespace Obtato.Seikyu.Presentation.FormList.History
 	using System.Windows.Data;
 	using System.Windows.Input;
 
-	using Microsoft.Practices.Unity;
+	using Unity;
 
 	using Obtato.Seikyu.BizLogic.Data;
 	using Obtato.Seikyu.BizLogic.Data.DataSource;

@@ -25,7 +25,7 @@ using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.BizLogic.FormPrint.Utils;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
 {

@@ -8,7 +8,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using Infragistics.Windows.DataPresenter;
-using Microsoft.Practices.Unity;
+using Unity;
 using Slf;
 using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.DataSource;

@@ -1,6 +1,6 @@
 namespace Obtato.Seikyu.Presentation.List.ProductList
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

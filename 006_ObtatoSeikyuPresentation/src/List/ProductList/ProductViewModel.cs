@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;

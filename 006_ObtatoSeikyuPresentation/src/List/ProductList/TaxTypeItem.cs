@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Presentation.List.ProductList
 {

@@ -6,7 +6,7 @@ namespace Obtato.Seikyu.Presentation.Menu.CommandMenu
     using System.Windows;
     using System.Windows.Controls.Primitives;
     using CommonApp.WPF.DataGrid;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Infragistics.Windows.Controls;
     using Obtato.Seikyu.BizLogic.DI;
     using Obtato.Seikyu.Model;

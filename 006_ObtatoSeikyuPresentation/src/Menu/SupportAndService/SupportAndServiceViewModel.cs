@@ -8,7 +8,7 @@ using Obtato.Seikyu.PresentationCore.Dialog;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 
 using Microsoft.Win32;
-using Microsoft.Practices.Unity;
+using Unity;
 using Slf;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.BizLogic.Common;

@@ -1,7 +1,7 @@
 namespace Obtato.Seikyu.Converter.Seikyu18.Data.DataSource
 {
     using System.Data.SqlServerCe;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Obtato.Seikyu.Converter.Seikyu18.Data.DataSource.Core;
 
     /// <summary>

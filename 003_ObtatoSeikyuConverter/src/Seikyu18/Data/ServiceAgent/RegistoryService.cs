@@ -16,7 +16,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Data.ServiceAgent
         /// <summary>
         /// Gets or sets ロガー
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public ILogger Logger { get; set; }
 
         /// <summary>

@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Data.SqlServerCe;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.Core;
 

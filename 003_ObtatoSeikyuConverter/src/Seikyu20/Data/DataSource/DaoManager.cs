@@ -1,6 +1,6 @@
 using System;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Converter.Seikyu20.Data.DataSource
 {

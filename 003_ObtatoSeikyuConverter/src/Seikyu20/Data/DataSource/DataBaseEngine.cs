@@ -1,5 +1,6 @@
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.Cache;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
 using Obtato.Seikyu.BizLogic.DI;
 using System.Data;
 using System.Data.SqlServerCe;

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;

@@ -15,7 +15,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 {
 	public class ViewModelToControlHelper
 	{
-        private static readonly Slf.ILogger _logger = Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Slf.ILogger>(
+        private static readonly Slf.ILogger _logger = Unity.UnityContainerExtensions.Resolve<Slf.ILogger>(
             BizLogic.DI.UnitySingleton.Instance.Container);
 
         //定数

@@ -3,7 +3,7 @@ namespace Obtato.Seikyu.Converter.Seikyu16.Data.DataSource.Core
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Practices.Unity.InterceptionExtension;
     using Obtato.Common.Core;
     using Obtato.Seikyu.Converter.Seikyu16.Data.DataSource;

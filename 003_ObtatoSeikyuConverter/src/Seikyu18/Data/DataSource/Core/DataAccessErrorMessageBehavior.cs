@@ -2,7 +2,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Data.DataSource.Core
 {
     using System;
     using System.Collections.Generic;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Practices.Unity.InterceptionExtension;
 
     /// <summary>

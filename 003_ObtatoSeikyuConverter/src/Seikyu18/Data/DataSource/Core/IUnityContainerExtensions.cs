@@ -1,7 +1,8 @@
 namespace Obtato.Seikyu.Converter.Seikyu18.Data.DataSource.Core
 {
     using System.Data.SqlServerCe;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Resolution;
 
     public static class IUnityContainerExtensions
     {

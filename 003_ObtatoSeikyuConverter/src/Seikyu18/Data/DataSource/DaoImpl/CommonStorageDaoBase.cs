@@ -3,7 +3,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Data.DataSource.DaoImpl
     using System;
     using System.Data.SqlServerCe;
     using System.Linq;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Obtato.Seikyu.Converter.Seikyu18.Data.DataSource.Core;
     using Obtato.Seikyu.Converter.Seikyu18.Data.DataSource.DaoImpl.DbCommands;
     using Obtato.Seikyu.Converter.Seikyu18.Data.DataSource.DaoImpl.Linq;

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Unity.InterceptionExtension;
 
 namespace Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.Core

@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using System.Data.SqlServerCe;
 using System;
 

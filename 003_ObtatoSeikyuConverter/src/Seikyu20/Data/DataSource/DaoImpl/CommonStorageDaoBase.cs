@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Data.SqlServerCe;
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.Core;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.DaoImpl.DbCommands;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.DaoImpl.Linq;

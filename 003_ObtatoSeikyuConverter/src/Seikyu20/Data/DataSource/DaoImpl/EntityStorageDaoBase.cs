@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Data.SqlServerCe;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.Cache;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.Core;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.DaoImpl.DbCommands;

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
 
 namespace Obtato.Seikyu.Converter.Seikyu20.Data.ServiceAgent.ErrorHandling
 {

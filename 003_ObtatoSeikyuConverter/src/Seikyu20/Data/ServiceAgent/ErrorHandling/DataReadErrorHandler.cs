@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Xml.Schema;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obtato.Seikyu.Converter.Seikyu20.Data.ServiceAgent.ErrorHandling
 {
