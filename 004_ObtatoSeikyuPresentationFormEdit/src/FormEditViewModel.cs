@@ -763,7 +763,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             }
             else
             {
-                if(FormType == FormType.OriginalForm)
+                if(FormType == FormType.集計表)
                 {
                     // For OriginalForm the layout is taken back from the first stored form and
                     // pushed to every form view model. A layout picked in the preview does not
@@ -1774,7 +1774,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             Logger.Info("帳票:新規作成の設定");
 
             OriginalDataSourceType = originalDataSourceType;
-            DataSourceType = DataSourceType.EditableTable;
+            DataSourceType = DataSourceType.帳票;
             IsNewForm = true;
 
             // Assignment replaces all flags, so a reused instance starts from data editing only.
@@ -1838,7 +1838,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                     if ((ViewScreen & ViewScreen.DataEditor) == ViewScreen.DataEditor)
                     {
                         if (IsNewForm ||
-                            DataSourceType == DataSourceType.PredefinedItemTable)
+                            DataSourceType == DataSourceType.Template)
                         {
                             this.CalculateTotalPrice();
                         }
@@ -1933,7 +1933,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             Logger.Info("帳票:新規作成の設定");
 
             OriginalDataSourceType = originalDataSourceType;
-            DataSourceType = DataSourceType.PredefinedItemTable;
+            DataSourceType = DataSourceType.Template;
             IsNewForm = true;
 
             ViewScreen = ViewScreen.DataEditor;
@@ -1985,7 +1985,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             Logger.Info("帳票:編集の設定");
 
             OriginalDataSourceType = originalDataSourceType;
-            DataSourceType = DataSourceType.EditableTable;
+            DataSourceType = DataSourceType.帳票;
             IsNewForm = false;
 
             ViewScreen = ViewScreen.DataEditor;
@@ -2045,7 +2045,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             Logger.Info("帳票:編集の設定");
 
             OriginalDataSourceType = originalDataSourceType;
-            DataSourceType = DataSourceType.PredefinedItemTable;
+            DataSourceType = DataSourceType.Template;
             IsNewForm = false;
 
             ViewScreen = ViewScreen.DataEditor;
@@ -2103,7 +2103,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             Logger.Info("帳票:履歴の設定");
 
             OriginalDataSourceType = originalDataSourceType;
-            DataSourceType = DataSourceType.EditableTable;
+            DataSourceType = DataSourceType.帳票;
             IsNewForm = false;
             // History mode is set only here, on top of the ordinary edit setup.
             IsHistory = true;
@@ -2396,13 +2396,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                 case FormType.Quote:
                     DisplayIconUri = new Uri("/Resources/Images/TabIcon/DetailViewQuote.ico", UriKind.RelativeOrAbsolute);
                     return;
-                case FormType.Invoice:
+                case FormType.DeliveryInvoice:
                     DisplayIconUri = new Uri("/Resources/Images/TabIcon/DetailViewInvoice.ico", UriKind.RelativeOrAbsolute);
                     return;
                 case FormType.Detailed:
                     DisplayIconUri = new Uri("/Resources/Images/TabIcon/DetailViewDetailed.ico", UriKind.RelativeOrAbsolute);
                     return;
-                case FormType.OriginalForm:
+                case FormType.集計表:
                     // OriginalForm reuses the Detailed icon.
                     DisplayIconUri = new Uri("/Resources/Images/TabIcon/DetailViewDetailed.ico", UriKind.RelativeOrAbsolute);
                     return;
@@ -2610,7 +2610,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             }
 
             bool needsRecalculation = false;
-            if (FormType == FormType.Quote || FormType == FormType.Invoice)
+            if (FormType == FormType.Quote || FormType == FormType.DeliveryInvoice)
             {
                 if (IsTotalWithoutTaxVisible.HasValue && IsTotalWithoutTaxVisible.Value)
                 {
@@ -2618,8 +2618,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                     // withholds tax and counts tax as excluded, and the other tax total is already
                     // visible.
                     bool hasWithholdingForm =
-                        FormViewModels.OfType<FormViewModel>().Any(f => f.GensenZeigakuType.Value == GensenZeigakuType.Withholding && f.TaxCounting.Value == TaxCounting.TaxExcluded) ||
-                        FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.GensenZeigakuType.Value == GensenZeigakuType.Withholding && f2.TaxCounting.Value == TaxCounting.TaxExcluded));
+                        FormViewModels.OfType<FormViewModel>().Any(f => f.GensenZeigakuType.Value == GensenZeigakuType.Calc && f.TaxCounting.Value == TaxCounting.TaxExcluded) ||
+                        FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.GensenZeigakuType.Value == GensenZeigakuType.Calc && f2.TaxCounting.Value == TaxCounting.TaxExcluded));
 
                     if (hasWithholdingForm)
                     {
@@ -2683,13 +2683,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             }
 
             bool needsRecalculation = false;
-            if (FormType == FormType.Quote || FormType == FormType.Invoice)
+            if (FormType == FormType.Quote || FormType == FormType.DeliveryInvoice)
             {
                 if (IsConsumptionTaxVisible.HasValue && IsConsumptionTaxVisible.Value)
                 {
                     bool hasWithholdingForm =
-                        FormViewModels.OfType<FormViewModel>().Any(f => f.GensenZeigakuType.Value == GensenZeigakuType.Withholding && f.TaxCounting.Value == TaxCounting.TaxExcluded) ||
-                        FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.GensenZeigakuType.Value == GensenZeigakuType.Withholding && f2.TaxCounting.Value == TaxCounting.TaxExcluded));
+                        FormViewModels.OfType<FormViewModel>().Any(f => f.GensenZeigakuType.Value == GensenZeigakuType.Calc && f.TaxCounting.Value == TaxCounting.TaxExcluded) ||
+                        FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.GensenZeigakuType.Value == GensenZeigakuType.Calc && f2.TaxCounting.Value == TaxCounting.TaxExcluded));
 
                     if (hasWithholdingForm)
                     {
@@ -3157,7 +3157,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
         /// </summary>
         public void SetFormatItemEnabled()
         {
-            if (FormType == FormType.Quote || FormType == FormType.Invoice)
+            if (FormType == FormType.Quote || FormType == FormType.DeliveryInvoice)
             {
                 // In quotes and invoices, a single form counting tax as anything other than
                 // excluded disables both tax total toggles for every form.
@@ -3177,13 +3177,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                 }
             }
 
-            if (FormType == FormType.Detailed || FormType == FormType.OriginalForm)
+            if (FormType == FormType.Detailed || FormType == FormType.集計表)
             {
                 // In detailed and original forms, it is detail rows counting tax as included that
                 // lock the toggles. Other row types are ignored.
                 bool hasTaxIncludedItem =
-                    FormViewModels.OfType<FormViewModel>().Any(f => f.FormItems.OfType<FormDetailedItemRowDataViewModel>().Any(r => r.ItemType == ItemType.Detail && r.TaxCounting == TaxCounting.TaxIncluded)) ||
-                    FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.FormItems.OfType<FormDetailedItemRowDataViewModel>().Any(r => r.ItemType == ItemType.Detail && r.TaxCounting == TaxCounting.TaxIncluded)));
+                    FormViewModels.OfType<FormViewModel>().Any(f => f.FormItems.OfType<FormDetailedItemRowDataViewModel>().Any(r => r.ItemType == ItemType.Product && r.TaxCounting == TaxCounting.TaxIncluded)) ||
+                    FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.FormItems.OfType<FormDetailedItemRowDataViewModel>().Any(r => r.ItemType == ItemType.Product && r.TaxCounting == TaxCounting.TaxIncluded)));
 
                 if (hasTaxIncludedItem)
                 {
@@ -3206,10 +3206,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit
         {
             // For quotes, printByTaxRate stays false, so the tax-type toggle is always enabled.
             // Other form types are not touched at all.
-            if (FormType == FormType.Quote || FormType == FormType.Invoice || FormType == FormType.Detailed)
+            if (FormType == FormType.Quote || FormType == FormType.DeliveryInvoice || FormType == FormType.Detailed)
             {
                 bool printByTaxRate = false;
-                if (FormType == FormType.Invoice)
+                if (FormType == FormType.DeliveryInvoice)
                 {
                     printByTaxRate = PrintByTaxRate_DeliveryInvoice;
                 }

@@ -106,7 +106,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common {
             );
             // The type is set after the command so every constructor ends with a fully populated
             // candidate; the customer constructor leaves Text4 null.
-            this.InputCandidateType = CandidateType.CustomerCode;
+            this.InputCandidateType = CandidateType.InputCustomerCandidate;
         }
 
         /// <summary>
@@ -129,15 +129,15 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common {
             var itemRowData = itemRow.Data as FormItemRowDataViewModel;
             //候補テキスト行4の消費税(小数計算一致チェックする)
             TaxCounting taxCountTemp = form.TaxCounting.Value;
-            if (layoutVm.Founder.FormType == FormType.DetailedForm) {
+            if (layoutVm.Founder.FormType == FormType.Detailed) {
                 //明細書で税計算区分が異なる場合は、それも計算せねばならない
-                taxCountTemp = itemRowData != null ? (itemRowData as FormDetailedItemRowDataViewModel).TaxCounting : TaxCounting.Itemized;
+                taxCountTemp = itemRowData != null ? (itemRowData as FormDetailedItemRowDataViewModel).TaxCounting : TaxCounting.TaxExcluded;
             }
             // An empty row has no tax base date of its own, so the date passed in for the form
             // decides the tax rate.
             DateTime taxBaseDateTime = (itemRowData == null) ? formTaxBaseDate : itemRowData.TaxBaseDateTime;
             //抽出月が、単品 の場合（本体価格＋消費税＝税込単価）を優先表示する
-            if (form.Rounding.Value == Rounding.ByProduct || form.Founder.FormType == FormType.DetailedForm) {
+            if (form.Rounding.Value == FractionHandling.None || form.Founder.FormType == FormType.Detailed) {
                 // By-product rounding and detailed forms use the form's consumption tax fraction
                 // handling; otherwise the form's own rounding setting is passed instead.
                 this.Text4 = this.UnitPriceToDisplayString(ProductHelper.CalucDisplayPrice(
@@ -189,7 +189,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common {
                     topArea.RemoveCandidateTabs();
                 }
             );
-            this.InputCandidateType = CandidateType.ProductCode;
+            this.InputCandidateType = CandidateType.InputProductCandidate;
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common {
                     topArea.RemoveCandidateTabs();
                 }
             );
-            this.InputCandidateType = CandidateType.GeneralInput;
+            this.InputCandidateType = CandidateType.InputGeneralCandidate;
         }
     }
 }

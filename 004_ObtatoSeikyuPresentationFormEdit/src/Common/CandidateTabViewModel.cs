@@ -341,33 +341,33 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 
                 switch (this._layoutVm.LayoutControlType)
                 {
-                    case LayoutControlType.InputRemarks:
+                    case LayoutControlType.Abstract:
                         CandidateTitle = "摘要入力候補";
                         break;
 
-                    case LayoutControlType.InputSalesPeopleOwn:
+                    case LayoutControlType.SalesPerson:
                         CandidateTitle = "自社担当者入力候補";
                         break;
 
 
                     // 以下は見積の候補
-                    case LayoutControlType.InputQuoteSubject:
+                    case LayoutControlType.QuoteSubject:
                         CandidateTitle = "件名入力候補";
                         break;
 
-                    case LayoutControlType.InputQuoteDeliveryDueDate:
+                    case LayoutControlType.QuoteDeliveryDueDate:
                         CandidateTitle = "納入期限入力候補";
                         break;
 
-                    case LayoutControlType.InputQuoteDealProcess:
+                    case LayoutControlType.QuoteDealProcess:
                         CandidateTitle = "取引方法入力候補";
                         break;
 
-                    case LayoutControlType.InputQuoteDeliveryPlace:
+                    case LayoutControlType.QuoteDeliveryPlace:
                         CandidateTitle = "納入場所入力候補";
                         break;
 
-                    case LayoutControlType.InputQuoteExpirationDate:
+                    case LayoutControlType.QuoteExpirationDate:
                         CandidateTitle = "有効期限入力候補";
                         break;
 
@@ -416,35 +416,35 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             {
 
                 // 商品
-                case LayoutControlType.OutputProductCode1:
+                case LayoutControlType.ProductCode:
                 // Both product code layout variants share the product search, and the two customer
                 // code variants below share the customer search.
-                case LayoutControlType.OutputProductCode2:
+                case LayoutControlType.ProductName:
                     InputCandidateType = CandidateType.InputProductCandidate;
                     break;
 
                 // 得意先
-                case LayoutControlType.OutputCustomerCode1:
-                case LayoutControlType.OutputCustomerCode2:
+                case LayoutControlType.CustomerCode:
+                case LayoutControlType.CustomerName:
                     InputCandidateType = CandidateType.InputCustomerCandidate;
                     break;
 
                 // 摘要入力
-                case LayoutControlType.InputRemarks:
+                case LayoutControlType.Abstract:
 
                 // 自社担当者入力
-                case LayoutControlType.InputSalesPeopleOwn:
+                case LayoutControlType.SalesPerson:
 
                 // 以下は汎用候補
-                case LayoutControlType.InputQuoteSubject:
+                case LayoutControlType.QuoteSubject:
 
-                case LayoutControlType.InputQuoteDeliveryDueDate:
+                case LayoutControlType.QuoteDeliveryDueDate:
 
-                case LayoutControlType.InputQuoteDealProcess:
+                case LayoutControlType.QuoteDealProcess:
 
-                case LayoutControlType.InputQuoteDeliveryPlace:
+                case LayoutControlType.QuoteDeliveryPlace:
 
-                case LayoutControlType.InputQuoteExpirationDate:
+                case LayoutControlType.QuoteExpirationDate:
                 // Every other layout type becomes a general candidate. UpdateCandidates still has
                 // to handle it or it throws NotSupportedException.
                 default:
@@ -489,32 +489,32 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                     IQueryable<GeneralInput> query;
                     switch (this._layoutVm.LayoutControlType)
                     {
-                        case LayoutControlType.InputRemarks:
+                        case LayoutControlType.Abstract:
                             query = daoManager.GetDao<IAbstractDao>().GetQuery();
                             break;
 
-                        case LayoutControlType.InputSalesPeopleOwn:
+                        case LayoutControlType.SalesPerson:
                             query = daoManager.GetDao<ISalesPersonDao>().GetQuery();
                             break;
 
                         // 見積画面の入力文字候補
-                        case LayoutControlType.InputQuoteSubject:
+                        case LayoutControlType.QuoteSubject:
                             query = daoManager.GetDao<IQuoteSubjectDao>().GetQuery();
                             break;
 
-                        case LayoutControlType.InputQuoteDeliveryDueDate:
+                        case LayoutControlType.QuoteDeliveryDueDate:
                             query = daoManager.GetDao<IQuoteDeliveryDueDateDao>().GetQuery();
                             break;
 
-                        case LayoutControlType.InputQuoteDealProcess:
+                        case LayoutControlType.QuoteDealProcess:
                             query = daoManager.GetDao<IQuoteDealProcessDao>().GetQuery();
                             break;
 
-                        case LayoutControlType.InputQuoteDeliveryPlace:
+                        case LayoutControlType.QuoteDeliveryPlace:
                             query = daoManager.GetDao<IQuoteDeliveryPlaceDao>().GetQuery();
                             break;
 
-                        case LayoutControlType.InputQuoteExpirationDate:
+                        case LayoutControlType.QuoteExpirationDate:
                             query = daoManager.GetDao<IQuoteExpirationDateDao>().GetQuery();
                             break;
 
@@ -637,7 +637,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 
             // Detailed estimates take the tax counting from the row. With no row data they fall
             // back to the enum default rather than the slip's value.
-            if (this._layoutVm.Founder.FormType == FormType.DetailedEstimate)
+            if (this._layoutVm.Founder.FormType == FormType.Detailed)
             {
                 taxCounting = (rowData != null) ? ((FormDetailedItemRowDataViewModel)rowData).TaxCounting : default(TaxCounting);
             }

@@ -49,7 +49,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 
             List<Customer> tmpList = new List<Customer>();
 
-            if (_cType == Obtato.Seikyu.Model.LayoutControlType.GAKU)
+            if (_cType == Obtato.Seikyu.Model.LayoutControlType.CustomerCode)
             {
                 // Sorting runs in the query and Take(8) after AsEnumerable, so all matches are
                 // loaded and only the top eight by OrderNo, then code, are kept.
@@ -89,7 +89,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             // SelectedItem.
             _customerCandidateList = tmpList;
 
-            if (_cType == Obtato.Seikyu.Model.LayoutControlType.GAKU)
+            if (_cType == Obtato.Seikyu.Model.LayoutControlType.CustomerCode)
             {
                 return _customerCandidateList.Select(candidateList => new CandidatePopupItem(candidateList.ID, candidateList.CustomerCode)).ToList();
             }

@@ -322,7 +322,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             {
                 ctl.Data = CustomerName;
             }
-            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerZip);
+            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerPostCode);
 
             foreach (var ctl in ctls)
             {
@@ -352,25 +352,25 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             {
                 ctl.Data = CustomerFax;
             }
-            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerPosition);
+            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerSalesPersonTitle);
 
             foreach (var ctl in ctls)
             {
                 ctl.Data = CustomerPosition;
             }
-            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerDepartment);
+            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerSalesPersonDept);
 
             foreach (var ctl in ctls)
             {
                 ctl.Data = CustomerDepartment;
             }
-            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerContactPerson);
+            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerSalesPerson);
 
             foreach (var ctl in ctls)
             {
                 ctl.Data = CustomerContactPerson;
             }
-            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerTitle);
+            ctls = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>().Where(s => s.LayoutControlType == LayoutControlType.CustomerSalesPersonHonor);
 
             foreach (var ctl in ctls)
             {

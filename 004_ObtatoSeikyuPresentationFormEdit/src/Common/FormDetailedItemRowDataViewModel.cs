@@ -168,13 +168,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             {
                 // For NoChange and NameFormNo lines the tax handling is always NonTax. Every other
                 // kind gets Unknown.
-                case ItemType.NoChange:
-                case ItemType.NameFormNo:
-                    TaxCounting = TaxCounting.NonTax;
+                case ItemType.BillTax:
+                case ItemType.Product:
+                    TaxCounting = TaxCounting.TaxExcluded;
                     break;
-                case ItemType.Name:
+                case ItemType.摘要:
                 default:
-                    TaxCounting = TaxCounting.Unknown;
+                    TaxCounting = TaxCounting.NotApplicable;
                     break;
             }
             IsLoading = false;
@@ -202,7 +202,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             if (IsLoading) return true;
             // Only NameFormNo rows affect totals through their tax handling, and only after the
             // parent has begun tracking row type changes.
-            if (ItemType != ItemType.NameFormNo) return true;
+            if (ItemType != ItemType.Product) return true;
 
             FormViewModel parent = this.ParentContent as FormViewModel;
 

@@ -755,11 +755,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             // Outside purchase orders, adding a consumption tax row while the form counts tax as
             // General or Inclusive asks the user first. If the user agrees, the form switches to
             // per-item tax counting.
-            if ( newValue == ItemType.Consumption
-                && this.Founder.FormType != FormType.PurchaseOrders )
+            if ( newValue == ItemType.BillTax
+                && this.Founder.FormType != FormType.Detailed )
             {
-                if ( formParentViewModel.TaxCounting.Value == TaxCounting.General
-                    || formParentViewModel.TaxCounting.Value == TaxCounting.Inclusive )
+                if ( formParentViewModel.TaxCounting.Value == TaxCounting.TaxIncluded
+                    || formParentViewModel.TaxCounting.Value == TaxCounting.DontAlwaysFractionCalculate )
                 {
                     var inst = UnitySingleton.Instance.Container.Resolve<IDialogService>();
                     if ( inst.Show(
@@ -783,7 +783,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                         return false;
                     }
 
-                    formParentViewModel.TaxCounting.Value = TaxCounting.Item;
+                    formParentViewModel.TaxCounting.Value = TaxCounting.TaxExcluded;
                 }
             }
 
@@ -880,7 +880,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             this.Unit = this.ProductInputSupported.Unit;
             // Without form-level rounding, the displayed unit price uses the founder's consumption
             // tax fraction handling. Otherwise it uses the form's rounding type.
-            var each = formParentViewModel.Rounding.Value == RoundingType.None ?
+            var each = formParentViewModel.Rounding.Value == FractionHandling.None ?
                              ProductHelper.CalucDisplayPrice( this.ProductInputSupported, this.GetTaxCounting(), this.Founder.ConsumptionTaxFractionHandling,  defaultTaxRate.TaxRate ) :
                              ProductHelper.CalucDisplayPrice( this.ProductInputSupported, this.GetTaxCounting(), formParentViewModel.Rounding.Value, defaultTaxRate.TaxRate );
             // A unit price above 99,999,999.9999 is left empty rather than stored.
@@ -976,7 +976,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                     // A default tax type with an empty ID is stored as null.
                     this.TaxRateTypeID = ( defaultTaxRateType.ID == Guid.Empty ) ? null : ( Guid? ) defaultTaxRateType.ID;
                     break;
-                case ItemType.Consumption:
+                case ItemType.BillTax:
                     this.ProductCode = string.Empty;
                     this.ProductName = "消費税";
                     this.Unit = string.Empty;
@@ -986,8 +986,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                     this.Note = string.Empty;
                     this.TaxRateTypeID = null;
                     break;
-                case ItemType.ChangeUnit:
-                case ItemType.Cumulative:
+                case ItemType.小計:
+                case ItemType.BillGensen:
                     this.ProductCode = string.Empty;
                     this.ProductName = string.Empty;
                     this.Unit = string.Empty;
@@ -1090,13 +1090,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             // tax-included unit price is converted back to the net price, then recomputed at the
             // new rate with the same number of decimal places. Example: 110 at 10% gives 100,
             // which at 8% becomes 108.
-            if ( this.GetTaxCounting() == TaxCounting.General &&
+            if ( this.GetTaxCounting() == TaxCounting.TaxIncluded &&
                 this.Founder.CalcUnitPriceByTaxClass )
             {
                 var taxExcludedPriceBeforeTaxCalculation = this.Each.Value * 100 / ( 100 + oldValue.Value );
                 var eachDigits = NumberHelper.NumberDecimalPlaces( this.Each.Value.ToString( "G29" ) );
 
-                if ( dataEditorForm.Rounding.Value == RoundingType.None || dataEditorForm.Founder.FormType == FormType.PurchaseOrders )
+                if ( dataEditorForm.Rounding.Value == FractionHandling.None || dataEditorForm.Founder.FormType == FormType.Detailed )
                     this.Each = NumberHelper.Round(
                         dataEditorForm.Founder.ConsumptionTaxFractionHandling,
                         taxExcludedPriceBeforeTaxCalculation * ( 100 + this.TaxRateTypeUtility.GetTaxRateFromTaxRateTypeID( this._taxRateTypeID.Value ) ) / 100,

@@ -87,9 +87,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                     break;
                 // The three detail variants share one field set, the only one with product code,
                 // tax-type string and page index, and they have no serial printing.
-                case FormType.Details:
-                case FormType.FoldedDetails:
-                case FormType.MonthlyDetails:
+                case FormType.Quote:
+                case FormType.DeliveryInvoice:
+                case FormType.Detailed:
                     FormatChangeItems.Add(CreateFormatChangeItem(FormatChangeItemType.CustomerCode));
                     FormatChangeItems.Add(CreateFormatChangeItem(FormatChangeItemType.CustomerDepartment));
                     FormatChangeItems.Add(CreateFormatChangeItem(FormatChangeItemType.CustomerPosition));
@@ -109,7 +109,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                     break;
                 // Totals offers the customer fields of the detail forms minus the per-line and
                 // page fields, plus serial printing of the same totals invoice.
-                case FormType.Totals:
+                case FormType.集計表:
                     FormatChangeItems.Add(CreateFormatChangeItem(FormatChangeItemType.CustomerCode));
                     FormatChangeItems.Add(CreateFormatChangeItem(FormatChangeItemType.CustomerDepartment));
                     FormatChangeItems.Add(CreateFormatChangeItem(FormatChangeItemType.CustomerPosition));
@@ -129,7 +129,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                     IsSerialPrintVisible = true;
                     SerialPrintDisplayText = "一枚のシートに同じ領収証を印刷する。";
                     break;
-                case FormType.Label:
+                case FormType.AddressList6:
                     FormatChangeItems.Add(CreateFormatChangeItem(FormatChangeItemType.CustomerCode));
                     IsSerialPrintVisible = true;
                     SerialPrintDisplayText = "一枚のシートに同じ宛名ラベルを印刷する。";

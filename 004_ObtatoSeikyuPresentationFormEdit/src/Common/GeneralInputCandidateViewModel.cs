@@ -52,25 +52,25 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             // Each phrase type reads its own stored table; any other control type is rejected.
             switch (_cType)
             {
-                case Model.LayoutControlType.QuoteRemark1:
+                case Model.LayoutControlType.Abstract:
                     query = daoManager.GetDao<IAbstractDao>().GetQuery();
                     break;
-                case Model.LayoutControlType.Quote担当者:
+                case Model.LayoutControlType.SalesPerson:
                     query = daoManager.GetDao<ISalesPersonDao>().GetQuery();
                     break;
-                case Model.LayoutControlType.Quote件名:
+                case Model.LayoutControlType.QuoteSubject:
                     query = daoManager.GetDao<IQuoteSubjectDao>().GetQuery();
                     break;
-                case Model.LayoutControlType.Quote納期:
+                case Model.LayoutControlType.QuoteDeliveryDueDate:
                     query = daoManager.GetDao<IQuoteDeliveryDueDateDao>().GetQuery();
                     break;
-                case Model.LayoutControlType.Quote商談進捗状況:
+                case Model.LayoutControlType.QuoteDealProcess:
                     query = daoManager.GetDao<IQuoteDealProcessDao>().GetQuery();
                     break;
-                case Model.LayoutControlType.Quote納品場所:
+                case Model.LayoutControlType.QuoteDeliveryPlace:
                     query = daoManager.GetDao<IQuoteDeliveryPlaceDao>().GetQuery();
                     break;
-                case Model.LayoutControlType.Quote有効期限:
+                case Model.LayoutControlType.QuoteExpirationDate:
                     query = daoManager.GetDao<IQuoteExpirationDateDao>().GetQuery();
                     break;
                 default:

@@ -215,13 +215,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
         {
             switch (formType)
             {
-                case FormType.Transcript:
-                case FormType.Receipt:
-                case FormType.DeliveryNote:
+                case FormType.Quote:
+                case FormType.Detailed:
+                case FormType.DeliveryInvoice:
                     return new FormSectionsView();
-                case FormType.Postcard:
-                case FormType.Envelope:
-                case FormType.Label:
+                case FormType.Receipt:
+                case FormType.集計表:
+                case FormType.AddressList6:
                     return new TilesView();
                 default:
                     // Form types outside the two groups are rejected here, before any resources

@@ -1568,8 +1568,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             this.UsuallyUse = this.Model.UsuallyUse;
             this.Visibility = this.Model.Visibility;
 
-            this.IsCopyLayoutToDeliveryInvoiceEnabled = this.Model.FormType == FormType.納品書;
-            this.IsCopyLayoutToQuoteEnabled = this.Model.FormType == FormType.見積書;
+            this.IsCopyLayoutToDeliveryInvoiceEnabled = this.Model.FormType == FormType.DeliveryInvoice;
+            this.IsCopyLayoutToQuoteEnabled = this.Model.FormType == FormType.Quote;
 
             // Without an image ID the thumbnail keeps its previous ImageUrl.
             if (!this.Model.ImageID.HasValue)

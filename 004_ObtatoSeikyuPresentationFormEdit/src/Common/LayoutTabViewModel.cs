@@ -335,11 +335,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 			// not listed.
 			switch (layout.FormType)
 			{
-				case FormType.Statement:
-					targetLayoutCategory = LayoutCategories.Where(x => x.FormType == FormType.StatementPreview).AsEnumerable().First();
+				case FormType.Quote:
+					targetLayoutCategory = LayoutCategories.Where(x => x.FormType == FormType.DeliveryInvoice).AsEnumerable().First();
 					break;
-				case FormType.StatementPreview:
-					targetLayoutCategory = LayoutCategories.Where(x => x.FormType == FormType.Statement).AsEnumerable().First();
+				case FormType.DeliveryInvoice:
+					targetLayoutCategory = LayoutCategories.Where(x => x.FormType == FormType.Quote).AsEnumerable().First();
 					break;
 				default:
 					throw new InvalidOperationException();
@@ -454,27 +454,27 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		{
 			switch (Founder.FormType)
 			{
-				case FormType.Statement:
-				case FormType.StatementPreview:
-					LayoutCategories.Add(CreateLayoutCategory(FormType.Statement));
-					LayoutCategories.Add(CreateLayoutCategory(FormType.StatementPreview));
+				case FormType.Quote:
+				case FormType.DeliveryInvoice:
+					LayoutCategories.Add(CreateLayoutCategory(FormType.Quote));
+					LayoutCategories.Add(CreateLayoutCategory(FormType.DeliveryInvoice));
 					break;
-				case FormType.Slip:
-				case FormType.Slip1:
-					LayoutCategories.Add(CreateLayoutCategory(FormType.Slip));
+				case FormType.Detailed:
+				case FormType.集計表:
+					LayoutCategories.Add(CreateLayoutCategory(FormType.Detailed));
 					// The Slip1 preview category is added only when ViewScreen has the PrintViewer
 					// bit; the bit test allows other flags to be set too.
 					if ((Founder.ViewScreen & Arguments.ViewScreen.PrintViewer) == Arguments.ViewScreen.PrintViewer)
 					{
 						// プレビュー
-						LayoutCategories.Add(CreateLayoutCategory(FormType.Slip1));
+						LayoutCategories.Add(CreateLayoutCategory(FormType.集計表));
 					}
 					break;
-				case FormType.Morning:
-					LayoutCategories.Add(CreateLayoutCategory(FormType.Morning));
+				case FormType.Receipt:
+					LayoutCategories.Add(CreateLayoutCategory(FormType.Receipt));
 					break;
-				case FormType.Mail:
-					LayoutCategories.Add(CreateLayoutCategory(FormType.Mail));
+				case FormType.AddressList6:
+					LayoutCategories.Add(CreateLayoutCategory(FormType.AddressList6));
 					break;
 				default:
 					throw new NotSupportedException();

@@ -935,14 +935,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             PageViewModel page;
             switch (formType)
             {
-                case FormType.Section_v_Std:
-                case FormType.Section_Std:
-                case FormType.Section_v_Layout:
+                case FormType.Quote:
+                case FormType.DeliveryInvoice:
+                case FormType.Detailed:
                     page = new FormSectionsViewModel();
                     break;
-                case FormType.Tile_Std:
-                case FormType.Tile_v_Std:
-                case FormType.Tile_v_Layout:
+                case FormType.Receipt:
+                case FormType.AddressList6:
+                case FormType.集計表:
                     page = new TilesViewModel();
                     break;
                 default:

@@ -408,7 +408,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 }
                 else
                 {
-                    item.Count++;
+                    item.UsedCount++;
                     dao.Update(item);
                 }
             });

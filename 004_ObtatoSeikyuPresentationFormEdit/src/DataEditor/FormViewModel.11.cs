@@ -40,7 +40,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 }
             }
 
-            if (Founder.DataSourceType == DataSourceType.Form)
+            if (Founder.DataSourceType == DataSourceType.帳票)
             {
                 var formDao = daoMgr.GetDao<IFormDao>();
                 var storedForm = formDao.GetQuery().Where(x => x.ID == form.ID).AsEnumerable().Take(1).FirstOrDefault();
@@ -160,7 +160,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             // The flag is on only when withholding tax exists and the form date falls inside the
             // term; a missing date gives false.
             this.FukkotokubetsuShotokuZei.Value =
-                gensenZeigakuType.Equals(GensenZeigakuType.Exist) && this.IsFukkoTokubetsuShotokuZeiTerm(formDate);
+                gensenZeigakuType.Equals(GensenZeigakuType.Calc) && this.IsFukkoTokubetsuShotokuZeiTerm(formDate);
         }
 
         /// <summary>
@@ -175,8 +175,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             // When tax warnings are disabled, only normal rows already flagged are rechecked;
             // otherwise every normal row is recalculated.
             var items = !this.DisableTaxWaring
-                ? this.FormItems.Where(x => x.ItemType.Equals(ItemType.Normal))
-                : this.FormItems.Where(x => x.ItemType.Equals(ItemType.Normal) && x.IsTaxWarning);
+                ? this.FormItems.Where(x => x.ItemType.Equals(ItemType.Product))
+                : this.FormItems.Where(x => x.ItemType.Equals(ItemType.Product) && x.IsTaxWarning);
             try
             {
                 foreach (var item in items)
@@ -260,16 +260,16 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             switch (this.Layout.FormType)
             {
                 // 見積書、納品書の場合、税計算による設定と表示の差異確認
-                case FormType.Estimation:
+                case FormType.Quote:
                 case FormType.DeliveryInvoice:
-                    hasConfigDiff = TaxCounting.Value != Obtato.Seikyu.Model.TaxCounting.ByForm;
+                    hasConfigDiff = TaxCounting.Value != Obtato.Seikyu.Model.TaxCounting.TaxExcluded;
                     break;
 
                 // 請求書の場合、品目毎に税計算の場合のみ他画面設定と差異確認
-                case FormType.BillingStatement:
+                case FormType.Detailed:
                     var items = this.FormItems.OfType<FormDetailedItemRowDataViewModel>();
                     hasConfigDiff =
-                        items.Any(item => item.ItemType == ItemType.ConsumptionTax && item.TaxCounting == Obtato.Seikyu.Model.TaxCounting.ByItem);
+                        items.Any(item => item.ItemType == ItemType.BillTax && item.TaxCounting == Obtato.Seikyu.Model.TaxCounting.DontAlwaysFractionCalculate);
                     break;
 
                 default:
@@ -580,7 +580,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             {
                 return null;
             }
-            if (TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.ByItem && FormItems.Any(x => x.ItemType == ItemType.ConsumptionTax))
+            if (TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.DontAlwaysFractionCalculate && FormItems.Any(x => x.ItemType == ItemType.BillTax))
             {
                 return null;
             }

@@ -31,7 +31,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
 
 			foreach (var itemRow in this.FormItems)
 			{
-				if (itemRow.ItemType != ItemType.Normal)
+				if (itemRow.ItemType != ItemType.Product)
 					continue;
 
 				//単価がマイナスの行は登録しない
@@ -87,8 +87,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
 						// Inclusive taxing stores the entered price as the tax-included price and
 						// leaves the tax-excluded one null; any other setting does the reverse, so
 						// exactly one price is set.
-						product.EachWithTax = taxCounting == Obtato.Seikyu.Model.TaxCounting.Inclusive ? itemRow.Each : (decimal?)null;
-						product.EachWithoutTax = taxCounting == Obtato.Seikyu.Model.TaxCounting.Inclusive ? (decimal?)null : itemRow.Each;
+						product.EachWithTax = taxCounting == Obtato.Seikyu.Model.TaxCounting.TaxIncluded ? itemRow.Each : (decimal?)null;
+						product.EachWithoutTax = taxCounting == Obtato.Seikyu.Model.TaxCounting.TaxIncluded ? (decimal?)null : itemRow.Each;
 						// First() throws if the row's tax rate type is not in the cached list.
 						product.TaxTypeID = this.TaxRateTypeUtility.CachedTaxRateTypeList
 							.Where(x => x.ID == itemRow.TaxRateTypeID)

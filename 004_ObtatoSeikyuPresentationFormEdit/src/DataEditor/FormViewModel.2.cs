@@ -409,7 +409,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             string templateName = null;
             // A new template needs its name before anything is queued. If the name prompt returns
             // null, the save ends with no changes made.
-            if (Founder.DataSourceType == DataSourceType.物件)
+            if (Founder.DataSourceType == DataSourceType.Template)
             {
                 if (Founder.IsNewForm)
                 {
@@ -485,7 +485,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 UpdateListRepository(save);
 
 
-                if (Founder.DataSourceType == DataSourceType.物件)
+                if (Founder.DataSourceType == DataSourceType.Template)
                 {
                     // Both branches queue the same template update. A new template only differs in
                     // that it gets the chosen name first.
@@ -545,7 +545,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                     new List<Guid>() { form.ID });
                 }
             }
-            else if (Founder.DataSourceType == DataSourceType.物件)
+            else if (Founder.DataSourceType == DataSourceType.Template)
             {
                 Obtato.Seikyu.Presentation.Dialog.Mediator.Instance.NotifyColleagues<object>("RefreshFormTemplateMessage", null);
             }

@@ -401,7 +401,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 form.OwnTel = ownerInfo.UserInfo.Tel;
                 form.OwnFax = ownerInfo.UserInfo.Fax;
                 // The business number is copied only for Delivery and Detailed forms.
-                if (form.FormType == FormType.Delivery || form.FormType == FormType.Detailed)
+                if (form.FormType == FormType.DeliveryInvoice || form.FormType == FormType.Detailed)
                 {
                     form.BusinessNumber = ownerInfo.UserInfo.BusinessNumber;
                 }
@@ -602,14 +602,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                     break;
                 }
 
-                if (data.ItemType != ItemType.Fixed)
+                if (data.ItemType != ItemType.Unspecified)
                 {
                     continue;
                 }
 
                 //入力済み行であれば品名種別を『項目』に変更
                 //『項目』に変更した場合の税率の変更
-                data.ItemType = ItemType.Section;
+                data.ItemType = ItemType.Product;
                 data.UpdateTaxRateToDefault();
             }
 
@@ -963,7 +963,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             // 税率の選択肢をコピー
             this.TaxRateTypeList.ForEach(newRow.TaxRateTypeList.Add);
             //品名種別は『項目』に変更
-            newRow.ItemType = ItemType.Section;
+            newRow.ItemType = ItemType.Product;
             //『項目』に変更した場合の税率の変更
             var defalutTaxRate = TaxRateTypeUtility.GetDefaultTaxRateType(this.TaxBaseDate);
             newRow.TaxRateTypeID = defalutTaxRate.ID;

@@ -787,7 +787,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
 
             //（23-s-04-004）FR-0197 改良要望事項(Ver.23-S-01-050)の改修
-            if (this.Layout.FormType == FormType.Receipt || this.Layout.FormType == FormType.Statement)
+            if (this.Layout.FormType == FormType.集計表 || this.Layout.FormType == FormType.Detailed)
             {
                 // Receipts and statements compute withholding and ThisBuy themselves. The
                 // rounding, withholding and subtraction steps below do not apply to them.
@@ -796,7 +796,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             else
             {
                 // v22 SP-0011 領収証用消費税端数処理も用いてしまったので領収証対応が不可能となったのを修正
-                if (this.Rounding.Value == FractionHandling.OutputWorksheet)
+                if (this.Rounding.Value == FractionHandling.None)
                 {
                     // OutputWorksheet is replaced with Founder's consumption tax rounding before
                     // any calculation, and the replacement stays in this form's setting.
@@ -815,7 +815,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                         this.CalculateTaxExcludedTotalPrice(out total, out consumptionTax, out totalWithoutTax);
                         break;
                     //（22-t-02-003）FR-0138:エラー制御追加のため税抜・明細ごとに切り上げの場合の処理追加
-                    case Obtato.Seikyu.Model.TaxCounting.DetailTaxExcluded:
+                    case Obtato.Seikyu.Model.TaxCounting.DontAlwaysFractionCalculate:
                         this.CalculateTaxExcludedDetailedTotalPrice(out total, out consumptionTax, out totalWithoutTax);
                         break;
                     default:
@@ -837,7 +837,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 gensenZeigaku = gensenZeigaku ?? 0;
 
                 //（22-S-05-002）FR-0142 ver.22-t-01-046のFR-0180の件がおかしいので修正。
-                if (this.TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.DetailTaxExcluded)
+                if (this.TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.DontAlwaysFractionCalculate)
                 {
                     // With per-detail tax excluded, the total is kept as calculated and
                     // withholding is not subtracted.
@@ -861,7 +861,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             this.UpdateSumDataRow();
             // Paid money is the sum of discount item prices, so with no discount items it is 0.
             PaidMoney.Value = this.FormItems
-                .Where(r => r.ItemType == ItemType.Discount)
+                .Where(r => r.ItemType == ItemType.Deposit)
                 .Sum(r => r.Price);
 
             this.SetCarryOverAndThisTotal();
@@ -985,7 +985,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
 
             //（22-t-02-003）FR-0337:エラー制御追加対応のため追加。
-            if (this.GensenZeigakuType.Value == Obtato.Seikyu.Model.GensenZeigakuType.TotalWithoutTax && !this.UseTaxDate.Value)
+            if (this.GensenZeigakuType.Value == Obtato.Seikyu.Model.GensenZeigakuType.Calc && !this.UseTaxDate.Value)
             {
                 // The old form date is compared with the new base date. The popup appears only
                 // when the date moves into or out of the reconstruction tax term.
@@ -1016,7 +1016,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
 
             //（22-t-02-003）FR-0337:エラー制御追加対応のため追加。
-            if (this.GensenZeigakuType.Value == Obtato.Seikyu.Model.GensenZeigakuType.TotalWithoutTax)
+            if (this.GensenZeigakuType.Value == Obtato.Seikyu.Model.GensenZeigakuType.Calc)
             {
                 if (e.NewValue)
                 {
@@ -1053,7 +1053,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
 
             //（22-t-02-003）FR-0337:エラー制御追加対応のため追加。
-            if (this.GensenZeigakuType.Value == Obtato.Seikyu.Model.GensenZeigakuType.TotalWithoutTax)
+            if (this.GensenZeigakuType.Value == Obtato.Seikyu.Model.GensenZeigakuType.Calc)
             {
                 // The flag follows the term of the new date and overwrites a manual choice.
                 this.FukkotokubetsuShotokuZei.Value = this.IsFukkoTokubetsuShotokuZeiTerm(this.TaxBaseDate);
@@ -1076,7 +1076,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
 
             // 印刷対象のページに自社郵便番号が存在しない場合、何もしない
             if (!this.CurrentPage.GetControlsAllWithRecursive().
-                Any(c => c.LayoutControlType == LayoutControlType.OwnZip))
+                Any(c => c.LayoutControlType == LayoutControlType.OwnCorpPostCode))
             {
                 return;
             }
@@ -1126,7 +1126,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
 
             // 印刷対象のページに得意先郵便番号が存在しない場合、何もしない
             if (!this.CurrentPage.GetControlsAllWithRecursive().
-                Any(c => c.LayoutControlType == LayoutControlType.CustomerZip))
+                Any(c => c.LayoutControlType == LayoutControlType.CustomerPostCode))
             {
                 return;
             }

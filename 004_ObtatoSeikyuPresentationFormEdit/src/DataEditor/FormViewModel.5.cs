@@ -466,7 +466,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             else
             {
                 BusinessNumber.Value = form.BusinessNumber;
-                BusinessNumberTitle.Value = LayoutControlTypeHelper.ToDisplayString(LayoutControlType.BusinessNo);
+                BusinessNumberTitle.Value = LayoutControlTypeHelper.ToDisplayString(LayoutControlType.CorpInvoiceNumberVal);
             }
 
 
@@ -517,7 +517,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
 
                 switch (this.Founder.FormType)
                 {
-                    case FormType.QuotationInvoice:
+                    case FormType.Quote:
                     case FormType.DeliveryInvoice:
                         // For these two types missing amounts are shown as 0; quotation sheets and
                         // receipts keep null so a blank field stays blank.
@@ -525,8 +525,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                         GensenZeigaku.Value = billing.GensenZeigaku ?? 0;
                         break;
 
-                    case FormType.QuotationSheet:
-                    case FormType.Receipt:
+                    case FormType.Detailed:
+                    case FormType.集計表:
                         ConsumptionTax.Value = billing.ConsumptionTax;
                         GensenZeigaku.Value = billing.GensenZeigaku;
                         break;
@@ -567,20 +567,20 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                     // the stored value is null; any other source falls back to Undefine.
                     Rounding.Value = this.Founder.ConsumptionTaxFractionHandling;
                 }
-                else if (this.Founder.IsNewForm || this.Founder.OriginalDataSourceType == DataSourceType.ConSeikyuData)
+                else if (this.Founder.IsNewForm || this.Founder.OriginalDataSourceType == DataSourceType.帳票)
                 {
                     Rounding.Value = invoice.Rounding ?? this.Founder.ConsumptionTaxFractionHandling;
                 }
                 else
                 {
-                    Rounding.Value = invoice.Rounding ?? FractionHandling.Undefine;
+                    Rounding.Value = invoice.Rounding ?? FractionHandling.None;
                 }
                               
 
                 FukkotokubetsuShotokuZei.Value = invoice.FukkoZeiSetting;
 
                 // 復興特別所得税の設定チェックがオンかつ源泉徴収区分が「源泉徴収あり」の場合、確認メッセージを表示する。
-                if (this.Founder.IsNewForm && (this.GensenZeigakuType.Value == GensenZeigakuType.Withholding))
+                if (this.Founder.IsNewForm && (this.GensenZeigakuType.Value == GensenZeigakuType.Calc))
                 {
                     this.PopupFukkoTokubetsuShotokuZei(FormDate.Value, FukkotokubetsuShotokuZei.Value);
                 }

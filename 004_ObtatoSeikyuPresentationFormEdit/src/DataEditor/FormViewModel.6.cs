@@ -167,7 +167,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 // layout loads; visibility flags and FormItems changed later still take effect.
                 remainPageFooterCount = () =>
                 {
-                    if (Layout.FormType == FormType.Estimate)
+                    if (Layout.FormType == FormType.Quote)
                     {
                         var footerCount = table.ItemFooterRows.Count(r =>
                         {
@@ -176,20 +176,20 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                                 case ItemFooterType.TotalTax:
                                     return GensenZeigakuType.Value != 0;
 
-                                case ItemFooterType.TaxTotal:
+                                case ItemFooterType.ConsumptionTax:
                                     // A quote that holds any Deposit or Price item drops the
                                     // consumption tax row from the count, whatever
                                     // IsConsumptionTaxVisible says.
-                                    if (this.FormItems.Where(f => f.ItemType == ItemType.Deposit || f.ItemType == ItemType.Price).Count() != 0)
+                                    if (this.FormItems.Where(f => f.ItemType == ItemType.BillTax || f.ItemType == ItemType.小計).Count() != 0)
                                     {
                                         return false;
                                     }
                                     return IsConsumptionTaxVisible;
 
-                                case ItemFooterType.Total:
+                                case ItemFooterType.TotalWdTax:
                                     // Same rule as the consumption tax row: a Deposit or Price
                                     // item hides the total-without-tax row in quotes.
-                                    if (this.FormItems.Where(f => f.ItemType == ItemType.Deposit || f.ItemType == ItemType.Price).Count() != 0)
+                                    if (this.FormItems.Where(f => f.ItemType == ItemType.BillTax || f.ItemType == ItemType.小計).Count() != 0)
                                     {
                                         return false;
                                     }
@@ -202,8 +202,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                         return footerCount;
 
                     }
-                    else if (Layout.FormType != FormType.DeliveryNote ||
-                        !(Layout.FormType == FormType.DeliveryNote && Founder.PrintByTaxRate_DeliveryInvoice))
+                    else if (Layout.FormType != FormType.DeliveryInvoice ||
+                        !(Layout.FormType == FormType.DeliveryInvoice && Founder.PrintByTaxRate_DeliveryInvoice))
                     {
                         var footerCount = table.ItemFooterRows.Count(r =>
                              {
@@ -212,10 +212,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                                      case ItemFooterType.TotalTax:
                                          return GensenZeigakuType.Value != 0;
 
-                                     case ItemFooterType.TaxTotal:
+                                     case ItemFooterType.ConsumptionTax:
                                          return IsConsumptionTaxVisible;
 
-                                     case ItemFooterType.Total:
+                                     case ItemFooterType.TotalWdTax:
                                          return IsTotalWithoutTaxVisible;
 
                                      default:

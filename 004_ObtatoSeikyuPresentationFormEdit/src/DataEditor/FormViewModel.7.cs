@@ -21,7 +21,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         {
             // 型で絞り込む
             var FormNoTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.FormNo);
+                .Where(s => s.LayoutControlType == LayoutControlType.No);
             // それぞれに同じ値を代入する
             foreach (var textbox in FormNoTextBoxes)
             {
@@ -34,7 +34,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var FormDateTextBoxes = page.GetControlsAllWithRecursive().OfType<DateBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.FormDate);
+                .Where(s => s.LayoutControlType == LayoutControlType.Date);
             // それぞれに同じ値を代入する
             foreach (var textbox in FormDateTextBoxes)
             {
@@ -55,7 +55,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var BusinessNameTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.BusinessName);
+                .Where(s => s.LayoutControlType == LayoutControlType.OwnCorpName);
             // それぞれに同じ値を代入する
             foreach (var textbox in BusinessNameTextBoxes)
             {
@@ -66,7 +66,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var OwnZipTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.OwnZip);
+                .Where(s => s.LayoutControlType == LayoutControlType.OwnCorpPostCode);
             // それぞれに同じ値を代入する
             foreach (var textbox in OwnZipTextBoxes)
             {
@@ -76,7 +76,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var OwnAddress1TextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.OwnAddress1);
+                .Where(s => s.LayoutControlType == LayoutControlType.OwnCorpAddress1);
             // それぞれに同じ値を代入する
             foreach (var textbox in OwnAddress1TextBoxes)
             {
@@ -86,7 +86,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var OwnAddress2TextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.OwnAddress2);
+                .Where(s => s.LayoutControlType == LayoutControlType.OwnCorpAddress2);
             // それぞれに同じ値を代入する
             foreach (var textbox in OwnAddress2TextBoxes)
             {
@@ -96,17 +96,17 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var OwnTellTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.OwnTel);
+                .Where(s => s.LayoutControlType == LayoutControlType.OwnCorpTel);
             // それぞれに同じ値を代入する
             foreach (var textbox in OwnTellTextBoxes)
             {
-                // This matches LayoutControlType.OwnTel, even though the local variable is spelled
+                // This matches LayoutControlType.OwnCorpTel, even though the local variable is spelled
                 // differently.
                 textbox.Data = OwnTel;
             }
             // 型で絞り込む
             var OwnFaxTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.OwnFax);
+                .Where(s => s.LayoutControlType == LayoutControlType.OwnCorpFax);
             // それぞれに同じ値を代入する
             foreach (var textbox in OwnFaxTextBoxes)
             {
@@ -125,7 +125,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var BusinessNumberTitleTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindLabelViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.BusinessNumberTitle);
+                .Where(s => s.LayoutControlType == LayoutControlType.CorpInvoiceNumber);
             // それぞれに同じ値を代入する
             foreach (var textBox in BusinessNumberTitleTextBoxes)
             {
@@ -136,7 +136,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var BusinessNumberTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindLabelViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.BusinessNumber);
+                .Where(s => s.LayoutControlType == LayoutControlType.CorpInvoiceNumberVal);
             // それぞれに同じ値を代入する
             foreach (var textBox in BusinessNumberTextBoxes)
             {
@@ -156,7 +156,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var BankKanaTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.BankKana);
+                .Where(s => s.LayoutControlType == LayoutControlType.BankKanaName);
             // それぞれに同じ値を代入する
             foreach (var textbox in BankKanaTextBoxes)
             {
@@ -184,7 +184,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var BranchKanaTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.BranchKana);
+                .Where(s => s.LayoutControlType == LayoutControlType.BranchKanaName);
             // それぞれに同じ値を代入する
             foreach (var textbox in BranchKanaTextBoxes)
             {
@@ -202,7 +202,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var AccountTypeTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.AccountType);
+                .Where(s => s.LayoutControlType == LayoutControlType.AccountTypeString);
             // それぞれに同じ値を代入する
             foreach (var textbox in AccountTypeTextBoxes)
             {
@@ -229,7 +229,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var AccountKanaTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.AccountKana);
+                .Where(s => s.LayoutControlType == LayoutControlType.AccountKanaName);
             // それぞれに同じ値を代入する
             foreach (var textbox in AccountKanaTextBoxes)
             {
@@ -256,7 +256,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var CustomerZipTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.CustomerZip);
+                .Where(s => s.LayoutControlType == LayoutControlType.CustomerPostCode);
             // それぞれに同じ値を代入する
             foreach (var textbox in CustomerZipTextBoxes)
             {
@@ -301,7 +301,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var CustomerPositionTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.CustomerPosition);
+                .Where(s => s.LayoutControlType == LayoutControlType.CustomerSalesPersonTitle);
             // それぞれに同じ値を代入する
             foreach (var textbox in CustomerPositionTextBoxes)
             {
@@ -310,7 +310,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var CustomerDepartmentTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.CustomerDepartment);
+                .Where(s => s.LayoutControlType == LayoutControlType.CustomerSalesPersonDept);
             // それぞれに同じ値を代入する
             foreach (var textbox in CustomerDepartmentTextBoxes)
             {
@@ -319,7 +319,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var CustomerContactPersonTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.CustomerContactPerson);
+                .Where(s => s.LayoutControlType == LayoutControlType.CustomerSalesPerson);
             // それぞれに同じ値を代入する
             foreach (var textbox in CustomerContactPersonTextBoxes)
             {
@@ -328,7 +328,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var CustomerTitleTextBoxes = page.GetControlsAllWithRecursive().OfType<StringBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.CustomerTitle);
+                .Where(s => s.LayoutControlType == LayoutControlType.CustomerSalesPersonHonor);
             // それぞれに同じ値を代入する
             foreach (var textbox in CustomerTitleTextBoxes)
             {
@@ -338,7 +338,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var TotalTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.Total);
+                .Where(s => s.LayoutControlType == LayoutControlType.SumAmountNum);
             // それぞれに同じ値を代入する
             foreach (var textbox in TotalTextBoxes)
             {
@@ -357,7 +357,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var GensenZeigakuTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.GensenZeigaku);
+                .Where(s => s.LayoutControlType == LayoutControlType.WithholdingTax);
             // それぞれに同じ値を代入する
             foreach (var textbox in GensenZeigakuTextBoxes)
             {
@@ -366,7 +366,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var TotalWithoutTaxTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.TotalWithoutTax);
+                .Where(s => s.LayoutControlType == LayoutControlType.AfterTaxFee);
             // それぞれに同じ値を代入する
             foreach (var textbox in TotalWithoutTaxTextBoxes)
             {
@@ -375,7 +375,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var RecieptPriceTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.RecieptPrice);
+                .Where(s => s.LayoutControlType == LayoutControlType.ReceiptFee);
             // それぞれに同じ値を代入する
             foreach (var textbox in RecieptPriceTextBoxes)
             {
@@ -385,7 +385,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var RecieptIncludedTaxTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.RecieptIncludedTax);
+                .Where(s => s.LayoutControlType == LayoutControlType.ReceiptConsumptionTax);
             // それぞれに同じ値を代入する
             foreach (var textbox in RecieptIncludedTaxTextBoxes)
             {
@@ -394,7 +394,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var PrevTotalTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindTextBoxViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.PrevTotal);
+                .Where(s => s.LayoutControlType == LayoutControlType.PreviousSeikyuFee);
             // それぞれに同じ値を代入する
             foreach (var textbox in PrevTotalTextBoxes)
             {
@@ -404,7 +404,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var PaidMoneyTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.PaidMoney);
+                .Where(s => s.LayoutControlType == LayoutControlType.PaymendFee);
             // それぞれに同じ値を代入する
             foreach (var textbox in PaidMoneyTextBoxes)
             {
@@ -413,7 +413,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var CarryOverTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.CarryOver);
+                .Where(s => s.LayoutControlType == LayoutControlType.CarriedOverFee);
             // それぞれに同じ値を代入する
             foreach (var textbox in CarryOverTextBoxes)
             {
@@ -422,7 +422,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var ThisBuyTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.ThisBuy);
+                .Where(s => s.LayoutControlType == LayoutControlType.TotalPruchaseFee);
             // それぞれに同じ値を代入する
             foreach (var textbox in ThisBuyTextBoxes)
             {
@@ -431,7 +431,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             }
             // 型で絞り込む
             var ThisTotalTextBoxes = page.GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>()
-                .Where(s => s.LayoutControlType == LayoutControlType.ThisTotal);
+                .Where(s => s.LayoutControlType == LayoutControlType.CurrenstSeikyuFee);
             // それぞれに同じ値を代入する
             foreach (var textbox in ThisTotalTextBoxes)
             {

@@ -201,7 +201,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         private void SetPageSize()
         {
             // Classification rows do not count toward the page calculation.
-            PageCount = TableRowCount.GetUsePageCount(FormItems.Count(f => f.ItemType != ItemType.Classification));
+            PageCount = TableRowCount.GetUsePageCount(FormItems.Count(f => f.ItemType != ItemType.Unspecified));
         }
 
         /// <summary>
@@ -282,10 +282,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 // Normal and Discount amounts.
                 foreach (var item in FormItems)
                 {
-                    if (item.ItemType == ItemType.Sum)
+                    if (item.ItemType == ItemType.小計)
                     {
-                        var price = list.ToArray().Where(x => x.ItemType == ItemType.Normal || x.ItemType == ItemType.Discount).Sum(x => x.Price ?? 0);
-                        var discountPrice = list.ToArray().Where(x => x.ItemType == ItemType.DeliveryCharge || x.ItemType == ItemType.Fee).Sum(x => x.Price ?? 0);
+                        var price = list.ToArray().Where(x => x.ItemType == ItemType.Product || x.ItemType == ItemType.BillTax).Sum(x => x.Price ?? 0);
+                        var discountPrice = list.ToArray().Where(x => x.ItemType == ItemType.Deposit || x.ItemType == ItemType.BillGensen).Sum(x => x.Price ?? 0);
                         item.Price = price - discountPrice;
                         list.Clear();
                     }
@@ -300,12 +300,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 var list = new List<FormDetailedItemRowDataViewModel>();
                 foreach (var item in FormItems)
                 {
-                    if (item.ItemType == ItemType.Sum)
+                    if (item.ItemType == ItemType.小計)
                     {
                         // In the detailed form a Discount row counts toward the subtotal only when
                         // its tax counting is TaxExcluded.
-                        var price = list.ToArray().Where(x => (x.ItemType == ItemType.Normal) || (x.ItemType == ItemType.Discount && x.TaxCounting == Model.TaxCounting.TaxExcluded)).Sum(x => x.Price ?? 0);
-                        var discountPrice = list.ToArray().Where(x => x.ItemType == ItemType.DeliveryCharge || x.ItemType == ItemType.Fee).Sum(x => x.Price ?? 0);
+                        var price = list.ToArray().Where(x => (x.ItemType == ItemType.Product) || (x.ItemType == ItemType.BillTax && x.TaxCounting == Model.TaxCounting.TaxExcluded)).Sum(x => x.Price ?? 0);
+                        var discountPrice = list.ToArray().Where(x => x.ItemType == ItemType.Deposit || x.ItemType == ItemType.BillGensen).Sum(x => x.Price ?? 0);
                         item.Price = price - discountPrice;
                         list.Clear();
                     }
@@ -326,7 +326,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         private decimal? GetGensenZeigaku(decimal? price)
         {
             // In Calculation mode price must have a value, because .Value is read on it directly.
-            if (this.GensenZeigakuType.Value == Model.GensenZeigakuType.Calculation)
+            if (this.GensenZeigakuType.Value == Model.GensenZeigakuType.Calc)
             {
                 // Withholding is tiered: the part of the price up to 1,000,000 is taxed at the
                 // lower rate, and only the excess is taxed at double that rate. For example,
@@ -416,7 +416,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             // All() is true on an empty sequence, so the tax stays null both when there are no
             // Discount rows and when none has a price. The same holds for Fee rows and withholding
             // below.
-            if (this.FormItems.Where(x => x.ItemType == ItemType.Discount).All(x => x.Price == null))
+            if (this.FormItems.Where(x => x.ItemType == ItemType.BillTax).All(x => x.Price == null))
             {
                 consumptionTax = null;
             }
@@ -425,13 +425,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 consumptionTax = taxExcludedPriceSum + taxIncludedPriceSum;
             }
 
-            if (this.FormItems.Where(x => x.ItemType == ItemType.Fee).All(x => x.Price == null))
+            if (this.FormItems.Where(x => x.ItemType == ItemType.BillGensen).All(x => x.Price == null))
             {
                 gensenZeigaku = null;
             }
             else
             {
-                gensenZeigaku = this.FormItems.Where(x => x.ItemType == ItemType.Fee).Sum(x => x.Price ?? 0);
+                gensenZeigaku = this.FormItems.Where(x => x.ItemType == ItemType.BillGensen).Sum(x => x.Price ?? 0);
             }
 
             totalWithoutTax = normalPriceSum - taxIncludedPriceSum;

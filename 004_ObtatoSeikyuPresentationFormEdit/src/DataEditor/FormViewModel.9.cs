@@ -26,20 +26,20 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             // 税計算方法による消費税計算を行う。
 
             // 非課税
-            if (TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.Hikazei)
+            if (TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.DontAlwaysFractionCalculate)
             {
                 return 0;
             }
             // 外税計算
-            else if (TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.Sotozei)
+            else if (TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.TaxExcluded)
             {
                 // 併計の時は計算しない。
-                if (FormItems.Any(x => x.ItemType == ItemType.Detailed))
+                if (FormItems.Any(x => x.ItemType == ItemType.BillTax))
                 {
                     // When tax is added on top and detailed rows exist, the tax is the sum of the
                     // detailed rows' prices, and the per-rate calculation is skipped. Rows with no
                     // price count as 0.
-                    return FormItems.Where(x => x.ItemType == ItemType.Detailed).Sum(x => x.Price ?? 0);
+                    return FormItems.Where(x => x.ItemType == ItemType.BillTax).Sum(x => x.Price ?? 0);
                 }
             }
 
@@ -71,7 +71,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             // type, so a reduced 8% and a standard 8% stay separate. Sorting before grouping makes
             // the groups come out in ascending rate order, because GroupBy keeps the order in
             // which each key first appears.
-            var taxTargets = formItemValuesWithTaxRateData.OrderBy(formItem => formItem.TaxRate).ThenBy(formItem => formItem.ReductionType).Where(formItem => formItem.ItemType == ItemType.Normal && formItem.TaxRate != null).GroupBy(formItem => new { formItem.TaxRate, formItem.ReductionType }).Select(groupedFormItem => new { TaxRate = groupedFormItem.Key.TaxRate ?? 0, ReductionType = groupedFormItem.Key.ReductionType ?? 0, Price = groupedFormItem.Sum(x => x.Price ?? 0) });
+            var taxTargets = formItemValuesWithTaxRateData.OrderBy(formItem => formItem.TaxRate).ThenBy(formItem => formItem.ReductionType).Where(formItem => formItem.ItemType == ItemType.Product && formItem.TaxRate != null).GroupBy(formItem => new { formItem.TaxRate, formItem.ReductionType }).Select(groupedFormItem => new { TaxRate = groupedFormItem.Key.TaxRate ?? 0, ReductionType = groupedFormItem.Key.ReductionType ?? 0, Price = groupedFormItem.Sum(x => x.Price ?? 0) });
 
             try
             {
@@ -82,7 +82,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                     var tallyTaxRate = new TallyTaxRate(TaxRateTypeUtility.CachedTaxRateTypeList.AsEnumerable().First(trt => trt.TaxRate == taxTarget.TaxRate && trt.ReductionType == taxTarget.ReductionType).ID, taxTarget.TaxRate, taxTarget.ReductionType, taxTarget.Price);
 
                     // 請求書の場合は端数処理を行う。
-                    tallyTaxRate.ConsumptionTax = TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.Sotozei ?
+                    tallyTaxRate.ConsumptionTax = TaxCounting.Value == Obtato.Seikyu.Model.TaxCounting.TaxExcluded ?
                         NumberHelper.Round(Rounding.Value, taxTarget.Price * taxTarget.TaxRate / 100) :
                         NumberHelper.Round(Rounding.Value, taxTarget.Price - taxTarget.Price / (1m + (taxTarget.TaxRate / 100)));
                     tallyTaxRates.Add(tallyTaxRate);
@@ -105,9 +105,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         {
             // Only FormDetailedItemRowDataViewModel rows are counted. Detailed rows of any other
             // type are skipped here and in the tax-included sum.
-            return FormItems.Where(x => x.ItemType == ItemType.Detailed
+            return FormItems.Where(x => x.ItemType == ItemType.BillTax
                 && x is FormDetailedItemRowDataViewModel
-                && (x as FormDetailedItemRowDataViewModel).TaxCounting != Obtato.Seikyu.Model.TaxCounting.Uchizei)
+                && (x as FormDetailedItemRowDataViewModel).TaxCounting != Obtato.Seikyu.Model.TaxCounting.TaxIncluded)
                 .Sum(x => x.Price ?? 0);
         }
 
@@ -117,9 +117,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         /// <returns></returns>
         private decimal CalculateDetailedItemTaxIncluded()
         {
-            return FormItems.Where(x => x.ItemType == ItemType.Detailed
+            return FormItems.Where(x => x.ItemType == ItemType.BillTax
                 && x is FormDetailedItemRowDataViewModel
-                && (x as FormDetailedItemRowDataViewModel).TaxCounting == Obtato.Seikyu.Model.TaxCounting.Uchizei)
+                && (x as FormDetailedItemRowDataViewModel).TaxCounting == Obtato.Seikyu.Model.TaxCounting.TaxIncluded)
                 .Sum(x => x.Price ?? 0);
         }
 
@@ -130,7 +130,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         private decimal CalculateNormalItemPriceSum()
         {
             // Rows with no price count as 0.
-            return FormItems.Where(x => x.ItemType == ItemType.Normal).Sum(x => x.Price ?? 0);
+            return FormItems.Where(x => x.ItemType == ItemType.Product).Sum(x => x.Price ?? 0);
         }
 
         private bool IsConsumptionTaxControlVisible()
@@ -158,14 +158,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             {
                 // A footer row that calculates consumption tax shows the control whatever the page
                 // settings are.
-                if (table.TableItemFooterRows.Any(r => r.ItemFooterType == ItemFooterType.CalculateConsumptionTax))
+                if (table.TableItemFooterRows.Any(r => r.ItemFooterType == ItemFooterType.ConsumptionTax))
                 {
                     return true;
                 }
             }
 
             // 表示用の消費税額入力コントロールが請求書が出力された際に表示されるかを判定。
-            foreach (var c in this.Pages[0].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.InvoiceConsumptionTaxTotalPrice))
+            foreach (var c in this.Pages[0].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.ConsumptionTax))
             {
                 // 改ページがある請求書は改ページ前には印字されないように。
                 if (isSepareteRestPage)
@@ -193,7 +193,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             {
                 // With a rest page, a control on the second page counts unless it is
                 // first-page-only.
-                foreach (var c in this.Pages[1].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.InvoiceConsumptionTaxTotalPrice))
+                foreach (var c in this.Pages[1].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.ConsumptionTax))
                 {
                     bool isFirstPageOnly = c.IsFirstPageOnly;
                     if (c.Parent is LeftAlignPanelViewModel)
@@ -236,14 +236,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             {
                 // A footer row that calculates the total without tax shows the control whatever
                 // the page settings are.
-                if (table.TableItemFooterRows.Any(r => r.ItemFooterType == ItemFooterType.CalculateTotal))
+                if (table.TableItemFooterRows.Any(r => r.ItemFooterType == ItemFooterType.TotalWdTax))
                 {
                     return true;
                 }
             }
 
             // 表示用の税抜合計額コントロールが請求書が出力された際に表示されるかを判定。
-            foreach (var c in this.Pages[0].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.TotalWithoutTaxControl))
+            foreach (var c in this.Pages[0].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.AfterTaxFee))
             {
                 // 改ページがある請求書は改ページ前には印字されないように。
                 if (isSepareteRestPage)
@@ -271,7 +271,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             {
                 // With a rest page, a control on the second page counts unless it is
                 // first-page-only.
-                foreach (var c in this.Pages[1].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.TotalWithoutTaxControl))
+                foreach (var c in this.Pages[1].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.AfterTaxFee))
                 {
                     bool isFirstPageOnly = c.IsFirstPageOnly;
                     if (c.Parent is LeftAlignPanelViewModel)
@@ -305,14 +305,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             {
                 // A footer row that calculates withholding tax shows the control whatever the page
                 // settings are.
-                if (table.TableItemFooterRows.Any(r => r.ItemFooterType == ItemFooterType.CalculateWithholdingTax))
+                if (table.TableItemFooterRows.Any(r => r.ItemFooterType == ItemFooterType.TotalTax))
                 {
                     return true;
                 }
             }
 
             // 表示用の源泉税額入力コントロールが請求書が出力された際に表示されるかを判定。
-            foreach (var c in this.Pages[0].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.InvoiceWithholdingTaxControl))
+            foreach (var c in this.Pages[0].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.WithholdingTax))
             {
                 // 改ページがある請求書は改ページ前には印字されないように。
                 if (isSepareteRestPage)
@@ -340,7 +340,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             {
                 // With a rest page, a control on the second page counts unless it is
                 // first-page-only.
-                foreach (var c in this.Pages[1].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.InvoiceWithholdingTaxControl))
+                foreach (var c in this.Pages[1].GetControlsAllWithRecursive().OfType<NumBindLabelViewModel>().Where(c => c.LayoutControlType == LayoutControlType.WithholdingTax))
                 {
                     bool isFirstPageOnly = c.IsFirstPageOnly;
                     if (c.Parent is LeftAlignPanelViewModel)

@@ -32,7 +32,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
             // Digits are always formatted from the absolute value because the sign is added
             // separately.
             ret.Append(isDisplayComma ? FormatComma(Math.Abs((decimal)data)) : Math.Abs((decimal)data).ToString());
-            ret.Append(numberSuffix == NumberSuffix.Yen ? @"円" : numberSuffix == NumberSuffix.Minus ? @"-" : string.Empty);
+            ret.Append(numberSuffix == NumberSuffix.Yen ? @"円" : numberSuffix == NumberSuffix.Hyphen ? @"-" : string.Empty);
 
             if (data < 0)
             {

@@ -46,7 +46,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
             }
             else
               return new NumTextBoxViewModel();
-          case BoxFormatType.String:
+          case BoxFormatType.UserDefined:
             if (textBox.Data.DataType == BoxDataType.Set)
             {
               return new StringBindTextBoxViewModel();
@@ -63,7 +63,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
         var itemBox = (ItemBox)model;
         switch (itemBox.Data.FormatType)
         {
-          case BoxFormatType.String:
+          case BoxFormatType.UserDefined:
             // Product code detail items use a label view model, and other string items use a text
             // box.
             if (itemBox.Data.Data == LayoutControlType.ProductCode.ToString())

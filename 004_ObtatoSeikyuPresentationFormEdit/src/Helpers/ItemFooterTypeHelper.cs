@@ -15,11 +15,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
             {
                 case ItemFooterType.None:
                     return string.Empty;
-                case ItemFooterType.WithoutTax:
+                case ItemFooterType.TotalWdTax:
                     return "税抜額";
-                case ItemFooterType.Tax:
+                case ItemFooterType.ConsumptionTax:
                     return "消費税額";
-                case ItemFooterType.WithholdingTax:
+                case ItemFooterType.TotalTax:
                     return "源泉徴収税額";
                 default:
                     throw new NotSupportedException();

@@ -42,9 +42,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                     return "帳票日付";
                 case LayoutControlType.DetailNo:
                     return "帳票番号";
-                case LayoutControlType.DetailProdCode:
+                case LayoutControlType.ProductCode:
                     return "商品コード";
-                case LayoutControlType.DetailProdName:
+                case LayoutControlType.ProductName:
                     return "商品名";
                 case LayoutControlType.DetailUnit:
                     return "単位";
@@ -63,7 +63,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                     return "帳票日付";
                 case LayoutControlType.No:
                     return "帳票番号";
-                case LayoutControlType.Remarks:
+                case LayoutControlType.Abstract:
                     return "摘要";
                 case LayoutControlType.OwnCorpName:
                     return "自社名";
@@ -77,7 +77,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                     return "自社TEL";
                 case LayoutControlType.OwnCorpFax:
                     return "自社FAX";
-                case LayoutControlType.OwnCorpSalesPerson:
+                case LayoutControlType.SalesPerson:
                     return "自社担当者";
                 case LayoutControlType.CorpSeals:
                     return "担当者印";
@@ -145,15 +145,15 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                     return "今回買上額";
                 case LayoutControlType.CurrenstSeikyuFee:
                     return "今回請求額";
-                case LayoutControlType.Subject:
+                case LayoutControlType.QuoteSubject:
                     return "件名";
-                case LayoutControlType.ClosingDate:
+                case LayoutControlType.QuoteDeliveryDueDate:
                     return "納入期限";
-                case LayoutControlType.TransactionMethodType:
+                case LayoutControlType.QuoteDealProcess:
                     return "取引方法";
-                case LayoutControlType.DeliveryLocation:
+                case LayoutControlType.QuoteDeliveryPlace:
                     return "納入場所";
-                case LayoutControlType.ValidDate:
+                case LayoutControlType.QuoteExpirationDate:
                     return "有効期限";
                 // CorpInvoiceNumber is the title text, and CorpInvoiceNumberVal below is the
                 // number itself.
@@ -182,8 +182,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                 case LayoutControlType.DateTextbox:
                 case LayoutControlType.DetailDate:
                 case LayoutControlType.DetailNo:
-                case LayoutControlType.DetailProdCode:
-                case LayoutControlType.DetailProdName:
+                case LayoutControlType.ProductCode:
+                case LayoutControlType.ProductName:
                 case LayoutControlType.DetailUnit:
                 case LayoutControlType.DetailQuantity:
                 case LayoutControlType.DetailPrice:
@@ -191,7 +191,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                 case LayoutControlType.DetailRemarks:
                 case LayoutControlType.Date:
                 case LayoutControlType.No:
-                case LayoutControlType.Remarks:
+                case LayoutControlType.Abstract:
                 case LayoutControlType.OwnCorpName:
                 case LayoutControlType.OwnCorpPostCode:
                 case LayoutControlType.OwnCorpAddress1:
@@ -212,12 +212,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                 case LayoutControlType.ReceiptFee:
                 case LayoutControlType.ReceiptConsumptionTax:
                 case LayoutControlType.PreviousSeikyuFee:
-                case LayoutControlType.Subject:
-                case LayoutControlType.ClosingDate:
-                case LayoutControlType.TransactionMethodType:
-                case LayoutControlType.DeliveryLocation:
-                case LayoutControlType.ValidDate:
-                case LayoutControlType.OwnCorpSalesPerson:
+                case LayoutControlType.QuoteSubject:
+                case LayoutControlType.QuoteDeliveryDueDate:
+                case LayoutControlType.QuoteDealProcess:
+                case LayoutControlType.QuoteDeliveryPlace:
+                case LayoutControlType.QuoteExpirationDate:
+                case LayoutControlType.SalesPerson:
                 case LayoutControlType.BankName:
                 case LayoutControlType.BankKanaName:
                 case LayoutControlType.BankCode:
@@ -300,8 +300,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                     break;
 
                 case LayoutControlType.DetailNo:
-                case LayoutControlType.DetailProdCode:
-                case LayoutControlType.DetailProdName:
+                case LayoutControlType.ProductCode:
+                case LayoutControlType.ProductName:
                 case LayoutControlType.DetailUnit:
                 case LayoutControlType.DetailRemarks:
                     viewModel = new DetailStringBindTextBoxViewModel();
@@ -545,14 +545,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                 case LayoutControlType.LeftAlignPanel:
                 case LayoutControlType.Date:
                 case LayoutControlType.No:
-                case LayoutControlType.Remarks:
+                case LayoutControlType.Abstract:
                 case LayoutControlType.OwnCorpName:
                 case LayoutControlType.OwnCorpPostCode:
                 case LayoutControlType.OwnCorpAddress1:
                 case LayoutControlType.OwnCorpAddress2:
                 case LayoutControlType.OwnCorpTel:
                 case LayoutControlType.OwnCorpFax:
-                case LayoutControlType.OwnCorpSalesPerson:
+                case LayoutControlType.SalesPerson:
                 case LayoutControlType.BankName:
                 case LayoutControlType.BankKanaName:
                 case LayoutControlType.BankCode:
@@ -585,11 +585,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                 case LayoutControlType.CarriedOverFee:
                 case LayoutControlType.TotalPruchaseFee:
                 case LayoutControlType.CurrenstSeikyuFee:
-                case LayoutControlType.Subject:
-                case LayoutControlType.ClosingDate:
-                case LayoutControlType.TransactionMethodType:
-                case LayoutControlType.DeliveryLocation:
-                case LayoutControlType.ValidDate:
+                case LayoutControlType.QuoteSubject:
+                case LayoutControlType.QuoteDeliveryDueDate:
+                case LayoutControlType.QuoteDealProcess:
+                case LayoutControlType.QuoteDeliveryPlace:
+                case LayoutControlType.QuoteExpirationDate:
                 case LayoutControlType.CorpInvoiceNumberVal:
                 case LayoutControlType.CorpInvoiceNumber:
                     // One-line text and label fields are 0.6 cm high.
@@ -633,7 +633,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                 case LayoutControlType.OwnCorpTel:
                 case LayoutControlType.OwnCorpFax:
                 case LayoutControlType.AccountTypeString:
-                case LayoutControlType.OwnCorpSalesPerson:
+                case LayoutControlType.SalesPerson:
                 case LayoutControlType.CorpSeals:
                 case LayoutControlType.CustomerTel:
                 case LayoutControlType.CustomerFax:
@@ -659,7 +659,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                     return DoubleHelper.CmToPixcel(2.0);
 
                 case LayoutControlType.LeftAlignPanel:
-                case LayoutControlType.Remarks:
+                case LayoutControlType.Abstract:
                 case LayoutControlType.OwnCorpAddress1:
                 case LayoutControlType.OwnCorpAddress2:
                 case LayoutControlType.BankKanaName:
@@ -667,11 +667,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
                 case LayoutControlType.AccountKanaName:
                 case LayoutControlType.CustomerAddress1:
                 case LayoutControlType.CustomerAddress2:
-                case LayoutControlType.Subject:
-                case LayoutControlType.ClosingDate:
-                case LayoutControlType.TransactionMethodType:
-                case LayoutControlType.DeliveryLocation:
-                case LayoutControlType.ValidDate:
+                case LayoutControlType.QuoteSubject:
+                case LayoutControlType.QuoteDeliveryDueDate:
+                case LayoutControlType.QuoteDealProcess:
+                case LayoutControlType.QuoteDeliveryPlace:
+                case LayoutControlType.QuoteExpirationDate:
                     // LeftAlignPanel starts as wide as the address fields, at 6.0 cm, so it can
                     // hold several packed controls.
                     return DoubleHelper.CmToPixcel(6.0);

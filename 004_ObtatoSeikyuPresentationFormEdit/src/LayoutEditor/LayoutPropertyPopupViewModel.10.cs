@@ -64,10 +64,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (boxBorders.All(c => c.BoxBorder.LeftLineArgs.LineType == leftlineType))
                 LeftLineType = leftlineType;
             else
-                LeftLineType = Model.LineType.None;
+                LeftLineType = Model.LineType.No;
 
             // 左線を設定するかどうか
-            IsSetLeftLine = !(LeftLineType == Model.LineType.None) && LeftLineBrush != null;
+            IsSetLeftLine = !(LeftLineType == Model.LineType.No) && LeftLineBrush != null;
 
             // 上線設定取得
             // 色
@@ -94,10 +94,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (boxBorders.All(c => c.BoxBorder.TopLineArgs.LineType == topLineType))
                 TopLineType = topLineType;
             else
-                TopLineType = Model.LineType.None;
+                TopLineType = Model.LineType.No;
 
             // 上線を設定するかどうか
-            IsSetTopLine = !(TopLineType == Model.LineType.None) && TopLineBrush != null;
+            IsSetTopLine = !(TopLineType == Model.LineType.No) && TopLineBrush != null;
 
             // 右線設定取得
             // 色
@@ -121,10 +121,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (boxBorders.All(c => c.BoxBorder.RightLineArgs.LineType == rightLineType))
                 RightLineType = rightLineType;
             else
-                RightLineType = Model.LineType.None;
+                RightLineType = Model.LineType.No;
 
             // 右線を設定するかどうか
-            IsSetRightLine = !(RightLineType == Model.LineType.None) && RightLineBrush != null;
+            IsSetRightLine = !(RightLineType == Model.LineType.No) && RightLineBrush != null;
 
             // 下線設定取得
             // 色
@@ -148,10 +148,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (boxBorders.All(c => c.BoxBorder.ButtomLineArgs.LineType == buttomLineType))
                 BottomLineType = buttomLineType;
             else
-                BottomLineType = Model.LineType.None;
+                BottomLineType = Model.LineType.No;
 
             // 下線を設定するかどうか
-            IsSetBottomLine = !(BottomLineType == Model.LineType.None) && BottomLineBrush != null;
+            IsSetBottomLine = !(BottomLineType == Model.LineType.No) && BottomLineBrush != null;
 
             // 左上コーナー線設定取得
             // 色
@@ -177,10 +177,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (boxBorders.All(c => c.BoxBorder.TopLeftCornerLineArgs.LineType == topLeftCornerLineType))
                 TopLeftCornerLineType = topLeftCornerLineType;
             else
-                TopLeftCornerLineType = Model.LineType.None;
+                TopLeftCornerLineType = Model.LineType.No;
 
             // 左上コーナー線を設定するかどうか
-            IsSetTopLeftCornerLine = (TopLeftCornerLineType != Model.LineType.None) && TopLeftCornerLineBrush != null;
+            IsSetTopLeftCornerLine = (TopLeftCornerLineType != Model.LineType.No) && TopLeftCornerLineBrush != null;
 
             // 右上コーナー線設定取得
             // 色
@@ -204,10 +204,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (boxBorders.All(c => c.BoxBorder.TopRightCornerLineArgs.LineType == topRightCornerLineType))
                 TopRightCornerLineType = topRightCornerLineType;
             else
-                TopRightCornerLineType = Model.LineType.None;
+                TopRightCornerLineType = Model.LineType.No;
 
             // 右上コーナー線を設定するかどうか
-            IsSetTopRightCornerLine = (TopRightCornerLineType != Model.LineType.None) && TopRightCornerLineBrush != null;
+            IsSetTopRightCornerLine = (TopRightCornerLineType != Model.LineType.No) && TopRightCornerLineBrush != null;
 
             // 右下コーナー線設定取得
             // 色
@@ -231,10 +231,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (boxBorders.All(c => c.BoxBorder.ButtomRightCornerLineArgs.LineType == buttomRightCornerLineType))
                 BottomRightCornerLineType = buttomRightCornerLineType;
             else
-                BottomRightCornerLineType = Model.LineType.None;
+                BottomRightCornerLineType = Model.LineType.No;
 
             // 右下コーナー線を設定するかどうか
-            IsSetBottomRightCornerLine = (BottomRightCornerLineType != Model.LineType.None) && BottomRightCornerLineBrush != null;
+            IsSetBottomRightCornerLine = (BottomRightCornerLineType != Model.LineType.No) && BottomRightCornerLineBrush != null;
 
             // 左下コーナー線設定取得
             // 色
@@ -258,10 +258,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (boxBorders.All(c => c.BoxBorder.ButtomLeftCornerLineArgs.LineType == buttomLeftCornerLineType))
                 BottomLeftCornerLineType = buttomLeftCornerLineType;
             else
-                BottomLeftCornerLineType = Model.LineType.None;
+                BottomLeftCornerLineType = Model.LineType.No;
 
             // 左下コーナー線を設定するかどうか
-            IsSetBottomLeftCornerLine = (BottomLeftCornerLineType != Model.LineType.None) && BottomLeftCornerLineBrush != null;
+            IsSetBottomLeftCornerLine = (BottomLeftCornerLineType != Model.LineType.No) && BottomLeftCornerLineBrush != null;
 
             // 縦線設定取得
             // 縦線を使用するかどうか
@@ -272,7 +272,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (!IsUseVerticalLine)
             {
                 VerticalLineBrush = null;
-                VerticalLineType = Model.LineType.None;
+                VerticalLineType = Model.LineType.No;
                 // This return ends the method, so the vertical section has to stay last, or any
                 // step placed after it would be skipped whenever the line is unused.
                 // IsUseVerticalLineTheme and IsSetVerticalLine are not assigned on this path and
@@ -304,10 +304,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             if (boxBorders.All(c => c.BoxBorder.VerticalLineArgs.LineType == verticalLineType))
                 VerticalLineType = verticalLineType;
             else
-                VerticalLineType = Model.LineType.None;
+                VerticalLineType = Model.LineType.No;
 
             // 縦線を設定するかどうか
-            IsSetVerticalLine = !(VerticalLineType == Model.LineType.None) && VerticalLineBrush != null;
+            IsSetVerticalLine = !(VerticalLineType == Model.LineType.No) && VerticalLineBrush != null;
         }
         #endregion
     }

@@ -58,7 +58,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 				IsUseLeftLineTheme = null;
 			}
 			// Unlike the brush and the theme flag, a mixed line type has no blank value and falls
-			// back to LineType.None.
+			// back to LineType.No.
 			var leftLineType = borders[0].TableBorder.LeftLine.LineType;
 			if (borders.All(c => c.TableBorder.LeftLine.LineType == leftLineType))
 			{
@@ -68,12 +68,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			{
 				// For example, three tables where two share one line type and the third has
 				// another give None here, the same result as three tables that all have no line.
-				LeftLineType = LineType.None;
+				LeftLineType = LineType.No;
 			}
 			// This must follow the brush and type steps above because it reads the properties they
 			// just set. The line counts as set only when the type is not None and all brushes
 			// agree, so either a mixed type or a mixed colour clears it.
-			IsSetLeftLine = !(LeftLineType == LineType.None && LeftLineType != null) && LeftLineBrush != null;
+			IsSetLeftLine = !(LeftLineType == LineType.No && LeftLineType != null) && LeftLineBrush != null;
 
 			// The "top" settings read HeaderTopLine. The lower edge of the header is kept
 			// separately as HeaderBottomLine.
@@ -102,9 +102,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				TopLineType = LineType.None;
+				TopLineType = LineType.No;
 			}
-			IsSetTopLine = !(TopLineType == LineType.None && TopLineType != null) && TopLineBrush != null;
+			IsSetTopLine = !(TopLineType == LineType.No && TopLineType != null) && TopLineBrush != null;
 
 			var rightLineBrush = borders[0].TableBorder.RightLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.RightLine.LineBrush as System.Windows.Media.SolidColorBrush, rightLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -131,9 +131,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				RightLineType = LineType.None;
+				RightLineType = LineType.No;
 			}
-			IsSetRightLine = !(RightLineType == LineType.None && RightLineType != null) && RightLineBrush != null;
+			IsSetRightLine = !(RightLineType == LineType.No && RightLineType != null) && RightLineBrush != null;
 
 			// The "bottom" settings read FooterBottomLine. FooterTopLine is the separate line
 			// above the footer.
@@ -162,9 +162,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				BottomLineType = LineType.None;
+				BottomLineType = LineType.No;
 			}
-			IsSetBottomLine = !(BottomLineType == LineType.None && BottomLineType != null) && BottomLineBrush != null;
+			IsSetBottomLine = !(BottomLineType == LineType.No && BottomLineType != null) && BottomLineBrush != null;
 
 			var headerBottomLineBrush = borders[0].TableBorder.HeaderBottomLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.HeaderBottomLine.LineBrush as System.Windows.Media.SolidColorBrush, headerBottomLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -191,9 +191,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				HeaderBottomLineType = LineType.None;
+				HeaderBottomLineType = LineType.No;
 			}
-			IsSetHeaderBottomLine = !(HeaderBottomLineType == LineType.None && HeaderBottomLineType != null) && HeaderBottomLineBrush != null;
+			IsSetHeaderBottomLine = !(HeaderBottomLineType == LineType.No && HeaderBottomLineType != null) && HeaderBottomLineBrush != null;
 
 			// The item horizontal line follows the same brush, theme and type steps as the outer
 			// edges, and its set flag is derived in the same way.
@@ -222,9 +222,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				ItemHorizontalLineType = LineType.None;
+				ItemHorizontalLineType = LineType.No;
 			}
-			IsSetItemHorizontalLine = !(ItemHorizontalLineType == LineType.None && ItemHorizontalLineType != null) && ItemHorizontalLineBrush != null;
+			IsSetItemHorizontalLine = !(ItemHorizontalLineType == LineType.No && ItemHorizontalLineType != null) && ItemHorizontalLineBrush != null;
 
 			var footerTopLineBrush = borders[0].TableBorder.FooterTopLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.FooterTopLine.LineBrush as System.Windows.Media.SolidColorBrush, footerTopLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -251,9 +251,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				FooterTopLineType = LineType.None;
+				FooterTopLineType = LineType.No;
 			}
-			IsSetFooterTopLine = !(FooterTopLineType == LineType.None && FooterTopLineType != null) && FooterTopLineBrush != null;
+			IsSetFooterTopLine = !(FooterTopLineType == LineType.No && FooterTopLineType != null) && FooterTopLineBrush != null;
 
 			// The corner settings read the arc lines: top-left is LeftTopArcLine, top-right is
 			// RightTopArcLine, bottom-right is RightBottomArcLine and bottom-left is
@@ -283,9 +283,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				TopLeftCornerLineType = LineType.None;
+				TopLeftCornerLineType = LineType.No;
 			}
-			IsSetTopLeftCornerLine = !(TopLeftCornerLineType == LineType.None && TopLeftCornerLineType != null) && TopLeftCornerLineBrush != null;
+			IsSetTopLeftCornerLine = !(TopLeftCornerLineType == LineType.No && TopLeftCornerLineType != null) && TopLeftCornerLineBrush != null;
 
 			var topRightCornerLineBrush = borders[0].TableBorder.RightTopArcLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.RightTopArcLine.LineBrush as System.Windows.Media.SolidColorBrush, topRightCornerLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -312,9 +312,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				TopRightCornerLineType = LineType.None;
+				TopRightCornerLineType = LineType.No;
 			}
-			IsSetTopRightCornerLine = !(TopRightCornerLineType == LineType.None && TopRightCornerLineType != null) && TopRightCornerLineBrush != null;
+			IsSetTopRightCornerLine = !(TopRightCornerLineType == LineType.No && TopRightCornerLineType != null) && TopRightCornerLineBrush != null;
 
 			var bottomRightCornerLineBrush = borders[0].TableBorder.RightBottomArcLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.RightBottomArcLine.LineBrush as System.Windows.Media.SolidColorBrush, bottomRightCornerLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -341,9 +341,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				BottomRightCornerLineType = LineType.None;
+				BottomRightCornerLineType = LineType.No;
 			}
-			IsSetBottomRightCornerLine = !(BottomRightCornerLineType == LineType.None && BottomRightCornerLineType != null) && BottomRightCornerLineBrush != null;
+			IsSetBottomRightCornerLine = !(BottomRightCornerLineType == LineType.No && BottomRightCornerLineType != null) && BottomRightCornerLineBrush != null;
 
 			var bottomLeftCornerLineBrush = borders[0].TableBorder.LeftBottomArcLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.LeftBottomArcLine.LineBrush as System.Windows.Media.SolidColorBrush, bottomLeftCornerLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -370,9 +370,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				BottomLeftCornerLineType = LineType.None;
+				BottomLeftCornerLineType = LineType.No;
 			}
-			IsSetBottomLeftCornerLine = !(BottomLeftCornerLineType == LineType.None && BottomLeftCornerLineType != null) && BottomLeftCornerLineBrush != null;
+			IsSetBottomLeftCornerLine = !(BottomLeftCornerLineType == LineType.No && BottomLeftCornerLineType != null) && BottomLeftCornerLineBrush != null;
 
 			// The vertical line is the last setting filled. As with every other line, its set flag
 			// is computed only after its brush and type have been assigned.
@@ -401,9 +401,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				VerticalLineType = LineType.None;
+				VerticalLineType = LineType.No;
 			}
-			IsSetVerticalLine = !(VerticalLineType == LineType.None && VerticalLineType != null) && VerticalLineBrush != null;
+			IsSetVerticalLine = !(VerticalLineType == LineType.No && VerticalLineType != null) && VerticalLineBrush != null;
 		}
 	}
 }

@@ -218,7 +218,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 HeaderBottomLineBrush = headerBrush;
                 // A header line switched on while the table line type is NoLine is given Solid, so
                 // turning it on always produces a visible line.
-                HeaderBottomLineType = LineType.Value == Model.LineType.NoLine ? Model.LineType.Solid : LineType.Value;
+                HeaderBottomLineType = LineType.Value == Model.LineType.No ? Model.LineType.Solid : LineType.Value;
             }
             else
             {
@@ -238,13 +238,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 // Black with NoLine is the "off" state, and it is the same state the two other
                 // table lines are reset to.
                 HeaderBottomLineBrush = Brushes.Black;
-                HeaderBottomLineType = Model.LineType.NoLine;
+                HeaderBottomLineType = Model.LineType.No;
             }
             foreach (var control in SelectedControls.OfType<ITableBorder>())
             {
                 control.TableBorder.HeaderBottomLine.LineBrush = HeaderBottomLineBrush;
                 // The theme flag is only kept while the table line type draws a line.
-                control.TableBorder.HeaderBottomLine.IsUseLineTheme = LineType != Model.LineType.NoLine && IsUseLineTheme.Value;
+                control.TableBorder.HeaderBottomLine.IsUseLineTheme = LineType != Model.LineType.No && IsUseLineTheme.Value;
                 control.TableBorder.HeaderBottomLine.LineType = HeaderBottomLineType.Value;
             }
 
@@ -266,7 +266,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             {
                 ItemHorizontalLineBrush = lineBrush;
                 // An item line switched on under NoLine is drawn Solid.
-                ItemHorizontalLineType = LineType.Value == Model.LineType.NoLine ? Model.LineType.Solid : LineType.Value;
+                ItemHorizontalLineType = LineType.Value == Model.LineType.No ? Model.LineType.Solid : LineType.Value;
             }
             else
             {
@@ -284,13 +284,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 }
 
                 ItemHorizontalLineBrush = Brushes.Black;
-                ItemHorizontalLineType = Model.LineType.NoLine;
+                ItemHorizontalLineType = Model.LineType.No;
             }
 
             foreach (var control in SelectedControls.OfType<ITableBorder>())
             {
                 control.TableBorder.ItemHorizontalLine.LineBrush = ItemHorizontalLineBrush;
-                control.TableBorder.ItemHorizontalLine.IsUseLineTheme = LineType != Model.LineType.NoLine && IsUseLineTheme.Value;
+                control.TableBorder.ItemHorizontalLine.IsUseLineTheme = LineType != Model.LineType.No && IsUseLineTheme.Value;
                 control.TableBorder.ItemHorizontalLine.LineType = ItemHorizontalLineType.Value;
             }
 
@@ -313,7 +313,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             {
                 FooterTopLineBrush = footerBrush;
                 // A footer line switched on under NoLine is drawn Solid.
-                FooterTopLineType = LineType.Value == Model.LineType.NoLine ? Model.LineType.Solid : LineType.Value;
+                FooterTopLineType = LineType.Value == Model.LineType.No ? Model.LineType.Solid : LineType.Value;
             }
             else
             {
@@ -331,13 +331,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 }
 
                 FooterTopLineBrush = Brushes.Black;
-                FooterTopLineType = Model.LineType.NoLine;
+                FooterTopLineType = Model.LineType.No;
             }
 
             foreach (var control in SelectedControls.OfType<ITableBorder>())
             {
                 control.TableBorder.FooterTopLine.LineBrush = FooterTopLineBrush;
-                control.TableBorder.FooterTopLine.IsUseLineTheme = LineType != Model.LineType.NoLine && IsUseLineTheme.Value;
+                control.TableBorder.FooterTopLine.IsUseLineTheme = LineType != Model.LineType.No && IsUseLineTheme.Value;
                 control.TableBorder.FooterTopLine.LineType = FooterTopLineType.Value;
             }
 
@@ -649,7 +649,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 
             // A standard size fills in its height and width. Those setters go through the range
             // checks below and push the new size to each page. NoUse keeps the custom values.
-            if (PageSize != PageSize.NoUse)
+            if (PageSize != PageSize.Other)
             {
                 PageHeight = PageSizeHelper.ToSize(PageSize).Height;
                 PageWidth = PageSizeHelper.ToSize(PageSize).Width;

@@ -218,10 +218,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
         private void InitializeTableItemFooterTypes()
         {
             TableItemFooterTypes.Clear();
-            TableItemFooterTypes.Add(ItemFooterType.Off);
-            TableItemFooterTypes.Add(ItemFooterType.On_1);
-            TableItemFooterTypes.Add(ItemFooterType.On_2);
-            TableItemFooterTypes.Add(ItemFooterType.On_3);
+            TableItemFooterTypes.Add(ItemFooterType.None);
+            TableItemFooterTypes.Add(ItemFooterType.TotalWdTax);
+            TableItemFooterTypes.Add(ItemFooterType.ConsumptionTax);
+            TableItemFooterTypes.Add(ItemFooterType.TotalTax);
         }
 
         /// <summary>

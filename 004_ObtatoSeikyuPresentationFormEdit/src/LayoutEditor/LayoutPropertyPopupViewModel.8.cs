@@ -58,10 +58,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             // 以下の帳票種別では使われない機能になっているので、
             // IsUseHideIfGensenEmptyをfalseにする
             var availableFormTypes = new[]{
-                    FormType.Document,
-                    FormType.BillReceipt,
-                    FormType.CommonCopy,
-                    FormType.Waranoko_OcrSheet
+                    FormType.Detailed,
+                    FormType.Receipt,
+                    FormType.AddressList6,
+                    FormType.集計表
                 };
             // A form type found in this list turns the setting off before the selection is looked
             // at.

@@ -145,7 +145,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             else
             {
                 // 空白かもしれないが何かの変更で直せるようにしておく
-                LineType = Model.LineType.Transparent;
+                LineType = Model.LineType.No;
             }
 
             // Box and table borders are refreshed only when every selected part is a line with

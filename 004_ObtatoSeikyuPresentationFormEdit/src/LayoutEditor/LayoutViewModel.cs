@@ -223,7 +223,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                     // removed from the live collection inside the loop.
                     foreach (var footerRow in table.TableItemFooterRows.Reverse())//直接変更しないように、Reverseしたものをforeachで回して削除する
                     {
-                        if (footerRow.ItemFooterType != ItemFooterType.EndCondition)
+                        if (footerRow.ItemFooterType != ItemFooterType.None)
                         {
                             //連続したEndConditionが無くなる場合は終了
                             break;

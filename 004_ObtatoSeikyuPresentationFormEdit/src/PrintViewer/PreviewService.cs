@@ -192,7 +192,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
                 // ボタン制御
                 switch (this.Founder.FormType)
                 {
-                    case FormType.請求書:
+                    case FormType.Detailed:
                         // Remembers the opening layout so ChangeLayout can switch back to it.
                         this.DetailLayout = this._viewsForms.AsEnumerable().First().Layout;
                         InvokeDispather(() => this._formSelector.ButtonSelectDetail.IsChecked = true);
@@ -211,7 +211,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
             {
                 switch (this.Founder.FormType)
                 {
-                    case FormType.請求書:
+                    case FormType.Detailed:
                         this.DetailLayout = _viewsForms.AsEnumerable().First().Layout;
                         break;
                     case FormType.集計表:
@@ -717,7 +717,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
             // A new form is flagged only in its in-memory models. An existing form is re-read from
             // the database and updated. Non-database data sources are left untouched.
             if (this.Founder.IsNewForm
-                && this.Founder.DataSourceType == DataSourceType.Table) // 更新日時、印刷済フラグは次回判定等に利用していないので非データベースモードの場合は更新対象から除外
+                && this.Founder.DataSourceType == DataSourceType.帳票) // 更新日時、印刷済フラグは次回判定等に利用していないので非データベースモードの場合は更新対象から除外
             {
                 foreach (var item in this.Founder.FormViewModels)
                 {
@@ -728,7 +728,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
             }
             else
             {
-                if (this.Founder.DataSourceType == DataSourceType.Table) // 更新日時、印刷済フラグは次回判定等に利用していないので非データベースモードの場合は更新対象から除外
+                if (this.Founder.DataSourceType == DataSourceType.帳票) // 更新日時、印刷済フラグは次回判定等に利用していないので非データベースモードの場合は更新対象から除外
                 {
                     var formIds = new List<Guid>();
                     var manager = UnitySingleton.Instance.Container.Resolve<Obtato.Seikyu.BizLogic.Data.DataSource.IDaoManager>();
@@ -763,9 +763,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
         {
             switch (this.Founder.FormType)
             {
-                case FormType.請求書:
-                case FormType.FAX:
-                case FormType.単票:
+                case FormType.Detailed:
+                case FormType.Receipt:
+                case FormType.AddressList6:
                     return true;
                 case FormType.集計表: // 集計表側のdisableを確認する
                 default:
@@ -776,7 +776,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
                         {
                             foreach (var formvm in viewForm.Forms)
                             {
-                                if (formvm.GensenZeigakuType.Value != GensenZeigakuType.しない) // 源泉税が部分同性しない設定の場合はguard
+                                if (formvm.GensenZeigakuType.Value != GensenZeigakuType.Non) // 源泉税が部分同性しない設定の場合はguard
                                 {
                                     if (formvm.GensenZeigaku.Value == null) continue; // 源泉税コントロールの値がnullの場合は計算対象外とする
                                     if (!formvm.IsGensenzeiControlVisible()) { return UnitySingleton.Instance.Container.Resolve<IDialogService>().Show(Properties.Resources.Message004_M022, MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.OK; }
@@ -784,7 +784,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
                             }
                         }
                         var targetvm = vf as FormViewModel;
-                        if (targetvm == null || targetvm.GensenZeigakuType.Value == GensenZeigakuType.しない) continue; // targetvmがnullと源泉税が部分同性しない設定は計算対象外とする
+                        if (targetvm == null || targetvm.GensenZeigakuType.Value == GensenZeigakuType.Non) continue; // targetvmがnullと源泉税が部分同性しない設定は計算対象外とする
                         if (targetvm.GensenZeigaku.Value == null) continue; // 源泉税コントロールの値がnullの場合は計算対象外とする
                         if (!targetvm.IsGensenzeiControlVisible()) { return UnitySingleton.Instance.Container.Resolve<IDialogService>().Show(Properties.Resources.Message004_M022, MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.OK; }
                     }
@@ -879,7 +879,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
             this.UpdateNestinglFlg = true;
             switch (this.Founder.FormType)
             {
-                case FormType.請求書: this._formSelector.ButtonSelectDetail.IsChecked = true; break;
+                case FormType.Detailed: this._formSelector.ButtonSelectDetail.IsChecked = true; break;
                 case FormType.集計表: this._formSelector.ButtonSelectTotal.IsChecked = true; break;
                 default: break;
             }

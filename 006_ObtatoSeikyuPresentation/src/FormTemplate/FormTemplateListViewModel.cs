@@ -129,14 +129,14 @@ namespace Obtato.Seikyu.Presentation.FormTemplate
                     form.ID = Guid.NewGuid();
                     // Only invoices and receipts carry the business number, taken from the current
                     // company settings rather than the template.
-                    if (form.FormType == FormType.Invoice || form.FormType == FormType.Receipt)
+                    if (form.FormType == FormType.DeliveryInvoice || form.FormType == FormType.Detailed)
                     {
                         var company = GetCompanyInfo();
                         form.BusinessNumber = company.BusinessNumber;
                     }
 
                     var formEdit = UnitySingleton.Instance.Container.Resolve<IFormEdit>();
-                    formEdit.InitializeCreateForm(form, DataSourceType.FormTemplate);
+                    formEdit.InitializeCreateForm(form, DataSourceType.Template);
                     Mediator.Instance.NotifyColleagues("InsertWorkspaceMessage", new InsertWorkspaceArgs(this, formEdit));
                 }
                 catch (DataAccessException)
@@ -166,7 +166,7 @@ namespace Obtato.Seikyu.Presentation.FormTemplate
                     form.OwnFax = company.Fax;
                     form.OwnTel = company.Tel;
                     form.OwnZip = company.Zip;
-                    if (form.FormType == FormType.Invoice || form.FormType == FormType.Receipt)
+                    if (form.FormType == FormType.DeliveryInvoice || form.FormType == FormType.Detailed)
                     {
                         form.BusinessNumber = company.BusinessNumber;
                     }
@@ -204,7 +204,7 @@ namespace Obtato.Seikyu.Presentation.FormTemplate
                     var info = ((FormTemplateViewModel)((DataRecord)SelectedRecords[0]).DataItem).Model;
                     var template = FormBaseUtility.GetFormTemplate(info.ID);
                     var formEdit = UnitySingleton.Instance.Container.Resolve<IFormEdit>();
-                    formEdit.InitializeEditFormTemplate(template, DataSourceType.FormTemplate);
+                    formEdit.InitializeEditFormTemplate(template, DataSourceType.Template);
                     Mediator.Instance.NotifyColleagues("InsertWorkspaceMessage", new InsertWorkspaceArgs(this, formEdit));
                 }
                 catch (DataAccessException)

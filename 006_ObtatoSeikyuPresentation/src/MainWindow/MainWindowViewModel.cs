@@ -1138,7 +1138,7 @@ namespace Obtato.Seikyu.Presentation.MainWindow
                 }
 
                 IFormEdit formEdit = UnitySingleton.Instance.Container.Resolve<IFormEdit>();
-                formEdit.InitializeEditForm(form, DataSourceType.EnterpriseData);
+                formEdit.InitializeEditForm(form, DataSourceType.帳票);
                 AddWorkspace(formEdit);
             }
             catch (Exception ex)

@@ -160,7 +160,7 @@ namespace Obtato.Seikyu.Presentation.Menu
 			// MenuContents always point to one list.
 			MenuContents.Clear();
 
-			var menuCategory = MenuCategoryTypeHelper.CreateMenuCategory(MenuCategoryType.SafeMode);
+			var menuCategory = MenuCategoryTypeHelper.CreateMenuCategory(MenuCategoryType.DataManagementMenu);
 			var csvShortCut = CreateMenuContent(menuCategory);
 			csvShortCut.DisplayName = menuCategory.Name;
 			((CommandMenuViewModel)csvShortCut).IsSafeMode = true;
@@ -217,10 +217,10 @@ namespace Obtato.Seikyu.Presentation.Menu
 		{
 			switch (category.CategoryType)
 			{
-				case MenuCategoryType.Normal:
-				case MenuCategoryType.Help:
-				case MenuCategoryType.SafeMode:
-				case MenuCategoryType.InputHelper:
+				case MenuCategoryType.NormalMenu:
+				case MenuCategoryType.ControlMenu:
+				case MenuCategoryType.DataManagementMenu:
+				case MenuCategoryType.Free:
                     CommandMenuViewModel vm = UnitySingleton.Instance.Container.Resolve<CommandMenuViewModel>();
 					vm.Parent = this;
 					vm.MenuCategory = (CommandMenuCategory)category;
@@ -245,15 +245,15 @@ namespace Obtato.Seikyu.Presentation.Menu
 		{
 			switch (category.CategoryType)
 			{
-				case MenuCategoryType.Normal:
+				case MenuCategoryType.NormalMenu:
 					return HelpTopic.MainMenuMasterSetting;
-				case MenuCategoryType.Help:
+				case MenuCategoryType.ControlMenu:
 					return HelpTopic.MainMenuHelp;
-				case MenuCategoryType.SafeMode:
+				case MenuCategoryType.DataManagementMenu:
 					return HelpTopic.MainMenuSafeMode;
 				case MenuCategoryType.SupportAndService:
 					return HelpTopic.MainMenuSupportAndService;
-				case MenuCategoryType.InputHelper:
+				case MenuCategoryType.Free:
 					return HelpTopic.MainMenuInputHelper;
 				default:
 				   throw new NotSupportedException();

@@ -1786,7 +1786,7 @@ namespace Obtato.Seikyu.Presentation.Setting
             CustomizeMenuItem formRegisterItem = new MenuCustomizeViewModel.CustomizeMenuItem(formRegisterMenuItem, menuControlCategory, isItemOnly);
 
             //■定型文更新
-            MenuItem formEditMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.FormTemplateEdit);
+            MenuItem formEditMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.Page9);
             formEditMenuItem.Args = ActionArgument.Empty;
             CustomizeMenuItem formEditItem = new MenuCustomizeViewModel.CustomizeMenuItem(formEditMenuItem, menuControlCategory, isItemOnly);
 
@@ -1836,22 +1836,22 @@ namespace Obtato.Seikyu.Presentation.Setting
             //■データ用項目
 
             //■帳票へ挿入
-            MenuItem insertToOfficeMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.InsertToOffice);
+            MenuItem insertToOfficeMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.EnterpriseDataCreate);
             insertToOfficeMenuItem.Args = ActionArgument.Empty;
             CustomizeMenuItem insertToOfficeItem = new MenuCustomizeViewModel.CustomizeMenuItem(insertToOfficeMenuItem, menuOfficeDataCategory, isItemOnly);
 
             //■印刷対象一括設定
-            MenuItem lumpPrintTargetMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.BatchPrintTargetSet);
+            MenuItem lumpPrintTargetMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.EnterpriseDataRestore);
             lumpPrintTargetMenuItem.Args = ActionArgument.Empty;
             CustomizeMenuItem lumpPrintTargetItem = new MenuCustomizeViewModel.CustomizeMenuItem(lumpPrintTargetMenuItem, menuOfficeDataCategory, isItemOnly);
 
             //■一括確定・一時保存 
-            MenuItem LumpFixMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.CollectSettlement);
+            MenuItem LumpFixMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.EnterpriseDataSelect);
             LumpFixMenuItem.Args = ActionArgument.Empty;
             CustomizeMenuItem LumpFixItem = new MenuCustomizeViewModel.CustomizeMenuItem(LumpFixMenuItem, menuOfficeDataCategory, isItemOnly);
 
             //■一括一時保存・一時保存
-            MenuItem LumpTempsaveMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.CollectTemporarySaved);
+            MenuItem LumpTempsaveMenuItem = MenuItemTypeHelper.CreateMenuItem(MenuItemType.Backup);
             LumpTempsaveMenuItem.Args = ActionArgument.Empty;
             CustomizeMenuItem LumpTempsaveItem = new MenuCustomizeViewModel.CustomizeMenuItem(LumpTempsaveMenuItem, menuOfficeDataCategory, isItemOnly);
 
@@ -1929,16 +1929,16 @@ namespace Obtato.Seikyu.Presentation.Setting
             {
                 MenuItem tempMenu = MenuItemTypeHelper.CreateMenuItem(MenuItemType.FormatTemplate);
                 tempMenu.Name = formTemplate.FormName;
-                tempMenu.ActionType = MenuActionType.Open;
+                tempMenu.ActionType = MenuActionType.FormEdit;
                 //引数用
                 tempMenu.Args = new FormEditActionArgument()
                 {
                     FormTemplateID = formTemplate.ID,
                     FormType = formTemplate.FormType,
-                    DataSourceType = DataSourceType.FromFormEditWindowDirect,
+                    DataSourceType = DataSourceType.Template,
                 };
 
-                tempMenu.IconType = MenuIconType.TemplateEdit;
+                tempMenu.IconType = MenuIconType.FormTemplate;
 
                 formTemplateMenuItems.Add(
                     new CustomizeMenuItem(tempMenu, menuTemplateCategory, isItemonly));
@@ -1997,9 +1997,9 @@ namespace Obtato.Seikyu.Presentation.Setting
                 //処理
                 //お気に入りID渡す
                 tempMenu.Args = new FormListActionArgument();
-                tempMenu.ActionType = MenuActionType.OpenList;
+                tempMenu.ActionType = MenuActionType.FormList;
                 
-                tempMenu.IconType = MenuIconType.Favorite;
+                tempMenu.IconType = MenuIconType.SaveFavoriteSearch;
 
                 (tempMenu.Args as FormListActionArgument).FavoriteID = favorite.ID;
 

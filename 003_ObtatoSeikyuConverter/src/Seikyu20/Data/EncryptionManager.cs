@@ -1,5 +1,4 @@
 using System;
-using Obtato.Seikyu.Converter.Resources.Errors;
 using Unity;
 using System.IO;
 using System.Security.Cryptography;

@@ -1,5 +1,5 @@
 using Unity;
-using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
+using Obtato.Seikyu.Converter.Seikyu20.Data.ServiceAgent;
 using Obtato.Seikyu.Converter.Seikyu20.Common.Utilities;
 using Obtato.Seikyu.Converter.Seikyu20.Model;
 using System;

@@ -1,4 +1,5 @@
 using System.IO;
+using Unity;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource;
 using Obtato.Seikyu.Converter.Seikyu20.Model;
 using Obtato.Seikyu.BizLogic.DI;

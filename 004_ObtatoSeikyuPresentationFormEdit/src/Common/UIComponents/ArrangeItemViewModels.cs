@@ -424,8 +424,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 			itemBox.Data.FormatString = this.FormatString;
 			// The item is marked as a date-formatted value of the system data kind, so it is not
 			// treated as plain text.
-			itemBox.Data.FormatType = BoxFormatType.Normal_Date;
-			itemBox.Data.DataType = BoxDataType.System;
+			itemBox.Data.FormatType = BoxFormatType.Date;
+			itemBox.Data.DataType = BoxDataType.Set;
 		}
 
 		protected override void Load()

@@ -247,7 +247,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 			this.NumberPrefix = NumberPrefix.None;
 			this.NumberSuffix = NumberSuffix.None;
 			// Defaults: commas on, no prefix or suffix, and a leading hyphen for negative values.
-			this.NumberNegate = NegateFormat.Hyphen;
+			this.NumberNegate = NegateFormat.Minus;
 		}
 
 		/// <summary>
@@ -275,7 +275,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 			// The control type is stored as its enum name in Data; Load parses it back, so
 			// renaming an enum member breaks layouts saved earlier.
 			model.Data.Data = this.LayoutControlType.ToString();
-			model.Data.FormatType = BoxFormatType.None;
+			model.Data.FormatType = BoxFormatType.Num;
 			model.Data.DataType = BoxDataType.None;
 			model.Data.NumberDisplayComma = this.IsDisplayComma;
 			model.Data.NumberPrefix = this.NumberPrefix;
@@ -326,8 +326,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 			{
 				// The sign is written after the currency prefix and before the digits, so -1234
 				// with Yen, commas and parentheses gives "\(1,234)".
-				displayString.Append(this.NumberNegate == NegateFormat.Hyphen ? "-" :
-					                   this.NumberNegate == NegateFormat.Parenthesten ? "(" : string.Empty);
+				displayString.Append(this.NumberNegate == NegateFormat.Minus ? "-" :
+					                   this.NumberNegate == NegateFormat.Bracket ? "(" : string.Empty);
 			}
 
 			// The absolute value is used because the sign has already been written. "#,0" groups
@@ -339,12 +339,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 			{
 				// Only the parenthesis style needs a closing mark; the hyphen style was handled
 				// entirely before the digits.
-				displayString.Append(this.NumberNegate == NegateFormat.Parenthesten ? ")" : string.Empty);
+				displayString.Append(this.NumberNegate == NegateFormat.Bracket ? ")" : string.Empty);
 			}
 
 			// The suffix goes after any closing parenthesis, so -5 with parentheses and En gives
 			// "(5)円".
-			displayString.Append(this.NumberSuffix == NumberSuffix.En ? "円" :
+			displayString.Append(this.NumberSuffix == NumberSuffix.Yen ? "円" :
 				                   this.NumberSuffix == NumberSuffix.Hyphen ? "-" : string.Empty);
 
 			this.DisplayString = displayString.ToString();

@@ -96,7 +96,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 			model.Data.Data = this.LayoutControlType.ToString();
 			// Saved as free format, matching the string text box, while the numeric item saves as
 			// no format.
-			model.Data.FormatType = BoxFormatType.Free;
+			model.Data.FormatType = BoxFormatType.UserDefined;
 			model.Data.DataType = BoxDataType.None;
 		}
 

@@ -180,7 +180,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 			}
 
 			model.Data.Data = this.LayoutControlType.ToString();
-			model.Data.FormatType = BoxFormatType.Free;
+			model.Data.FormatType = BoxFormatType.UserDefined;
 			model.Data.DataType = BoxDataType.None;
 			// Prefix and suffix are saved only by this item; the label saves neither.
 			model.Data.StringPrefix = this.StringPrefix;

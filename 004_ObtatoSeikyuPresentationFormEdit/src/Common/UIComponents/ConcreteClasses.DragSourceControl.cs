@@ -27,7 +27,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 		/// <summary>
 		/// LayoutControlType変更通知プロパティ
 		/// </summary>
-		private LayoutControlType _layoutControlType = LayoutControlType.Empty;
+		private LayoutControlType _layoutControlType = LayoutControlType.None;
 
 		/// <summary>
 		/// LayoutControlType変更通知プロパティ

@@ -31,7 +31,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             // データの設定
             textBox.Data.Data = LayoutControlType.ToString();
-            textBox.Data.DataType = Seikyu.Model.BoxDataType.Data;
+            textBox.Data.DataType = Seikyu.Model.BoxDataType.Set;
         }
 
         /// <summary>

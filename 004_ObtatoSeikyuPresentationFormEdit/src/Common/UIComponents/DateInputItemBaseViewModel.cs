@@ -88,7 +88,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             // データ初期値の設定
             HorizontalAlignment = Seikyu.Model.HorizontalAlignment.Left;
-            VerticalAlignment = Seikyu.Model.VerticalAlignment.Middle;
+            VerticalAlignment = Seikyu.Model.VerticalAlignment.Center;
             // A new item starts with no date, so UpdateDisplayString yields an empty string until
             // a date is given.
             Data.Value = null;
@@ -122,7 +122,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             }
 
             // データの設定
-            textBox.Data.FormatType = Seikyu.Model.BoxFormatType.DateTime;
+            textBox.Data.FormatType = Seikyu.Model.BoxFormatType.Date;
             textBox.Data.FormatString = FormatString;
         }
 

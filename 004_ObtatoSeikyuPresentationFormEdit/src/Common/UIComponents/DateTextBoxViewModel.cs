@@ -36,7 +36,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             // データの設定
             textBox.Data.Data = Data.Value.HasValue ? Data.Value.Value.ToString("F") : null;
-            textBox.Data.DataType = Seikyu.Model.BoxDataType.Static;
+            textBox.Data.DataType = Seikyu.Model.BoxDataType.String;
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             }
 
             // 保持している情報から詳細を取得
-            LayoutControlType = Seikyu.Model.LayoutControlType.DateTextBox;
+            LayoutControlType = Seikyu.Model.LayoutControlType.DateTextbox;
             DataType = LayoutControlTypeHelper.ToDisplayString(LayoutControlType);
             // The stored text is parsed with the en-US culture; if it cannot be parsed, Data keeps
             // the value it had before.

@@ -410,7 +410,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             return new LineArgsViewModel()
             {
                 LineBrush = Brushes.Black,
-                LineType = LineType.Straight,
+                LineType = LineType.Solid,
             };
         }
 

@@ -638,7 +638,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             Func<LineArgsViewModel> createLineArgs = () => new LineArgsViewModel()
             {
                 LineBrush = Brushes.Black,
-                LineType = LineType.なし
+                LineType = LineType.No
             };
             boxBorder.LeftLineArgs = createLineArgs();
             boxBorder.TopLineArgs = createLineArgs();
@@ -662,7 +662,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             return new LineArgsViewModel()
             {
                 LineBrush = Brushes.Black,
-                LineType = LineType.実線
+                LineType = LineType.Solid
             };
         }
 

@@ -927,16 +927,16 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 new LineArgsViewModel()
                 {
                     LineBrush = Brushes.Black,
-                    LineType = LineType.Line
+                    LineType = LineType.Solid
                 };
 
-            // Corner arcs default to LineType.None, so by default only the four straight sides are
+            // Corner arcs default to LineType.No, so by default only the four straight sides are
             // drawn.
             Func<LineArgsViewModel> createAcrArgs = () =>
                 new LineArgsViewModel()
                 {
                     LineBrush = Brushes.Black,
-                    LineType = LineType.None
+                    LineType = LineType.No
                 };
 
             // 各線
@@ -966,7 +966,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             return new LineArgsViewModel()
                    {
                        LineBrush = Brushes.Black,
-                       LineType = LineType.Line,
+                       LineType = LineType.Solid,
                    };
         }
 

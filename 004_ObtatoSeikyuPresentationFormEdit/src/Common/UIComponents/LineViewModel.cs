@@ -47,7 +47,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             base.Initialize(controlType);
             LineArgs = new LineArgsViewModel();
             LineArgs.LineBrush = Brushes.Black;
-            LineArgs.LineType = LineType.Single;
+            LineArgs.LineType = LineType.Solid;
             IsUseHeight = false;
         }
 
@@ -74,7 +74,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             if (ruledLine == null)
                 return;
 
-            LayoutControlType = LayoutControlType.RuledLine;
+            LayoutControlType = LayoutControlType.Line;
             // Height is not stored in RuledLine, so every load resets it to a fixed half
             // centimetre whatever was on screen before.
             Height = BizLogic.Conversion.DoubleHelper.CmToPixcel(0.5);

@@ -110,7 +110,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             IsDisplayComma = true;
             NumberPrefix = NumberPrefix.None;
             NumberSuffix = NumberSuffix.None;
-            NumberNegate = NegateFormat.Sign;
+            NumberNegate = NegateFormat.Minus;
         }
 
         public override void Save()
@@ -127,7 +127,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             // FormatType is reset to None, and the number settings below carry the actual
             // formatting.
-            textBoxBase.Data.FormatType = BoxFormatType.None;
+            textBoxBase.Data.FormatType = BoxFormatType.Num;
             textBoxBase.Data.NumberDisplayComma = IsDisplayComma;
             textBoxBase.Data.NumberPrefix = NumberPrefix;
             textBoxBase.Data.NumberSuffix = NumberSuffix;
@@ -183,10 +183,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         {
             // Hidden totals show nothing. This check runs before the tax-counting note, so a
             // hidden consumption tax stays blank even with detailed counting.
-            if ((LayoutControlType == LayoutControlType.PageIndex && !ParentContent.IsPageIndexVisible) ||
-                (LayoutControlType == LayoutControlType.T5_RecieptConsumptionTax && !ParentContent.IsRecieptIncludedTaxVisible) ||
-                (LayoutControlType == LayoutControlType.TotalWithoutTax && !ParentContent.IsTotalWithoutTaxVisible) ||
-                (LayoutControlType == LayoutControlType.TotalConsumptionTax && !ParentContent.IsConsumptionTaxVisible))
+            if ((LayoutControlType == LayoutControlType.PageNumberLabel && !ParentContent.IsPageIndexVisible) ||
+                (LayoutControlType == LayoutControlType.ReceiptConsumptionTax && !ParentContent.IsRecieptIncludedTaxVisible) ||
+                (LayoutControlType == LayoutControlType.AfterTaxFee && !ParentContent.IsTotalWithoutTaxVisible) ||
+                (LayoutControlType == LayoutControlType.ConsumptionTax && !ParentContent.IsConsumptionTaxVisible))
             {
                 DisplayString = string.Empty;
                 return;
@@ -194,12 +194,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             // With detailed tax counting, the total and tax amounts are only known at billing
             // time, so the fixed note replaces the number.
-            if ((LayoutControlType == LayoutControlType.TotalWithTax ||
-                LayoutControlType == LayoutControlType.TotalConsumptionTax) &&
+            if ((LayoutControlType == LayoutControlType.SumAmountNum ||
+                LayoutControlType == LayoutControlType.ConsumptionTax) &&
                 ParentContent is FormViewModel)
             {
                 var fvm = ParentContent as FormViewModel;
-                if (fvm.TaxCounting.Value == TaxCounting.Detailed)
+                if (fvm.TaxCounting.Value == TaxCounting.DontAlwaysFractionCalculate)
                 {
                     DisplayString = ExcludedDetailedString;
                     return;
@@ -231,10 +231,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             // The sign or parenthesis comes after the yen prefix, e.g. -1234.5 with Backslash and
             // Parentheses gives \(1,234.5).
-            displayString.Append(NumberPrefix == NumberPrefix.Backslash ? "\\" : string.Empty);
+            displayString.Append(NumberPrefix == NumberPrefix.Yen ? "\\" : string.Empty);
 
             if (Data.Value < 0)
-                displayString.Append(NumberNegate == NegateFormat.Sign ? "-" : NumberNegate == NegateFormat.Parentheses ? "(" : string.Empty);
+                displayString.Append(NumberNegate == NegateFormat.Minus ? "-" : NumberNegate == NegateFormat.Bracket ? "(" : string.Empty);
 
             // The absolute value is formatted because the negative marker is added separately.
             // "#,0.####" keeps at most four decimals and drops trailing zeros, e.g. 1234.50 gives
@@ -242,7 +242,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             displayString.Append(IsDisplayComma ? string.Format("{0:#,0.####}", Math.Abs(Data.Value.Value)) : Math.Abs(Data.Value.Value).ToString());
 
             if (Data.Value < 0)
-                displayString.Append(NumberNegate == NegateFormat.Parentheses ? ")" : string.Empty);
+                displayString.Append(NumberNegate == NegateFormat.Bracket ? ")" : string.Empty);
 
             // With Yen and Sign, 1000 becomes "1,000円" and -1000 becomes "-1,000円".
             displayString.Append(NumberSuffix == NumberSuffix.Yen ? "円" : NumberSuffix == NumberSuffix.Hyphen ? "-" : string.Empty);

@@ -40,7 +40,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             // The number is stored as text; an empty value saves as null, and Load parses it back
             // with decimal.TryParse.
             model.Data.Data = (this.Data.Value.HasValue) ? this.Data.Value.Value.ToString() : null;
-            model.Data.DataType = BoxDataType.Numeric;
+            model.Data.DataType = BoxDataType.String;
         }
 
         #endregion
@@ -60,7 +60,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             }
 
             // モデルのデータをビューモデルに格納する
-            this.LayoutControlType = LayoutControlType.NumTextBox;
+            this.LayoutControlType = LayoutControlType.NumberTextbox;
             this.DataType = LayoutControlTypeHelper.ToDisplayString(this.LayoutControlType);
             decimal val;
             // TryParse uses the current culture, so text saved under one culture may fail to parse

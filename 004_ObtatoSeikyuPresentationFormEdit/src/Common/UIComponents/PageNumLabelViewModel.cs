@@ -181,7 +181,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             // ページラベルならば以下のように値を格納
             model.Data.FormatType = BoxFormatType.Pagination;
-            model.Data.DataType = BoxDataType.PaginationDataType;
+            model.Data.DataType = BoxDataType.Set;
             // The enum name is stored as text, and Load reads it back with EnumHelper.Parse, so
             // renaming an enum member breaks layouts that were already saved.
             model.Data.FormatString = this.NumberOfPagesFormat.ToString();
@@ -202,7 +202,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 return;
             }
 
-            this.LayoutControlType = LayoutControlType.PageNumLabel;
+            this.LayoutControlType = LayoutControlType.PageNumberLabel;
             this.DataType = LayoutControlTypeHelper.ToDisplayString(this.LayoutControlType);
 
             // ページ数書式にセットする

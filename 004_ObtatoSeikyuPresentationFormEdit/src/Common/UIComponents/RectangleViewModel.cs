@@ -195,7 +195,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             }
             // The control type comes from the model's type, not from what was stored, so a loaded
             // rectangle always comes back as a Square.
-            this.LayoutControlType = LayoutControlType.Square;
+            this.LayoutControlType = LayoutControlType.Rectangle;
             this.Width = square.Width;
             this.Height = square.Height;
             this.Background = square.Background.ToBrush();
@@ -227,7 +227,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 new LineArgsViewModel()
                 {
                     LineBrush = Brushes.Black,
-                    LineType = LineType.Line,
+                    LineType = LineType.Solid,
                 };
 
             bbox.LeftLineArgs = create();
@@ -249,7 +249,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             return new LineArgsViewModel()
             {
                 LineBrush = System.Windows.Media.Brushes.Black,
-                LineType = LineType.Line,
+                LineType = LineType.Solid,
             };
         }
 

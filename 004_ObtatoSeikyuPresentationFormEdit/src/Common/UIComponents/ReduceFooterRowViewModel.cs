@@ -128,7 +128,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             base.Initialize();
             // A new footer starts as the first footer type with empty text, and with its own
             // background and text style turned off.
-            ItemFooterType = ItemFooterType.First;
+            ItemFooterType = ItemFooterType.None;
             Text = string.Empty;
             IsUseBackground = false;
             IsUseTextStyle = false;

@@ -363,7 +363,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             }
             // The control type is set again from the model type, since that is the only type this
             // layout can load as.
-            LayoutControlType = LayoutControlType.SalesPersonSeal;
+            LayoutControlType = LayoutControlType.CorpSeals;
             Height = info.Height;
             Width = info.Width;
             SealCount = info.Count;
@@ -400,9 +400,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         {
             var box = new BoxBorderArgsViewModel();
             // Sides and the divider get a single black line; corners get the same brush with
-            // LineType.None, so a new box starts with square corners.
-            Func<LineArgsViewModel> create = () => { return new LineArgsViewModel() { LineBrush = Brushes.Black, LineType = LineType.Single }; };
-            Func<LineArgsViewModel> createCorner = () => { return new LineArgsViewModel() { LineBrush = Brushes.Black, LineType = LineType.None }; };
+            // LineType.No, so a new box starts with square corners.
+            Func<LineArgsViewModel> create = () => { return new LineArgsViewModel() { LineBrush = Brushes.Black, LineType = LineType.Solid }; };
+            Func<LineArgsViewModel> createCorner = () => { return new LineArgsViewModel() { LineBrush = Brushes.Black, LineType = LineType.No }; };
 
             box.LeftLineArgs = create();
             box.TopLineArgs = create();
@@ -423,7 +423,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// <returns>線スタイル</returns>
         private LineArgsViewModel CreateLineArgs()
         {
-            return new LineArgsViewModel() { LineBrush = Brushes.Black, LineType = LineType.Single };
+            return new LineArgsViewModel() { LineBrush = Brushes.Black, LineType = LineType.Solid };
         }
         protected override void OnDispose()
         {

@@ -57,7 +57,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 return;
             }
 
-            this.LayoutControlType = LayoutControlType.StaticLabel;
+            this.LayoutControlType = LayoutControlType.Label;
             DataType = Helpers.LayoutControlTypeHelper.ToDisplayString(this.LayoutControlType);
             DisplayString = label.Data.Data;
         }

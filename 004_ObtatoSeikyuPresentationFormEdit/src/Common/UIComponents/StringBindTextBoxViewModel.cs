@@ -30,7 +30,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             // Like the bound label, the control type name is stored as data and parsed back in
             // Load.
             text.Data.Data = this.LayoutControlType.ToString();
-            text.Data.DataType = Obtato.Seikyu.Model.BoxDataType.Text;
+            text.Data.DataType = Obtato.Seikyu.Model.BoxDataType.Set;
         }
 
         protected override void Load()

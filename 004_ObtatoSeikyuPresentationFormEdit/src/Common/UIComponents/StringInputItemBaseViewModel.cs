@@ -182,21 +182,21 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerCode
                 && !ParentContent.IsCustomerCodeVisible
                 ||
-                LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerDepartment
+                LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerSalesPersonDept
                 && !ParentContent.IsCustomerDepartmentVisible
                 ||
-                LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerFAX
+                LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerFax
                 && !ParentContent.IsCustomerFaxVisible
-                || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerPosition
+                || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerSalesPersonTitle
                 && !ParentContent.IsCustomerPositionVisible
                 || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerTel
                 && !ParentContent.IsCustomerTelVisible
-                || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerTitle
+                || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerSalesPersonHonor
                 && !ParentContent.IsCustomerTitleVisible
                 ||
                 LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.ProductCode
                 && !ParentContent.IsProductCodeVisible
-                || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.TaxType
+                || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.DetailTaxKbnString
                 && !ParentContent.IsTaxTypeStringVisible
 
                 //送付先が非表示の場合は送付先情報を表示しない

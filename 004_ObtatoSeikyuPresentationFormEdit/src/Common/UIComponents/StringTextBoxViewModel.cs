@@ -45,7 +45,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
       }
 
       // Load fixes the control type to TextBox and derives the display text from it.
-      LayoutControlType = LayoutControlType.TextBox;
+      LayoutControlType = LayoutControlType.Textbox;
       DataType = LayoutControlTypeHelper.ToDisplayString(LayoutControlType);
       Data.Value = model.Data.Data;
       StringPrefix = model.Data.StringPrefix;

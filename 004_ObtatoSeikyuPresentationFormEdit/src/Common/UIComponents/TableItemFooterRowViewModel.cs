@@ -57,7 +57,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 			base.Initialize();
 			// New footer rows start as Subtotal1 with empty text, and with background and text
 			// style switched off.
-			this.ItemFooterType = ItemFooterType.Subtotal1;
+			this.ItemFooterType = ItemFooterType.None;
 			this.Text = string.Empty;
       this.IsUseBackground = false;
       this.IsUseTextStyle = false;

@@ -707,12 +707,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 }
 
                 // 納品書と出荷指図書の場合
-                if (Founder.FormType == FormType.DeliveryCheckList || Founder.FormType == FormType.DeliveryReceipt)
+                if (Founder.FormType == FormType.DeliveryInvoice || Founder.FormType == FormType.Quote)
                 {
                     FormViewModel form = ParentContent as FormViewModel;
                     IEnumerable<FormItemRowDataViewModel> specialRows =
                         from r in form.FormItems
-                        where r.ItemType == ItemType.ShippingCost || r.ItemType == ItemType.Misc
+                        where r.ItemType == ItemType.BillTax || r.ItemType == ItemType.小計
                         select r;
 
                     if (specialRows.Count() != 0)
@@ -743,12 +743,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 }
 
                 // 納品書と出荷指図書の場合
-                if (Founder.FormType == FormType.DeliveryCheckList || Founder.FormType == FormType.DeliveryReceipt)
+                if (Founder.FormType == FormType.DeliveryInvoice || Founder.FormType == FormType.Quote)
                 {
                     FormViewModel form = ParentContent as FormViewModel;
                     IEnumerable<FormItemRowDataViewModel> specialRows =
                         from r in form.FormItems
-                        where r.ItemType == ItemType.ShippingCost || r.ItemType == ItemType.Misc
+                        where r.ItemType == ItemType.BillTax || r.ItemType == ItemType.小計
                         select r;
 
                     if (specialRows.Count() != 0)
@@ -985,7 +985,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                     if (TableHeaderRow.TableCells.AsEnumerable().FirstOrDefault(cell => cell.Column.ColumnIndex == i && cell.SectionIndex == sec) == null)
                     {
                         // 無ければ
-                        StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StaticLabel) as StaticLabelViewModel;
+                        StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label) as StaticLabelViewModel;
                         TableCellViewModel cell = control.LayoutControlType.ToCellViewModel();
                         cell.Initialize();
                         InitializeRowChild(TableHeaderRow, cell);

@@ -172,7 +172,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             for (sec = 0; sec < this.TableHeaderRow.TableRowLayout.SectionCount; sec++)
             {
 
-                control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StaticLabel) as StaticLabelViewModel;
+                control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label) as StaticLabelViewModel;
                 cell = control.LayoutControlType.ToCellViewModel();
                 InitializeRowChild(this.TableHeaderRow, cell);
                 cell.Column = newCol;
@@ -251,7 +251,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             for (sec = 0; sec < this.TableHeaderRow.TableRowLayout.SectionCount; sec++)
             {
 
-                control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StaticLabel) as StaticLabelViewModel;
+                control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label) as StaticLabelViewModel;
                 cell = control.LayoutControlType.ToCellViewModel();
                 InitializeRowChild(this.TableHeaderRow, cell);
                 cell.Column = newCol;
@@ -367,7 +367,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             // 新規行にセル追加
             for (int i = 0; i < this.TableFooterRow.TableRowLayout.SectionCount; i++)
             {
-                StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StaticLabel) as StaticLabelViewModel;
+                StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label) as StaticLabelViewModel;
                 TableCellViewModel cell = control.LayoutControlType.ToCellViewModel();
                 InitializeRowChild(this.TableFooterRow, cell);
                 cell.SectionIndex = i;
@@ -439,7 +439,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             // 新規行にセル追加
             for (int i = 0; i < this.TableFooterRow.TableRowLayout.SectionCount; i++)
             {
-                StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StaticLabel) as StaticLabelViewModel;
+                StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label) as StaticLabelViewModel;
                 TableCellViewModel cell = control.LayoutControlType.ToCellViewModel();
                 InitializeRowChild(this.TableFooterRow, cell);
                 cell.SectionIndex = i;
@@ -522,7 +522,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             // 消す前にnullにして紐づいているイベントの登録を解除しないとleakされてGCの対象にならない危険がある.
             param.InputControl = null;
 
-            StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StaticLabel) as StaticLabelViewModel;
+            StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label) as StaticLabelViewModel;
             FormEditChildViewModel control2 = control;
             control2.Parent = param.Parent;
             control2.Founder = param.Founder;
@@ -548,7 +548,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         {
             for (int i = 0; i < TableLayout.ColumnCount; i++)
             {
-                StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StaticLabel) as StaticLabelViewModel;
+                StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label) as StaticLabelViewModel;
                 // Default headings go to the first six columns only. Any further column keeps an
                 // empty label.
                 if (i == 0)
@@ -624,38 +624,38 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                     {
                         if (i == 0) //0列目
                         {
-                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StrItemCode);//商品コード、タイトル。
+                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.ProductCode);//商品コード、タイトル。
                         }
                         if (i == 5) //5列目
                         {
-                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.ItemMemo);//備考
+                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.DetailRemarks);//備考
                         }
                     }
                     else //1行目
                     {
                         if (i == 0) //0列目
                         {
-                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.TaxType);//税区分
+                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.DetailTaxKbnString);//税区分
                         }
                         else if (i == 1) //1列目
                         {
-                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.ItemUnitType);//単位
+                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.DetailUnit);//単位
                         }
                         else if (i == 2) //2列目
                         {
-                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.ItemQuantities);//数量
+                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.DetailQuantity);//数量
                         }
                         else if (i == 3) //3列目
                         {
-                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.ItemPrice);//単価
+                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.DetailPrice);//単価
                         }
                         else if (i == 4) //4列目
                         {
-                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.ItemAmt);//金額
+                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.DetailFee);//金額
                         }
                         else if (i == 5) //5列目
                         {
-                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StrItemCodeNameUcd);
+                            control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.ProductName);
                         }
                     }
 
@@ -695,7 +695,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 }
                 else
                 {
-                    var label = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.StaticLabel) as StaticLabelViewModel;
+                    var label = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label) as StaticLabelViewModel;
                     if (i == 3)
                     {
                         label.DisplayString = "合計";
@@ -1350,15 +1350,15 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             }
 
             // 「なし」以外
-            var normalRow = form.FormItems.Where(r => r.ItemType != ItemType.NotInItemRow);
+            var normalRow = form.FormItems.Where(r => r.ItemType != ItemType.Unspecified);
 
             var footerRow = this.TableItemFooterRows.Where(r =>
             {
                 switch (r.ItemFooterType)
                 {
-                    case ItemFooterType.TakingTaxOut:
+                    case ItemFooterType.TotalTax:
                         // The withholding footer is dropped when the withholding type is Taking.
-                        return ((DataEditor.FormViewModel)this.ParentContent).GensenZeigakuType.Value != GensenZeigakuType.Taking;
+                        return ((DataEditor.FormViewModel)this.ParentContent).GensenZeigakuType.Value != GensenZeigakuType.Non;
                     case ItemFooterType.ConsumptionTax:
                         // These rules mirror IsConsumptionTaxVisible and IsTotalWithoutTaxVisible,
                         // so the row count agrees with the footers that UpdateDisplayFormItems
@@ -1367,9 +1367,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                         {
                             return false;
                         }
-                        else if (form.Layout.FormType == FormType.DeliveryCheckList)
+                        else if (form.Layout.FormType == FormType.DeliveryInvoice)
                         {
-                            int CountSp = form.FormItems.Count(f => f.ItemType == ItemType.ShippingCost || f.ItemType == ItemType.Misc);
+                            int CountSp = form.FormItems.Count(f => f.ItemType == ItemType.BillTax || f.ItemType == ItemType.小計);
                             if (CountSp != 0)
                             {
                                 return false;
@@ -1381,9 +1381,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                         {
                             return false;
                         }
-                        else if (form.Layout.FormType == FormType.DeliveryCheckList)
+                        else if (form.Layout.FormType == FormType.DeliveryInvoice)
                         {
-                            int CountSp = form.FormItems.Count(f => f.ItemType == ItemType.ShippingCost || f.ItemType == ItemType.Misc);
+                            int CountSp = form.FormItems.Count(f => f.ItemType == ItemType.BillTax || f.ItemType == ItemType.小計);
                             if (CountSp != 0)
                             {
                                 return false;
@@ -1477,16 +1477,16 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             // With TaxAtTotal the amount is tax-inclusive and the tax is labelled as included.
             // With DontAlwaysFractionCalculate there is no tax label, matching the single-line
             // case above.
-            if (taxCounting == TaxCounting.TaxAtTotal)
+            if (taxCounting == TaxCounting.TaxIncluded)
             {
                 calculateMode = "税込額";
                 taxLabel = "【内消費税額】";
             }
-            else if (taxCounting == TaxCounting.CutAfterCalculate ||
+            else if (taxCounting == TaxCounting.TaxExcluded ||
                      taxCounting == TaxCounting.DontAlwaysFractionCalculate)
             {
                 calculateMode = "税抜額";
-                taxLabel = taxCounting == TaxCounting.CutAfterCalculate ? "【消費税額】" : string.Empty;
+                taxLabel = taxCounting == TaxCounting.TaxExcluded ? "【消費税額】" : string.Empty;
             }
 
             // The rate is formatted with at least one decimal and right-aligned to width 4. For

@@ -27,7 +27,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             // Load parses this string back into LayoutControlType, so renaming enum members breaks
             // saved forms.
             textBoxBase.Data.Data = LayoutControlType.ToString();
-            textBoxBase.Data.DataType = BoxDataType.Constant;
+            textBoxBase.Data.DataType = BoxDataType.String;
         }
 
         protected override void Load()
@@ -66,7 +66,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 return;
 
             textBoxBase.Data.Data = LayoutControlType.ToString();
-            textBoxBase.Data.DataType = BoxDataType.Constant;
+            textBoxBase.Data.DataType = BoxDataType.String;
         }
 
         protected override void Load()

@@ -24,10 +24,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor.UIComponents
             // starts at DataUnitAndSlip, which must be one of these entries for the selection to
             // show.
             this.TaxTypeList = new List<TaxCounting>();
-            this.TaxTypeList.Add(TaxCounting.DataUnit);
-            this.TaxTypeList.Add(TaxCounting.Slip);
-            this.TaxTypeList.Add(TaxCounting.DataUnitAndSlip);
-            this.TaxType = TaxCounting.DataUnitAndSlip;
+            this.TaxTypeList.Add(TaxCounting.TaxIncluded);
+            this.TaxTypeList.Add(TaxCounting.TaxExcluded);
+            this.TaxTypeList.Add(TaxCounting.DontAlwaysFractionCalculate);
+            this.TaxType = TaxCounting.DontAlwaysFractionCalculate;
 
             // A close by button press can only happen after the popup opens, so the flag starts
             // false and the first click opens the popup.
@@ -170,7 +170,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor.UIComponents
         /// </summary>
         private bool IsExistsConsumptionTaxRow()
         {
-            return this.FormItems.ToArray().Where(x => x.ItemType == ItemType.ConsumptionTaxRow).Any();
+            return this.FormItems.ToArray().Where(x => x.ItemType == ItemType.BillTax).Any();
         }
 
 

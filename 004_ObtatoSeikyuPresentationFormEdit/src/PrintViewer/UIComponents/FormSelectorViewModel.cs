@@ -32,7 +32,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer.UIComponents
         /// 表示状態を取得する。
         /// </summary>
         public Visibility FormSelectorVisibility
-            => (Founder.FormType == Model.FormType.Seikyu || Founder.FormType == Model.FormType.Total)
+            => (Founder.FormType == Model.FormType.Detailed || Founder.FormType == Model.FormType.集計表)
             ? Visibility.Visible
             : Visibility.Collapsed;
     }

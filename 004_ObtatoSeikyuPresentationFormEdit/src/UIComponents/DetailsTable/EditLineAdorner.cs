@@ -141,14 +141,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
             // back to a solid line of thickness 1.
             switch (lineArgs.LineType)
             {
-                case LineType.破線:
+                case LineType.Dash:
                     //太さ1の破線です
                     dashedPen.Thickness = 1.0;
                     // The dash pattern is in units of pen thickness; at thickness 1 this gives 5
                     // on and 5 off.
                     dashedPen.DashStyle = new DashStyle(new DoubleCollection() { 5, 5 }, 0);
                     break;
-                case LineType.点線:
+                case LineType.Dot:
                     //太さ1の点線です
                     dashedPen.Thickness = 1.0;
                     dashedPen.DashStyle = new DashStyle(new DoubleCollection() { 2, 2 }, 0);

@@ -130,12 +130,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
             dashedPen.Brush = lineArgs.LineBrush;
             switch (lineArgs.LineType)
             {
-                case LineType.破線:
+                case LineType.Dash:
                     //太さ1の破線です
                     dashedPen.Thickness = 1.0;
                     dashedPen.DashStyle = new DashStyle(new DoubleCollection() { 5, 5 }, 0);
                     break;
-                case LineType.点線:
+                case LineType.Dot:
                     //太さ1の点線です
                     dashedPen.Thickness = 1.0;
                     dashedPen.DashStyle = new DashStyle(new DoubleCollection() { 2, 2 }, 0);
@@ -146,7 +146,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
                     break;
                 // Unlike EditLineAdorner, this adorner maps なし to a pen of thickness 0 rather than
                 // to the default thin solid line.
-                case LineType.なし:
+                case LineType.No:
                     //太さ0で実線です
                     dashedPen.Thickness = 0.0;
                     break;

@@ -3,6 +3,7 @@ using System.Windows;
 using Obtato.Common.Core;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.BizLogic.Media;
+using Obtato.Seikyu.Model;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
 {
@@ -172,7 +173,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
                 DetailInputFormItemViewModel model = item as DetailInputFormItemViewModel;
                 // In footer rows only the 詳細番号 and 詳細枝番 column positions carry content; every
                 // other column is left as an empty label.
-                if (model.LayoutControlType != Model.LayoutControlType.詳細番号 && model.LayoutControlType != Model.LayoutControlType.詳細枝番)
+                if (model.LayoutControlType != Model.LayoutControlType.DetailNo && model.LayoutControlType != Model.LayoutControlType.詳細枝番)
                 {
 
                     return ItemFooterEmptyLabel;
@@ -183,29 +184,29 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
                     // goes on to the editing and type checks below.
                     switch (type)
                     {
-                        case ItemFooterType.消費税:
+                        case ItemFooterType.ConsumptionTax:
                             return ItemFooterConsumptionTax;
-                        case ItemFooterType.源泉徴収税額:
+                        case ItemFooterType.TotalTax:
                             return ItemFooterGensenzei;
-                        case ItemFooterType.税抜き合計額:
+                        case ItemFooterType.TotalWdTax:
                             return ItemFooterTotalWithoutTax;
-                        case ItemFooterType.標準税率対象額:
+                        case ItemFooterType.ConsumptionTaxRate3:
                             return ItemReduceFooterTax10Amount;
-                        case ItemFooterType.軽減税率対象額:
+                        case ItemFooterType.ConsumptionTaxRate2:
                             return ItemReduceFooterTax8Amount;
-                        case ItemFooterType.非課税売上対象額:
+                        case ItemFooterType.ConsumptionTaxRate1:
                             return ItemReduceFooterTax5Amount;
-                        case ItemFooterType.不課税売上対象額:
+                        case ItemFooterType.ConsumptionTaxRate0:
                             return ItemReduceFooterTax0Amount;
-                        case ItemFooterType.輸出等対象額:
+                        case ItemFooterType.ConsumptionTaxRate2a:
                             return ItemReduceFooterReduceTax8Amount;
-                        case ItemFooterType.標準消費税:
+                        case ItemFooterType.ConsumptionTaxRate3Text:
                             return ItemReduceFooterConsumptionTax10Amount;
-                        case ItemFooterType.軽減消費税:
+                        case ItemFooterType.ConsumptionTaxRate2Text:
                             return ItemReduceFooterConsumptionTax8Amount;
-                        case ItemFooterType.非課税売上消費税:
+                        case ItemFooterType.ConsumptionTaxRate1Text:
                             return ItemReduceFooterConsumptionTax5Amount;
-                        case ItemFooterType.輸出等消費税:
+                        case ItemFooterType.ConsumptionTaxRate2aText:
                             return ItemReduceFooterConsumptionReduceTax8Amount;
                     }
                 }

@@ -31,23 +31,23 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
                 {
                     switch (type)
                     {
-                        case Obtato.Seikyu.Model.ItemType.源泉徴収税額:
-                            cache.Add(new ItemTypeWithName() { Display = "源泉徴収税額", ItemType = ItemType.源泉徴収税額 });
+                        case Obtato.Seikyu.Model.ItemType.BillGensen:
+                            cache.Add(new ItemTypeWithName() { Display = "源泉徴収税額", ItemType = ItemType.BillGensen });
                             break;
-                        case Obtato.Seikyu.Model.ItemType.通常:
-                            cache.Add(new ItemTypeWithName() { Display = "通常", ItemType = ItemType.通常 });
+                        case Obtato.Seikyu.Model.ItemType.Product:
+                            cache.Add(new ItemTypeWithName() { Display = "通常", ItemType = ItemType.Product });
                             break;
                         case Obtato.Seikyu.Model.ItemType.摘要:
                             cache.Add(new ItemTypeWithName() { Display = "摘要", ItemType = ItemType.摘要 });
                             break;
-                        case Obtato.Seikyu.Model.ItemType.入金:
-                            cache.Add(new ItemTypeWithName() { Display = "入金", ItemType = ItemType.入金 });
+                        case Obtato.Seikyu.Model.ItemType.Deposit:
+                            cache.Add(new ItemTypeWithName() { Display = "入金", ItemType = ItemType.Deposit });
                             break;
                         case Obtato.Seikyu.Model.ItemType.小計:
                             cache.Add(new ItemTypeWithName() { Display = "小計", ItemType = ItemType.小計 });
                             break;
-                        case Obtato.Seikyu.Model.ItemType.消費税:
-                            cache.Add(new ItemTypeWithName() { Display = "消費税", ItemType = ItemType.消費税 });
+                        case Obtato.Seikyu.Model.ItemType.BillTax:
+                            cache.Add(new ItemTypeWithName() { Display = "消費税", ItemType = ItemType.BillTax });
                             break;
                         case Obtato.Seikyu.Model.ItemType.税抜き合計額:
                             // The display text for 税抜き合計額 is 税別合計額, not the enum name; the same

@@ -29,8 +29,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
                 {
                     switch (type)
                     {
-                        case Obtato.Seikyu.Model.ItemType.通常:
-                            cache.Add(new ItemTypeWithName() { Display = "通常", ItemType = ItemType.通常 });
+                        case Obtato.Seikyu.Model.ItemType.Product:
+                            cache.Add(new ItemTypeWithName() { Display = "通常", ItemType = ItemType.Product });
                             break;
                         case Obtato.Seikyu.Model.ItemType.摘要:
                             cache.Add(new ItemTypeWithName() { Display = "摘要", ItemType = ItemType.摘要 });
@@ -38,8 +38,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
                         case Obtato.Seikyu.Model.ItemType.小計:
                             cache.Add(new ItemTypeWithName() { Display = "小計", ItemType = ItemType.小計 });
                             break;
-                        case Obtato.Seikyu.Model.ItemType.消費税:
-                            cache.Add(new ItemTypeWithName() { Display = "消費税", ItemType = ItemType.消費税 });
+                        case Obtato.Seikyu.Model.ItemType.BillTax:
+                            cache.Add(new ItemTypeWithName() { Display = "消費税", ItemType = ItemType.BillTax });
                             break;
                         default:
                             break;

@@ -28,11 +28,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
                 {
                     switch (tax)
                     {
-                        case Obtato.Seikyu.Model.TaxCounting.内税:
-                            cache.Add(new TaxCountingWithName() { Display = "内税", TaxCounting = TaxCounting.内税 });
+                        case Obtato.Seikyu.Model.TaxCounting.TaxIncluded:
+                            cache.Add(new TaxCountingWithName() { Display = "内税", TaxCounting = TaxCounting.TaxIncluded });
                             break;
-                        case Obtato.Seikyu.Model.TaxCounting.外税:
-                            cache.Add(new TaxCountingWithName() { Display = "外税", TaxCounting = TaxCounting.外税 });
+                        case Obtato.Seikyu.Model.TaxCounting.TaxExcluded:
+                            cache.Add(new TaxCountingWithName() { Display = "外税", TaxCounting = TaxCounting.TaxExcluded });
                             break;
                         default:
                             break;

@@ -1021,11 +1021,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
                 shape.StrokeDashArray.Add(2.0);
                 shape.StrokeDashArray.Add(2.0);
             }
-            else if (lineArgs.LineType == LineType.Thick)
+            else if (lineArgs.LineType == LineType.太線)
             {
                 shape.StrokeThickness = 3;
             }
-            else if (lineArgs.LineType == LineType.Thin)
+            else if (lineArgs.LineType == LineType.Solid)
             {
                 shape.StrokeThickness = 1;
             }

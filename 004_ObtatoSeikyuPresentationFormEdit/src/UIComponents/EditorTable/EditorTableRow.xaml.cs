@@ -936,7 +936,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
                 {
                     if (IsFooterRow)
                     {
-                        var label = (StaticLabelViewModel)LayoutControlTypeHelper.ToViewModel(LayoutControlType.StaticLabel);
+                        var label = (StaticLabelViewModel)LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label);
                         label.Parent = cell.Parent;
                         label.Founder = cell.Founder;
 
@@ -1197,23 +1197,23 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
             switch (TableInfo.TableBorder.VerticalLine.LineType)
             {
 
-                case LineType.DashedLine:
+                case LineType.Dash:
                     shape.StrokeThickness = 1;
                     shape.StrokeDashArray.Add(5);
                     shape.StrokeDashArray.Add(5);
                     break;
 
-                case LineType.DottedLine:
+                case LineType.Dot:
                     shape.StrokeThickness = 1;
                     shape.StrokeDashArray.Add(2);
                     shape.StrokeDashArray.Add(2);
                     break;
 
-                case LineType.DoubleLine:
+                case LineType.太線:
                     shape.StrokeThickness = 3;
                     break;
 
-                case LineType.SingleLine:
+                case LineType.Solid:
                     shape.StrokeThickness = 1;
                     break;
 

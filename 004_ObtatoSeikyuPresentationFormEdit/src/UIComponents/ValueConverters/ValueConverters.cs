@@ -468,7 +468,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters
             TaxCounting taxCounting = (TaxCounting)values[5];
             // An excluded tax counting shows the fixed text before the number is looked at, even
             // when the number is null.
-            if (taxCounting == TaxCounting.Excluded)
+            if (taxCounting == TaxCounting.DontAlwaysFractionCalculate)
             {
                 return ExcludedDetailedString;
             }

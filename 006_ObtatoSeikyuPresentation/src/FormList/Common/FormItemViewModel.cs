@@ -98,7 +98,7 @@ namespace Obtato.Seikyu.Presentation.FormList.Common
                 catch (System.Exception)
                 {
                     Parent.IsInvalid = true;
-                    return FormType.Slip;
+                    return FormType.Quote;
                 }
             }
         }
@@ -278,7 +278,7 @@ namespace Obtato.Seikyu.Presentation.FormList.Common
                 catch (System.Exception ex)
                 {
                     Parent.IsInvalid = true;
-                    return FormType.Slip;
+                    return FormType.Quote;
                 }
             }
             set
@@ -602,17 +602,17 @@ namespace Obtato.Seikyu.Presentation.FormList.Common
             // A type not listed here leaves iconFile null, and the converter returns no image.
             switch (formType)
             {
-                case FormType.Slip:
+                case FormType.Quote:
                     {
                         iconFile = "ContentsViewQuote.ico";
                         break;
                     }
-                case FormType.Detailed:
+                case FormType.DeliveryInvoice:
                     {
                         iconFile = "ContentsViewInvoice.ico";
                         break;
                     }
-                case FormType.Statement:
+                case FormType.Detailed:
                     {
                         iconFile = "ContentsViewDetailed.ico";
                         break;

@@ -485,15 +485,15 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             // 日付が相対的に示されているならば、差分を実際の日付である絶対的な日付に変換
             switch (criteria.RelativeUnit)
             {
-                case CalendarUnit.Day:
+                case CalendarUnit.D:
                     // AddDaysに整数で減らす分を足すので、マイナスでよろ
                     date = date.AddDays(-1 * criteria.RelativeValue.Value);
                     break;
-                case CalendarUnit.Month:
+                case CalendarUnit.M:
                     // AddMonthsに整数で減らす分を足すので、マイナスでよろ
                     date = date.AddMonths(-1 * criteria.RelativeValue.Value);
                     break;
-                case CalendarUnit.Year:
+                case CalendarUnit.Y:
                     date = date.AddYears(-1 * (criteria.RelativeValue).Value);
                     break;
             }
@@ -574,7 +574,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 // The flag names are crossed: a Quote or Delivery sets IsInvoiceFamily, and any
                 // other type enables the copy command. Both stay false unless exactly one item is
                 // selected.
-                if (item.Item.ListFormType == FormType.Quote || item.Item.ListFormType == FormType.Delivery)
+                if (item.Item.ListFormType == FormType.Quote || item.Item.ListFormType == FormType.DeliveryInvoice)
                 {
                     isInvoiceFamily = true;
                 }
@@ -619,8 +619,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             if (currentForm != null)
             {
                 // 帳票に事業者番号を登録する
-                if ((currentForm.FormType == FormType.Delivery) ||
-                    (currentForm.FormType == FormType.Overview))
+                if ((currentForm.FormType == FormType.DeliveryInvoice) ||
+                    (currentForm.FormType == FormType.Detailed))
                 {
                     var container = UnitySingleton.Instance.Container;
                     var factory = container.Resolve<IDaoManager>();
@@ -649,13 +649,13 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             switch (proxy.FormType)
             {
                 case FormType.Quote: // 見積書
-                case FormType.Delivery: // 納品書
+                case FormType.DeliveryInvoice: // 納品書
                     return CreateFormQuoteDeliveryInvoice(type, proxy);
 
-                case FormType.Overview: // 集計書
+                case FormType.Detailed: // 集計書
                     return CreateFormDetailed(proxy);
 
-                case FormType.Recipt:
+                case FormType.Receipt:
                     return CreateFormRecipt(proxy);
             }
 
@@ -796,7 +796,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 return false;
             }
 
-            FormRecipt newForm = FormTypeHelper.CreateIForm(FormType.Recipt, Guid.NewGuid()) as FormRecipt;
+            FormRecipt newForm = FormTypeHelper.CreateIForm(FormType.Receipt, Guid.NewGuid()) as FormRecipt;
 
             CopyCostomerInfo(oldForm, newForm);
             // 請求日
@@ -821,7 +821,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             newForm.RecieptPrice = price;
             newForm.RecieptIncludedTax = tax;
 
-            newForm.Layout = detailListViewModelHelper.GetStandardLayout(FormType.Recipt, factory);
+            newForm.Layout = detailListViewModelHelper.GetStandardLayout(FormType.Receipt, factory);
             newForm.LayoutID = newForm.Layout.ID;
             newForm.LayoutName = newForm.Layout.LayoutName;
 

@@ -19,11 +19,11 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
         {
             int newFormNo = 0;
             // 新しいフォームの作成
-            var newForm = (Obtato.Seikyu.Model.Helpers.FormTypeHelper.CreateIForm(Model.FormType.FormDetailed, Guid.NewGuid()) as FormDetailed);
+            var newForm = (Obtato.Seikyu.Model.Helpers.FormTypeHelper.CreateIForm(Model.FormType.Detailed, Guid.NewGuid()) as FormDetailed);
             // The copied items are added by reference, not cloned. Changes made to them below also
             // change the entries in formItems.
             newForm.Items = new ObservableCollection<FormDetailedItem>();
-            newForm.Layout = detailListViewModelHelper.GetStandardLayout(FormType.FormDetailed, factory);
+            newForm.Layout = detailListViewModelHelper.GetStandardLayout(FormType.Detailed, factory);
             newForm.LayoutID = newForm.Layout.ID;
             newForm.LayoutName = newForm.Layout.LayoutName;
 
@@ -231,7 +231,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
                         // ※請求書の源泉徴収税額は合計金額、今回買上には算入しないので、ここでは行わない。
                     }
                     break;
-                case TaxCounting.RateItem:              // 品目ごと
+                case TaxCounting.DontAlwaysFractionCalculate:              // 品目ごと
                     if (HasValidItem == true)
                     {
                         // 有効な品目があったならば、isExistExTax をtrueにする
@@ -307,9 +307,9 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
             {
                 switch (item.ItemType)
                 {
-                    case ItemType.Goods:        // 品目
+                    case ItemType.Product:        // 品目
                     case ItemType.BillTax:      // 消費税
-                    case ItemType.Comment:      // 備考項目
+                    case ItemType.摘要:      // 備考項目
                     case ItemType.Deposit:      // 入金
 
                         var detailedItem = ConvertItemFromInvoice_SetupDetailData(formInvoice, ref oldFormDate, ref oldFormNo, item);
@@ -327,7 +327,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
 
                         formItems.Add(detailedItem);
                         break;
-                    case ItemType.Blank:        // 空行
+                    case ItemType.Unspecified:        // 空行
                         break;
                     // Withholding rows from invoices are dropped. An invoice's withholding is not
                     // part of the total or of this period's purchases.
@@ -416,7 +416,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
         /// <returns></returns>
         private static TaxCounting ConvertItemFromInvoice_DispatchTaxCounting(FormQuoteDeliveryInvoice formInvoice, FormItem formItem)
         {
-            if (formItem.ItemType == ItemType.Goods)
+            if (formItem.ItemType == ItemType.Product)
             {
                 // 品目は請求書の消費税区分をそのまま使う
                 return formInvoice.TaxCounting;
@@ -424,7 +424,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
             else if (formItem.ItemType == ItemType.BillTax)
             {
                 // 消費税欄は、品目ごとのときは外税、それ以外は請求書の消費税区分
-                if (formInvoice.TaxCounting == TaxCounting.RateItem)
+                if (formInvoice.TaxCounting == TaxCounting.DontAlwaysFractionCalculate)
                 {
                     return TaxCounting.TaxExcluded;
                 }
@@ -467,7 +467,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
             // The invoice subtotal adds goods and tax rows whatever their tax mode. Deposits are
             // copied but never subtracted, so this subtotal differs from the detailed-form rule in
             // CopyItemFromDetailed_Calc.
-            if (formItem.ItemType == ItemType.Goods || formItem.ItemType == ItemType.BillTax)
+            if (formItem.ItemType == ItemType.Product || formItem.ItemType == ItemType.BillTax)
             {
                 sum += detailedItem.Price ?? 0;
                 // 有効(品目か消費税の入っていること)なアイテムがある場合は小計の項目を追加する、
@@ -492,9 +492,9 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
                 switch (formItem.ItemType)
                 {
                     // 有効項目 
-                    case ItemType.Goods:            // 商品品目
+                    case ItemType.Product:            // 商品品目
                     case ItemType.BillTax:          // 消費税
-                    case ItemType.Comment:          // 備考項目
+                    case ItemType.摘要:          // 備考項目
                     case ItemType.Deposit:          // 入金
                     case ItemType.BillGensen:       // 源泉徴収税
                         {
@@ -514,7 +514,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
                             break;
                         }
                     // 無効項目
-                    case ItemType.Blank:            // 空行
+                    case ItemType.Unspecified:            // 空行
                         break;
                 }
             }
@@ -574,7 +574,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
             // Only tax rows marked tax-excluded are added, since included tax is already inside
             // the goods prices. Deposits and withholding reduce the subtotal. For example, goods
             // 10000, excluded tax 1000, deposit 3000 and withholding 1021 give 6979.
-            if (formItem.ItemType == ItemType.Goods
+            if (formItem.ItemType == ItemType.Product
                 || (formItem.ItemType == ItemType.BillTax && formItem.TaxCounting == TaxCounting.TaxExcluded))
             {
                 sum += detailedItem.Price ?? 0;
@@ -596,7 +596,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
         {
             bool hasValidItem = false;
             // 備考以外の項目があれば有効とする
-            if (formItem.ItemType != ItemType.Comment)
+            if (formItem.ItemType != ItemType.摘要)
             {
                 hasValidItem = true;
             }
@@ -697,7 +697,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
 
             detailedItem.ProductName = "小計";
             detailedItem.Price = amount;
-            detailedItem.ItemType = ItemType.BillSum;
+            detailedItem.ItemType = ItemType.小計;
             detailedItem.TaxCounting = TaxCounting.NotApplicable;
             detailedItem.TaxRateTypeID = Guid.Empty;
             formItems.Add(detailedItem);
@@ -718,7 +718,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
             // it is null.
             detailedItem.ProductName = MakeTotalPriceText(taxRate.Value, reductionType);
             detailedItem.Price = totalAmount;
-            detailedItem.ItemType = ItemType.TotalAmount;
+            detailedItem.ItemType = ItemType.税抜き合計額;
             detailedItem.TaxCounting = Model.TaxCounting.NotApplicable;
             detailedItem.TaxRateTypeID = Guid.Empty;
 

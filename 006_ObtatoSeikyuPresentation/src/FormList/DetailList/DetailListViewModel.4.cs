@@ -46,8 +46,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             {
                 ProductName = MakeTotalTaxText(),
                 Price = totalConsumptionTax,
-                ItemType = ItemType.SubTotalConsumptionTax,
-                TaxCounting = TaxCounting.None,
+                ItemType = ItemType.税抜き消費税額,
+                TaxCounting = TaxCounting.NotApplicable,
                 TaxRateTypeID = Guid.Empty
             };
             formItems.Add(item);
@@ -61,8 +61,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
         {
             FormDetailedItem item = new FormDetailedItem
             {
-                ItemType = ItemType.SpaceLine,
-                TaxCounting = TaxCounting.None,
+                ItemType = ItemType.Unspecified,
+                TaxCounting = TaxCounting.NotApplicable,
                 TaxRateTypeID = Guid.Empty
             };
             formItems.Add(item);
@@ -80,7 +80,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             // 軽減判定と消費税率毎の請求時消費税小計を計算します。
             var quentyResult = from formItem in formItems
                                where formItem.ItemType == ItemType.Product
-                                    && formItem.TaxCounting == TaxCounting.TaxOnBilling
+                                    && formItem.TaxCounting == TaxCounting.DontAlwaysFractionCalculate
                                     && formItem.TaxRateTypeID != exemptionTaxRateTypeId
                                group formItem by new { ReductionType = TaxRateTypeUtility.GetReductionTypeFromTaxRateType(formItem.TaxRateTypeID), TaxRate = TaxRateTypeUtility.GetTaxRateFromTaxRateTypeID(formItem.TaxRateTypeID) } into groupedFormItem
                                select new
@@ -100,8 +100,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 {
                     ProductName = string.Format(productName, v.TaxRate),
                     Price = NumberHelper.Round(handling, v.Price * v.TaxRate / 100),
-                    ItemType = ItemType.Total,
-                    TaxCounting = TaxCounting.Tax,
+                    ItemType = ItemType.BillTax,
+                    TaxCounting = TaxCounting.TaxExcluded,
                     TaxRateTypeID = Guid.Empty
                 };
                 formItems.Add(item);
@@ -112,11 +112,11 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             foreach (var formItem in formItems.Where(
                 x =>
                     x.ItemType == ItemType.Product
-                    && x.TaxCounting == TaxCounting.TaxOnBilling
+                    && x.TaxCounting == TaxCounting.DontAlwaysFractionCalculate
                     && TaxRateTypeUtility.GetTaxRateFromTaxRateTypeID(x.TaxRateTypeID) != 0))
             {
                 // 明細行の「外税専用」を「外税」に戻します。
-                formItem.TaxCounting = TaxCounting.Tax;
+                formItem.TaxCounting = TaxCounting.TaxExcluded;
             }
         }
 
@@ -229,7 +229,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                     continue;
                 }
                 // Returns true when any detailed form has at least one Gensen line.
-                var gensenItems = tmpForm.Items.Where(x => x.ItemType == ItemType.Gensen);
+                var gensenItems = tmpForm.Items.Where(x => x.ItemType == ItemType.BillGensen);
                 if (gensenItems != null && gensenItems.Count() > 0)
                 {
                     //  源泉明細項目があるなら
@@ -271,7 +271,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 }
                 if (tmpForm.Rounding != null)
                 {
-                    if (tmpForm.Rounding.Value != FractionHandling.AnyValue)
+                    if (tmpForm.Rounding.Value != FractionHandling.None)
                     {
                         //  端数処理を指定している場合は対象外
                         continue;
@@ -306,7 +306,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 }
 
                 // Only Total lines are counted here.
-                gensenItemCount += tmpInvoiceForm.Items.Where(r => r.ItemType == ItemType.Total).Count();
+                gensenItemCount += tmpInvoiceForm.Items.Where(r => r.ItemType == ItemType.BillTax).Count();
 
                 switch (tmpInvoiceForm.GensenZeigakuType)
                 {
@@ -403,7 +403,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             {
                 // Items are pooled across invoices and taxed as one list, so rounding is applied
                 // to the combined list, not to each invoice separately.
-                if (calcForm.GensenZeigakuType == GensenZeigakuType.Calc && calcForm.TaxCounting == TaxCounting.TaxOnBilling)
+                if (calcForm.GensenZeigakuType == GensenZeigakuType.Calc && calcForm.TaxCounting == TaxCounting.DontAlwaysFractionCalculate)
                 {
                     if (calcForm.FukkoZeiSetting)
                     {
@@ -419,9 +419,9 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             }
 
             //外税の計算を行う・明細で計算をする
-            excludedDetailedTax = IFormBillingHelper.CalcConsumptionTax(normalItemList, TaxFractionHandling, TaxCounting.Tax,
+            excludedDetailedTax = IFormBillingHelper.CalcConsumptionTax(normalItemList, TaxFractionHandling, TaxCounting.TaxExcluded,
                                                                        id => TaxRateTypeUtility.GetTaxRateFromTaxRateTypeID(id), TaxRateTypeUtility.GetExemptionTaxRateTypeId());
-            excludedDetailedTaxWithFukko = IFormBillingHelper.CalcConsumptionTax(fukkoItemList, TaxFractionHandling, TaxCounting.Tax,
+            excludedDetailedTaxWithFukko = IFormBillingHelper.CalcConsumptionTax(fukkoItemList, TaxFractionHandling, TaxCounting.TaxExcluded,
                                                                        id => TaxRateTypeUtility.GetTaxRateFromTaxRateTypeID(id), TaxRateTypeUtility.GetExemptionTaxRateTypeId());
         }
 

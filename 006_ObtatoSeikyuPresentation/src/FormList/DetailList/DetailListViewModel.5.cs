@@ -308,7 +308,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                  // Tax-excluded invoices are not tallied here. Their items are converted and
                  // gathered, then tallied together afterwards using the screen's fraction
                  // handling.
-                 if (invoice.TaxCounting == TaxCounting.NotIncludingTax)
+                 if (invoice.TaxCounting == TaxCounting.DontAlwaysFractionCalculate)
                  {
                      DateTime? formdate = new DateTime();
                      int? emp = 0;
@@ -332,7 +332,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                             Price = formItem.Price
                         })
                         .OrderByDescending(formItem => formItem.TaxRate).ThenByDescending(formItem => formItem.ReductionType)
-                        .Where(formItem => formItem.ItemType == ItemType.TaxableItem && formItem.TaxRate.HasValue)
+                        .Where(formItem => formItem.ItemType == ItemType.Product && formItem.TaxRate.HasValue)
                         .GroupBy(formItem => new { TaxRate = formItem.TaxRate, ReductionType = formItem.ReductionType })
                         .Select(groupedFormItem => 
                             new { TaxRate = groupedFormItem.Key.TaxRate.HasValue ? groupedFormItem.Key.TaxRate.Value : 0, ReductionType = groupedFormItem.Key.ReductionType.HasValue ?  groupedFormItem.Key.ReductionType.Value : 0, Price = groupedFormItem.Sum(x => x.Price.HasValue ? x.Price.Value : 0) });
@@ -343,7 +343,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 
                      switch (invoice.TaxCounting)
                      {
-                         case TaxCounting.FractionAfterTax:
+                         case TaxCounting.TaxIncluded:
                              // Tax-inclusive prices hold the tax inside them, so the tax is the
                              // price minus the price divided by (1 + rate). For example, 1,100 at
                              // 10% gives 1,100 - 1,000 = 100 before rounding.
@@ -390,7 +390,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
         {
             // Grouping uses the tax rate type ID as well, so two IDs with the same rate and
             // reduction can form separate groups. Both still add into the single matching total.
-            var excludeTaxTypeFormItems = excludedDetailedItems.Where(formItem => formItem.ItemType == ItemType.TaxableItem && formItem.TaxRateTypeID != Guid.Empty)
+            var excludeTaxTypeFormItems = excludedDetailedItems.Where(formItem => formItem.ItemType == ItemType.Product && formItem.TaxRateTypeID != Guid.Empty)
                         .GroupBy(formItem =>
                             new { TaxRateType = formItem.TaxRateTypeID, TaxRate = TaxRateTypeUtility.GetTaxRateFromTaxRateTypeID(formItem.TaxRateTypeID), ReductionType = TaxRateTypeUtility.GetReductionTypeFromTaxRateType(formItem.TaxRateTypeID) })
                         .Select(groupedFormItem => new { TaxRateType = groupedFormItem.Key.TaxRateType, TaxRate = groupedFormItem.Key.TaxRate, ReductionType = groupedFormItem.Key.ReductionType, Price = groupedFormItem.Sum(x => x.Price.HasValue ? x.Price.Value : 0) });
@@ -403,12 +403,12 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 if (tallyTaxRates.Where<TallyTaxRate>(m => m.TaxRate == taxTarget.TaxRate && m.ReductionType == taxTarget.ReductionType).Count() > 0)
                 {
                     var tallyTaxRate = tallyTaxRates.Where<TallyTaxRate>(m => m.TaxRate == taxTarget.TaxRate && m.ReductionType == taxTarget.ReductionType).Single() as TallyTaxRate;
-                    this.MakeTallyType(settings, tallyTaxRate, consumptionTax, taxTarget.Price, TaxCounting.NotIncludingTax);
+                    this.MakeTallyType(settings, tallyTaxRate, consumptionTax, taxTarget.Price, TaxCounting.DontAlwaysFractionCalculate);
                 }
                 else
                 {
                     var taxRate = new TallyTaxRate(taxTarget.TaxRateType, taxTarget.TaxRate, taxTarget.ReductionType, 0);
-                    this.MakeTallyType(settings, taxRate, consumptionTax, taxTarget.Price, TaxCounting.NotIncludingTax);
+                    this.MakeTallyType(settings, taxRate, consumptionTax, taxTarget.Price, TaxCounting.DontAlwaysFractionCalculate);
                     tallyTaxRates.Add(taxRate);
                 }
             }
@@ -420,9 +420,9 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             // tax-inclusive, tax-exclusive inputs get their tax added. Otherwise tax-inclusive
             // inputs get it taken out. For example, 1,100 with 100 tax is tallied as 1,000 under
             // the tax-exclusive setting. Tax itself is always added unchanged.
-            if (settings.FormOption.PrintByTaxRate_DetailedTaxCounting == TaxCounting.FractionAfterTax)
+            if (settings.FormOption.PrintByTaxRate_DetailedTaxCounting == TaxCounting.TaxIncluded)
             {
-                if (taxCounting == TaxCounting.FractionAfterTax)
+                if (taxCounting == TaxCounting.TaxIncluded)
                 {
                     tallyTaxRate.Price += price;
                     tallyTaxRate.ConsumptionTax += consumptionTax;
@@ -435,7 +435,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             }
             else
             {
-                if (taxCounting == TaxCounting.FractionAfterTax)
+                if (taxCounting == TaxCounting.TaxIncluded)
                 {
                     tallyTaxRate.Price += (price - consumptionTax);
                     tallyTaxRate.ConsumptionTax += consumptionTax;

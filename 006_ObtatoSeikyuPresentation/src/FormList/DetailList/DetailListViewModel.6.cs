@@ -99,7 +99,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 				// The fallback shows the form total and rounds tax fractions up, so the statement
 				// can still be made.
 				ShowFormTotal = true;
-				TaxFractionHandling = FractionHandling.RoundUp;
+				TaxFractionHandling = FractionHandling.Ceiling;
 			}
 
 
@@ -292,9 +292,9 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 						// skipped.
 						switch (createdForm.FormType)
 						{
-							case FormType.EstimationForm:
-							case FormType.DeliveryForm:
-							case FormType.InvoiceForm:
+							case FormType.Detailed:
+							case FormType.DeliveryInvoice:
+							case FormType.Quote:
 								formCollection.Add(createdForm);
 								break;
 
@@ -489,8 +489,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 
 			switch (form.FormType)
 			{
-				case FormType.DeliveryForm:
-				case FormType.InvoiceForm:
+				case FormType.DeliveryInvoice:
+				case FormType.Quote:
 
 					var invoiceForm = new FormQuoteDeliveryInvoice();
 					// The deep copy plus a new ID makes the template a separate record, so the
@@ -511,7 +511,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 					newForm = invoiceForm;
 					break;
 
-				case FormType.DetailedForm:
+				case FormType.Detailed:
 
 					var detailedForm = new FormDetailed();
 					detailedForm = DeepCopyHelper.DeepCopy((FormDetailed)form);
@@ -528,7 +528,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 					break;
 
 				// Receipts have no paid flag to clear.
-				case FormType.ReceiptForm:
+				case FormType.Receipt:
 					var receiptForm = new FormRecipt();
 					receiptForm = DeepCopyHelper.DeepCopy((FormRecipt)form);
 					receiptForm.ID = Guid.NewGuid();

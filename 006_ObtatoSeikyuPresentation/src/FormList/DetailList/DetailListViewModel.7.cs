@@ -285,33 +285,33 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 switch (item.ItemType)
                 {
                     // 値引以外は除く
-                    case ItemType.Discount:
+                    case ItemType.Product:
                         // A tax-inclusive amount adds to both the total and the purchases. A
                         // tax-exclusive amount adds only to the pre-tax total, and CalcAfter adds
                         // the tax on top later. Other tax treatments are ignored.
-                        if (item.TaxCounting == TaxCounting.InTax)
+                        if (item.TaxCounting == TaxCounting.TaxIncluded)
                         {
                             内税.合計金額 += item.Price.Value;
                             内税.今回買上 += item.Price.Value;
                         }
-                        else if (item.TaxCounting == TaxCounting.OutTax || item.TaxCounting == TaxCounting.OutTax3)
+                        else if (item.TaxCounting == TaxCounting.TaxExcluded || item.TaxCounting == TaxCounting.DontAlwaysFractionCalculate)
                         {
                             外税.税抜金額 += item.Price.Value;
                         }
                         break;
-                    case ItemType.Commission:
-                        if (item.TaxCounting == TaxCounting.InTax)
+                    case ItemType.BillTax:
+                        if (item.TaxCounting == TaxCounting.TaxIncluded)
                         {
                             // Commission prices are counted as consumption tax under the line's
                             // tax treatment, not as a sales amount.
                             AddNullable(ref 内税.消費税額, item.Price.Value);
                         }
-                        else if (item.TaxCounting == TaxCounting.OutTax || item.TaxCounting == TaxCounting.OutTax3)
+                        else if (item.TaxCounting == TaxCounting.TaxExcluded || item.TaxCounting == TaxCounting.DontAlwaysFractionCalculate)
                         {
                             AddNullable(ref 外税.消費税額, item.Price.Value);
                         }
                         break;
-                    case ItemType.BankTransfer:
+                    case ItemType.Deposit:
                         // A payment raises the amount paid and lowers both the carry-over and the
                         // amount billed by the same sum. For example, a payment of 1000 gives paid
                         // 1000, carry-over -1000 and billed -1000.
@@ -319,7 +319,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                         入金.繰越金額 -= item.Price.Value;
                         入金.今回請求 -= item.Price.Value;
                         break;
-                    case ItemType.Withholding:
+                    case ItemType.BillGensen:
                         // Withholding lowers the total and the billed amount, and is recorded as a
                         // positive withheld amount.
                         源泉.合計金額 -= item.Price.Value;

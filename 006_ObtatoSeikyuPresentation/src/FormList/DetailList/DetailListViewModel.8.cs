@@ -350,7 +350,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             {
                 // The printed flag is compared with true only for the Printed state; every other
                 // state selects unprinted forms.
-                var condition = favorite.PrintedCriteria.Value == PrintState.Printed;
+                var condition = favorite.PrintedCriteria.Value == PrintState.PRINTED;
                 return queryResult.Where(x => x.Printed == condition);
             }
 
@@ -361,21 +361,21 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 {
                     //「入金」の場合、
                     // SQLで False と評価される could not be converted という暗黙に起動する Expression ツリーを回避のためこのような条件になってます。                        
-                    case PaidState.Finished:
+                    case PaidState.Paid:
                         // The explicit comparison with true keeps the condition translatable to
                         // SQL.
                         return queryResult.Where(x => x.Paid == true);
 
                     //「未入金」の場合、
                     //SQLで True と評価される could not be converted という暗黙に起動する Expression ツリーを回避のためこのような条件になってます。                        
-                    case PaidState.NonFinished:
+                    case PaidState.NotPaid:
                         // The explicit comparison with false keeps the condition translatable to
                         // SQL.
                         return queryResult.Where(x => x.Paid == false);
 
                     //「経過中を含む」の場合、
                     //SQLで True と評価される could not be converted という暗黙に起動する Expression ツリーを回避のためこのような条件になってます。                        
-                    case PaidState.Both:
+                    case PaidState.Unset:
                     default:
                         // Both and any unlisted state select rows whose paid flag is null,
                         // excluding receipts.

@@ -197,7 +197,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             }
             catch (Exception ex) {
                 Logger.Error(ex, "レジストリーが読み込めませんでした。");
-                ListFormOrder = FormOrder.DateCreated;
+                ListFormOrder = FormOrder.MonthInserted;
             }
         }
 
@@ -501,7 +501,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                     case FormOrder.DateUpdated:
                         query = query.OrderByDescending(x => x.DateUpdated);
                         break;
-                    case FormOrder.DateCreated:
+                    case FormOrder.MonthInserted:
                         query = query.OrderByDescending(x => x.DateCreated).ThenBy(x => x.DateUpdated);
                         break;
                 }

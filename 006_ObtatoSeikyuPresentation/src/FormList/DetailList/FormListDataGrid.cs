@@ -82,13 +82,13 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 
             switch (formOrder)
             {
-                case FormOrder.MonthCreated:
+                case FormOrder.FormDate:
                     //作成日
                     desc.FieldName = "FormMonth";
                     // Forms with the same month fall back to DateUpdated ascending.
                     descBase.FieldName = "DateUpdated";
                     break;
-                case FormOrder.MonthUpdated:
+                case FormOrder.DateUpdated:
                     //更新日
                     desc.FieldName = "MonthUpdated";
                     // This order has no tie-break, so descBase is never added for it.
@@ -107,7 +107,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             grid.FieldLayouts[0].SortedFields.Clear();
             // The order of adding sets priority: the main field first, then the tie-break.
             grid.FieldLayouts[0].SortedFields.Add(desc);
-            if (formOrder == FormOrder.MonthCreated || formOrder == FormOrder.MonthInserted)
+            if (formOrder == FormOrder.FormDate || formOrder == FormOrder.MonthInserted)
             {
                 grid.FieldLayouts[0].SortedFields.Add(descBase);
             }

@@ -260,12 +260,12 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 					break;
 
 				// 変更順
-				case FormOrder.ModifyDate:
+				case FormOrder.DateUpdated:
 					compareDate = item.Item.ModifyDateForGrouping;
 					break;
 
 				// 発行順
-				case FormOrder.CreateDate:
+				case FormOrder.MonthInserted:
 					compareDate = item.Item.CreateDateForGrouping;
 					break;
 			}

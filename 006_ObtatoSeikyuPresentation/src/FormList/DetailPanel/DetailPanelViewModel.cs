@@ -391,7 +391,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
         /// <summary>
         /// 帳票の種類です。
         /// </summary>
-        private FormType _listFormType = FormType.Delivery;
+        private FormType _listFormType = FormType.DeliveryInvoice;
 
         /// <summary>
         /// 番号です。
@@ -436,7 +436,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
         /// <summary>
         /// 金額計算方法です。
         /// </summary>
-        private TaxCounting _listTaxCounting = TaxCounting.EachEach;
+        private TaxCounting _listTaxCounting = TaxCounting.NotApplicable;
 
         /// <summary>
         /// 領収金額です。
@@ -1625,7 +1625,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
                     TotalWithoutTax = null;
                     ConsumptionTax = null;
                     GensenZeigaku = null;
-                    ListTaxCounting = TaxCounting.EachEach;
+                    ListTaxCounting = TaxCounting.NotApplicable;
                     RecieptPrice = null;
                     RecieptIncludedTax = null;
                     IsReciept = false;
@@ -1743,7 +1743,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
                                 formDetailedItem.Price = formItem.Price;
                                 formDetailedItem.Note = formItem.Note;
                                 formDetailedItem.TaxRateTypeID = formItem.TaxRateTypeID;
-                                formDetailedItem.TaxCounting = TaxCounting.EachEach;
+                                formDetailedItem.TaxCounting = TaxCounting.NotApplicable;
                                 formDetailedItem.ItemType = formItem.ItemType;
                                 formDetailedItems.Add(formDetailedItem);
                             }
@@ -1827,7 +1827,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
                 }
 
                 // 納品書・請求書の処理
-                var deliveryList = formList.Where(p => p.FormType == FormType.Delivery);
+                var deliveryList = formList.Where(p => p.FormType == FormType.DeliveryInvoice);
                 IsExistDelivery = deliveryList.Count() > 0 ? true : false;
 
                 // FormInfoクラスの集計変数を作成
@@ -1992,7 +1992,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
             fsd.ConsumptionTaxSum = formList.Sum(p => p.ConsumptionTax);
             fsd.GensenZeigakuSum = formList.Sum(p => p.GensenZeigaku);
             // 内訳請求の場合は消費税と源泉税は表示しない
-            if (formList.OfType<FormQuoteDeliveryInvoice>().Any(f => f.TaxCounting == TaxCounting.Single))
+            if (formList.OfType<FormQuoteDeliveryInvoice>().Any(f => f.TaxCounting == TaxCounting.DontAlwaysFractionCalculate))
             {
                 fsd.ConsumptionTaxSum = null;
                 fsd.GensenZeigakuSum = null;
@@ -2139,7 +2139,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
                 form.GensenZeigaku = sumItems.Sum(p => p.GensenZeigaku);
 
                 // 内訳請求の場合は消費税と源泉税は表示しない
-                if (sumItems.OfType<FormQuoteDeliveryInvoice>().Any(f => f.TaxCounting == TaxCounting.Single))
+                if (sumItems.OfType<FormQuoteDeliveryInvoice>().Any(f => f.TaxCounting == TaxCounting.DontAlwaysFractionCalculate))
                 {
                     form.ConsumptionTax = null;
                     form.GensenZeigaku = null;

@@ -468,16 +468,16 @@ namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
             switch (searchFormType)
             {
                 case SearchFormType.見積書:
-                    formType = FormType.見積書;
+                    formType = FormType.Quote;
                     break;
                 case SearchFormType.請求書:
-                    formType = FormType.請求書;
+                    formType = FormType.DeliveryInvoice;
                     break;
                 case SearchFormType.請求明細書:
-                    formType = FormType.請求明細書;
+                    formType = FormType.Detailed;
                     break;
                 case SearchFormType.領収証:
-                    formType = FormType.領収書;
+                    formType = FormType.Receipt;
                     break;
                 default:
                     //指定しない
@@ -556,7 +556,7 @@ namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
         }
 
         /// <summary>
-        /// Maps 印刷済 to PrintState.印刷 and 未印刷 to 未印刷; anything else gives null, meaning no filter.
+        /// Maps 印刷済 to PrintState.PRINTED and 未印刷 to 未印刷; anything else gives null, meaning no filter.
         /// </summary>
         private void PrintViewModel_PropertyChanged(object d, PropertyChangedEventArgs e)
         {
@@ -569,10 +569,10 @@ namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
             switch (printState)
             {
                 case SearchPrintState.印刷済:
-                    printed = PrintState.印刷;
+                    printed = PrintState.PRINTED;
                     break;
                 case SearchPrintState.未印刷:
-                    printed = PrintState.未印刷;
+                    printed = PrintState.NONPRINT;
                     break;
                 default:
                     //指定しない
@@ -598,13 +598,13 @@ namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
             switch (nyukin)
             {
                 case SearchMoneyReceiving.入金済:
-                    paid = PaidState.入金済;
+                    paid = PaidState.Paid;
                     break;
                 case SearchMoneyReceiving.未入金:
-                    paid = PaidState.未入金;
+                    paid = PaidState.NotPaid;
                     break;
                 case SearchMoneyReceiving.対象外:
-                    paid = PaidState.対象外;
+                    paid = PaidState.Unset;
                     break;
                 default:
                     //指定しない
@@ -676,13 +676,13 @@ namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
             switch (vm.SelectedMethod)
             {
                 case SearchDateMethod.絶対指定:
-                    dateCriteria.DateCriteriaType = DateCriteriaType.絶対指定;
+                    dateCriteria.DateCriteriaType = DateCriteriaType.Absolute;
                     break;
                 case SearchDateMethod.相対指定:
-                    dateCriteria.DateCriteriaType = DateCriteriaType.相対指定;
+                    dateCriteria.DateCriteriaType = DateCriteriaType.Relative;
                     break;
                 default:
-                    dateCriteria.DateCriteriaType = DateCriteriaType.指定しない;
+                    dateCriteria.DateCriteriaType = DateCriteriaType.Undefined;
                     break;
             }
 
@@ -717,10 +717,10 @@ namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
             SearchDateMethod searchDateMethod = SearchDateMethod.指定しない;
             switch(dateCriteria.DateCriteriaType)
             {
-                case DateCriteriaType.相対指定:
+                case DateCriteriaType.Relative:
                     searchDateMethod = SearchDateMethod.相対指定;
                     break;
-                case DateCriteriaType.絶対指定:
+                case DateCriteriaType.Absolute:
                     searchDateMethod = SearchDateMethod.絶対指定;
                     break;
             }
@@ -754,16 +754,16 @@ namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
             {
                 switch (favorite.FormTypeCriteria.Value)
                 {
-                    case FormType.見積書:
+                    case FormType.Quote:
                         searchFormType = SearchFormType.見積書;
                         break;
-                    case FormType.請求書:
+                    case FormType.DeliveryInvoice:
                         searchFormType = SearchFormType.請求書;
                         break;
-                    case FormType.請求明細書:
+                    case FormType.Detailed:
                         searchFormType = SearchFormType.請求明細書;
                         break;
-                    case FormType.領収書:
+                    case FormType.Receipt:
                         searchFormType = SearchFormType.領収証;
                         break;
                     default:
@@ -801,10 +801,10 @@ namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
             {
                 switch (favorite.PrintedCriteria.Value)
                 {
-                    case PrintState.印刷:
+                    case PrintState.PRINTED:
                         searchPrintState = SearchPrintState.印刷済;
                         break;
-                    case PrintState.未印刷:
+                    case PrintState.NONPRINT:
                         searchPrintState = SearchPrintState.未印刷;
                         break;
                     default:
@@ -820,13 +820,13 @@ namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
             {
                 switch (favorite.PaidCriteria.Value)
                 {
-                    case PaidState.入金済:
+                    case PaidState.Paid:
                         searchMoneyReceiving = SearchMoneyReceiving.入金済;
                         break;
-                    case PaidState.未入金:
+                    case PaidState.NotPaid:
                         searchMoneyReceiving = SearchMoneyReceiving.未入金;
                         break;
-                    case PaidState.対象外:
+                    case PaidState.Unset:
                         searchMoneyReceiving = SearchMoneyReceiving.対象外;
                         break;
                     default:

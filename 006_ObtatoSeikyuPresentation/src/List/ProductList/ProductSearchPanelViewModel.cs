@@ -714,7 +714,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
 			}
 
 			//評価
-			if (this.CriteriaRatingSearchType != SearchRatingPanelType.None)
+			if (this.CriteriaRatingSearchType != SearchRatingPanelType.All)
 			{
 				query = query.Where(m => m.ProductRating.Value >= this.CriteriaRatingFromPoint && m.ProductRating.Value <= this.CriteriaRatingToPoint);
 			}
@@ -726,7 +726,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
 			}
 
 			//更新日
-			if (this.CriteriaDateUpdatedSearchType != SearchDatePanelType.None)
+			if (this.CriteriaDateUpdatedSearchType != SearchDatePanelType.All)
 			{
 				// Values other than Range and Relative add no filter.
 				if (this.CriteriaDateUpdatedSearchType == SearchDatePanelType.Range)
@@ -740,7 +740,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
 			}
 
 			//登録日
-			if (this.CriteriaDateCreatedSearchType != SearchDatePanelType.None)
+			if (this.CriteriaDateCreatedSearchType != SearchDatePanelType.All)
 			{
 				if (this.CriteriaDateCreatedSearchType == SearchDatePanelType.Range)
 				{
@@ -854,20 +854,20 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
 				// Resets to the first entry, which is the blank "no filter" item whenever the list
 				// was built by RefreshTaxTypeSearchList.
 				this.CriteriaSelectedTaxType = this.TaxTypeSearchList.AsEnumerable().FirstOrDefault();
-				this.CriteriaRatingSearchType = SearchRatingPanelType.None;
+				this.CriteriaRatingSearchType = SearchRatingPanelType.All;
 				// These match the field initial values 1 and 5, so the rating range returns to its
 				// default span.
 				this.CriteriaRatingFromPoint = 1;
 				this.CriteriaRatingToPoint = 5;
 				this.CriteriaStringProductMemo = string.Empty;
-				this.CriteriaDateUpdatedSearchType = SearchDatePanelType.None;
+				this.CriteriaDateUpdatedSearchType = SearchDatePanelType.All;
 				this.CriteriaDateUpdatedRangeFromDate = null;
 				this.CriteriaDateUpdatedRangeToDate = null;
 				this.CriteriaDateUpdatedRelativeNumber = null;
 				// The relative unit falls back to Day, which is a different value from the field's
 				// uninitialized default.
 				this.CriteriaDateUpdatedRelativeUnit = SearchDatePanelRelativeUnit.Day;
-				this.CriteriaDateCreatedSearchType = SearchDatePanelType.None;
+				this.CriteriaDateCreatedSearchType = SearchDatePanelType.All;
 				this.CriteriaDateCreatedRangeFromDate = null;
 				this.CriteriaDateCreatedRangeToDate = null;
 				this.CriteriaDateCreatedRelativeNumber = null;

@@ -342,7 +342,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
         private readonly ProductUnitUpdateViewModelRoundType[] _roundTypeList = new ProductUnitUpdateViewModelRoundType[]
         {
             new ProductUnitUpdateViewModelRoundType("切り捨て", FractionHandling.Truncate),
-            new ProductUnitUpdateViewModelRoundType("切り上げ", FractionHandling.Raise),
+            new ProductUnitUpdateViewModelRoundType("切り上げ", FractionHandling.Ceiling),
             new ProductUnitUpdateViewModelRoundType("四捨五入", FractionHandling.Round),
         };
 

@@ -148,13 +148,13 @@ namespace Obtato.Seikyu.Presentation.Menu.CommandMenu
             if (IsSafeMode)
             {
                 // 得意先
-                _dataManagementDefaultList.Add(MenuItemType.DMMenuClient);
+                _dataManagementDefaultList.Add(MenuItemType.EnterpriseDataCreate);
                 // 商品
-                _dataManagementDefaultList.Add(MenuItemType.DMMenuParts);
+                _dataManagementDefaultList.Add(MenuItemType.EnterpriseDataRestore);
                 // 仕入先
-                _dataManagementDefaultList.Add(MenuItemType.DMMenuProvider);
+                _dataManagementDefaultList.Add(MenuItemType.EnterpriseDataSelect);
                 // 見積書
-                _dataManagementDefaultList.Add(MenuItemType.DMMenuForm);
+                _dataManagementDefaultList.Add(MenuItemType.Backup);
             }
         }
 
@@ -198,7 +198,7 @@ namespace Obtato.Seikyu.Presentation.Menu.CommandMenu
             switch (categoryType)
             {
                 // データ管理オプションメニュー
-                case MenuCategoryType.DataManagementOption:
+                case MenuCategoryType.DataManagementMenu:
                     this.AddDefaultMenuItems(_dataManagementDefaultList);
                     break;
                 default:

@@ -5,6 +5,7 @@ using Microsoft.Win32;
 using Slf;
 using Obtato.Seikyu.Converter.Seikyu18.Model;
 using Obtato.Seikyu.Converter.Properties;
+using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 
 namespace Obtato.Seikyu.Converter.Seikyu18.Data.ServiceAgent
 {

@@ -1,4 +1,5 @@
 using System;
+using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 
 namespace Obtato.Seikyu.Converter.Seikyu18.Data.ServiceAgent
 {

@@ -127,7 +127,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.DataE
             FormEditChildViewModel detail = dataContext as FormEditChildViewModel;
             if (detail != null) {
                 // If the context is not such a child, the date box keeps its own default format.
-                dateBox.Format = detail.Founder.Era == Model.Era.NONE ? DEF.YMD : DEF.EMD;
+                dateBox.Format = detail.Founder.Era == Model.Era.None ? DEF.YMD : DEF.EMD;
             }
 
             // DataプロパティのValueをバインド

@@ -52,20 +52,20 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.DataE
                 case LayoutControlType.HomeMonth3DigitTextBox:
                 case LayoutControlType.HomeDay2DigitTextBox:
                     switch (itType) {                                
-                        case ItemType.SpaceBottomLine:　  
-                        case ItemType.LineSpaceBottomLine:
-                        case ItemType.LineSpace:
-                        case ItemType.DotSpace:
-                        case ItemType.ZenkakuSpace:
-                        case ItemType.YoushikiHanniBoxSpace:
-                        case ItemType.HankakuSpace:
+                        case ItemType.BillTax:　  
+                        case ItemType.小計:
+                        case ItemType.BillGensen:
+                        case ItemType.摘要:
+                        case ItemType.Deposit:
+                        case ItemType.税抜き合計額:
+                        case ItemType.税抜き消費税額:
                             return null;
                         default:
                             return vm;
                     }
                 case LayoutControlType.EmdDropDown:
                     switch (itType) {
-                        case ItemType.ZenkakuSpace:               
+                        case ItemType.Deposit:               
                             return null;
                         default:
                             return vm;

@@ -48,7 +48,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 			// Assumes the parent content is a FormViewModel; otherwise the cast yields null and
 			// the access throws.
 			var parent = item.ParentContent as FormViewModel;
-			return parent.GensenZeigakuType.Value != GensenZeigakuType.NoTask;
+			return parent.GensenZeigakuType.Value != GensenZeigakuType.Non;
 		}
 
 		//ページ限定表示形式の判定
@@ -90,7 +90,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 			Func<LineArgsViewModel, bool> LineStyleAndOpacityEnable = (LineArgsViewModel l) =>
 			{
 				if (l == null) return false;
-				if (l.LineType == LineType.None) return false;
+				if (l.LineType == LineType.No) return false;
 				if (l.LineBrush.Opacity == 0d) return false;
 				return true;
 			};
@@ -166,28 +166,28 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 
 			switch (layout.LayoutControlType)
 			{
-				case LayoutControlType.productCode:
+				case LayoutControlType.ProductCode:
 					return getRowInfo().ProductCode;
-				case LayoutControlType.productName:
+				case LayoutControlType.ProductName:
 					return getRowInfo().ProductName;
-				case LayoutControlType.unit:
+				case LayoutControlType.DetailUnit:
 					return getRowInfo().Unit;
-				case LayoutControlType.remark:
+				case LayoutControlType.DetailRemarks:
 					return getRowInfo().Note;
-				case LayoutControlType.taxType:
+				case LayoutControlType.DetailTaxKbnString:
 					return getRowInfo().TaxTypeString;
-				case LayoutControlType.formNo:
+				case LayoutControlType.DetailNo:
 					// Form number and detail date exist only on detailed row data; a plain item
 					// row makes these casts yield null and the access throws.
 					var tempRow = getRowInfo() as FormDetailedItemRowDataViewModel;
 					return tempRow.FormNo;
-				case LayoutControlType.each:
+				case LayoutControlType.DetailPrice:
 					return getRowInfo().Each;
-				case LayoutControlType.quantity:
+				case LayoutControlType.DetailQuantity:
 					return getRowInfo().Quantity;
-				case LayoutControlType.price:
+				case LayoutControlType.DetailFee:
 					return getRowInfo().Price;
-				case LayoutControlType.detailDate:
+				case LayoutControlType.DetailDate:
 					var tempRow2 = getRowInfo() as FormDetailedItemRowDataViewModel;
 					return tempRow2.FormDate;
 
@@ -395,11 +395,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 				 */
 				case LayoutControlType.None:
 
-				case LayoutControlType.productCode:
-				case LayoutControlType.productName:
-				case LayoutControlType.unit:
-				case LayoutControlType.remark:
-				case LayoutControlType.staticText:
+				case LayoutControlType.ProductCode:
+				case LayoutControlType.ProductName:
+				case LayoutControlType.DetailUnit:
+				case LayoutControlType.DetailRemarks:
+				case LayoutControlType.Label:
 				case LayoutControlType.address1:
 				case LayoutControlType.address2:
 				case LayoutControlType.address3:
@@ -417,17 +417,17 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 				case LayoutControlType.mailingHouseLayout9:
 				case LayoutControlType.mailingHouseLayout10:
 				case LayoutControlType.partner:
-				case LayoutControlType.customerCode:
-				case LayoutControlType.customerZip:
-				case LayoutControlType.customerAddress1:
-				case LayoutControlType.customerAddress2:
+				case LayoutControlType.CustomerCode:
+				case LayoutControlType.CustomerPostCode:
+				case LayoutControlType.CustomerAddress1:
+				case LayoutControlType.CustomerAddress2:
 				case LayoutControlType.customerAddress3:
-				case LayoutControlType.customerTel:
-				case LayoutControlType.customerFax:
-				case LayoutControlType.customerPosition:
-				case LayoutControlType.customerDepartment:
-				case LayoutControlType.customerName:
-				case LayoutControlType.customerTitle:
+				case LayoutControlType.CustomerTel:
+				case LayoutControlType.CustomerFax:
+				case LayoutControlType.CustomerSalesPersonTitle:
+				case LayoutControlType.CustomerSalesPersonDept:
+				case LayoutControlType.CustomerName:
+				case LayoutControlType.CustomerSalesPersonHonor:
 				case LayoutControlType.totalConsumptionTax10:
 				case LayoutControlType.detailTotalWithoutTax8:
 				case LayoutControlType.detailTotalWithoutTax10:
@@ -436,8 +436,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 					adjustText.Text = CreateStringText(adjustText.DataContext);
 					break;
 
-				case LayoutControlType.formNo:
-				case LayoutControlType.recieptNo:
+				case LayoutControlType.DetailNo:
+				case LayoutControlType.No:
 					adjustText.Text = CreateFormNoText(adjustText.DataContext);
 					break;
 
@@ -446,7 +446,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 				 */
 				case LayoutControlType.NoticeLetter:
 				case LayoutControlType.Purpose:
-				case LayoutControlType.taxType:
+				case LayoutControlType.DetailTaxKbnString:
 				case LayoutControlType.formType:
 				case LayoutControlType.others:
                     // These types bind rather than take a one-time value, so later changes to
@@ -458,13 +458,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 				 * 数値テキスト
 				 */
 				case LayoutControlType.saleWithoutTax:
-				case LayoutControlType.quantity:
-				case LayoutControlType.each:
-				case LayoutControlType.price:
-				case LayoutControlType.totalWithoutTax:
-				case LayoutControlType.prevBillingAmount:
-				case LayoutControlType.recieptIncludedTax:
-				case LayoutControlType.recieptAmount:
+				case LayoutControlType.DetailQuantity:
+				case LayoutControlType.DetailPrice:
+				case LayoutControlType.DetailFee:
+				case LayoutControlType.AfterTaxFee:
+				case LayoutControlType.PreviousSeikyuFee:
+				case LayoutControlType.ReceiptConsumptionTax:
+				case LayoutControlType.ReceiptFee:
 				case LayoutControlType.recieptAmountSub:
 				case LayoutControlType.totalSaleWithoutTax8:
 				case LayoutControlType.totalSaleWithoutTax10:
@@ -478,17 +478,17 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 					adjustText.SetBinding(AdjustText.TextProperty, CreateNumTextBinding(adjustText.DataContext));
 					break;
 				case LayoutControlType.ConsumptionTax:
-				case LayoutControlType.TotalWithTax:
+				case LayoutControlType.SumAmountNum:
 					adjustText.SetBinding(AdjustText.TextProperty, CreateNumTextBindingWithTaxCounting(adjustText.DataContext));
 					break;
 
-				case LayoutControlType.issuedDate:
-				case LayoutControlType.detailDate:
+				case LayoutControlType.Date:
+				case LayoutControlType.DetailDate:
 				case LayoutControlType.recieptDate:
 					adjustText.Text = CreateDateText(adjustText.DataContext);
 					break;
 
-				case LayoutControlType.pageIndex:
+				case LayoutControlType.PageNumberLabel:
 					adjustText.Text = CreatePageNumText(adjustText.DataContext);
 					break;
 			}
@@ -541,10 +541,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 			}
 			// When the parent form's tax counting is Excluded, tax and tax-included totals show
 			// the fixed "combined at billing" text instead of a number.
-			if (item.LayoutControlType == LayoutControlType.ConsumptionTax || item.LayoutControlType == LayoutControlType.TotalWithTax)
+			if (item.LayoutControlType == LayoutControlType.ConsumptionTax || item.LayoutControlType == LayoutControlType.SumAmountNum)
 			{
 				var form = item.ParentContent as FormViewModel;
-				if (form != null && form.TaxCounting.Value == TaxCounting.Excluded)
+				if (form != null && form.TaxCounting.Value == TaxCounting.DontAlwaysFractionCalculate)
 					return ExcludedDetailedString;
 			}
 
@@ -659,25 +659,25 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 
 			switch (viewModel.LayoutControlType)
 			{
-				case LayoutControlType.productCode:
+				case LayoutControlType.ProductCode:
 					return "Parent.Row.Data.ProductCode";
-				case LayoutControlType.productName:
+				case LayoutControlType.ProductName:
 					return "Parent.Row.Data.ProductName";
-				case LayoutControlType.unit:
+				case LayoutControlType.DetailUnit:
 					return "Parent.Row.Data.Unit";
-				case LayoutControlType.remark:
+				case LayoutControlType.DetailRemarks:
 					return "Parent.Row.Data.Note";
-				case LayoutControlType.taxType:
+				case LayoutControlType.DetailTaxKbnString:
 					return "Parent.Row.Data.TaxTypeString";
-				case LayoutControlType.formNo:
+				case LayoutControlType.DetailNo:
 					return "Parent.Row.Data.FormNo";
-				case LayoutControlType.each:
+				case LayoutControlType.DetailPrice:
 					return "Parent.Row.Data.Each";
-				case LayoutControlType.quantity:
+				case LayoutControlType.DetailQuantity:
 					return "Parent.Row.Data.Quantity";
-				case LayoutControlType.price:
+				case LayoutControlType.DetailFee:
 					return "Parent.Row.Data.Price";
-				case LayoutControlType.detailDate:
+				case LayoutControlType.DetailDate:
 					return "Parent.Row.Data.FormDate";
 
                 ////文字列の場合
@@ -761,31 +761,31 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 			string layoutVisibilityValue;
 			switch (layout.LayoutControlType)
 			{
-				case LayoutControlType.customerCode:
+				case LayoutControlType.CustomerCode:
 					layoutVisibilityValue = "ParentContent.IsCustomerCodeVisible";
 					break;
-				case LayoutControlType.customerDepartment:
+				case LayoutControlType.CustomerSalesPersonDept:
 					layoutVisibilityValue = "ParentContent.IsCustomerDepartmentVisible";
 					break;
-				case LayoutControlType.customerPosition:
+				case LayoutControlType.CustomerSalesPersonTitle:
 					layoutVisibilityValue = "ParentContent.IsCustomerPositionVisible";
 					break;
-				case LayoutControlType.customerTitle:
+				case LayoutControlType.CustomerSalesPersonHonor:
 					layoutVisibilityValue = "ParentContent.IsCustomerTitleVisible";
 					break;
-				case LayoutControlType.customerTel:
+				case LayoutControlType.CustomerTel:
 					layoutVisibilityValue = "ParentContent.IsCustomerTelVisible";
 					break;
-				case LayoutControlType.customerFax:
+				case LayoutControlType.CustomerFax:
 					layoutVisibilityValue = "ParentContent.IsCustomerFaxVisible";
 					break;
-				case LayoutControlType.productCode:
+				case LayoutControlType.ProductCode:
 					layoutVisibilityValue = "ParentContent.IsProductCodeVisible";
 					break;
-				case LayoutControlType.taxType:
+				case LayoutControlType.DetailTaxKbnString:
 					layoutVisibilityValue = "ParentContent.IsTaxTypeStringVisible";
 					break;
-				case LayoutControlType.pageIndex:
+				case LayoutControlType.PageNumberLabel:
 					layoutVisibilityValue = "ParentContent.IsPageIndexVisible";
 					break;
 				case LayoutControlType.address1:
@@ -809,10 +809,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 				case LayoutControlType.ConsumptionTax:
 					layoutVisibilityValue = "ParentContent.IsConsumptionTaxVisible";
 					break;
-				case LayoutControlType.totalWithoutTax:
+				case LayoutControlType.AfterTaxFee:
 					layoutVisibilityValue = "ParentContent.IsTotalWithoutTaxVisible";
 					break;
-				case LayoutControlType.recieptIncludedTax:
+				case LayoutControlType.ReceiptConsumptionTax:
 					layoutVisibilityValue = "ParentContent.IsRecieptIncludedTaxVisible";
 					break;
 

@@ -15,21 +15,21 @@ namespace Obtato.Seikyu.Presentation.FormList.UIComponents.ValueConverters {
             }
             Model.ItemType itemType = (Model.ItemType)value;
             switch (itemType) {
-                case ItemType.税別源泉徴収税額:
+                case ItemType.BillGensen:
                     return "源泉徴収税額";
-                case ItemType.OnlySubTotal:
+                case ItemType.小計:
                     return "小計";
-                case ItemType.OnlyTax:
+                case ItemType.BillTax:
                     return "消費税";
-                case ItemType.OnlyRemark:
+                case ItemType.摘要:
                     return "摘要";
-                case ItemType.OnlyDeposit:
+                case ItemType.Deposit:
                     return "入金";
-                case ItemType.税別合計額:
+                case ItemType.税抜き合計額:
                     return "税別合計額";
-                case ItemType.税別消費税額:
+                case ItemType.税抜き消費税額:
                     return "税別消費税額";
-                case ItemType.Normal:
+                case ItemType.Product:
                 // Any value not listed falls back to the normal label.
                 default:
                     return "通常";

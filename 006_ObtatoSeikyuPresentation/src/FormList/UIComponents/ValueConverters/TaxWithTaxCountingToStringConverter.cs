@@ -24,7 +24,7 @@ namespace Obtato.Seikyu.Presentation.FormList.UIComponents.ValueConverters
 
             TaxCounting taxCounting = (TaxCounting)value[1];
             // Excluded tax shows the label even when an amount is present.
-            if (taxCounting == TaxCounting.Excluded)
+            if (taxCounting == TaxCounting.DontAlwaysFractionCalculate)
             {
                 return ExcludedDetailedString;
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Converter.Seikyu20.Model;
 
 namespace Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.Cache

@@ -1,0 +1,21 @@
+using System;
+
+namespace Obtato.Seikyu.Model.Helpers
+{
+    public static class PrintPreviewPageCountHelper
+    {
+        /// <summary>
+        /// 印刷プレビューで一度に作るページ数。OnePage は 1 ページ。ほかの値は NotSupportedException。
+        /// </summary>
+        public static int ToPageCount(this PrintPreviewPageCount printPreviewPageCount)
+        {
+            switch (printPreviewPageCount)
+            {
+                case PrintPreviewPageCount.OnePage:
+                    return 1;
+                default:
+                    throw new NotSupportedException();
+            }
+        }
+    }
+}

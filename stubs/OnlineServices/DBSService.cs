@@ -1,0 +1,50 @@
+// Stand-in for the maker's online drive library behind IDBSService (login settings, sending
+// backups to the online drive, the drive program), which is not served.
+using System.Windows.Forms;
+using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
+
+namespace Obtato.Seikyu.OnlineServices
+{
+    /// <summary>
+    /// The online drive stand-in: no login is ever set, so backups stay local; sending and
+    /// starting the drive throw NotSupportedException (their callers show their own error). The
+    /// read-only warning is a plain message box.
+    /// </summary>
+    public class DBSService : IDBSService
+    {
+        private const string NOT_AVAILABLE = "オンラインドライブは利用できません。";
+        private const string READ_ONLY_WARNING = "データファイルが読み取り専用のため、操作できません。";
+        private const string CAPTION = "警告";
+
+        public void StartObtatoDrive()
+        {
+            throw new System.NotSupportedException(NOT_AVAILABLE);
+        }
+
+        public bool CheckLoginSetting()
+        {
+            return false;
+        }
+
+        public void SendBackupFile(string fileName)
+        {
+            throw new System.NotSupportedException(NOT_AVAILABLE);
+        }
+
+        public void SendAutoBackupFile(string fileName)
+        {
+            throw new System.NotSupportedException(NOT_AVAILABLE);
+        }
+
+        public void ShowReadOnlyWarning(string message)
+        {
+            MessageBox.Show(string.IsNullOrEmpty(message) ? READ_ONLY_WARNING : message, CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        }
+
+        /// <summary> The owner (a WPF window) is not used by the plain message box. </summary>
+        public void ShowReadOnlyWarning(object owner, string message)
+        {
+            this.ShowReadOnlyWarning(message);
+        }
+    }
+}
