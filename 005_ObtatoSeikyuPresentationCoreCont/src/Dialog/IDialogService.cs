@@ -75,7 +75,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         DialogResult ShowSaveDialog(string title, string defaultExt, string filter, string initialDirectory, ref string fileName);
 
         /// <summary>読み取り専用の警告を表示する。</summary>
-        void ShowReadOnlyWarning(ViewModelBase owner);
+        void ShowReadOnlyWarning(ViewModelBase owner = null);
 
         /// <summary>動作確認対象外税率ダイアログを表示する。</summary>
         void ShowWarnTaxRateTypeDialog();

@@ -42,7 +42,7 @@ namespace Obtato.Seikyu.Model.Helpers
         /// <summary>
         /// 小数部の桁数。"12.50" は 2、"12" と "1.2.3" は 0。
         /// </summary>
-        public static int NumberDecimalPlaces(string str)
+        public static int NumberDecimalPlaces(this string str)
         {
             string[] tokens = str.Split('.');
             if (tokens.Length == 2)

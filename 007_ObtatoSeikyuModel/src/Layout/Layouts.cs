@@ -19,6 +19,8 @@ namespace Obtato.Seikyu.Model
         public bool Visibility { get; set; }
         public bool Deleted { get; set; }
         public Guid? ImageID { get; set; }
+        /// <summary>レイアウトを最後に変更した日時(テンプレートの更新確認に使う)</summary>
+        public DateTime LayoutModifiedDate { get; set; }
         public PageSize PageSize { get; set; }
         public double PageHeight { get; set; }
         public double PageWidth { get; set; }
@@ -96,7 +98,9 @@ namespace Obtato.Seikyu.Model
         public FormType FormType { get; set; }
         public Guid? ImageID { get; set; }
         public bool UsuallyUse { get; set; }
+        public bool Visibility { get; set; }
         public bool Deleted { get; set; }
         public int OrderNo { get; set; }
+        public DateTime LayoutModifiedDate { get; set; }
     }
 }

@@ -4,9 +4,16 @@ using System.Collections.ObjectModel;
 namespace Obtato.Seikyu.Model
 {
     /// <summary>
+    /// 表を組み立てる部品（行・列・セル）
+    /// </summary>
+    public interface ITableComponent
+    {
+    }
+
+    /// <summary>
     /// 表の行の共通部分
     /// </summary>
-    public interface ITableRowInfo
+    public interface ITableRowInfo : ITableComponent
     {
         ObservableCollection<TableCellInfo> Cells { get; set; }
         int SectionCount { get; set; }
@@ -16,7 +23,7 @@ namespace Obtato.Seikyu.Model
     /// <summary>
     /// 表の列の共通部分
     /// </summary>
-    public interface ITableColumnInfo
+    public interface ITableColumnInfo : ITableComponent
     {
         double ColumnWidth { get; set; }
     }
@@ -25,7 +32,7 @@ namespace Obtato.Seikyu.Model
     /// 表のセル。SectionIndex は行の中の段、ColumnIndex は列の位置。
     /// </summary>
     [Serializable]
-    public class TableCellInfo
+    public class TableCellInfo : ITableComponent
     {
         public int SectionIndex { get; set; }
         public int ColumnIndex { get; set; }

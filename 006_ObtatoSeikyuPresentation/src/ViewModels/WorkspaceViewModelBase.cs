@@ -14,7 +14,7 @@ namespace Obtato.Seikyu.Presentation.ViewModels
     /// メイン画面のタブになるビューモデルの基底クラス。
     /// 閉じるコマンドは CloseWorkSpace イベントを起こし、既定では OnCloseWorkspace がタブの削除を依頼する。
     /// </summary>
-    public abstract class WorkspaceViewModelBase : ViewModelBase, IWorkspace
+    public abstract class WorkspaceViewModelBase : ViewModelBaseEX, IWorkspace
     {
         private static readonly PropertyChangedEventArgs _displayIconUriChangeArgs =
             ObservableHelper.CreateArgs<WorkspaceViewModelBase>(x => x.DisplayIconUri);
@@ -32,13 +32,6 @@ namespace Obtato.Seikyu.Presentation.ViewModels
 
         /// <summary>タブを閉じるよう求められたときに発生する。</summary>
         public event EventHandler<EventArgs> CloseWorkSpace;
-
-        /// <summary>ログ。</summary>
-        [Dependency]
-        public ILogger Logger { get; set; }
-
-        /// <summary>ヘルプトピック。</summary>
-        public virtual HelpTopic Topic { get; set; }
 
         /// <summary>タブのアイコン。</summary>
         public Uri DisplayIconUri

@@ -1,0 +1,20 @@
+using System;
+
+namespace Obtato.Seikyu.BizLogic.Data
+{
+    /// <summary>
+    /// データの読み書きで発生した例外
+    /// </summary>
+    [Serializable]
+    public class DataException : Exception
+    {
+        public DataException()
+        {
+        }
+
+        public DataException(string message)
+            : base(message)
+        {
+        }
+    }
+}
