@@ -106,7 +106,7 @@ namespace Obtato.Seikyu.Converter.DataConvert
             // テンプレートファイルのパスを取得
             var templateRootPath =
                 Path.Combine(
-                    Seikyu16UnityContainer.Resolve<IRegistoryService>("HKLM").ReadString(RegistoryKey.TemplatePath),
+                    Seikyu16UnityContainer.Resolve<Seikyu16.Data.ServiceAgent.IRegistoryService>("HKLM").ReadString(RegistoryKey.TemplatePath),
                     "ConvertTemplate16.dat"
                     );
 

@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlServerCe;
+using System.Text.RegularExpressions;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource.DaoImpl.Models;
 using Obtato.Seikyu.Converter.Seikyu20.Model;
@@ -12,17 +13,23 @@ namespace Obtato.Seikyu.Converter.Seikyu20
     public static class DataFile20Utility
     {
         /// <summary>
-        /// SQL Server Compact のデータファイルの拡張子
+        /// データファイルの拡張子 (".SD" とメジャーバージョン)
         /// </summary>
-        private const string SqlCEExtension = ".sdf";
+        private static readonly Regex DataFileExtension = new Regex(@"^\.SD(?<version>[0-9]+)$", RegexOptions.IgnoreCase);
 
         /// <summary>
-        /// 拡張子が SQL Server Compact のデータファイルの場合 true
+        /// SQL Server Compact を使った最後のバージョン (21 から SQLite)
         /// </summary>
-        /// <param name="ext">拡張子 (".sdf" の形)</param>
+        private const int LastSqlCEVersion = 20;
+
+        /// <summary>
+        /// 拡張子が SQL Server Compact のデータファイル (請求20まで: .SD15 ～ .SD20) の場合 true
+        /// </summary>
+        /// <param name="ext">拡張子 (".SD20" の形)</param>
         public static bool IsDatabaseSqlCE(string ext)
         {
-            return string.Equals(ext, SqlCEExtension, StringComparison.OrdinalIgnoreCase);
+            var match = DataFileExtension.Match(ext ?? string.Empty);
+            return match.Success && int.Parse(match.Groups["version"].Value) <= LastSqlCEVersion;
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using Obtato.Seikyu.Converter.Seikyu20.Model;
 using Obtato.Seikyu.Converter.Seikyu20.Data.DataSource;
 using Slf;
 using Obtato.Seikyu.PresentationCore.DataConvert;
-using Obtato.Seikyu.Model.Exceptions;
 
 namespace Obtato.Seikyu.Converter.DataConvert.To19
 {

@@ -22,14 +22,14 @@ namespace Obtato.Seikyu.Converter.DataConvert.To22
             // Only the borderless stamp and separator bitmap form types are refreshed. Info rows
             // of any other form type are left unchanged.
             var layoutInfoList = Seikyu22TemplateDataAccess.GetQuery<LayoutTemplateInfo, ILayoutTemplateInfoDao>(Seikyu22TemplateDBConnection)
-                .Where(x => x.FormType == FormType.BorderlessStampTemplate || x.FormType == FormType.SeparatorBitmapTemplate);
+                .Where(x => x.FormType == FormType.Receipt || x.FormType == FormType.AddressList6);
 
             // プリインストール(Ver20.1で作成済み)のテンプレートの取得
             var defaultLayout = Seikyu22DataAccess.GetQuery<LayoutBase, ILayoutTemplateDao>(Seikyu22DBConnection);
             // This list is materialised so that the info rows can be changed in memory and then
             // written back one at a time.
             var defaultLayoutInfoList = Seikyu22DataAccess.GetQuery<LayoutTemplateInfo, ILayoutTemplateInfoDao>(Seikyu22DBConnection)
-                .Where(x => x.FormType == FormType.BorderlessStampTemplate || x.FormType == FormType.SeparatorBitmapTemplate)
+                .Where(x => x.FormType == FormType.Receipt || x.FormType == FormType.AddressList6)
                 .ToList();
 
             // A layout is written only when its ID already exists among the preinstalled rows, so

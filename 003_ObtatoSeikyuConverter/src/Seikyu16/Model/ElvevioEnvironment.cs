@@ -28,9 +28,13 @@ namespace Obtato.Seikyu.Converter.Seikyu16.Model
             get { return "Seikyu"; }
         }
 
+        /// <summary>
+        /// 請求16のデータ層はコンバーターの中で動くため、レジストリ(インストール先のテンプレートのパスなど)は
+        /// 実行中のプログラムのバージョンのキーを読みます。
+        /// </summary>
         public string VersionForReg
         {
-            get { return "16.0"; }
+            get { return Obtato.Seikyu.Model.ElvevioEnvironment.Version; }
         }
 
         public string ProductPathForDBS

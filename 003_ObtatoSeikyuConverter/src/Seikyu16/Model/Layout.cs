@@ -389,6 +389,16 @@ namespace Obtato.Seikyu.Converter.Seikyu16.Model
         public bool CanChange { get; set; }
         public bool Deleted { get; set; }
         public ObservableCollection<LayoutControlBase> Controls { get; set; }
+        public FormType FormType { get; set; }
+        public bool UsuallyUse { get; set; }
+        public bool Visibility { get; set; }
+        public Guid? ImageID { get; set; }
+        public DateTime LayoutModifiedDate { get; set; }
+        public double PageHeight { get; set; }
+        public double PageWidth { get; set; }
+        public ColorInfo LineTheme { get; set; }
+        public ColorInfo BackgroundTheme { get; set; }
+        public ColorInfo FontTheme { get; set; }
     }
 
     /// <summary>

@@ -73,6 +73,16 @@ namespace Obtato.Seikyu.Converter.Seikyu16.Model
     [Serializable]
     public class AccountInfo
     {
+        public string BankName { get; set; }
+        public string BankKana { get; set; }
+        public string BankCode { get; set; }
+        public string BranchName { get; set; }
+        public string BranchKana { get; set; }
+        public string BranchCode { get; set; }
+        public string AccountType { get; set; }
+        public string AccountNumber { get; set; }
+        public string AccountName { get; set; }
+        public string AccountKana { get; set; }
     }
 
     /// <summary>

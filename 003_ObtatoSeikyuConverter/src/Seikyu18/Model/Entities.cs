@@ -28,6 +28,9 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model
     public class GeneralInput
     {
         public string Text { get; set; }
+        public int FrecencyScore { get; set; }
+        public int UsedCount { get; set; }
+        public ObservableCollection<DateTime> UsedDates { get; set; }
     }
 
     /// <summary>
@@ -41,6 +44,22 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model
         public ObservableCollection<DateTime> UsedDates { get; set; }
         public int FrecencyScore { get; set; }
         public int Rating { get; set; }
+        public string CustomerCode { get; set; }
+        public string CustomerName { get; set; }
+        public string CustomerKana { get; set; }
+        public string Zip { get; set; }
+        public string Address1 { get; set; }
+        public string Address2 { get; set; }
+        public string Tel { get; set; }
+        public string Fax { get; set; }
+        public string Department { get; set; }
+        public string Position { get; set; }
+        public string ContactPerson { get; set; }
+        public string Title { get; set; }
+        public string Memo { get; set; }
+        public DateTime DateCreated { get; set; }
+        public DateTime DateUpdated { get; set; }
+        public bool UserDefined { get; set; }
     }
 
     /// <summary>
@@ -84,6 +103,10 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model
     public class RecentlyCreatedForm
     {
         public Guid FormID { get; set; }
+        public FormType FormType { get; set; }
+        public string FormNo { get; set; }
+        public string CustomerName { get; set; }
+        public DateTime DateCreated { get; set; }
     }
 
     /// <summary>
@@ -92,5 +115,6 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model
     [Serializable]
     public class Statics
     {
+        public DateTime? LastFormDate { get; set; }
     }
 }

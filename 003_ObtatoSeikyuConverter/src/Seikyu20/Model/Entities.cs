@@ -48,6 +48,20 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
         public int FrecencyScore { get; set; }
         public int UsedCount { get; set; }
         public ObservableCollection<DateTime> UsedDates { get; set; }
+        public string CustomerKana { get; set; }
+        public string Zip { get; set; }
+        public string Address1 { get; set; }
+        public string Address2 { get; set; }
+        public string Tel { get; set; }
+        public string Fax { get; set; }
+        public string Department { get; set; }
+        public string Position { get; set; }
+        public string ContactPerson { get; set; }
+        public string Title { get; set; }
+        public string Memo { get; set; }
+        public DateTime DateCreated { get; set; }
+        public DateTime DateUpdated { get; set; }
+        public bool UserDefined { get; set; }
     }
 
     /// <summary>
@@ -90,6 +104,10 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
     public class RecentlyCreatedForm
     {
         public Guid FormID { get; set; }
+        public FormType FormType { get; set; }
+        public string FormNo { get; set; }
+        public string CustomerName { get; set; }
+        public DateTime DateCreated { get; set; }
     }
 
     /// <summary>
@@ -99,6 +117,9 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
     public class GeneralInput
     {
         public string Text { get; set; }
+        public int FrecencyScore { get; set; }
+        public int UsedCount { get; set; }
+        public ObservableCollection<DateTime> UsedDates { get; set; }
     }
 
     /// <summary>
@@ -110,6 +131,7 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
         public UserSetting UserSetting { get; set; }
         public FormOption FormOption { get; set; }
         public UserInfo UserInfo { get; set; }
+        public AccountInfo AccountInfo { get; set; }
 
         /// <summary>
         /// 事業所データの設定
@@ -155,6 +177,24 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
     }
 
     /// <summary>
+    /// 振込先
+    /// </summary>
+    [Serializable]
+    public class AccountInfo
+    {
+        public string BankName { get; set; }
+        public string BankKana { get; set; }
+        public string BankCode { get; set; }
+        public string BranchName { get; set; }
+        public string BranchKana { get; set; }
+        public string BranchCode { get; set; }
+        public string AccountType { get; set; }
+        public string AccountNumber { get; set; }
+        public string AccountName { get; set; }
+        public string AccountKana { get; set; }
+    }
+
+    /// <summary>
     /// 自社情報
     /// </summary>
     [Serializable]
@@ -187,6 +227,7 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
     [Serializable]
     public class Statics
     {
+        public DateTime? LastFormDate { get; set; }
     }
 
     /// <summary>

@@ -22,6 +22,17 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
         /// 配置したコントロール
         /// </summary>
         public ObservableCollection<LayoutControlBase> Controls { get; set; }
+        public FormType FormType { get; set; }
+        public bool UsuallyUse { get; set; }
+        public bool Visibility { get; set; }
+        public Guid? ImageID { get; set; }
+        public DateTime LayoutModifiedDate { get; set; }
+        public double PageHeight { get; set; }
+        public double PageWidth { get; set; }
+        public ColorInfo LineTheme { get; set; }
+        public ColorInfo BackgroundTheme { get; set; }
+        public ColorInfo FontTheme { get; set; }
+        public PageSize PageSize { get; set; }
     }
 
     /// <summary>

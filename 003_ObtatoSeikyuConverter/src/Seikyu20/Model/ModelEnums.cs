@@ -5,12 +5,13 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
     /// </summary>
     public enum FormType
     {
-        Quote,
-        DeliveryInvoice,
-        Reciept,
-        Detailed,
-        Total,
-        AddressLabel
+        // 数値は請求21以降の帳票の種類と同じ (変換で数値を引き継ぐ)
+        Quote = 0,
+        DeliveryInvoice = 1,
+        Reciept = 3,
+        Detailed = 2,
+        Total = 5,
+        AddressLabel = 4
     }
 
     /// <summary>
@@ -28,15 +29,16 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
     /// </summary>
     public enum ItemType
     {
-        Normal,
-        Tax,
-        Sum,
-        Gensen,
-        Note,
-        Paid,
-        Empty,
-        TotalAmountWithTaxRate,
-        TotalConsumptionTaxWithTaxRate
+        // 数値は請求21以降の明細行の種類と同じ (変換で数値を引き継ぐ)
+        Normal = 2,
+        Tax = 0,
+        Sum = 1,
+        Gensen = 3,
+        Note = 4,
+        Paid = 5,
+        Empty = 8,
+        TotalAmountWithTaxRate = 6,
+        TotalConsumptionTaxWithTaxRate = 7
     }
 
     /// <summary>
@@ -93,11 +95,12 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
     /// </summary>
     public enum LineType
     {
-        None,
-        Thin,
-        Thick,
-        Dot,
-        Dash
+        // 数値は請求21以降の線の種類と同じ (変換で数値を引き継ぐ)
+        None = 1,
+        Thin = 0,
+        Thick = 4,
+        Dot = 2,
+        Dash = 3
     }
 
     /// <summary>
@@ -111,14 +114,15 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model
         Products,
         Setting,
         CSVImport,
-        FormTemplateList,
-        FavoriteSearchList,
-        DataManagementCreate,
-        DataManagementBackup,
-        DataManagementSelect,
-        DataManagementRestore,
-        VersionInfo,
-        InvokeObtatoDrive
+        // 以下の数値は請求21以降のメニューの動作と同じ (変換で数値を引き継ぐ)
+        FormTemplateList = 10,
+        FavoriteSearchList = 11,
+        DataManagementCreate = 6,
+        DataManagementBackup = 7,
+        DataManagementSelect = 8,
+        DataManagementRestore = 9,
+        VersionInfo = 12,
+        InvokeObtatoDrive = 13
     }
 
     /// <summary>
