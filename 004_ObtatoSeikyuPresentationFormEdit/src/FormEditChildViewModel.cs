@@ -130,6 +130,15 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             if (PropertyChanged != null) PropertyChanged(this, args);
         }
 
+        /// <summary>
+        /// 式で指定したプロパティの変更を通知する (例: NotifyPropertyChanged(() => Data))
+        /// </summary>
+        protected void NotifyPropertyChanged<T>(Expression<Func<T>> propertyExpression)
+        {
+            var member = (MemberExpression)propertyExpression.Body;
+            NotifyPropertyChanged(new PropertyChangedEventArgs(member.Member.Name));
+        }
+
         /// <summary>プロパティ変更通知</summary>
         /// <param name="propertyName">プロパティ名</param>
         protected void NotifyPropertyChanged(string propertyName)

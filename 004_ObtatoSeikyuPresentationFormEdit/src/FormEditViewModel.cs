@@ -26,7 +26,6 @@ using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model.Helpers;
-using Obtato.Seikyu.Model.TableItem.Base;
 using Obtato.Seikyu.Presentation.ViewModels;
 using System.Windows.Threading;
 using Obtato.Seikyu.BizLogic;
@@ -1744,7 +1743,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             this.FormType = FormType.AddressList6;
             // Customer labels always use the standard address-label layout and begin in the print
             // preview.
-            Layout = Dialog.FormTypeHelper.GetStandardLayout(FormType.AddressList6, null);
+            Layout = Presentation.Dialog.FormTypeHelper.GetStandardLayout(FormType.AddressList6, null);
             LoadLayoutFormat(null, Layout);
 
             var vm = UnitySingleton.Instance.Container.Resolve<MultiCustomerViewModel>();
@@ -2837,7 +2836,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             IsOptionPanelExpanded = isExpanded;
         }
 
-        private Setting ReadSettingFile()
+        private Model.Setting ReadSettingFile()
         {
             try
             {

@@ -6,7 +6,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
     /// <summary>
     /// ImageDisplayView.xaml の相互作用ロジック
     /// </summary>
-    [Common.Core.CoverageExclusive("Viewクラスのため")]
+    [Obtato.Common.Core.CoverageExclusive("Viewクラスのため")]
     public partial class ImageDisplayView : Window
     {
 		/// <summary>

@@ -437,6 +437,8 @@ namespace Obtato.Seikyu.Presentation
             u.RegisterType<ICriticalTaskManager, CriticalTaskManager>();
             u.RegisterType<ISeikyuConvert, SeikyuConvert>();
             u.RegisterType<ConvertingViewModel>(new ContainerControlledLifetimeManager());
+            u.RegisterType<IOnlineService, Obtato.Seikyu.OnlineServices.OnlineService>(new ContainerControlledLifetimeManager());
+            u.RegisterType<IDBSService, Obtato.Seikyu.OnlineServices.DBSService>(new ContainerControlledLifetimeManager());
 
             // ライブラリに移動したインタフェースの登録
             u.RegisterType<IEnvironmentImpl, EnvironmentImpl>();

@@ -39,5 +39,18 @@ namespace Obtato.Seikyu.Presentation {
         internal static extern bool SetForegroundWindow(IntPtr hWnd);
         [DllImport("USER32.DLL", CharSet = CharSet.Auto)]
         internal static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
+        [DllImport("USER32.DLL", CharSet = CharSet.Auto)]
+        internal static extern uint GetWindowLong(IntPtr hWnd, int nIndex);
+        [DllImport("USER32.DLL", CharSet = CharSet.Auto)]
+        internal static extern uint SetWindowLong(IntPtr hWnd, int nIndex, WindowStyleFlag dwNewLong);
+    }
+
+    /// <summary>
+    /// ウィンドウのスタイル (GWL_STYLE)
+    /// </summary>
+    [Flags]
+    internal enum WindowStyleFlag : uint {
+        /// <summary>最小化ボタン (WS_MINIMIZEBOX)</summary>
+        MinimizeBox = 0x00020000,
     }
 }

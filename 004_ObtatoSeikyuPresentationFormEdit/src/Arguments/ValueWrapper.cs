@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Obtato.Seikyu.BizLogic.Undo;
-using Obtato.Seikyu.BizLogic.Undo.Helpers;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.Arguments
 {

@@ -12,7 +12,6 @@ using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.FormEdit.Common;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.Presentation.FormEdit.DataEditor;
-using Obtato.Seikyu.Presentation.ViewModel;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;
 using Unity;

@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using System.ComponentModel;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.Presentation.FormEdit.Arguments;
-using Obtato.Seikyu.Presentation.FormEdit.Setting;
 namespace Obtato.Seikyu.Presentation.FormEdit.Common
 {
     /// <summary>

@@ -1,6 +1,5 @@
 namespace Obtato.Seikyu.Presentation.FormEdit.Common
 {
-    using Microsoft.Practices.ObjectBuilder2;
     using Obtato.Seikyu.Model;
     using Obtato.Seikyu.Presentation.Dialog;
     using System;

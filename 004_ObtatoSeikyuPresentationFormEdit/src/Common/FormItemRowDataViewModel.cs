@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using Obtato.Seikyu.BizLogic.DI;
 using Unity;
-using Microsoft.Practices.ObjectBuilder2;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.FormEdit.DataEditor;

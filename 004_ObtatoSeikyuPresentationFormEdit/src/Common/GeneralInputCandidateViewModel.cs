@@ -5,7 +5,6 @@ using Unity;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;
-using Obtato.Seikyu.Model.CommonAppConstants;
 using System.Globalization;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.Common

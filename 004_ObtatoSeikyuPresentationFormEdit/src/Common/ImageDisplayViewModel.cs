@@ -17,7 +17,7 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Media;
 using YSeikyu = Obtato.Seikyu;
-using Obtato.Seikyu.Presentation.FormEdit.Properties;
+using Obtato.Seikyu.Presentation.Properties;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.Common
 {
@@ -226,7 +226,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             SettingImageCommand = new SimpleCommand<object, object>(OnOK);
             ImageDoubleClickCommand = new SimpleCommand<object, object>(OnImageDoubleClick);
             this.Logger = UnitySingleton.Instance.Container.Resolve<ILogger>();
-            this.WindowTitle = YSeikyu.Presentation.FormEdit.Properties.Resources.ApplicationName;
+            this.WindowTitle = YSeikyu.Presentation.Properties.Resources.ApplicationName;
         }
 
         #region COMMAND登録

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Forms;
 
 using Unity;
+using DependencyAttribute = Unity.DependencyAttribute;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Collections.Generic;
@@ -17,12 +18,11 @@ using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.Dialog;
-using Obtato.Seikyu.Presentation.Dialog.Coordinator;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.Presentation.FormEdit.Helpers;
 using Obtato.Seikyu.Presentation.DataManagement.Common;
 using Obtato.Seikyu.PresentationCore.Commands;
-using Obtato.Seikyu.Presentation.FormEdit.Properties;
+using Obtato.Seikyu.Presentation.Properties;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.Common
 {

@@ -10,7 +10,6 @@ using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Model.Helpers;
 using Obtato.Seikyu.Presentation.Dialog;
-using Obtato.Seikyu.Presentation.FormEdit.EditLayout;
 using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.PresentationCore.Commands;
 
@@ -71,7 +70,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 			DownloadTemplateCommand = new SimpleCommand<object, object>(
 				x =>
 				{
-					OpenUrl(Obtato.Seikyu.Presentation.FormEdit.Properties.Resources.URL_DownloadTemplate);
+					OpenUrl(Obtato.Seikyu.Presentation.Properties.Resources.URL_DownloadTemplate);
 				});
 			CopySelectedLayoutCommand = new SimpleCommand<object, LayoutBase>(CopySelectedLayout);
 			LoadedCommand = new SimpleCommand<object, object>(Load);

@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.BizLogic.Undo;
+using ICommand = System.Windows.Input.ICommand;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.FormEdit.Arguments;
@@ -88,7 +89,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		/// <summary>
 		/// 読み込まれた時のイベントハンドラ
 		/// </summary>
-		[Hierarchy(StatusType = TargetType.None)]
+		[Hierarchy(StatusType = TargetType.Ignore)]
 		public ICommand LoadedCommand { get; private set; }
 		private void Loaded(EventToCommandArgs args)
 		{
@@ -100,7 +101,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		/// <summary>
 		/// Undo操作
 		/// </summary>
-		[Hierarchy(StatusType = TargetType.None)]
+		[Hierarchy(StatusType = TargetType.Ignore)]
 		public ICommand UndoCommand
 		{
 			get
@@ -123,7 +124,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		/// <summary>
 		/// Redo操作
 		/// </summary>
-		[Hierarchy(StatusType = TargetType.None)]
+		[Hierarchy(StatusType = TargetType.Ignore)]
 		public ICommand RedoCommand
 		{
 			get
@@ -141,7 +142,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		/// <summary>
 		/// 変更の記録開始
 		/// </summary>
-		[Hierarchy(StatusType = TargetType.None)]
+		[Hierarchy(StatusType = TargetType.Ignore)]
 		public ICommand BeginRecordChangesCommand
 		{
 			get
@@ -159,7 +160,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		/// <summary>
 		/// 変更の記録終了
 		/// </summary>
-		[Hierarchy(StatusType = TargetType.None)]
+		[Hierarchy(StatusType = TargetType.Ignore)]
 		public ICommand EndRecordChangesCommand
 		{
 			get
@@ -175,7 +176,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		/// <summary>
 		/// マージン再計算を一時中断
 		/// </summary>
-		[Hierarchy(StatusType = TargetType.None)]
+		[Hierarchy(StatusType = TargetType.Ignore)]
 		public ICommand SuspendRecalcMarginCommand
 		{
 			get
@@ -190,7 +191,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		/// <summary>
 		/// マージン再計算を再開
 		/// </summary>
-		[Hierarchy(StatusType = TargetType.None)]
+		[Hierarchy(StatusType = TargetType.Ignore)]
 		public ICommand ResumeRecalcMarginCommand
 		{
 			get

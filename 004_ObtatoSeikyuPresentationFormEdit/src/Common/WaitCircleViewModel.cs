@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.Dialog;
-using Obtato.Seikyu.Presentation.Dialog.SelectReportDialog;
 using Obtato.Seikyu.PresentationCore.Commands;
 using System.Collections.ObjectModel;
 namespace Obtato.Seikyu.Presentation.FormEdit.Common

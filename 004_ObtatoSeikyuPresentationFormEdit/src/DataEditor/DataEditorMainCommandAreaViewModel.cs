@@ -1,7 +1,6 @@
 using Unity;
 using Obtato.Seikyu.Presentation.FormEdit.Common;
 using Obtato.Seikyu.Presentation.Dialog;
-using Obtato.Seikyu.Presentation.Dialog.SelectReportDialog;
 using Obtato.Seikyu.PresentationCore.Commands;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor

@@ -1,6 +1,5 @@
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.FormEdit.Common;
-using Obtato.Seikyu.Presentation.SwitchContent;
 using Obtato.Seikyu.PresentationCore.Commands;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor

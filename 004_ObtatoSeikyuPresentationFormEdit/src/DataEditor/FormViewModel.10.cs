@@ -12,13 +12,10 @@ using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.BizLogic.ElvevioEnvironment;
 using Obtato.Seikyu.Model;
-using Obtato.Seikyu.Model.Enums;
 using Obtato.Seikyu.Model.Helpers;
 using Obtato.Seikyu.Presentation.FormEdit.Arguments;
 using Obtato.Seikyu.Presentation.FormEdit.Common;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
-using Obtato.Seikyu.Presentation.FormEdit.Forms.FormTemplateCellAdapter;
-using Obtato.Seikyu.Presentation.FormEdit.Forms.FormView;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
 {

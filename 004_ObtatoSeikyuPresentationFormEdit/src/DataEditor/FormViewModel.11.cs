@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Unity;
-using Obtato.Seikyu.BizLogic.Accounting;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.DI;
-using Obtato.Seikyu.BizLogic.Search;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.FormEdit.Arguments;
 using Obtato.Seikyu.Presentation.FormEdit.Common;
@@ -160,7 +158,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             // The flag is on only when withholding tax exists and the form date falls inside the
             // term; a missing date gives false.
             this.FukkotokubetsuShotokuZei.Value =
-                gensenZeigakuType.Equals(GensenZeigakuType.Calc) && this.IsFukkoTokubetsuShotokuZeiTerm(formDate);
+                gensenZeigakuType.Equals(Model.GensenZeigakuType.Calc) && this.IsFukkoTokubetsuShotokuZeiTerm(formDate);
         }
 
         /// <summary>

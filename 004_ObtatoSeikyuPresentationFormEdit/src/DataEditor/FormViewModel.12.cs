@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
-using Obtato.Seikyu.BizLogic.Logic;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Model.Logic;
 using Obtato.Seikyu.Presentation.Dialog;

@@ -337,7 +337,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 // With no printer driver registered, the preview cannot be shown, so an error
                 // message is displayed instead.
                 Obtato.Seikyu.BizLogic.DI.UnitySingleton.Instance.Container.Resolve<Obtato.Seikyu.Presentation.Dialog.IDialogService>().Show(
-                    Obtato.Seikyu.Presentation.FormEdit.Properties.Resources.Message004_M043,
+                    Obtato.Seikyu.Presentation.Properties.Resources.Message004_M043,
                     System.Windows.MessageBoxButton.OK,
                     System.Windows.MessageBoxImage.Hand
                 );

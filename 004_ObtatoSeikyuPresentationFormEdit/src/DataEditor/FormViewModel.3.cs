@@ -16,16 +16,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
     using Obtato.Seikyu.Model.Helpers;
     using Obtato.Seikyu.Presentation.FormEdit.Arguments;
     using Obtato.Seikyu.Presentation.FormEdit.Common;
-    using Obtato.Seikyu.Presentation.FormEdit.Common.FormSections.BasicSection;
-    using Obtato.Seikyu.Presentation.FormEdit.Common.FormSections.ItemTableSection;
     using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
-    using Obtato.Seikyu.Presentation.FormEdit.TemplateEditor;
-    using Obtato.Seikyu.Presentation.FormEdit.Utilitys;
-    using Obtato.Seikyu.Presentation.Utitlys.ViewModels;
 
-    using ComponentModel;
 
-    using Utility;
 
     /// <summary>
     /// 請求書編集画面VM
@@ -61,7 +54,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 if (this._isNotifiedItemRowTypeChanged != value)
                 {
                     this._isNotifiedItemRowTypeChanged = value;
-                    this.NotifyPropertyChanged(this._isNotifiedItemRowTypeChangedChangeArgs);
+                    this.NotifyPropertyChanged(_isNotifiedItemRowTypeChangedChangeArgs);
                 }
             }
         }
@@ -85,7 +78,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 if (this._isRowCopying != value)
                 {
                     this._isRowCopying = value;
-                    this.NotifyPropertyChanged(this._isRowCopyingChangeArgs);
+                    this.NotifyPropertyChanged(_isRowCopyingChangeArgs);
                 }
             }
         }
@@ -109,7 +102,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 if (this._isRowCutting != value)
                 {
                     this._isRowCutting = value;
-                    this.NotifyPropertyChanged(this._isRowCuttingChangeArgs);
+                    this.NotifyPropertyChanged(_isRowCuttingChangeArgs);
                 }
             }
         }

@@ -3,11 +3,8 @@ using System.Windows;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;
-using Obtato.Seikyu.Presentation.Core;
-using Obtato.Seikyu.Presentation.Core.Misc;
 using Obtato.Seikyu.Presentation.FormEdit.Common;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
-using Obtato.Seikyu.Presentation.FormEdit.PageEditor;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
 {

@@ -6,7 +6,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
 {
     public static class BrushHelper
     {
-        public static ColorInfo ToColorInfo(Brush brush)
+        public static ColorInfo ToColorInfo(this Brush brush)
         {
             var solidBrush = brush as SolidColorBrush;
 

@@ -5,7 +5,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
 {
     public static class ImageHelper
     {
-        public static BitmapImage ToBitmapImage(byte[] bytes)
+        public static BitmapImage ToBitmapImage(this byte[] bytes)
         {
             // The stream is not disposed here because the image may still read from it after
             // EndInit.

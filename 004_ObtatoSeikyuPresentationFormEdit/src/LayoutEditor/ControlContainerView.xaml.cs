@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Obtato.Seikyu.Presentation.FormEdit.Resources;
 using Obtato.Seikyu.PresentationCore;
 using InformatixControls = Infragistics.Windows.Controls;
 using Obtato.Seikyu.Presentation.FormEdit.UIComponents;

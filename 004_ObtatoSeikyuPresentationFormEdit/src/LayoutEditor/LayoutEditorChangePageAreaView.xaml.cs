@@ -1,12 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using Obtato.Seikyu.BizLogic.LayoutEditor;
 using Unity;
 using Obtato.Seikyu.PresentationCore;
-using Obtato.Seikyu.Presentation.FormEdit.Resources;
 using Obtato.Seikyu.Model;
 using Obtato.Common.Core;
-using Obtato.Print.Xps;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 {

@@ -2,9 +2,7 @@ using System.Windows;
 using System.Windows.Automation.Provider;
 using System.Windows.Controls;
 using Obtato.Seikyu.PresentationCore;
-using Obtato.Seikyu.Presentation.FormEdit.Resources;
 using Obtato.Seikyu.Presentation.FormEdit.UIComponents;
-using Obtato.Seikyu.BizLogic.LayoutEditor;
 using Unity;
 using Obtato.Common.Core;
 

@@ -21,185 +21,54 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor {
 	/// </summary>
 	public partial class LayoutPropertyPopupViewModel : ChildViewModelBase {
 
-		private bool isExpand;
-
-		/// <summary>
-		/// レイアウトエディタ本体の ViewModel を表すプロパティです。
-		/// 継承先の ViewModel にて参照したいフィールドやメソッドにアクセスする場合に使用します。
-		/// </summary>
-		public MainContentViewModel ParentContent { get; set; }
 
 		#region プロパティ
-		/// <summary>
-		/// 選択中のコントロールを取得または設定します。
-		/// </summary>
-		public IEnumerable<ISelectable> SelectedControls { get; set; }
 
 		#region テキスト
-		/// <summary>
-		/// テキストスタイル適用の有無を取得または設定します。
-		/// ture:適用する/false:適用しない
-		/// </summary>
-		public bool IsUseTextStyle { get; set; }
 
-		/// <summary>
-		/// フォントを取得または設定します。
-		/// </summary>
-		public FontFamily FontFamily { get; set; }
-		/// <summary>
-		/// フォントサイズを取得または設定します。
-		/// </summary>
-		public double? FontSize { get; set; }
-		/// <summary>
-		/// 太字の有無を取得または設定します。
-		/// true:太字/false:太字にしない
-		/// </summary>
-		public bool? IsBold { get; set; }
-		/// <summary>
-		/// 斜体の有無を取得または設定します。
-		/// true:左斜体/false:左斜体にしない
-		/// </summary>
-		public bool? IsItalic { get; set; }
-		/// <summary>
-		/// アンダーラインの有無を取得または設定します。
-		/// true:アンダーライン/false:アンダーラインなし
-		/// </summary>
-		public bool? IsUnderline { get; set; }
-		/// <summary>
-		/// 横配置の種類を取得または設定します。
-		/// </summary>
-		public Model.HorizontalAlignment? HorizontalAlignment { get; set; }
-		/// <summary>
-		/// 縦配置の種類を取得または設定します。
-		/// </summary>
-		public Model.VerticalAlignment? VerticalAlignment { get; set; }
-		/// <summary>
-		/// 文字色を取得または設定します。
-		/// </summary>
-		public Brush Foreground { get; set; }
-		/// <summary>
-		/// フォントテーマ対象とするか設定します。
-		/// </summary>
-		public bool? IsUseFontTheme { get; set; }
+
+
+
+
+
+
+
+
+
 		#endregion
-
 		#region レイアウト
-		/// <summary>
-		/// レイアウトの指定の有無を取得または設定します。
-		/// ture:指定する/false:指定しない
-		/// </summary>
-		public bool IsUseLayout { get; set; }
+
 		#region 座標
-		/// <summary>
-		/// コントロール生成時に初期値を指定するか取得または設定します。
-		/// </summary>
-		public bool IsUseCoordinate { get; set; }
-		/// <summary>
-		/// 水平方向の座標を取得または設定します。
-		/// </summary>
-		public double? X { get; set; }
-		/// <summary>
-		/// 垂直方向の座標を取得または設定します。
-		/// </summary>
-		public double? Y { get; set; }
 
-		/// <summary>
-		/// コントロール生成時に高さを指定するか取得または設定します。
-		/// </summary>
-		public bool IsUseHeight { get; set; }
-		/// <summary>
-		/// コントロールの高さを取得または設定します。
-		/// </summary>
-		public double? Height { get; set; }
-		/// <summary>
-		/// コントロール生成時に幅を指定するか取得または設定します。
-		/// </summary>
-		public bool IsUseWidth { get; set; }
-		/// <summary>
-		/// コントロールの幅を取得または設定します。
-		/// </summary>
-		public double? Width { get; set; }
 
-		/// <summary>
-		/// ページオンリーを使用するか取得または設定します。
-		/// </summary>
-		public bool IsUsePageOnly { get; set; }
-		/// <summary>
-		/// 1ページ目に表示するか取得または設定します。
-		/// </summary>
-		public bool? IsFirstPageOnly { get; set; }
-		/// <summary>
-		/// 最終ページに表示するか取得または設定します。
-		/// </summary>
-		public bool? IsLastPageOnly { get; set; }
+
+
+
+
+
+
+
+
 		#endregion
 		#endregion
-
 		#region 画像
-		/// <summary>
-		/// 画像の指定の有無を取得または設定します。
-		/// ture:指定する/false:指定しない
-		/// </summary>
-		public bool IsUseImage { get; set; }
-		/// <summary>
-		/// 画像の id を取得または設定します。
-		/// </summary>
-		public Guid? ImageId { get; set; }
-		#endregion
 
+
+		#endregion
 		#region 伝票
-		/// <summary>
-		/// 用紙設定の利用の有無を取得または設定します。
-		/// </summary>
-		public bool IsUseForm { get; set; }
-		/// <summary>
-		/// 用紙の補給伝票適用の有無を取得または設定します。
-		/// </summary>
-		public bool IsSupplyForm { get; set; }
-		/// <summary>
-		/// 用紙サイズ(A4、A5、はがき)を取得または設定します。
-		/// </summary>
-		public Model.PageSize PageSize { get; set; }
-		/// <summary>
-		/// 用紙の高さを取得または設定します。
-		/// </summary>
-		public double? PageHeight { get; set; }
-		/// <summary>
-		/// 用紙の幅を取得または設定します。
-		/// </summary>
-		public double? PageWidth { get; set; }
-		/// <summary>
-		/// 区切りページの設定の利用の有無を取得または設定します。
-		/// </summary>
-		public bool IsUseSection { get; set; }
-		/// <summary>
-		/// 残りページに区切りページの設定を適用するかを取得または設定します。
-		/// </summary>
-		public bool IsUseRestPage { get; set; }
-		/// <summary>
-		/// 伝票当たり分割数値を取得または設定します。
-		/// </summary>
-		public int SectionCount { get; set; }
-		/// <summary>
-		/// 表紙詳細の利用の有無を取得または設定します。
-		/// </summary>
-		public bool IsUseTile { get; set; }
-		/// <summary>
-		/// 印刷範囲の上下の余白を取得または設定します。
-		/// </summary>
-		public double? TopBottomMargin { get; set; }
-		/// <summary>
-		/// 印刷範囲の左右の余白を取得または設定します。
-		/// </summary>
-		public double? RightLeftMargin { get; set; }
-		/// <summary>
-		/// 最大列数を取得または設定します。
-		/// </summary>
-		public int ColumnCount { get; set; }
-		/// <summary>
-		/// 最大行数を取得または設定します。
-		/// </summary>
-		public int RowCount { get; set; }
+
+
+
+
+
+
+
+
+
+
+
+
+
 		#endregion
 
 		#endregion

@@ -2,19 +2,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 {
     using System.Linq.Expressions;
     using Obtato.Seikyu.Presentation.ViewModels;
-    using Obtato.Seikyu.Presentation.Actions;
     using Obtato.Seikyu.Presentation.Dialog;
-    using Obtato.Seikyu.Presentation.Common.Converters;
-    using Obtato.Seikyu.Presentation.Common;
     using System.Windows;
-    using Obtato.Seikyu.Form;
-    using Obtato.Seikyu.Form.Controls;
-    using Obtato.Seikyu.Presentation.FormEdit.MsgSettings;
-    using Obtato.Seikyu.Form.Resources;
     using System.Windows.Media;
-    using Obtato.Seikyu.Form.EventArgs;
-    using Obtato.Seikyu.Form.Print;
-    using Obtato.Seikyu.Form.Extensions;
     using System.ComponentModel;
     using Obtato.CommonApp.Print.Xps;
     /// <summary>
@@ -23,227 +13,67 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
     public partial class LayoutPropertyPopupViewModel : ChildViewModelBase
     {
 
-        /// <summary>
-        /// Each cached argument object is built once, when the type is first initialised, and
-        /// shared by every instance. Raising a change with it then allocates nothing per call.
-        /// Because the field is not readonly, reassigning it would change the notification for all
-        /// open popups at once.
-        /// </summary>
-        private static PropertyChangedEventArgs _founderChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.Founder);
 
-        /// <summary>
-        /// The argument object is shared across instances and threads, so nothing should ever
-        /// mutate it. Only the property name it carries is read by listeners.
-        /// </summary>
-        private static PropertyChangedEventArgs _parentContentChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.ParentContent);
 
-        private static PropertyChangedEventArgs _isLayoutPropertyOpenedChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsLayoutPropertyOpened);
 
-        private static PropertyChangedEventArgs _isLoadingChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsLoading);
 
-        private static PropertyChangedEventArgs _selectedControlsChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.SelectedControls);
 
-        /// <summary>
-        /// The IsUse flags and the value properties each get their own argument object. A change to
-        /// a value and a change to whether its section applies can then be raised independently of
-        /// each other.
-        /// </summary>
-        private static PropertyChangedEventArgs _isUseDataChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseData);
 
-        private static PropertyChangedEventArgs _isEditDataChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsEditData);
 
-        private static PropertyChangedEventArgs _dataTextChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.DataText);
 
-        private static PropertyChangedEventArgs _formatExampleChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.FormatExample);
 
-        private static PropertyChangedEventArgs _isUseStringFormatChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseStringFormat);
 
-        private static PropertyChangedEventArgs _stringPrefixChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.StringPrefix);
 
-        private static PropertyChangedEventArgs _stringSuffixChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.StringSuffix);
 
-        private static PropertyChangedEventArgs _isUseNumFormatChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseNumFormat);
 
-        private static PropertyChangedEventArgs _isDisplayCommaChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsDisplayComma);
 
-        private static PropertyChangedEventArgs _numberPrefixChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.NumberPrefix);
 
-        private static PropertyChangedEventArgs _numberSuffixChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.NumberSuffix);
 
-        private static PropertyChangedEventArgs _numberNegateChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.NumberNegate);
 
-        private static PropertyChangedEventArgs _isUseDateFormatChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseDateFormat);
 
-        private static PropertyChangedEventArgs _dateFormatStringChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.DateFormatString);
 
-        private static PropertyChangedEventArgs _isUsePageFormatChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUsePageFormat);
 
-        private static PropertyChangedEventArgs _numberOfPagesFormatChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.NumberOfPagesFormat);
 
-        private static PropertyChangedEventArgs _isUseHideIfGensenEmptyChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseHideIfGensenEmpty);
 
-        private static PropertyChangedEventArgs _hideIfGensenEmptyChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.HideIfGensenEmpty);
 
-        /// <summary>
-        /// The table group has one flag for the whole table and separate flags for the column, row
-        /// and footer parts. Each needs its own notification so the matching part of the popup can
-        /// be refreshed by itself.
-        /// </summary>
-        private static PropertyChangedEventArgs _isUseTableChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTable);
 
-        private static PropertyChangedEventArgs _isUseTableColumnChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTableColumn);
 
-        private static PropertyChangedEventArgs _isUseTableRowChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTableRow);
 
-        private static PropertyChangedEventArgs _isUseTableFooterChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTableFooter);
 
-        /// <summary>
-        /// TableColumnCount, TableItemRowCount and TableItemFooterRowCount are distinct members
-        /// with distinct arguments. Raising one does not refresh the others.
-        /// </summary>
-        private static PropertyChangedEventArgs _tableColumnCountChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableColumnCount);
 
-        private static PropertyChangedEventArgs _tableItemRowCountChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableItemRowCount);
 
-        private static PropertyChangedEventArgs _tableItemFooterRowCountChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableItemFooterRowCount);
 
-        private static PropertyChangedEventArgs _isShowTableFooterChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsShowTableFooter);
 
-        /// <summary>
-        /// TableFooterColumnCount is separate from TableColumnCount. Raising one does not notify
-        /// bindings of the other.
-        /// </summary>
-        private static PropertyChangedEventArgs _tableFooterColumnCountChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableFooterColumnCount);
 
-        private static PropertyChangedEventArgs _isUseColumnChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseColumn);
 
-        private static PropertyChangedEventArgs _columnWidthChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.ColumnWidth);
 
-        private static PropertyChangedEventArgs _isUseColumnHideIfGensenEmptyChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseColumnHideIfGensenEmpty);
 
-        private static PropertyChangedEventArgs _columnHideIfGensenEmptyChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.ColumnHideIfGensenEmpty);
 
-        private static PropertyChangedEventArgs _isUseTableRowPanelChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTableRowPanel);
 
-        private static PropertyChangedEventArgs _isUseRowChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseRow);
 
-        private static PropertyChangedEventArgs _tableRowSectionCountChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableRowSectionCount);
 
-        private static PropertyChangedEventArgs _tableRowHeightChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableRowHeight);
 
-        private static PropertyChangedEventArgs _isUseItemRowFooterChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseItemRowFooter);
 
-        private static PropertyChangedEventArgs _tableItemFooterTypeChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableItemFooterType);
 
-        private static PropertyChangedEventArgs _tableItemFooterTextChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableItemFooterText);
 
-        private static PropertyChangedEventArgs _isUseSealChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseSeal);
 
-        private static PropertyChangedEventArgs _sealCountChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.SealCount);
 
-        private static PropertyChangedEventArgs _stringOrientationChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.StringOrientation);
 
-        private static PropertyChangedEventArgs _isUseBackgroundChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseBackground);
 
-        private static PropertyChangedEventArgs _backgroundChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.Background);
 
-        private static PropertyChangedEventArgs _isUseBackgroundThemeChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseBackgroundTheme);
 
-        private static PropertyChangedEventArgs _isUseBackgroundStripeChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseBackgroundStripe);
 
-        private static PropertyChangedEventArgs _isBackgroundStripeChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsBackgroundStripe);
 
-        private static PropertyChangedEventArgs _backgroundStripeChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.BackgroundStripe);
 
-        /// <summary>
-        /// The border settings follow one pattern per edge: an IsSet flag, a brush and a line type,
-        /// plus an IsUse...Theme flag further down. Adding a new edge means adding all four
-        /// argument fields together.
-        /// </summary>
-        private static PropertyChangedEventArgs _isUseLineChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseLine);
 
-        private static PropertyChangedEventArgs _lineBrushChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.LineBrush);
 
-        private static PropertyChangedEventArgs _isUseLineThemeChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseLineTheme);
 
-        private static PropertyChangedEventArgs _lineTypeChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.LineType);
 
-        private static PropertyChangedEventArgs _isUseBoxBorderChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseBoxBorder);
 
-        /// <summary>
-        /// The left, top, right and bottom edges each repeat the IsSet, Brush and Type trio.
-        /// </summary>
-        private static PropertyChangedEventArgs _isSetLeftLineChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsSetLeftLine);
 
-        private static PropertyChangedEventArgs _leftLineBrushChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.LeftLineBrush);
 
-        private static PropertyChangedEventArgs _leftLineTypeChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.LeftLineType);
 
-        private static PropertyChangedEventArgs _isSetTopLineChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsSetTopLine);
 
-        private static PropertyChangedEventArgs _topLineBrushChangeArgs =
-            ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TopLineBrush);
 
         private static PropertyChangedEventArgs _topLineTypeChangeArgs =
             ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TopLineType);

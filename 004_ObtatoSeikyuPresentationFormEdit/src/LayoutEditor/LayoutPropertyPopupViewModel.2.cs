@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;
-using Obtato.Seikyu.Presentation.Diagrams;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.FormEdit.Arguments;
 using Obtato.Seikyu.Presentation.FormEdit.Common;
@@ -184,12 +183,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 
             targets.CopyToRestPage();
         }
-
         #region プロパティ変更通知
-
         #region Founder
 
-        private FormEditViewModel _founder;
         /// <summary>
         /// The event args are cached once per type and shared by every instance, which avoids
         /// allocating on each notification. The same pattern is used for every property below.
@@ -212,10 +208,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region ParentContent
 
-        private MainContentViewModel _parentContent;
         private static readonly PropertyChangedEventArgs _parentContentChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.ParentContent);
         /// <summary>
         /// MainContentViewModelのプロパティ
@@ -233,9 +227,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsLayoutPropertyOpened
-        private bool _isLayoutPropertyOpened;
+
         private static readonly PropertyChangedEventArgs _isLayoutPropertyOpenedChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsLayoutPropertyOpened);
         /// <summary>
         /// レイアウトプロパティポップアップの表示状態
@@ -254,9 +247,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsLoading
-        private bool _isLoading;
+
         private static readonly PropertyChangedEventArgs _isLoadingChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsLoading);
         /// <summary>
         /// 読込中かどうか
@@ -275,9 +267,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region SelectedControls
-        private IEnumerable<ISelectable> _selectedControls;
+
         private static readonly PropertyChangedEventArgs _selectedControlsChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.SelectedControls);
         /// <summary>
         /// SelectedControlsのプロパティ
@@ -300,9 +291,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseData
-        private bool _isUseData;
+
         private static readonly PropertyChangedEventArgs _isUseDataChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseData);
         /// <summary>
         /// IsUseDataのプロパティ
@@ -320,9 +310,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsEditData
-        private bool _isEditData;
+
         private static readonly PropertyChangedEventArgs _isEditDataChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsEditData);
         /// <summary>
         /// IsEditDataのプロパティ
@@ -340,9 +329,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region DataText
-        private string _dataText;
+
         private static readonly PropertyChangedEventArgs _dataTextChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.DataText);
         /// <summary>
         /// DataTextのプロパティ
@@ -363,9 +351,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region FormatExample
-        private string _formatExample;
+
         private static readonly PropertyChangedEventArgs _formatExampleChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.FormatExample);
         /// <summary>
         /// FormatExampleのプロパティ
@@ -383,9 +370,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseStringFormat
-        private bool _isUseStringFormat;
+
         private static readonly PropertyChangedEventArgs _isUseStringFormatChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseStringFormat);
         /// <summary>
         /// IsUseStringFormatのプロパティ
@@ -403,9 +389,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region StringPrefix
-        private string _stringPrefix;
+
         private static readonly PropertyChangedEventArgs _stringPrefixChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.StringPrefix);
         /// <summary>
         /// StringPrefixのプロパティ
@@ -424,9 +409,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region StringSuffix
-        private string _stringSuffix;
+
         private static readonly PropertyChangedEventArgs _stringSuffixChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.StringSuffix);
         /// <summary>
         /// StringSuffixのプロパティ
@@ -445,9 +429,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseNumFormat
-        private bool _isUseNumFormat;
+
         private static readonly PropertyChangedEventArgs _isUseNumFormatChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseNumFormat);
         /// <summary>
         /// IsUseNumFormatのプロパティ
@@ -465,9 +448,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsDisplayComma
-        private bool? _isDisplayComma;
+
         private static readonly PropertyChangedEventArgs _isDisplayCommaChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsDisplayComma);
         /// <summary>
         /// IsDisplayCommaのプロパティ
@@ -488,13 +470,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region NumberPrefix
-        /// <summary>
-        /// A null value is a separate state from any NumberPrefix member, and the lifted != treats
-        /// a move to or from null as a change.
-        /// </summary>
-        private NumberPrefix? _numberPrefix;
+
         private static readonly PropertyChangedEventArgs _numberPrefixChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.NumberPrefix);
         /// <summary>
         /// NumberPrefixのプロパティ
@@ -513,9 +490,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region NumberSuffix
-        private NumberSuffix? _numberSuffix;
+
         private static readonly PropertyChangedEventArgs _numberSuffixChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.NumberSuffix);
         /// <summary>
         /// NumberSuffixのプロパティ
@@ -534,9 +510,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region NumberNegate
-        private NegateFormat? _numberNegate;
+
         private static readonly PropertyChangedEventArgs _numberNegateChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.NumberNegate);
         /// <summary>
         /// NumberNegateのプロパティ
@@ -555,9 +530,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseDateFormat
-        private bool _isUseDateFormat;
+
         private static readonly PropertyChangedEventArgs _isUseDateFormatChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseDateFormat);
         /// <summary>
         /// IsUseDateFormatのプロパティ
@@ -586,9 +560,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             get { return _dateFormatStrings; }
         }
         #endregion
-
         #region DateFormatString
-        private string _dateFormatString;
+
         private static readonly PropertyChangedEventArgs _dateFormatStringChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.DateFormatString);
         /// <summary>
         /// DateFormatStringのプロパティ
@@ -607,9 +580,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUsePageFormat
-        private bool _isUsePageFormat;
+
         private static readonly PropertyChangedEventArgs _isUsePageFormatChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUsePageFormat);
         /// <summary>
         /// IsUsePageFormatのプロパティ
@@ -638,13 +610,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             get { return _numberOfPagesFormats; }
         }
         #endregion
-
         #region NumberOfPagesFormat
-        /// <summary>
-        /// Null compares as different from every NumberOfPagesFormat member, so a move to or from
-        /// null triggers the handler.
-        /// </summary>
-        private NumberOfPagesFormat? _numberOfPagesFormat;
+
         private static readonly PropertyChangedEventArgs _numberOfPagesFormatChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.NumberOfPagesFormat);
         /// <summary>
         /// NumberOfPagesFormatのプロパティ
@@ -663,9 +630,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseHideIfGensenEmpty
-        private bool _isUseHideIfGensenEmpty;
+
         private static readonly PropertyChangedEventArgs _isUseHideIfGensenEmptyChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseHideIfGensenEmpty);
         /// <summary>
         /// IsUseHideIfGensenEmptyのプロパティ
@@ -683,9 +649,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region HideIfGensenEmpty
-        private bool? _hideIfGensenEmpty;
+
         private static readonly PropertyChangedEventArgs _hideIfGensenEmptyChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.HideIfGensenEmpty);
         /// <summary>
         /// HideIfGensenEmptyのプロパティ
@@ -704,9 +669,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseTable
-        private bool _isUseTable;
+
         private static readonly PropertyChangedEventArgs _isUseTableChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTable);
         /// <summary>
         /// IsUseTableのプロパティ
@@ -724,9 +688,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseTableColumn
-        private bool _isUseTableColumn;
+
         private static readonly PropertyChangedEventArgs _isUseTableColumnChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTableColumn);
         /// <summary>
         /// IsUseTableColumnのプロパティ
@@ -744,9 +707,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseTableRow
-        private bool _isUseTableRow;
+
         private static readonly PropertyChangedEventArgs _isUseTableRowChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTableRow);
         /// <summary>
         /// IsUseTableRowのプロパティ
@@ -764,9 +726,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseTableFooter
-        private bool _isUseTableFooter;
+
         private static readonly PropertyChangedEventArgs _isUseTableFooterChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTableFooter);
         /// <summary>
         /// IsUseTableFooterのプロパティ
@@ -784,9 +745,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region TableColumnCount
-        private int? _tableColumnCount;
+
         private static readonly PropertyChangedEventArgs _tableColumnCountChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableColumnCount);
         /// <summary>
         /// ColumnCountのプロパティ
@@ -808,9 +768,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region ItemRowCount
-        private int? _tableItemRowCount;
+
         private static readonly PropertyChangedEventArgs _tableItemRowCountChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableItemRowCount);
         /// <summary>
         /// ItemRowCountのプロパティ
@@ -831,9 +790,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region ItemFooterRowCount
-        private int? _tableItemFooterRowCount;
+
         private static readonly PropertyChangedEventArgs _tableItemFooterRowCountChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableItemFooterRowCount);
         /// <summary>
         /// ItemFooterRowCountのプロパティ
@@ -854,9 +812,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsShowTableFooter
-        private bool? _isShowTableFooter;
+
         private static readonly PropertyChangedEventArgs _isShowTableFooterChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsShowTableFooter);
         /// <summary>
         /// IsShowTableFooterのプロパティ
@@ -875,9 +832,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region TableFooterColumnCount
-        private int? _tableFooterColumnCount;
+
         private static readonly PropertyChangedEventArgs _tableFooterColumnCountChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableFooterColumnCount);
         /// <summary>
         /// TableFooterColumnCountのプロパティ
@@ -898,9 +854,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseColumn
-        private bool _isUseColumn;
+
         private static readonly PropertyChangedEventArgs _isUseColumnChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseColumn);
         /// <summary>
         /// IsUseColumnのプロパティ
@@ -918,9 +873,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region ColumnWidth
-        private double? _columnWidth;
+
         private static readonly PropertyChangedEventArgs _columnWidthChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.ColumnWidth);
         /// <summary>
         /// ColumnWidthのプロパティ
@@ -941,9 +895,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseColumnHideIfGensenEmpty
-        private bool _isUseColumnHideIfGensenEmpty;
+
         private static readonly PropertyChangedEventArgs _isUseColumnHideIfGensenEmptyChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseColumnHideIfGensenEmpty);
         /// <summary>
         /// IsUseColumnHideIfGensenEmptyのプロパティ
@@ -961,9 +914,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region ColumnHideIfGensenEmpty
-        private bool? _columnHideIfGensenEmpty;
+
         private static readonly PropertyChangedEventArgs _columnHideIfGensenEmptyChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.ColumnHideIfGensenEmpty);
         /// <summary>
         /// ColumnHideIfGensenEmptyのプロパティ
@@ -982,9 +934,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-        
         #region IsUseTableRowPanel
-        private bool _isUseTableRowPanel;
+
         private static readonly PropertyChangedEventArgs _isUseTableRowPanelChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseTableRowPanel);
         /// <summary>
         /// IsUseTableRowPanelのプロパティ
@@ -1002,9 +953,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseRow
-        private bool _isUseRow;
+
         private static readonly PropertyChangedEventArgs _isUseRowChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseRow);
         /// <summary>
         /// IsUseRowのプロパティ
@@ -1022,9 +972,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region TableRowSectionCount
-        private int? _tableRowSectionCount;
+
         private static readonly PropertyChangedEventArgs _tableRowSectionCountChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableRowSectionCount);
         /// <summary>
         /// RowSectionCountのプロパティ
@@ -1045,9 +994,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region TableRowHeight
-        private double? _tableRowHeight;
+
         private static readonly PropertyChangedEventArgs _tableRowHeightChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableRowHeight);
         /// <summary>
         /// RowHeightのプロパティ
@@ -1068,9 +1016,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseItemRowFooter
-        private bool _isUseItemRowFooter;
+
         private static readonly PropertyChangedEventArgs _isUseItemRowFooterChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseItemRowFooter);
         /// <summary>
         /// IsUseItemRowFooterのプロパティ
@@ -1099,9 +1046,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             get { return _tableItemFooterTypes; }
         }
         #endregion
-
         #region TableItemFooterType
-        private ItemFooterType? _tableItemFooterType;
+
         private static readonly PropertyChangedEventArgs _tableItemFooterTypeChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableItemFooterType);
         /// <summary>
         /// ItemFooterTypeのプロパティ
@@ -1120,9 +1066,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region TableItemFooterText
-        private string _tableItemFooterText;
+
         private static readonly PropertyChangedEventArgs _tableItemFooterTextChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TableItemFooterText);
         /// <summary>
         /// ItemFooterTextのプロパティ
@@ -1141,9 +1086,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseSeal
-        private bool _isUseSeal;
+
         private static readonly PropertyChangedEventArgs _isUseSealChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseSeal);
         /// <summary>
         /// IsUseSealのプロパティ
@@ -1172,9 +1116,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             get { return _sealCounts; }
         }
         #endregion
-
         #region SealCount
-        private int? _sealCount;
+
         private static readonly PropertyChangedEventArgs _sealCountChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.SealCount);
         /// <summary>
         /// SealCountのプロパティ
@@ -1193,9 +1136,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region StringOrientation
-        private StringOrientation? _stringOrientation;
+
         private static readonly PropertyChangedEventArgs _stringOrientationChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.StringOrientation);
         /// <summary>
         /// StringOrientationのプロパティ
@@ -1214,9 +1156,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseBackground
-        private bool _isUseBackground;
+
         private static readonly PropertyChangedEventArgs _isUseBackgroundChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseBackground);
         /// <summary>
         /// IsUseBackgroundのプロパティ
@@ -1234,9 +1175,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region Background
-        private Brush _background;
+
         private static readonly PropertyChangedEventArgs _backgroundChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.Background);
         /// <summary>
         /// Backgroundのプロパティ
@@ -1257,9 +1197,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseBackgroundTheme
-        private bool? _isUseBackgroundTheme;
+
         private static readonly PropertyChangedEventArgs _isUseBackgroundThemeChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseBackgroundTheme);
         /// <summary>
         /// IsUseBackgroundThemeのプロパティ
@@ -1277,9 +1216,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseBackgroundStripe
-        private bool _isUseBackgroundStripe;
+
         private static readonly PropertyChangedEventArgs _isUseBackgroundStripeChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseBackgroundStripe);
         /// <summary>
         /// 背景色の塗分けが使用可能かどうか
@@ -1297,9 +1235,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsBackgroundStripe
-        private bool? _isBackgroundStripe;
+
         private static readonly PropertyChangedEventArgs _isBackgroundStripeChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsBackgroundStripe);
         /// <summary>
         /// 背景色の塗分けが有効か
@@ -1320,9 +1257,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region BackgroundStripe
-        private Brush _backgroundStripe;
+
         private static readonly PropertyChangedEventArgs _backgroundStripeChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.BackgroundStripe);
         /// <summary>
         /// 塗り分け裏のBackground
@@ -1343,9 +1279,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseLine
-        private bool _isUseLine;
+
         private static readonly PropertyChangedEventArgs _isUseLineChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseLine);
         /// <summary>
         /// IsUseLineのプロパティ
@@ -1363,9 +1298,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region LineBrush
-        private Brush _lineBrush;
+
         private static readonly PropertyChangedEventArgs _lineBrushChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.LineBrush);
         /// <summary>
         /// LineBrushのプロパティ
@@ -1386,9 +1320,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseLineTheme
-        private bool? _isUseLineTheme;
+
         private static readonly PropertyChangedEventArgs _isUseLineThemeChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseLineTheme);
         /// <summary>
         /// IsUseLineThemeのプロパティ
@@ -1420,9 +1353,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             get { return _lineTypes; }
         }
         #endregion
-
         #region LineType
-        private LineType? _lineType;
+
         private static readonly PropertyChangedEventArgs _lineTypeChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.LineType);
         /// <summary>
         /// LineTypeのプロパティ
@@ -1441,9 +1373,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsUseBoxBorder
-        private bool _isUseBoxBorder;
+
         private static readonly PropertyChangedEventArgs _isUseBoxBorderChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsUseBoxBorder);
         /// <summary>
         /// IsUseBoxBorderのプロパティ
@@ -1461,9 +1392,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsSetLeftLine
-        private bool _isSetLeftLine;
+
         private static readonly PropertyChangedEventArgs _isSetLeftLineChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsSetLeftLine);
         /// <summary>
         /// IsSetLeftLineのプロパティ
@@ -1484,9 +1414,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region LeftLineBrush
-        private Brush _leftLineBrush;
+
         private static readonly PropertyChangedEventArgs _leftLineBrushChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.LeftLineBrush);
         /// <summary>
         /// LeftLineBrushのプロパティ
@@ -1506,9 +1435,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region LeftLineType
-        private LineType? _leftLineType;
+
         private static readonly PropertyChangedEventArgs _leftLineTypeChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.LeftLineType);
         /// <summary>
         /// LeftLineTypeのプロパティ
@@ -1526,9 +1454,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region IsSetTopLine
-        private bool _isSetTopLine;
+
         private static readonly PropertyChangedEventArgs _isSetTopLineChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.IsSetTopLine);
         /// <summary>
         /// IsSetTopLineのプロパティ
@@ -1549,9 +1476,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
         }
         #endregion
-
         #region TopLineBrush
-        private Brush _topLineBrush;
+
         private static readonly PropertyChangedEventArgs _topLineBrushChangeArgs = ObservableHelper.CreateArgs<LayoutPropertyPopupViewModel>(x => x.TopLineBrush);
         /// <summary>
         /// TopLineBrushのプロパティ

@@ -5,7 +5,6 @@ using Unity;
 using Obtato.Seikyu.Presentation;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.Model;
-using Obtato.Seikyu.Master;
 using Obtato.Seikyu.Presentation.FormEdit.Common;
 using System.Linq;
 using System.Windows.Controls;

@@ -18,189 +18,44 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 {
     public partial class LayoutPropertyPopupViewModel : ChildViewModelBase
     {
-        public MainContentViewModel ParentContent { get; set; }
 
-        /// <summary>
-        /// ロード中フラグ
-        /// </summary>
-        public bool IsLoading { get; set; }
 
-        public IEnumerable<ISelectable> SelectedControls { get; set; }
 
-        /// <summary>
-        /// 線の色
-        /// </summary>
-        public Brush LineBrush { get; set; }
 
-        /// <summary>
-        /// 線の色(テーマを利用するか)
-        /// </summary>
-        public bool? IsUseLineTheme { get; set; }
 
-        /// <summary>
-        /// 線の種類
-        /// </summary>
-        public LineType? LineType { get; set; }
 
-        /// <summary>
-        /// ヘッダー下線：設定するかしないか
-        /// </summary>
-        public bool IsSetHeaderBottomLine { get; set; }
 
-        /// <summary>
-        /// ヘッダー下線：色
-        /// </summary>
-        public Brush HeaderBottomLineBrush { get; set; }
 
-        /// <summary>
-        /// ヘッダー下線：線の種類
-        /// </summary>
-        public LineType? HeaderBottomLineType { get; set; }
 
-        /// <summary>
-        /// 明細横線：設定するかしないか
-        /// </summary>
-        public bool IsSetItemHorizontalLine { get; set; }
 
-        /// <summary>
-        /// 明細横線：色
-        /// </summary>
-        public Brush ItemHorizontalLineBrush { get; set; }
 
-        /// <summary>
-        /// 明細横線：線の種類
-        /// </summary>
-        public LineType? ItemHorizontalLineType { get; set; }
 
-        /// <summary>
-        /// フッター上線：設定するかしないか
-        /// </summary>
-        public bool IsSetFooterTopLine { get; set; }
 
-        /// <summary>
-        /// フッター上線：色
-        /// </summary>
-        public Brush FooterTopLineBrush { get; set; }
 
-        /// <summary>
-        /// フッター上線：線の種類
-        /// </summary>
-        public LineType? FooterTopLineType { get; set; }
 
-        /// <summary>
-        /// 文字書式：フォント
-        /// </summary>
-        public FontFamily FontFamily { get; set; }
 
-        /// <summary>
-        /// 文字書式：サイズ
-        /// </summary>
-        public double? FontSize { get; set; }
 
-        /// <summary>
-        /// 太字か
-        /// </summary>
-        public bool? IsBold { get; set; }
 
-        /// <summary>
-        /// 斜体か
-        /// </summary>
-        public bool? IsItalic { get; set; }
 
-        /// <summary>
-        /// 下線付か
-        /// </summary>
-        public bool? IsUnderline { get; set; }
 
-        /// <summary>
-        /// 水平方向の配置
-        /// </summary>
-        public Model.HorizontalAlignment? HorizontalAlignment { get; set; }
 
-        /// <summary>
-        /// 垂直方向の配置
-        /// </summary>
-        public Model.VerticalAlignment? VerticalAlignment { get; set; }
 
-        /// <summary>
-        /// 前景色(文字色)
-        /// </summary>
-        public Brush Foreground { get; set; }
 
-        /// <summary>
-        /// 前景色：しているか
-        /// </summary>
-        public bool? IsUseFontTheme { get; set; }
 
-        /// <summary>
-        /// X座標
-        /// </summary>
-        public double? X { get; set; }
 
-        /// <summary>
-        /// Y座標
-        /// </summary>
-        public double? Y { get; set; }
 
-        /// <summary>
-        /// 高さ
-        /// </summary>
-        public double? Height { get; set; }
 
-        /// <summary>
-        /// 横
-        /// </summary>
-        public double? Width { get; set; }
 
-        /// <summary>
-        /// 先頭ページのみ表示する
-        /// </summary>
-        public bool? IsFirstPageOnly { get; set; }
 
-        /// <summary>
-        /// 末尾ページのみ表示する
-        /// </summary>
-        public bool? IsLastPageOnly { get; set; }
 
-        /// <summary>
-        /// 用紙設定：ページサイズ規格
-        /// </summary>
-        public PageSize PageSize { get; set; }
 
-        /// <summary>
-        /// ページの縦
-        /// </summary>
-        public double? PageHeight { get; set; }
 
-        /// <summary>
-        /// ページの横
-        /// </summary>
-        public double? PageWidth { get; set; }
 
-        /// <summary>
-        /// 前述ページ設定
-        /// </summary>
-        public bool IsUseRestPage { get; set; }
 
-        /// <summary>
-        /// 区画数
-        /// </summary>
-        public int SectionCount { get; set; }
 
-        /// <summary>
-        /// 区画罫線を出力する
-        /// </summary>
-        public bool IsUseTile { get; set; }
 
-        /// <summary>
-        /// 区画外余白(上下)
-        /// </summary>
-        public double? TopBottomMargin { get; set; }
 
-        /// <summary>
-        /// 区画外余白(左右)
-        /// </summary>
-        public double? RightLeftMargin { get; set; }
+
 
         protected virtual void OnIsSetHeaderBottomLineChanged()
         {

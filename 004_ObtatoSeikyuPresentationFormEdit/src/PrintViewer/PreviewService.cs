@@ -24,7 +24,6 @@ using Obtato.Seikyu.Presentation.FormEdit.Common;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.Presentation.FormEdit.DataEditor;
 using Obtato.Seikyu.Presentation.FormEdit.PrintViewer.UIComponents;
-using Obtato.Seikyu.Presentation.FormEdit.Properties;
 using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.Presentation.ViewModels;
 
@@ -818,7 +817,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
                 {
                     try
                     {
-                        this._totalLayout = FormTypeHelper.GetStandardLayout(FormType.集計表);
+                        this._totalLayout = Presentation.Dialog.FormTypeHelper.GetStandardLayout(FormType.集計表);
                     }
                     catch (Exception e)
                     {

@@ -4,7 +4,6 @@ using Unity;
 using Obtato.Common.Core;
 using Obtato.Common.Utility;
 using Obtato.Seikyu.BizLogic.DI;
-using Obtato.Seikyu.PresentationCore.Services;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Obtato.Common.Core;
 using Obtato.Common.Utility;
 using Obtato.Seikyu.BizLogic.DI;
-using Obtato.Seikyu.PresentationCore.Services;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
 {

@@ -27,6 +27,24 @@ namespace Obtato.Seikyu.BizLogic.Media
             return null;
         }
 
+        /// <summary>
+        /// 指定した要素自身か、その親をたどって最初に見つかった、DataContext が <typeparamref name="T"/> の要素を返す。見つからなければ null。
+        /// </summary>
+        public static FrameworkElement GetParentHavingDataContext<T>(this DependencyObject child) where T : class
+        {
+            var current = child;
+            while (current != null)
+            {
+                var element = current as FrameworkElement;
+                if (element != null && element.DataContext is T)
+                {
+                    return element;
+                }
+                current = GetParent(current);
+            }
+            return null;
+        }
+
         private static DependencyObject GetParent(DependencyObject child)
         {
             // ContentElement（文書内の要素）はビジュアルツリーに乗らないので、論理上の親をたどる。

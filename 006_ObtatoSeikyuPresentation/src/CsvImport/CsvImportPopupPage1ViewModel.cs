@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Forms;
 using Microsoft.VisualBasic.FileIO;
 using Slf;
+using Unity;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model.Helpers;

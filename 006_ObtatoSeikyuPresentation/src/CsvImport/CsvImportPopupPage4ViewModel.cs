@@ -223,7 +223,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
 
                 // The refresh notice is sent only after the transaction succeeds, so other views
                 // never reload data that is partly written.
-                Mediator.Instance.NotifyColleagues("RefreshCustomerMessageInSync", null);
+                Mediator.Instance.NotifyColleagues<object>("RefreshCustomerMessageInSync", null);
             }
             catch (Exception ex)
             {
@@ -251,7 +251,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
                          this.ImportDefaultCustomerTransaction(factory);
                      });
 
-                Mediator.Instance.NotifyColleagues("RefreshCustomerMessageInSync", null);
+                Mediator.Instance.NotifyColleagues<object>("RefreshCustomerMessageInSync", null);
             }
             catch (Exception ex)
             {
@@ -397,7 +397,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
                      });
 
                 // Listeners are notified only after the commit succeeds.
-                Mediator.Instance.NotifyColleagues("RefreshProductMessageInSync", null);
+                Mediator.Instance.NotifyColleagues<object>("RefreshProductMessageInSync", null);
             }
             catch (Exception ex)
             {

@@ -4,7 +4,6 @@ namespace Obtato.Seikyu.Presentation.DataManagement
     using System.Linq;
     using System.Windows;
     using System.Windows.Threading;
-    using Microsoft.Practices.ObjectBuilder2;
     using Unity;
     using Slf;
     using Obtato.Seikyu.BizLogic.Data.DataSource;

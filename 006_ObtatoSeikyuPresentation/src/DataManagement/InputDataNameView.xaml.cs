@@ -1,13 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obtato.CommonApp.Navi;
-using Obtato.Seikyu.BizLogic.Data.Serialize;
-using Obtato.Seikyu.BizLogic.Data.Serialize.Table;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Presentation.Dialog;
-using Obtato.Seikyu.Presentation.PresentationCore;
-using YSeikyu.BizLogic;
-using YSeikyu.Presentation.Common;
 
 namespace Obtato.Seikyu.Presentation.DataManagement
 {

@@ -163,7 +163,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
         /// <param name="ex">エラー</param>
         /// <param name="settingDao">データ入力フラグを持つDao</param>
         /// <param name="setting">データ入力フラグ</param>
-        private void HandleFileRenameError(Exception ex, ISettingDao settingDao, Setting setting)
+        private void HandleFileRenameError(Exception ex, ISettingDao settingDao, Obtato.Seikyu.Model.Setting setting)
         {
             // A failure to revert the flag is only logged, so the original move error still
             // propagates.

@@ -900,7 +900,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
             setupDataFile.EnsureTaxRateTypeTbl();
 
             var mediator = Dialog.Mediator.Instance;
-            mediator.NotifyColleagues("InitializeWorkspaceMessage", null);
+            mediator.NotifyColleagues<object>("InitializeWorkspaceMessage", null);
             return true;
         }
 
@@ -951,7 +951,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
                 setupDataFile.EnsureTaxRateTypeTbl();
 
                 var mediator = Dialog.Mediator.Instance;
-                mediator.NotifyColleagues("InitializeWorkspaceMessage", null);
+                mediator.NotifyColleagues<object>("InitializeWorkspaceMessage", null);
                 return true;
             }
             catch (DataServiceException ex)
@@ -1227,7 +1227,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
                         // Take(1).First() throws InvalidOperationException when the converted file
                         // has no setting row; that lands in the general catch of
                         // RestoreDirectThread and is shown with Message008_M923.
-                        Setting convertedSetting = convertedSettingDao.GetQuery().AsEnumerable().Take(1).First();
+                        Obtato.Seikyu.Model.Setting convertedSetting = convertedSettingDao.GetQuery().AsEnumerable().Take(1).First();
                         // 復元処理が成功したので「一度でも保存されたことがあるか？」フラグに true をいれる。
                         convertedSetting.DataManagement.HasDataName = true;
                         // データ更新

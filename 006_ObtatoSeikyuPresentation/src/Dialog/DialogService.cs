@@ -13,13 +13,10 @@ using Obtato.Seikyu.Presentation.CsvImport;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.Model;
 using System.Windows.Controls;
-using Obtato.Seikyu.Presentation.Dialog.Common;
 using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.Presentation.FormList.History;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
-using Obtato.Seikyu.BizLogic.DI.DataSource;
-using Obtato.Seikyu.Presentation.Common;
 using Obtato.Common;
 using Obtato.Seikyu.Presentation.DataManagement.Common;
 using Application = System.Windows.Application;
@@ -67,7 +64,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         /// <summary>
         /// パスワード変更ダイアログ表示する
         /// </summary>
-        public void ShowPasswordChange(ViewModelBaseEX ownerViewModel)
+        public void ShowPasswordChange(ViewModelBase ownerViewModel)
         {
             var vm = UnitySingleton.Instance.Container.Resolve<PasswordChangeViewModel>();
             ShowDialog(typeof(PasswordChangeView), vm, ownerViewModel);
@@ -76,7 +73,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         /// <summary>
         /// パスワードの入力を受け付けるダイアログを表示する
         /// </summary>
-        public string ShowPasswordInput(ViewModelBaseEX ownerViewModel = null)
+        public string ShowPasswordInput(ViewModelBase ownerViewModel = null)
         {
             var viewModel = UnitySingleton.Instance.Container.Resolve<PasswordInputViewModel>();
 
@@ -150,7 +147,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         /// 通信用ダイアログを表示する
         /// </summary>
         /// <param name="viewModel"></param>
-        public void ShowConvertingDialog(ConvertingViewModel viewModel)
+        public void ShowConvertingDialog(ViewModelBase viewModel)
         {
             if (viewModel == null) throw new ArgumentNullException("viewModel");
 
@@ -725,7 +722,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         /// <summary>
         /// 操作不能の警告画面(DBSエラー)を開き閉じます。
         /// </summary>
-        public void ShowReadOnlyWarning(ViewModelBase owner)
+        public void ShowReadOnlyWarning(ViewModelBase owner = null)
         {
             var win = Application.Current.Windows.Cast<Window>().AsEnumerable().FirstOrDefault(x => x.DataContext == owner);
 

@@ -4,7 +4,6 @@ using System.Windows;
 using Unity;
 using Obtato.Common.Core;
 using Obtato.Seikyu.BizLogic.DI;
-using Microsoft.Practices.Unity.Utility;
 
 namespace Obtato.Seikyu.Presentation.Dialog
 {

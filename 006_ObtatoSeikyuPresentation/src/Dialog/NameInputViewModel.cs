@@ -1,11 +1,8 @@
 using System.ComponentModel;
 using System.Windows.Input;
-using Obtato.Seikyu.Presentation.Ex.Events;
-using Obtato.Seikyu.Presentation.Ex.Events.ObserveValues;
 using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.PresentationCore.Commands;
-using Obtato.Seikyu.PresentationCore.Messages;
 
 namespace Obtato.Seikyu.Presentation.Dialog
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
-using Obtato.Seikyu.Presentation.PresentationCommon;
 using Obtato.Common.Core;
 
 

@@ -228,7 +228,7 @@ namespace Obtato.Seikyu.Presentation.FavoriteSearch
             {
                 result.Append(", ");
                 result.Append("帳票: ");
-                result.Append(FormTypeHelper.ToDisplayString(Model.FormTypeCriteria.Value));
+                result.Append(Obtato.Seikyu.Model.Helpers.FormTypeHelper.ToDisplayString(Model.FormTypeCriteria.Value));
             }
 
             return result.ToString();

@@ -8,10 +8,7 @@ namespace Obtato.Seikyu.Presentation.FormList
     using Obtato.Seikyu.Presentation.Dialog;
     using Obtato.Seikyu.Presentation.FormList.DetailList;
     using Obtato.Seikyu.Presentation.FormList.SearchPanel;
-    using Obtato.Seikyu.Presentation.Model;
-    using Obtato.Seikyu.Presentation.PresentationUtil;
     using Obtato.Seikyu.Presentation.ViewModels;
-    using Obtato.Seikyu.Presentation.ViewLoader;
 
     /// <summary>
     /// Workspace that pairs the search panel (left) with the result list (top) and requeries the

@@ -11,7 +11,6 @@ using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Commands;
 using Infragistics.Windows.DataPresenter.Events;
 
-using Obtato.Seikyu.BizLogic.Data.DataAccess;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;

@@ -6,7 +6,6 @@ namespace Obtato.Seikyu.Presentation.List
     using Unity;
     using Obtato.Seikyu.BizLogic.DI;
     using Obtato.Seikyu.Presentation.Dialog;
-    using Obtato.Seikyu.Presentation.PresentationUtil;
     using Obtato.Seikyu.Presentation.ViewModels;
     using Obtato.Seikyu.PresentationCore.Commands;
 

@@ -10,6 +10,7 @@ using Obtato.Seikyu.PresentationCore.Commands;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Infragistics.Windows.DataPresenter;
 using Unity;
+using DependencyAttribute = Unity.DependencyAttribute;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.Presentation.DataManagement.Common;

@@ -8,7 +8,6 @@ using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.PresentationCore.Commands;
-using Obtato.Seikyu.Presentation.Login.ViewModels;
 
 namespace Obtato.Seikyu.Presentation.Setting
 {

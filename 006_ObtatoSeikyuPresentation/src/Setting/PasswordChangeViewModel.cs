@@ -1,9 +1,7 @@
 using System.Linq;
 
-using Obtato.Seikyu.BizLogic.Common;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.Model;
-using Microsoft.Practices.ObjectBuilder2;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.Presentation.ViewModels;

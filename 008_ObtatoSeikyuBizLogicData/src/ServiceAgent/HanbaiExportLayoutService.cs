@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Xml.Linq;
 using Obtato.Seikyu.Model;
@@ -26,6 +27,26 @@ namespace Obtato.Seikyu.BizLogic.Data.ServiceAgent
                             new XElement("ImageFileName", x.ImageFileName),
                             new XElement("Id", x.Id))))));
             document.Save(fileName);
+        }
+
+        public HanbaiExportLayoutInfo Deserialize(string fileName)
+        {
+            var root = XDocument.Load(fileName).Root;
+            return new HanbaiExportLayoutInfo
+            {
+                FileName = Guid.Parse((string)root.Element("FileName")),
+                LayoutTemplateName = (string)root.Element("LayoutTemplateName"),
+                Comment = (string)root.Element("Comment"),
+                FormType = (FormType)Enum.Parse(typeof(FormType), (string)root.Element("FormType")),
+                Creater = new HanbaiExportLayoutCreaterInfo(),
+                Images = root.Element("Images").Elements("Image")
+                    .Select(x => new HanbaiExportLayoutImageInfo
+                    {
+                        ImageFileName = (string)x.Element("ImageFileName"),
+                        Id = Guid.Parse((string)x.Element("Id")),
+                    })
+                    .ToList(),
+            };
         }
     }
 }

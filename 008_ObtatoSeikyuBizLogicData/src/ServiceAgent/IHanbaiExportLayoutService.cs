@@ -8,5 +8,10 @@ namespace Obtato.Seikyu.BizLogic.Data.ServiceAgent
     public interface IHanbaiExportLayoutService
     {
         void Serialize(string fileName, HanbaiExportLayoutInfo info);
+
+        /// <summary>
+        /// Serialize で書いた帳票情報ファイルを読み込む。
+        /// </summary>
+        HanbaiExportLayoutInfo Deserialize(string fileName);
     }
 }

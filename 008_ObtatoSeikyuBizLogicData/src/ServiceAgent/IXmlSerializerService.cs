@@ -6,5 +6,10 @@ namespace Obtato.Seikyu.BizLogic.Data.ServiceAgent
     public interface IXmlSerializerService<T>
     {
         void Serialize(string fileName, T obj);
+
+        /// <summary>
+        /// Serialize で書いた XML ファイルからオブジェクトを読み込む。
+        /// </summary>
+        T Deserialize(string fileName);
     }
 }

@@ -16,5 +16,14 @@ namespace Obtato.Seikyu.BizLogic.Data.ServiceAgent
                 serializer.Serialize(stream, obj);
             }
         }
+
+        public T Deserialize(string fileName)
+        {
+            var serializer = new XmlSerializer(typeof(T));
+            using (var stream = File.OpenRead(fileName))
+            {
+                return (T)serializer.Deserialize(stream);
+            }
+        }
     }
 }

@@ -5,8 +5,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public class DateBindTextBoxViewModel :
         DateInputItemBaseViewModel,
-        ColumnData.IBindingData,
-        ColumnData.IData
+        IBindingData,
+        IData
     {
         #region ○ 保存・読込
 

@@ -1,7 +1,5 @@
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.FormEdit.Arguments;
-using Obtato.Seikyu.Presentation.FormEdit.ColumnData;
-using Obtato.Seikyu.Presentation.FormEdit.Executables.Input;
 using Obtato.Seikyu.Presentation.FormEdit.Helpers;
 using System;
 

@@ -1,4 +1,3 @@
-using Obtato.Seikyu.Presentation.FormEdit.ColumnData;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.FormEdit.Arguments;
 using System;

@@ -1,4 +1,3 @@
-using Obtato.Seikyu.Presentation.FormEdit.Executables.Input;
 using Obtato.Seikyu.Presentation.FormEdit.Helpers;
 using System;
 using System.Globalization;
@@ -10,8 +9,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public class DateTextBoxViewModel :
         DateInputItemBaseViewModel,
-        ColumnData.IStaticText,
-        ColumnData.IData
+        IStaticText,
+        IData
     {
         #region ○ 保存・読込
 

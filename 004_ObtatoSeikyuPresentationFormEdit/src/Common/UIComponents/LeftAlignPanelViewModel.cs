@@ -8,13 +8,12 @@ using System.Linq.Expressions;
 using System.Windows.Input;
 using System.Windows.Media;
 using Obtato.Seikyu.BizLogic.Undo;
+using ICommand = System.Windows.Input.ICommand;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.PresentationCore.Commands;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.FormEdit.Arguments;
 using Obtato.Seikyu.Presentation.FormEdit.Helpers;
-using Obtato.Seikyu.Presentation.FormEdit.ViewModels;
-using Obtato.Seikyu.Presentation.Models;
 using HorizontalAlignment = Obtato.Seikyu.Model.HorizontalAlignment;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents

@@ -2,10 +2,8 @@ using System.ComponentModel;
 using System.Windows;
 using System.Xml.Serialization;
 using Obtato.Seikyu.BizLogic.Undo;
-using Obtato.Seikyu.BizLogic.Undo.Helpers;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.ViewModels;
-using Obtato.Seikyu.Presentation.ViewModels.Notes;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 {

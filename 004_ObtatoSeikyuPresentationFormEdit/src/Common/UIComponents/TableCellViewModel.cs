@@ -6,7 +6,6 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     using Obtato.Seikyu.BizLogic.Undo;
     using Obtato.Seikyu.Model;
     using Obtato.Seikyu.Presentation.FormEdit.Helpers;
-    using Obtato.Seikyu.Presentation.FormEdit.ViewModeles;
 
     /// <summary>
     /// テーブルセルクラス

@@ -8,7 +8,6 @@ using Obtato.Seikyu.BizLogic.Undo;
 using System.Windows.Media;
 using Obtato.Seikyu.Presentation.FormEdit.Helpers;
 using Obtato.Seikyu.BizLogic.Conversion;
-using Obtato.Seikyu.Presentation.FormEdit.Common.Undo;
 using Obtato.Seikyu.Presentation.Dialog;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents

@@ -20,6 +20,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     using System.Windows.Media;
     using HorizontalAlignment = Obtato.Seikyu.Model.HorizontalAlignment;
     using VerticalAlignment = Obtato.Seikyu.Model.VerticalAlignment;
+    using ICommand = System.Windows.Input.ICommand;
 
 
     /// <summary>

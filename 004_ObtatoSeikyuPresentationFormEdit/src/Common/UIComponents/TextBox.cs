@@ -39,7 +39,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             // DataType is set after the type is parsed because its display text depends on the
             // parsed type.
-            LayoutControlType = textBox.Data.Data.Parse<LayoutControlType>();
+            LayoutControlType = EnumHelper.Parse<LayoutControlType>(textBox.Data.Data);
             DataType = LayoutControlType.ToDisplayString();
             IsDisplayComma = textBox.Data.NumberDisplayComma;
             NumberPrefix = textBox.Data.NumberPrefix;
@@ -78,7 +78,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             // Parses the type name written by Save, so it has to match a current LayoutControlType
             // member.
-            LayoutControlType = label.Data.Data.Parse<LayoutControlType>();
+            LayoutControlType = EnumHelper.Parse<LayoutControlType>(label.Data.Data);
             DataType = LayoutControlType.ToDisplayString();
             IsDisplayComma = label.Data.NumberDisplayComma;
             NumberPrefix = label.Data.NumberPrefix;

@@ -1,4 +1,3 @@
-using Obtato.Seikyu.Presentation.Common;
 using Obtato.Seikyu.Presentation.Dialog;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer.UIComponents

@@ -1,7 +1,5 @@
 using System.Windows;
 using Obtato.Common.Core;
-using Obtato.Common.Log;
-using Obtato.Seikyu.Presentation.Main;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
 {

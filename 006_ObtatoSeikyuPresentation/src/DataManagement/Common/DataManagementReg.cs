@@ -1,8 +1,5 @@
 using System;
-using Obtato.Seikyu.BizLogic.Commands.Management;
-using Obtato.Seikyu.ModelCore;
 using Obtato.Seikyu.BizLogic.Commands;
-using Obtato.Seikyu.PresentationCore.Datas;
 using Unity;
 
 namespace Obtato.Seikyu.Presentation.DataManagement.Common

@@ -87,7 +87,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement.Common
                 // The length check also runs when the same-name check is skipped.
                 if (!ValidateLength(DataFileHelper.GetDataFileName(enterpriseName), directory))
                 {
-                    dialog.Show(null, Resources.Message008_M916, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    dialog.Show((Window)null, Resources.Message008_M916, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return false;
                 }
 
@@ -98,7 +98,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement.Common
 
                 if (File.Exists(Path.Combine(directory, DataFileHelper.GetDataFileName(enterpriseName))))
                 {
-                    dialog.Show(null, Resources.Message008_M905, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    dialog.Show((Window)null, Resources.Message008_M905, MessageBoxButton.OK, MessageBoxImage.Hand);
                     return false;
                 }
             }

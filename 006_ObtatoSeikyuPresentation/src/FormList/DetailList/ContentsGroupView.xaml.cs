@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using Obtato.Common.Core;
-using Obtato.Seikyu.Presentation.ViewIF;
 
 
 namespace Obtato.Seikyu.Presentation.FormList.DetailList

@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Obtato.Seikyu.Presentation.PresentationCommon;
-using Obtato.Seikyu.Presentation.DataTemplatePresenter;
 using Obtato.Common.Core;
-using Obtato.Seikyu.Presentation.ViewIF;
 using Obtato.Seikyu.PresentationCore.Controls;
 
 

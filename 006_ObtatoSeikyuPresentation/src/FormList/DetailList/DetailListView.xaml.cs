@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obtato.Common.Core;
-using Obtato.Seikyu.Presentation.ViewIF;
 
 namespace Obtato.Seikyu.Presentation.FormList.DetailList
 {

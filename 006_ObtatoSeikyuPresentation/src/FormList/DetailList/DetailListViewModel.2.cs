@@ -16,7 +16,6 @@ using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Model.Helpers;
-using Obtato.Seikyu.Presentation.Localize;
 using System.Windows.Threading;
 using Obtato.Seikyu.BizLogic;
 
@@ -796,7 +795,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 return false;
             }
 
-            FormRecipt newForm = FormTypeHelper.CreateIForm(FormType.Receipt, Guid.NewGuid()) as FormRecipt;
+            FormRecipt newForm = Obtato.Seikyu.Model.Helpers.FormTypeHelper.CreateIForm(FormType.Receipt, Guid.NewGuid()) as FormRecipt;
 
             CopyCostomerInfo(oldForm, newForm);
             // 請求日

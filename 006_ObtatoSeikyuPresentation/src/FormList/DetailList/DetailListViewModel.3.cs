@@ -674,7 +674,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList {
         /// </summary>
         /// <param name="formItems"></param>
         /// <param name="tax"></param>
-        private void AddItemTaxGensen(List<FormDetailedItem> formItems, decimal? tax)
+        private void AddItemTaxGensen(List<FormDetailedItem> formItems, decimal? tax = null)
         {
             var detailedItem = new FormDetailedItem();
 

@@ -16,15 +16,7 @@ using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.Converter;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Model.Helpers;
-using Obtato.Seikyu.Presentation.Controls;
-using Obtato.Seikyu.Presentation.CustomDocFlowDocument;
-using Obtato.Seikyu.Presentation.CustomDocFlowDocument.Paginators;
-using Obtato.Seikyu.Presentation.FormList.Public;
-using Obtato.Seikyu.Presentation.Logger;
-using Obtato.Seikyu.Presentation.Messages;
-using Obtato.Seikyu.Presentation.Presenters;
 using Obtato.Seikyu.Presentation.ViewModels;
-using Obtato.Seikyu.Presentation.Views;
 
 #endregion
 

@@ -7,11 +7,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
     using Obtato.Seikyu.BizLogic.Data.DataSource;
     using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
     using Obtato.Seikyu.Model;
-    using Obtato.Seikyu.Model.Extensions;
     using Obtato.Seikyu.Presentation.Dialog;
     using Obtato.Seikyu.Presentation.FormList.Common;
-    using Obtato.Seikyu.Presentation.FormList.Resources;
-    using Obtato.Seikyu.Presentation.FormList.Sales;
     using Obtato.Seikyu.Presentation.ViewModels;
     using Obtato.Seikyu.Presentation.Properties;
     using Obtato.Seikyu.Model.Helpers;
@@ -314,7 +311,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                      int? emp = 0;
                      foreach (FormItem formItem in invoice.Items)
                      {
-                         excludedFormItems.Add(this.ConvertItemFromInvoice_SetupDetailData(invoice, ref formdate, ref emp, formItem));
+                         excludedFormItems.Add(ConvertItemFromInvoice_SetupDetailData(invoice, ref formdate, ref emp, formItem));
                      }
 
                      continue;

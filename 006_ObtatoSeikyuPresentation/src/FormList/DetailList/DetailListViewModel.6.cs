@@ -12,8 +12,6 @@ using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.FormList.Common;
 using Obtato.Seikyu.Presentation.MainWindow.Arguments;
 using Obtato.Seikyu.Presentation.ViewModels;
-using Obtato.Seikyu.Presentation.ViewModels.WorkspaceBases;
-using Obtato.Seikyu.Presentation.Working;
 using Obtato.Seikyu.PresentationCore.Commands;
 using Obtato.Seikyu.PresentationCore.ViewModels.FormEdit;
 

@@ -9,16 +9,11 @@ using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.BizLogic.DI;
-using Obtato.Seikyu.BizLogic.Functionality;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.Dialog;
-using Obtato.Seikyu.Presentation.Extensions;
 using Obtato.Seikyu.Presentation.FormList.Common;
 using Obtato.Seikyu.Presentation.FormList.DetailPanel;
-using Obtato.Seikyu.Presentation.FormModify;
-using Obtato.Seikyu.Presentation.Organizers;
 using Obtato.Seikyu.Presentation.Properties;
-using Obtato.Seikyu.Presentation.Utilities;
 using Obtato.Seikyu.Presentation.ViewModels;
 using System.Windows;
 using Unity;
@@ -27,8 +22,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 {
 	public partial class DetailListViewModel : ChildViewModelBase
 	{
-        public ITaxRateTypeUtility TaxRateTypeUtility { get; set; }
         public IDaoManager Context { get; set; }
+        [Dependency]
         public IFormBaseUtility FormBaseUtility { get; set; }
 
         public ObservableCollection<FormListItemViewModel> SelectedItemCollection { get; set; }
@@ -363,17 +358,6 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             }
         }
 
-        private static PropertyChangedEventArgs _queryResultChangeArgs      = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.QueryResult);
-        private static PropertyChangedEventArgs _listItemCollectionChangeArgs      = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.ListItemCollection);
-        private static PropertyChangedEventArgs _isInvoiceFamilyChangeArgs          = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.IsInvoiceFamily);
-        private static PropertyChangedEventArgs _isShowCopyCommandChangeArgs       = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.IsShowCopyCommand);
-        private static PropertyChangedEventArgs _selectOrderNamesChangeArgs        = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.SelectOrderNames);
-        private static PropertyChangedEventArgs _listFormOrderChangeArgs           = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.ListFormOrder);
-        private static PropertyChangedEventArgs _listFormOrderIndexChangeArgs      = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.ListFormOrderIndex);
-        private static PropertyChangedEventArgs _isShowDetailPanelChangeArgs       = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.IsShowDetailPanel);
-        private static PropertyChangedEventArgs _detailPanelHeightChangeArgs       = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.DetailPanelHeight);
-        private static PropertyChangedEventArgs _listViewModelChangeArgs            = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.ListViewModel);
-        private static PropertyChangedEventArgs _bottomAreaViewModelChangeArgs     = ObservableHelper.CreateArgs<DetailListViewModel>(x => x.BottomAreaViewModel);
 
 		/// <summary>
 		/// Each selected document is looked up again and deleted through the same factory. First

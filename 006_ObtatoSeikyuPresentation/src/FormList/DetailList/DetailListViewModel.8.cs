@@ -12,17 +12,10 @@ using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.FormList.Common;
-using Obtato.Seikyu.Presentation.FormList.DateRange;
-using Obtato.Seikyu.Presentation.FormList.FilterMain;
-using Obtato.Seikyu.Presentation.FormList.FilterOption;
-using Obtato.Seikyu.Presentation.FormList.FavoriteList;
 using Obtato.Seikyu.Presentation.MainWindow.Arguments;
-using Obtato.Seikyu.Presentation.Usecase;
 using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.PresentationCore.ViewModels.FormEdit;
-using Obtato.Seikyu.Presentation.FormList.CreateForMedical;
-using Obtato.Seikyu.Presentation.ViewModels.Commands;
 
 namespace Obtato.Seikyu.Presentation.FormList.DetailList
 {

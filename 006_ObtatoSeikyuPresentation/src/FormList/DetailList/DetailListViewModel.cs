@@ -12,16 +12,13 @@ using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.BizLogic.DI;
-using Obtato.Seikyu.BizLogic.Utility;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.Dialog;
-using Obtato.Seikyu.Presentation.FormDetail.PrintSetting;
 using Obtato.Seikyu.Presentation.FormList.Common;
 using Obtato.Seikyu.Presentation.FormList.DetailPanel;
 using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.PresentationCore.Commands;
-using Obtato.Seikyu.PresentationCore.Utility;
 using Obtato.Seikyu.BizLogic.Data;
 using System.Windows;
 

@@ -1,10 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using Obtato.Seikyu.Presentation.PresentationCommon;
-using Obtato.Seikyu.Presentation.DataTemplatePresenter;
 using Obtato.Seikyu.PresentationCore.Controls;
 using Obtato.Common.Core;
-using Obtato.Seikyu.Presentation.ViewIF;
 
 namespace Obtato.Seikyu.Presentation.FormList.DetailList
 {

@@ -340,7 +340,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
       // empty selection still refreshes it.
       parent.UpdateDetailPanel();
 
-        Obtato.Seikyu.BizLogic.PerformanceLogger.StopTime("選択行変更");
+        Obtato.Seikyu.BizLogic.PerformanceLogger.EndTime("選択行変更");
 
     }
 

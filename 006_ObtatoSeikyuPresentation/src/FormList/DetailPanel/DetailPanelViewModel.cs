@@ -1923,8 +1923,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
                     RecieptTitle = string.Format(RECIEPT_TITLE, recieptList.Count());
                     // The receipt total holds the received amounts, and the tax sum holds the
                     // included tax.
-                    recieptSum.TotalSum = recieptList.Sum(p => p.RecieptPrice);
-                    recieptSum.ConsumptionTaxSum = recieptList.Sum(p => p.RecieptIncludedTax);
+                    recieptSum.TotalSum = recieptList.Sum(p => p.Total);
+                    recieptSum.ConsumptionTaxSum = recieptList.Sum(p => p.ConsumptionTax);
 
                     // 顧客名の異なる場合は、異なる行となるようにする
 
@@ -1943,8 +1943,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
 
                         // 同一件名のリストを請求書、請求明細書、領収証用に抽出する
                         var sumItems = source.Skip(i).TakeWhile(p => p.CustomerName == form.CustomerName);
-                        (form as FormRecipt).RecieptPrice = sumItems.Sum(p => p.RecieptPrice);
-                        (form as FormRecipt).RecieptIncludedTax = sumItems.Sum(p => p.RecieptIncludedTax);
+                        (form as FormRecipt).RecieptPrice = sumItems.Sum(p => p.Total);
+                        (form as FormRecipt).RecieptIncludedTax = sumItems.Sum(p => p.ConsumptionTax);
 
                         // 請求金額を合算していくのに使用したリストを一時リストに格納する
                         detailedListTemp.Add(form);

@@ -4,7 +4,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Obtato.Common.Core;
-using Obtato.Seikyu.Presentation.ViewIF;
 
 
 namespace Obtato.Seikyu.Presentation.FormList.DetailPanel

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Obtato.Common.Core;
-using Obtato.Seikyu.Presentation.ViewIF;
 
 
 namespace Obtato.Seikyu.Presentation.FormList.DetailPanel

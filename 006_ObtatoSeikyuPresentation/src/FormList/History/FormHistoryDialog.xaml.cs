@@ -2,7 +2,7 @@ using System.Windows.Interop;
 
 namespace Obtato.Seikyu.Presentation.FormList.History
 {
-    using Common.Core;
+    using Obtato.Common.Core;
     using System.Windows;
 
     /// <summary>

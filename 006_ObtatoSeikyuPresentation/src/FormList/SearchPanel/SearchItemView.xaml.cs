@@ -1,6 +1,6 @@
 namespace Obtato.Seikyu.Presentation.FormList.SearchPanel
 {
-    using Common.Core;
+    using Obtato.Common.Core;
     using System.Windows;
     using System.Windows.Controls;
 

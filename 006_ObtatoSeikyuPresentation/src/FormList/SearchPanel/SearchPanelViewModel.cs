@@ -23,7 +23,6 @@ using Obtato.Seikyu.Presentation.FormList.DetailList;
 using Obtato.Seikyu.Presentation.FormList.Common;
 using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.Model;
-using Obtato.Seikyu.BizLogic.FormPrint.Utils;
 
 using Unity;
 

@@ -6,9 +6,7 @@ using Unity;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.Dialog;
-using Obtato.Seikyu.Presentation.ManagerExtensions;
 using Obtato.Seikyu.PresentationCore.Commands;
-using Obtato.Seikyu.Property;
 
 namespace Obtato.Seikyu.Presentation.List.CustomerList
 {

@@ -10,6 +10,7 @@ using System.Windows.Input;
 using Infragistics.Windows.DataPresenter;
 using Unity;
 using Slf;
+using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
@@ -533,7 +534,7 @@ namespace Obtato.Seikyu.Presentation.List.CustomerList
             int height = 0;
             // When the read fails, the error is logged and the height stays 0 before it is passed
             // to SetDetailPanelHeight.
-            if (!container.Resolve<IRegistoryService>().TryReadInt(RegistoryKey.StateDetailPanelHeightCustomer, ref height))
+            if (!container.Resolve<IRegistoryService>().TryReadInt(RegistoryKey.StateDetailPanelHeightCustomer, out height))
             {
                 container.Resolve<ILogger>().Error(Resources.Log_RegReadError + "<key:{0}>", RegistoryKey.StateDetailPanelHeightCustomer.Name.ToString());
             }

@@ -10,6 +10,7 @@ using Infragistics.Windows.DataPresenter;
 using Unity;
 using Unity.Injection;
 using Obtato.Seikyu.BizLogic;
+using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
@@ -301,7 +302,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
             int height = 0;
             // height starts at 0 and is passed on even when the read fails; only an error is
             // logged.
-            if (!registory.TryReadInt(RegistoryKey.StateDetailPanelHeightProduct, ref height))
+            if (!registory.TryReadInt(RegistoryKey.StateDetailPanelHeightProduct, out height))
             {
                 container.Resolve<Slf.ILogger>().Error(Resources.Log_RegReadError + "<key:{0}>", RegistoryKey.StateDetailPanelHeightProduct.Name.ToString());
             }

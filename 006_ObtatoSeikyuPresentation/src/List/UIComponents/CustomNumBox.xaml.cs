@@ -4,13 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Obtato.CommonApp.WPF.Control.Misc;
 using Obtato.Seikyu.Model;
-using YDataConv = Obtato.Seikyu.Presentation.DataConv.ConvertIntToBool;
-using YConvMethod = Obtato.Seikyu.Presentation.DataConv.ConvertMethods;
 using Obtato.Seikyu.BizLogic.Media;
 using YControl = Obtato.CommonApp.WPF.Control;
 using YClcMisc= Obtato.CommonApp.WPF.Control.Misc;
-using YAPex = Obtato.Seikyu.Presentation.AppException;
-using YUIData = Obtato.Seikyu.Model.UIData.UIData_in;
 
 namespace Obtato.Seikyu.Presentation.List.UIComponents
 {

@@ -5,15 +5,12 @@ namespace Obtato.Seikyu.Presentation.Menu.CommandMenu
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls.Primitives;
-    using CommonApp.WPF.DataGrid;
     using Unity;
     using Infragistics.Windows.Controls;
     using Obtato.Seikyu.BizLogic.DI;
     using Obtato.Seikyu.Model;
     using Obtato.Seikyu.Model.Helpers;
     using Obtato.Seikyu.Presentation.Dialog;
-    using Obtato.Seikyu.Presentation.PresentationUtil;
-    using Obtato.Seikyu.Presentation.ViewLoader;
     using Obtato.Seikyu.Presentation.ViewModels;
     using Obtato.Seikyu.PresentationCore.Commands;
 

@@ -11,7 +11,6 @@ using Microsoft.Win32;
 using Unity;
 using Slf;
 using Obtato.Seikyu.BizLogic.DI;
-using Obtato.Seikyu.BizLogic.Common;
 using System;
 using Obtato.Seikyu.Presentation.ViewModels;
 

@@ -10,6 +10,7 @@ using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.Presentation.FormEdit.Helpers;
 using Obtato.Seikyu.PresentationCore.AttachedBehaviours;
 using Obtato.Seikyu.PresentationCore.Controls;
+using Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.PrintViewer;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.DataEditer {
     /// <summary>

@@ -8,6 +8,7 @@ using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable;
 using Obtato.Seikyu.PresentationCore.Controls;
+using Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.PrintViewer;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.DataEditer {
     /// <summary>

@@ -7,6 +7,7 @@ using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents;
 using Obtato.Seikyu.PresentationCore.Controls;
+using Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.PrintViewer;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.DataEditer {
     /// <summary>

@@ -1,0 +1,9 @@
+namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
+{
+    /// <summary>
+    /// 区切り（セクション）のある帳票
+    /// </summary>
+    public interface IFormSection
+    {
+    }
+}

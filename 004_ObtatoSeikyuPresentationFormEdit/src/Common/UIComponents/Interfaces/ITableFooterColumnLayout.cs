@@ -1,0 +1,9 @@
+namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
+{
+    /// <summary>
+    /// 表のフッター列の構成を持つ部品
+    /// </summary>
+    public interface ITableFooterColumnLayout
+    {
+    }
+}
