@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using log4net;
@@ -36,6 +37,12 @@ namespace Obtato.Seikyu.BizLogic
             }
             watch.Stop();
             Log.DebugFormat("{0}: {1} ms", name, watch.ElapsedMilliseconds);
+        }
+
+        /// <summary>計測の終わりに、その時点のメモリ使用量をログに書く。</summary>
+        public static void EndMemory(string name)
+        {
+            Log.DebugFormat("{0}: {1} bytes", name, GC.GetTotalMemory(false));
         }
     }
 }

@@ -5,7 +5,7 @@ namespace Obtato.Seikyu.BizLogic.Conversion {
         /// Converts at 96 pixels per inch and 2.54 cm per inch, so 2.54 cm gives 96 pixels and 1 cm
         /// gives about 37.8.
         /// </summary>
-        public static double CmToPixcel(double cm) {
+        public static double CmToPixcel(this double cm) {
             return cm * 96d / 2.54;
         }
 

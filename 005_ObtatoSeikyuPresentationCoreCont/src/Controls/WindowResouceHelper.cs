@@ -23,7 +23,7 @@ namespace Obtato.Seikyu.PresentationCore.Controls
         }
 
         /// <summary>要素とその子孫から、子コントロールへの参照を外す。</summary>
-        public static void RemoveChildren(DependencyObject element)
+        public static void RemoveChildren(this DependencyObject element)
         {
             if (element == null) return;
 

@@ -8,6 +8,8 @@ namespace Obtato.Seikyu.Model
     [Serializable]
     public class Format
     {
+        /// <summary>同じ明細を続けて印刷する (連続印刷)</summary>
+        public bool PrintSameItem { get; set; }
         public bool ShowCustomerCode { get; set; }
         public bool ShowCustomerDepartment { get; set; }
         public bool ShowCustomerPosition { get; set; }

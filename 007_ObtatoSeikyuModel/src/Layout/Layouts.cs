@@ -98,6 +98,7 @@ namespace Obtato.Seikyu.Model
         public FormType FormType { get; set; }
         public Guid? ImageID { get; set; }
         public bool UsuallyUse { get; set; }
+        public bool CanChange { get; set; }
         public bool Visibility { get; set; }
         public bool Deleted { get; set; }
         public int OrderNo { get; set; }

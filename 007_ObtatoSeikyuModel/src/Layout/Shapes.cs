@@ -50,6 +50,12 @@ namespace Obtato.Seikyu.Model
         public LineInfo RightTopArcLine { get; set; }
         public LineInfo RightBottomArcLine { get; set; }
         public LineInfo LeftBottomArcLine { get; set; }
+
+        /// <summary>画像が選ばれていなければ true</summary>
+        public bool IsImageNotSet()
+        {
+            return ID == Guid.Empty;
+        }
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource
                 C("Total", "TEXT"), C("TotalWithoutTax", "TEXT"), C("ConsumptionTax", "TEXT"), C("GensenZeigaku", "TEXT"), C("ReductionUseFlag", "BIT") } },
             { "FormHistoryInfo", new[] { C("ID", "GUID"), C("FormID", "GUID"), C("Total", "TEXT") } },
             { "FormTemplateInfo", new[] { C("ID", "GUID"), C("FormType", "INTEGER"), C("FormName", "NVARCHAR"), C("DateUpdated", "DATETIME"), C("Total", "TEXT") } },
-            { "LayoutTemplateInfo", new[] { C("ID", "GUID"), C("LayoutName", "NVARCHAR"), C("FormType", "INTEGER"), C("ImageID", "GUID"), C("UsuallyUse", "BIT"), C("Visibility", "BIT"), C("Deleted", "BIT"), C("OrderNo", "INTEGER"), C("LayoutModifiedDate", "DATETIME") } },
+            { "LayoutTemplateInfo", new[] { C("ID", "GUID"), C("LayoutName", "NVARCHAR"), C("FormType", "INTEGER"), C("ImageID", "GUID"), C("UsuallyUse", "BIT"), C("CanChange", "BIT"), C("Visibility", "BIT"), C("Deleted", "BIT"), C("OrderNo", "INTEGER"), C("LayoutModifiedDate", "DATETIME") } },
             { "Image", new[] { C("ID", "GUID"), C("Name", "NVARCHAR(256)"), C("ImageData", "BLOB"), C("UseType", "INTEGER"), C("Visible", "BIT") } },
             { "TaxType", new[] { C("ID", "GUID"), C("Name", "NVARCHAR"), C("OrderNo", "INTEGER"), C("CanChange", "BIT"), C("Deleted", "BIT") } },
             { "TaxRateType", new[] { C("ID", "GUID"), C("TaxRate", "TEXT"), C("OrderNo", "INTEGER"), C("Visibility", "BIT"), C("TaxTypeID", "GUID"), C("FromDate", "DATETIME"), C("ReductionType", "INTEGER") } },
@@ -61,7 +61,7 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource
 
         /// <summary>
         /// 新しいデータのひな形 (Template.SD22) を作成します。既にあるファイルは上書きします。
-        /// テーブルと、新しいデータが最初から持つ行 (バージョン、設定、統計、税区分、税率区分) を書き込みます。
+        /// テーブルと、新しいデータが最初から持つ行 (バージョン、設定、統計、税区分、税率区分、帳票の種類ごとの標準レイアウト) を書き込みます。
         /// </summary>
         /// <param name="dataSource">作成するデータファイルのパス</param>
         public static void CreateDataBase(string dataSource)
@@ -75,6 +75,11 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource
                 foreach (var taxRateType in DefaultTaxRateTypes())
                 {
                     Insert(connection, "TaxRateType", taxRateType);
+                }
+                var layoutDao = new LayoutTemplateDao(connection, null, false);
+                foreach (var layout in StandardLayouts.Create())
+                {
+                    layoutDao.Create(layout);
                 }
             });
         }

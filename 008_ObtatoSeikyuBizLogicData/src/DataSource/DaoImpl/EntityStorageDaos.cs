@@ -147,6 +147,7 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource.DaoImpl
                 FormType = model.FormType,
                 ImageID = model.ImageID,
                 UsuallyUse = model.UsuallyUse,
+                CanChange = model.CanChange,
                 Visibility = model.Visibility,
                 Deleted = model.Deleted,
                 LayoutModifiedDate = model.LayoutModifiedDate,
