@@ -22,6 +22,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit
             // 一覧から帳票を開くたびに新しい編集画面を作る
             container.RegisterType<IFormEdit, FormEditViewModel>();
 
+            // メニューからのレイアウトの取込 (006 MainWindowViewModel が IImportLayoutDialog で開く)
+            container.RegisterType<IImportLayoutDialog, ImportLayoutViewModel>();
+
             // 帳票編集が名前で開くダイアログ（IDialogServiceHelper）
             var visualizer = container.Resolve<IUIVisualizerService>();
             visualizer.Register("LayoutPropertyPopupView", typeof(LayoutPropertyPopupView));

@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using Infragistics.Windows.DataPresenter;
 using Obtato.Common.Core;
 using Obtato.Seikyu.BizLogic;
 using Obtato.Seikyu.Presentation.Dialog;
@@ -31,6 +33,17 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             // Ends the load timing keyed by the candidate title, so DataContext must already hold
             // the view model when the grid loads.
             PerformanceLogger.EndTime(ViewModel.CandidateTitle);
+        }
+
+        private void InputCandidateList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            // 選んだ候補 (最後にクリックした行) を帳票に入れる
+            var record = InputCandidateList.ActiveRecord as DataRecord;
+            var item = record == null ? null : record.DataItem as CandidateItem;
+            if (item != null)
+            {
+                item.SelectItemCommand.Execute(null);
+            }
         }
     }
 }

@@ -124,7 +124,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
         /// <summary>
         /// テーブルを更新する
         /// </summary>
-        public void UpdateTables()
+        public override void UpdateTables()
         {
             // Controls that are not tables are skipped. Each table gets this page's index before
             // it recounts its items.

@@ -459,6 +459,18 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		}
 
 		/// <summary>
+		/// ページのテーブルを更新する (表示するページが替わったとき、明細をこのページの分に数え直す)
+		/// </summary>
+		public virtual void UpdateTables()
+		{
+			foreach (TableViewModel table in Controls.OfType<TableViewModel>())
+			{
+				table.PageIndex = PageIndex;
+				table.UpdateFormItems();
+			}
+		}
+
+		/// <summary>
 		/// 親プロパティの参照変更時の通知イベント
 		/// </summary>
 		protected override void OnParentContentChanged()

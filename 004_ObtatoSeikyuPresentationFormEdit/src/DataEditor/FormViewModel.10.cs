@@ -265,6 +265,26 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         }
 
         /// <summary>
+        /// 帳票の顧客欄の値を取引先に設定します。
+        /// </summary>
+        /// <param name="customer">設定先の取引先</param>
+        /// <param name="form">帳票</param>
+        private void FillCustomer(Model.Customer customer, FormBase form)
+        {
+            customer.CustomerCode = form.CustomerCode;
+            customer.CustomerName = form.CustomerName;
+            customer.Zip = form.CustomerZip;
+            customer.Address1 = form.CustomerAddress1;
+            customer.Address2 = form.CustomerAddress2;
+            customer.Tel = form.CustomerTel;
+            customer.Fax = form.CustomerFax;
+            customer.Position = form.CustomerPosition;
+            customer.Department = form.CustomerDepartment;
+            customer.ContactPerson = form.CustomerContactPerson;
+            customer.Title = form.CustomerTitle;
+        }
+
+        /// <summary>
         /// 商品情報のデータを更新します。
         /// </summary>
         /// <param name="save"></param>
@@ -292,71 +312,31 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 {
                     // Products are matched by exact name, and the first match is used; each item
                     // runs a separate query.
-                    var serched = dao.GetQuery().Where(y => y.ProductName == x.Product).ToEagerList().FirstOrDefault();
+                    var serched = dao.GetQuery().Where(y => y.ProductName == x.ProductName).ToList().FirstOrDefault();
 
                     if (serched == null)
                     {
                         serched = new Product();
-                        serched.ProductName = x.Product;
-                        serched.Detail = x.Description;
+                        serched.ProductName = x.ProductName;
+                        serched.Memo = x.Note;
                         // A missing price is stored as 0.
-                        serched.SalesUnitPrice = x.Price ?? 0;
-                        // Cost price is not on the form, so new products start at 0.
-                        serched.CostUnitPrice = 0;
+                        serched.EachWithoutTax = x.Each ?? 0;
 
-                        // Excise shares the Standard rate. Other classifications leave TaxRate at
-                        // its default.
-                        switch (x.TaxAssumption)
-                        {
-                            case FormItem.TaxApplicationClassification.Others:
-                                serched.TaxRate = TaxRateTypeUtility.GetTaxRateById(TaxReductionTypeUtility.DecimalPointValue(TaxApplicationClassification.Others,
-                                          x.TaxAssumptionOtherLhs, x.TaxAssumptionOtherRhs), taxDB);
-                                break;
-
-                            case FormItem.TaxApplicationClassification.Standard:
-                            // Excise falls through to the Standard rate computation.
-                            case FormItem.TaxApplicationClassification.Excise:
-                                serched.TaxRate = TaxRateTypeUtility.GetTaxRateById(TaxReductionTypeUtility.DecimalPointValue(TaxApplicationClassification.Standard,
-                                          x.TaxAssumptionStandard, x.TaxAssumptionStandard), taxDB);
-                                break;
-
-                            case FormItem.TaxApplicationClassification.Reduce:
-                                serched.TaxRate = TaxRateTypeUtility.GetTaxRateById(TaxReductionTypeUtility.DecimalPointValue(TaxApplicationClassification.Reduce,
-                                          x.TaxAssumptionReduce, x.TaxAssumptionReduce), taxDB);
-                                break;
-                        }
-
-                        // This line reads TaxRate, so TaxRate must be non-null before the log
-                        // call.
-                        Logger.Write("新規商品データの登録 " + serched.ProductName + " " + serched.TaxRate.ToString());
+                        // The product keeps the tax type (課税・非課税) of the line's tax rate type.
+                        serched.TaxTypeID = TaxRateTypeUtility.GetTaxRateTypeID(x.TaxRateTypeID);
+                        Logger.Write("新規商品データの登録 " + serched.ProductName + " " + serched.TaxTypeID.ToString());
                         dao.Create(serched);
                     }
                     else
                     {
                         // An existing product keeps its name and cost price; only the detail, the
                         // sales price and the tax rate follow the latest form.
-                        serched.Detail = x.Description;
-                        serched.SalesUnitPrice = x.Price ?? 0;
+                        serched.Memo = x.Note;
+                        serched.EachWithoutTax = x.Each ?? 0;
 
-                        switch (x.TaxAssumption)
-                        {
-                            case FormItem.TaxApplicationClassification.Others:
-                                serched.TaxRate = TaxRateTypeUtility.GetTaxRateById(TaxReductionTypeUtility.DecimalPointValue(TaxApplicationClassification.Others,
-                                          x.TaxAssumptionOtherLhs, x.TaxAssumptionOtherRhs), taxDB);
-                                break;
-
-                            case FormItem.TaxApplicationClassification.Standard:
-                            case FormItem.TaxApplicationClassification.Excise:
-                                serched.TaxRate = TaxRateTypeUtility.GetTaxRateById(TaxReductionTypeUtility.DecimalPointValue(TaxApplicationClassification.Standard,
-                                          x.TaxAssumptionStandard, x.TaxAssumptionStandard), taxDB);
-                                break;
-
-                            case FormItem.TaxApplicationClassification.Reduce:
-                                serched.TaxRate = TaxRateTypeUtility.GetTaxRateById(TaxReductionTypeUtility.DecimalPointValue(TaxApplicationClassification.Reduce,
-                                          x.TaxAssumptionReduce, x.TaxAssumptionReduce), taxDB);
-                                break;
-                        }
-                        Logger.Write("更新 " + serched.ProductName + " " + serched.TaxRate.ToString());
+                        // The product keeps the tax type (課税・非課税) of the line's tax rate type.
+                        serched.TaxTypeID = TaxRateTypeUtility.GetTaxRateTypeID(x.TaxRateTypeID);
+                        Logger.Write("更新 " + serched.ProductName + " " + serched.TaxTypeID.ToString());
                         dao.Update(serched);
                     }
                 }
@@ -715,6 +695,21 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             if (!(Founder.IsNewForm || Founder.IsHistory))
             {
                 SaveHiddenData(form);
+            }
+        }
+
+        /// <summary>
+        /// 明細行の入力をモデルに反映し、帳票の明細を行の順に入れ替えます。
+        /// </summary>
+        /// <typeparam name="T">明細の型</typeparam>
+        /// <param name="items">帳票の明細</param>
+        private void SaveFormItems<T>(ObservableCollection<T> items) where T : FormItemBase
+        {
+            items.Clear();
+            foreach (var row in FormItems)
+            {
+                row.SaveFormItemModel();
+                items.Add((T)row.Model);
             }
         }
 

@@ -158,7 +158,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             // The flag is on only when withholding tax exists and the form date falls inside the
             // term; a missing date gives false.
             this.FukkotokubetsuShotokuZei.Value =
-                gensenZeigakuType.Equals(Model.GensenZeigakuType.Calc) && this.IsFukkoTokubetsuShotokuZeiTerm(formDate);
+                gensenZeigakuType.Equals(Obtato.Seikyu.Model.GensenZeigakuType.Calc) && this.IsFukkoTokubetsuShotokuZeiTerm(formDate);
         }
 
         /// <summary>

@@ -579,7 +579,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 FukkotokubetsuShotokuZei.Value = invoice.FukkoZeiSetting;
 
                 // 復興特別所得税の設定チェックがオンかつ源泉徴収区分が「源泉徴収あり」の場合、確認メッセージを表示する。
-                if (this.Founder.IsNewForm && (this.GensenZeigakuType.Value == Model.GensenZeigakuType.Calc))
+                if (this.Founder.IsNewForm && (this.GensenZeigakuType.Value == Obtato.Seikyu.Model.GensenZeigakuType.Calc))
                 {
                     this.PopupFukkoTokubetsuShotokuZei(FormDate.Value, FukkotokubetsuShotokuZei.Value);
                 }
@@ -612,7 +612,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             {
                 var detailed = form as FormDetailed;
 
-                GensenZeigakuType.Value = Model.GensenZeigakuType.Detailed; //明細書は源泉徴収区分「明細書」固定
+                GensenZeigakuType.Value = Obtato.Seikyu.Model.GensenZeigakuType.Detailed; //明細書は源泉徴収区分「明細書」固定
 
                 LoadFormItems<FormDetailedItem>(detailed.Items);
             }

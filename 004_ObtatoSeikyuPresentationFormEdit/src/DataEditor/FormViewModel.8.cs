@@ -304,7 +304,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                     {
                         // In the detailed form a Discount row counts toward the subtotal only when
                         // its tax counting is TaxExcluded.
-                        var price = list.ToArray().Where(x => (x.ItemType == ItemType.Product) || (x.ItemType == ItemType.BillTax && x.TaxCounting == Model.TaxCounting.TaxExcluded)).Sum(x => x.Price ?? 0);
+                        var price = list.ToArray().Where(x => (x.ItemType == ItemType.Product) || (x.ItemType == ItemType.BillTax && x.TaxCounting == Obtato.Seikyu.Model.TaxCounting.TaxExcluded)).Sum(x => x.Price ?? 0);
                         var discountPrice = list.ToArray().Where(x => x.ItemType == ItemType.Deposit || x.ItemType == ItemType.BillGensen).Sum(x => x.Price ?? 0);
                         item.Price = price - discountPrice;
                         list.Clear();
@@ -326,7 +326,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         private decimal? GetGensenZeigaku(decimal? price)
         {
             // In Calculation mode price must have a value, because .Value is read on it directly.
-            if (this.GensenZeigakuType.Value == Model.GensenZeigakuType.Calc)
+            if (this.GensenZeigakuType.Value == Obtato.Seikyu.Model.GensenZeigakuType.Calc)
             {
                 // Withholding is tiered: the part of the price up to 1,000,000 is taxed at the
                 // lower rate, and only the excess is taxed at double that rate. For example,
@@ -348,7 +348,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                     return Math.Truncate(price3);
                 }
             }
-            if (this.GensenZeigakuType.Value == Model.GensenZeigakuType.Input)
+            if (this.GensenZeigakuType.Value == Obtato.Seikyu.Model.GensenZeigakuType.Input)
             {
                 return this.GensenZeigaku.Value;
             }

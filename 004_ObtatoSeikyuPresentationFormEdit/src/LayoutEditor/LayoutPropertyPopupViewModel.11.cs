@@ -68,12 +68,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			{
 				// For example, three tables where two share one line type and the third has
 				// another give None here, the same result as three tables that all have no line.
-				LeftLineType = LineType.No;
+				LeftLineType = Model.LineType.No;
 			}
 			// This must follow the brush and type steps above because it reads the properties they
 			// just set. The line counts as set only when the type is not None and all brushes
 			// agree, so either a mixed type or a mixed colour clears it.
-			IsSetLeftLine = !(LeftLineType == LineType.No && LeftLineType != null) && LeftLineBrush != null;
+			IsSetLeftLine = !(LeftLineType == Model.LineType.No && LeftLineType != null) && LeftLineBrush != null;
 
 			// The "top" settings read HeaderTopLine. The lower edge of the header is kept
 			// separately as HeaderBottomLine.
@@ -102,9 +102,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				TopLineType = LineType.No;
+				TopLineType = Model.LineType.No;
 			}
-			IsSetTopLine = !(TopLineType == LineType.No && TopLineType != null) && TopLineBrush != null;
+			IsSetTopLine = !(TopLineType == Model.LineType.No && TopLineType != null) && TopLineBrush != null;
 
 			var rightLineBrush = borders[0].TableBorder.RightLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.RightLine.LineBrush as System.Windows.Media.SolidColorBrush, rightLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -131,9 +131,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				RightLineType = LineType.No;
+				RightLineType = Model.LineType.No;
 			}
-			IsSetRightLine = !(RightLineType == LineType.No && RightLineType != null) && RightLineBrush != null;
+			IsSetRightLine = !(RightLineType == Model.LineType.No && RightLineType != null) && RightLineBrush != null;
 
 			// The "bottom" settings read FooterBottomLine. FooterTopLine is the separate line
 			// above the footer.
@@ -162,9 +162,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				BottomLineType = LineType.No;
+				BottomLineType = Model.LineType.No;
 			}
-			IsSetBottomLine = !(BottomLineType == LineType.No && BottomLineType != null) && BottomLineBrush != null;
+			IsSetBottomLine = !(BottomLineType == Model.LineType.No && BottomLineType != null) && BottomLineBrush != null;
 
 			var headerBottomLineBrush = borders[0].TableBorder.HeaderBottomLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.HeaderBottomLine.LineBrush as System.Windows.Media.SolidColorBrush, headerBottomLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -191,9 +191,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				HeaderBottomLineType = LineType.No;
+				HeaderBottomLineType = Model.LineType.No;
 			}
-			IsSetHeaderBottomLine = !(HeaderBottomLineType == LineType.No && HeaderBottomLineType != null) && HeaderBottomLineBrush != null;
+			IsSetHeaderBottomLine = !(HeaderBottomLineType == Model.LineType.No && HeaderBottomLineType != null) && HeaderBottomLineBrush != null;
 
 			// The item horizontal line follows the same brush, theme and type steps as the outer
 			// edges, and its set flag is derived in the same way.
@@ -222,9 +222,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				ItemHorizontalLineType = LineType.No;
+				ItemHorizontalLineType = Model.LineType.No;
 			}
-			IsSetItemHorizontalLine = !(ItemHorizontalLineType == LineType.No && ItemHorizontalLineType != null) && ItemHorizontalLineBrush != null;
+			IsSetItemHorizontalLine = !(ItemHorizontalLineType == Model.LineType.No && ItemHorizontalLineType != null) && ItemHorizontalLineBrush != null;
 
 			var footerTopLineBrush = borders[0].TableBorder.FooterTopLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.FooterTopLine.LineBrush as System.Windows.Media.SolidColorBrush, footerTopLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -251,9 +251,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				FooterTopLineType = LineType.No;
+				FooterTopLineType = Model.LineType.No;
 			}
-			IsSetFooterTopLine = !(FooterTopLineType == LineType.No && FooterTopLineType != null) && FooterTopLineBrush != null;
+			IsSetFooterTopLine = !(FooterTopLineType == Model.LineType.No && FooterTopLineType != null) && FooterTopLineBrush != null;
 
 			// The corner settings read the arc lines: top-left is LeftTopArcLine, top-right is
 			// RightTopArcLine, bottom-right is RightBottomArcLine and bottom-left is
@@ -283,9 +283,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				TopLeftCornerLineType = LineType.No;
+				TopLeftCornerLineType = Model.LineType.No;
 			}
-			IsSetTopLeftCornerLine = !(TopLeftCornerLineType == LineType.No && TopLeftCornerLineType != null) && TopLeftCornerLineBrush != null;
+			IsSetTopLeftCornerLine = !(TopLeftCornerLineType == Model.LineType.No && TopLeftCornerLineType != null) && TopLeftCornerLineBrush != null;
 
 			var topRightCornerLineBrush = borders[0].TableBorder.RightTopArcLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.RightTopArcLine.LineBrush as System.Windows.Media.SolidColorBrush, topRightCornerLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -312,9 +312,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				TopRightCornerLineType = LineType.No;
+				TopRightCornerLineType = Model.LineType.No;
 			}
-			IsSetTopRightCornerLine = !(TopRightCornerLineType == LineType.No && TopRightCornerLineType != null) && TopRightCornerLineBrush != null;
+			IsSetTopRightCornerLine = !(TopRightCornerLineType == Model.LineType.No && TopRightCornerLineType != null) && TopRightCornerLineBrush != null;
 
 			var bottomRightCornerLineBrush = borders[0].TableBorder.RightBottomArcLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.RightBottomArcLine.LineBrush as System.Windows.Media.SolidColorBrush, bottomRightCornerLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -341,9 +341,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				BottomRightCornerLineType = LineType.No;
+				BottomRightCornerLineType = Model.LineType.No;
 			}
-			IsSetBottomRightCornerLine = !(BottomRightCornerLineType == LineType.No && BottomRightCornerLineType != null) && BottomRightCornerLineBrush != null;
+			IsSetBottomRightCornerLine = !(BottomRightCornerLineType == Model.LineType.No && BottomRightCornerLineType != null) && BottomRightCornerLineBrush != null;
 
 			var bottomLeftCornerLineBrush = borders[0].TableBorder.LeftBottomArcLine.LineBrush;
 			if (borders.All(c => IsBrushEquals(c.TableBorder.LeftBottomArcLine.LineBrush as System.Windows.Media.SolidColorBrush, bottomLeftCornerLineBrush as System.Windows.Media.SolidColorBrush)))
@@ -370,9 +370,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				BottomLeftCornerLineType = LineType.No;
+				BottomLeftCornerLineType = Model.LineType.No;
 			}
-			IsSetBottomLeftCornerLine = !(BottomLeftCornerLineType == LineType.No && BottomLeftCornerLineType != null) && BottomLeftCornerLineBrush != null;
+			IsSetBottomLeftCornerLine = !(BottomLeftCornerLineType == Model.LineType.No && BottomLeftCornerLineType != null) && BottomLeftCornerLineBrush != null;
 
 			// The vertical line is the last setting filled. As with every other line, its set flag
 			// is computed only after its brush and type have been assigned.
@@ -401,9 +401,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			}
 			else
 			{
-				VerticalLineType = LineType.No;
+				VerticalLineType = Model.LineType.No;
 			}
-			IsSetVerticalLine = !(VerticalLineType == LineType.No && VerticalLineType != null) && VerticalLineBrush != null;
+			IsSetVerticalLine = !(VerticalLineType == Model.LineType.No && VerticalLineType != null) && VerticalLineBrush != null;
 		}
 	}
 }

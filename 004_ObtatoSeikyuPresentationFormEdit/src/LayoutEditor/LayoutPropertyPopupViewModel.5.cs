@@ -26,7 +26,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 		protected virtual void OnIsSetLeftLineChanged()
 		{
 			// ロード中の場合は何もしない
-			if (base.IsLoading == true)
+			if (this.IsLoading == true)
 				return;
 			// The brush to apply: the parent layout's theme colour when the theme box is on,
 			// otherwise the chosen line colour, falling back to black when none is chosen. The
@@ -109,7 +109,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 		protected virtual void OnIsSetTopLineChanged()
 		{
 			// ロード中の場合は何もしない
-			if (base.IsLoading == true)
+			if (this.IsLoading == true)
 				return;
 			var lineBrush = IsUseLineTheme.Value ? ((LayoutViewModel)this.ParentContent).LineTheme : LineBrush == null ? Brushes.Black : LineBrush;
 			if (IsSetTopLine == true)
@@ -165,7 +165,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 		protected virtual void OnIsSetRightLineChanged()
 		{
 			// ロード中の場合は何もしない
-			if (base.IsLoading == true)
+			if (this.IsLoading == true)
 				return;
 			var lineBrush = IsUseLineTheme.Value ? ((LayoutViewModel)this.ParentContent).LineTheme : LineBrush == null ? Brushes.Black : LineBrush;
 			if (IsSetRightLine == true)
@@ -221,7 +221,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 		protected virtual void OnIsSetBottomLineChanged()
 		{
 			// ロード中の場合は何もしない
-			if (base.IsLoading == true)
+			if (this.IsLoading == true)
 				return;
 			var lineBrush = IsUseLineTheme.Value ? ((LayoutViewModel)this.ParentContent).LineTheme : LineBrush == null ? Brushes.Black : LineBrush;
 			if (IsSetBottomLine == true)
@@ -278,7 +278,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 		protected virtual void OnIsSetTopLeftCornerLineChanged()
 		{
 			// ロード中の場合は何もしない
-			if (base.IsLoading == true)
+			if (this.IsLoading == true)
 				return;
 			var lineBrush = IsUseLineTheme.Value ? ((LayoutViewModel)this.ParentContent).LineTheme : LineBrush == null ? Brushes.Black : LineBrush;
 			if (IsSetTopLeftCornerLine == true)
@@ -335,7 +335,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 		protected virtual void OnIsSetTopRightCornerLineChanged()
 		{
 			// ロード中の場合は何もしない
-			if (base.IsLoading == true)
+			if (this.IsLoading == true)
 				return;
 			var lineBrush = IsUseLineTheme.Value ? ((LayoutViewModel)this.ParentContent).LineTheme : LineBrush == null ? Brushes.Black : LineBrush;
 			if (IsSetTopRightCornerLine == true)
@@ -392,7 +392,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 		protected virtual void OnIsSetBottomRightCornerLineChanged()
 		{
 			// ロード中の場合は何もしない
-			if (base.IsLoading == true)
+			if (this.IsLoading == true)
 				return;
 			var lineBrush = IsUseLineTheme.Value ? ((LayoutViewModel)this.ParentContent).LineTheme : LineBrush == null ? Brushes.Black : LineBrush;
 			if (IsSetBottomRightCornerLine == true)
@@ -449,7 +449,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 		protected virtual void OnIsSetBottomLeftCornerLineChanged()
 		{
 			// ロード中の場合は何もしない
-			if (base.IsLoading == true)
+			if (this.IsLoading == true)
 				return;
 			var lineBrush = IsUseLineTheme.Value ? ((LayoutViewModel)this.ParentContent).LineTheme : LineBrush == null ? Brushes.Black : LineBrush;
 			if (IsSetBottomLeftCornerLine == true)
@@ -507,7 +507,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 		protected virtual void OnIsSetVerticalLineChanged()
 		{
 			// ロード中の場合は何もしない
-			if (base.IsLoading == true)
+			if (this.IsLoading == true)
 				return;
 			var lineBrush = IsUseLineTheme.Value ? ((LayoutViewModel)this.ParentContent).LineTheme : LineBrush == null ? Brushes.Black : LineBrush;
 			if (IsSetVerticalLine == true)

@@ -26,6 +26,7 @@ using Obtato.Seikyu.Presentation.FormEdit.DataEditor;
 using Obtato.Seikyu.Presentation.FormEdit.PrintViewer.UIComponents;
 using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.Presentation.ViewModels;
+using MenuItem = System.Windows.Controls.MenuItem;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
 {
@@ -493,7 +494,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
             // handler.
             DeleyInvokeDispather(() =>
             {
-                var printerControl = new PrintPrinterControl(context) { Margin = elementMargin };
+                var printerControl = new PrintPrinterControl(context) { Margin = elementMargin, FileDialog = new SeikyuPrintFileDialog() };
                 this._handler.PrinterControl = printerControl;
                 this.ControlerPanel.Children.Add(printerControl);
 

@@ -1,4 +1,5 @@
 using Obtato.Seikyu.Model.Helpers;
+using Obtato.Seikyu.Presentation.FormEdit.Arguments;
 using Obtato.Seikyu.Presentation.Dialog;
 using Obtato.Seikyu.Presentation.Properties;
 using Obtato.Seikyu.PresentationCore.Commands;
@@ -47,7 +48,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
         /// 戻るボタンかどうか
         /// </summary>
         private bool IsBackButton
-            => Founder.ViewScreen != ScreenType.Layout;
+            => Founder.ViewScreen != ViewScreen.PrintViewer;
 
         /// <summary>
         /// 閉じるボタンのラベル

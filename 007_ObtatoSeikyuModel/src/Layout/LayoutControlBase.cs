@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 
 namespace Obtato.Seikyu.Model
 {
@@ -6,6 +7,17 @@ namespace Obtato.Seikyu.Model
     /// レイアウト部品の基底クラス(位置、重なり順、表示するページ)
     /// </summary>
     [Serializable]
+    [XmlInclude(typeof(RuledLine))]
+    [XmlInclude(typeof(Square))]
+    [XmlInclude(typeof(ImagePanel))]
+    [XmlInclude(typeof(SalesPersonSealLayout))]
+    [XmlInclude(typeof(LeftAlignPanel))]
+    [XmlInclude(typeof(ItemBox))]
+    [XmlInclude(typeof(TextBox))]
+    [XmlInclude(typeof(Label))]
+    [XmlInclude(typeof(PageLabel))]
+    [XmlInclude(typeof(CountingLabel))]
+    [XmlInclude(typeof(TablePanel))]
     public abstract class LayoutControlBase
     {
         public double X { get; set; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Xml.Serialization;
 using Obtato.Seikyu.Model.Helpers;
 
 namespace Obtato.Seikyu.Model
@@ -9,6 +10,8 @@ namespace Obtato.Seikyu.Model
     /// レイアウト(帳票テンプレート)の基底クラス。データ層がシリアライズして保存する。
     /// </summary>
     [Serializable]
+    [XmlInclude(typeof(SectionLayout))]
+    [XmlInclude(typeof(TileLayout))]
     public abstract class LayoutBase
     {
         public Guid ID { get; set; }

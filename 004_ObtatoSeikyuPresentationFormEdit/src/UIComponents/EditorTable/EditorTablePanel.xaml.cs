@@ -15,6 +15,8 @@ using Infragistics.Windows.Controls;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.BizLogic.Conversion;
 using Obtato.Common.Core;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
 {
@@ -621,7 +623,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
             Binding rowHeightBind = new Binding("RowHeight");
             rowHeightBind.Source = this.TableInfo.TableHeaderRow.TableRowLayout;
             rowHeightBind.Mode = BindingMode.TwoWay;
-            rowHeightBind.Converter = new GridLengthConverter();
+            rowHeightBind.Converter = new Framework.GridLengthConverter();
             this.CustomBaseGrid.RowDefinitions[rowIndex].SetBinding(RowDefinition.HeightProperty, rowHeightBind);
 
             // 0.5 cm is the smallest height a splitter can drag a row to.
@@ -679,7 +681,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
             Binding rowHeightBind = new Binding("RowHeight");
             rowHeightBind.Source = this.TableInfo.TableItemRowLayout.TableRowLayout;
             rowHeightBind.Mode = BindingMode.TwoWay;
-            rowHeightBind.Converter = new GridLengthConverter();
+            rowHeightBind.Converter = new Framework.GridLengthConverter();
             this.CustomBaseGrid.RowDefinitions[rowIndex].SetBinding(RowDefinition.HeightProperty, rowHeightBind);
 
             this.CustomBaseGrid.RowDefinitions[rowIndex].MinHeight = DoubleHelper.CmToPixcel(0.5);
@@ -823,7 +825,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
             Binding rowHeightBind = new Binding("RowHeight");
             rowHeightBind.Source = this.TableInfo.TableFooterRow.TableRowLayout;
             rowHeightBind.Mode = BindingMode.TwoWay;
-            rowHeightBind.Converter = new GridLengthConverter();
+            rowHeightBind.Converter = new Framework.GridLengthConverter();
             this.CustomBaseGrid.RowDefinitions[rowIndex].SetBinding(RowDefinition.HeightProperty, rowHeightBind);
 
             this.CustomBaseGrid.RowDefinitions[rowIndex].MinHeight = DoubleHelper.CmToPixcel(0.5);

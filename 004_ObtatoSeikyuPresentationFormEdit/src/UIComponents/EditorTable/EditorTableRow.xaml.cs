@@ -16,6 +16,9 @@ using Obtato.Seikyu.Presentation.FormEdit.LayoutEditor;
 using Obtato.Seikyu.Presentation.FormEdit.Helpers;
 using Obtato.Seikyu.Presentation.FormEdit.Converters;
 using System.Windows.Input;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using MenuItem = System.Windows.Controls.MenuItem;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
 {
@@ -755,7 +758,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
                         {
                             Source = tableCell,
                             Mode = BindingMode.TwoWay,
-                            Converter = new GridLengthConverter()
+                            Converter = new Framework.GridLengthConverter()
                         };
 
                         col.SetBinding(ColumnDefinition.WidthProperty, b);
@@ -773,7 +776,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
                         {
                             Source = columns[i],
                             Mode = BindingMode.TwoWay,
-                            Converter = new GridLengthConverter()
+                            Converter = new Framework.GridLengthConverter()
                         };
 
                         col.SetBinding(ColumnDefinition.WidthProperty, b);
@@ -944,7 +947,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
                         // run when that type derives from TableContentViewModel.
                         if (label is TableContentViewModel)
                         {
-                            ((TableContentViewModel)label).Table = cell.Table;
+                            ((TableContentViewModel)(FormChildViewModel)label).Table = cell.Table;
                         }
 
                         if (label is TableContentViewModel)

@@ -668,7 +668,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
             // TwoWay: a change to the model header height moves the row, and a drag writes back to
             // the model.
             binding.Mode = BindingMode.TwoWay;
-            binding.Converter = new GridLengthConverter();
+            binding.Converter = new Framework.GridLengthConverter();
             this.CustomBaseGrid.RowDefinitions[rowIndex].SetBinding(RowDefinition.HeightProperty, binding);
             this.CustomBaseGrid.RowDefinitions[rowIndex].MinHeight = DoubleHelper.CmToPixcel(0.5);
             // The row is set from the model value after binding, so it starts at the stored height
@@ -687,7 +687,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
             // OneWayToSource: the grid pushes its height into the model, and the model never
             // drives this row, so a model change shows only after a rebuild.
             binding.Mode = BindingMode.OneWayToSource;
-            binding.Converter = new GridLengthConverter();
+            binding.Converter = new Framework.GridLengthConverter();
             this.CustomBaseGrid.RowDefinitions[rowIndex].SetBinding(RowDefinition.HeightProperty, binding);
             this.CustomBaseGrid.RowDefinitions[rowIndex].MinHeight = DoubleHelper.CmToPixcel(0.5);
             this.CustomBaseGrid.RowDefinitions[rowIndex].Height = new GridLength(rowHeight, GridUnitType.Pixel);
@@ -714,7 +714,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
             binding.Source = footerRowVm;
             // Like the detail header, the band only writes its height to its own model.
             binding.Mode = BindingMode.OneWayToSource;
-            binding.Converter = new GridLengthConverter();
+            binding.Converter = new Framework.GridLengthConverter();
             this.CustomBaseGrid.RowDefinitions[rowIndex].SetBinding(RowDefinition.HeightProperty, binding);
             this.CustomBaseGrid.RowDefinitions[rowIndex].MinHeight = DoubleHelper.CmToPixcel(0.5);
             this.CustomBaseGrid.RowDefinitions[rowIndex++].Height = new GridLength(rowHeight, GridUnitType.Pixel);
@@ -731,7 +731,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
             binding.Source = this.TableInfo.TableFooterRow.TableRowLayout;
             // TwoWay, like the table header row.
             binding.Mode = BindingMode.TwoWay;
-            binding.Converter = new GridLengthConverter();
+            binding.Converter = new Framework.GridLengthConverter();
             this.CustomBaseGrid.RowDefinitions[rowIndex].SetBinding(RowDefinition.HeightProperty, binding);
             this.CustomBaseGrid.RowDefinitions[rowIndex].MinHeight = DoubleHelper.CmToPixcel(0.5);
             this.CustomBaseGrid.RowDefinitions[rowIndex].Height = new GridLength(rowHeight, GridUnitType.Pixel);

@@ -7,6 +7,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public interface IBackground
     {
+
         /// <summary>
         /// 背景色
         /// </summary>
@@ -16,5 +17,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// 背景テーマを使うか
         /// </summary>
         bool IsUseBackgroundTheme { get; set; }
+
+        /// <summary>
+        /// 背景を使用するか
+        /// </summary>
+        bool IsUseBackground { get; }
     }
 }

@@ -7,10 +7,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public interface IData
     {
+
         /// <summary>
         /// 表示文字列
         /// </summary>
-        string DisplayString { get; }
+        string DisplayString { get; set; }
 
         /// <summary>
         /// データの種類
@@ -21,5 +22,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// 源泉徴収税額が空のとき隠すか
         /// </summary>
         bool HideIfGensenEmpty { get; set; }
+
+        /// <summary>
+        /// 源泉徴収税額が空のとき隠す設定を使用するか
+        /// </summary>
+        bool IsUseHideIfGensenEmpty { get; }
     }
 }

@@ -5,5 +5,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public interface IFormSection
     {
+        /// <summary>
+        /// 区切り数
+        /// </summary>
+        int SectionCount { get; set; }
     }
 }

@@ -5,9 +5,15 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public interface ILineStyle
     {
+
         /// <summary>
         /// 線
         /// </summary>
         LineArgsViewModel LineArgs { get; }
+
+        /// <summary>
+        /// 線を使用するか
+        /// </summary>
+        bool IsUseLine { get; }
     }
 }

@@ -5,5 +5,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public interface ITableColumnLayout
     {
+        /// <summary>
+        /// 列幅
+        /// </summary>
+        double ColumnWidth { get; set; }
+
+        /// <summary>
+        /// 列の設定を使用するか
+        /// </summary>
+        bool IsUseTableColumn { get; }
     }
 }

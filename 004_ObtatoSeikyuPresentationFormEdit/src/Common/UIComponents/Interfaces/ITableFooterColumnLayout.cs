@@ -5,5 +5,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public interface ITableFooterColumnLayout
     {
+        /// <summary>
+        /// 源泉徴収税額が空のとき列を隠すか
+        /// </summary>
+        bool ColumnHideIfGensenEmpty { get; set; }
+
+        /// <summary>
+        /// 源泉徴収税額が空のとき列を隠す設定を使用するか
+        /// </summary>
+        bool IsUseColumnHideIfGensenEmpty { get; }
     }
 }

@@ -5,5 +5,19 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public interface ITableRowLayout
     {
+        /// <summary>
+        /// 行の構成
+        /// </summary>
+        TableRowLayoutArgsViewModel TableRowLayout { get; }
+
+        /// <summary>
+        /// 行パネルの設定を使用するか
+        /// </summary>
+        bool IsUseTableRowPanel { get; }
+
+        /// <summary>
+        /// 行の設定を使用するか
+        /// </summary>
+        bool IsUseTableRow { get; }
     }
 }

@@ -5,5 +5,24 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
     /// </summary>
     public interface ITile
     {
+        /// <summary>
+        /// 上下の余白
+        /// </summary>
+        double TopBottomMargin { get; set; }
+
+        /// <summary>
+        /// 左右の余白
+        /// </summary>
+        double RightLeftMargin { get; set; }
+
+        /// <summary>
+        /// 列数
+        /// </summary>
+        int ColumnCount { get; set; }
+
+        /// <summary>
+        /// 行数
+        /// </summary>
+        int RowCount { get; set; }
     }
 }

@@ -839,5 +839,130 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 
 			style.Triggers.Add(trigger);
 		}
+
+		#region 入力コントロールの切替（データ編集）
+
+		private static readonly LayoutControlTypeToIMETypeConverter _layoutControlTypeToIMETypeConverter = new LayoutControlTypeToIMETypeConverter();
+
+		/// <summary>
+		/// レイアウトコントロールの種類から入力時のIMEの種類を取得する
+		/// </summary>
+		public Obtato.Seikyu.PresentationCore.AttachedBehaviours.IMEType LayoutControlTypeToIMEType(LayoutControlType controlType)
+		{
+			return (Obtato.Seikyu.PresentationCore.AttachedBehaviours.IMEType)_layoutControlTypeToIMETypeConverter.Convert(controlType, typeof(Obtato.Seikyu.PresentationCore.AttachedBehaviours.IMEType), null, null);
+		}
+
+		/// <summary>
+		/// 表示用ラベル（0番目）と入力コントロール（1番目）を重ねて置くグリッドを作成する
+		/// </summary>
+		public Grid CreateInnerGrid(object dataContext)
+		{
+			Grid result = new Grid();
+			result.DataContext = dataContext;
+			// 透明の背景でクリックを受け取る
+			result.Background = Brushes.Transparent;
+			return result;
+		}
+
+		/// <summary>
+		/// グリッドのクリックで入力コントロールを前面に出すイベントハンドラを登録する
+		/// </summary>
+		public void AddGridEventHandler(Grid grid)
+		{
+			grid.MouseLeftButtonDown += GridMouseLeftButtonDown;
+			grid.Unloaded += GridUnloaded;
+		}
+
+		/// <summary>
+		/// 表示用ラベルのイベントハンドラを登録する
+		/// </summary>
+		public void AddAdjustTextEventHandler(AdjustText adjustText)
+		{
+			adjustText.Unloaded += AdjustTextUnloaded;
+		}
+
+		/// <summary>
+		/// 入力のために前面に出した表示順を元に戻す
+		/// </summary>
+		public void ClearZIndex(Grid grid)
+		{
+			UIElement container = FindPanelChild(grid);
+			if (container == null)
+				return;
+
+			// バインディングされている表示順はバインディングの値に戻す
+			BindingExpressionBase expression = BindingOperations.GetBindingExpressionBase(container, Panel.ZIndexProperty);
+			if (expression != null)
+				expression.UpdateTarget();
+			else
+				container.ClearValue(Panel.ZIndexProperty);
+		}
+
+		private void GridMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			Grid grid = sender as Grid;
+			if (grid == null || grid.Children.Count < 2)
+				return;
+
+			UIElement input = grid.Children[1];
+			if (input.Visibility == Visibility.Visible)
+				return;
+
+			grid.Children[0].Visibility = Visibility.Collapsed;
+			input.Visibility = Visibility.Visible;
+
+			// 入力中は枠のサイズを入力コントロールに合わせる（非アクティブ時にレイアウトのサイズへ戻される）
+			RichBorder border = grid.Parent as RichBorder;
+			if (border != null)
+			{
+				border.Height = double.NaN;
+				border.Width = double.NaN;
+			}
+
+			// 入力中は他の項目より前面に表示する
+			UIElement container = FindPanelChild(grid);
+			if (container != null)
+				container.SetCurrentValue(Panel.ZIndexProperty, int.MaxValue);
+
+			input.Focus();
+			System.Windows.Input.Keyboard.Focus(input);
+			e.Handled = true;
+		}
+
+		private void GridUnloaded(object sender, RoutedEventArgs e)
+		{
+			Grid grid = sender as Grid;
+			if (grid == null)
+				return;
+
+			grid.MouseLeftButtonDown -= GridMouseLeftButtonDown;
+			grid.Unloaded -= GridUnloaded;
+		}
+
+		private void AdjustTextUnloaded(object sender, RoutedEventArgs e)
+		{
+			AdjustText adjustText = sender as AdjustText;
+			if (adjustText == null)
+				return;
+
+			adjustText.Unloaded -= AdjustTextUnloaded;
+			BindingOperations.ClearAllBindings(adjustText);
+		}
+
+		//パネルに直接置かれている親要素（表示順を持つ要素）を取得する
+		private static UIElement FindPanelChild(DependencyObject element)
+		{
+			DependencyObject current = element;
+			while (current != null)
+			{
+				DependencyObject parent = VisualTreeHelper.GetParent(current);
+				if (parent is Panel)
+					return current as UIElement;
+				current = parent;
+			}
+			return null;
+		}
+
+		#endregion
 	}
 }
