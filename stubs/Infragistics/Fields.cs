@@ -1,6 +1,7 @@
 // Stand-in for the field layout types of Infragistics' XamDataGrid (Infragistics.Windows.DataPresenter), which is not served.
 // A field is one column: a property of the data items, shown with a label and a width. Usable from XAML
-// (<igDP:FieldLayout><igDP:Field Name="Code" Label="コード" Width="80"/></igDP:FieldLayout>).
+// (<igDP:FieldLayout><igDP:Field Name="Code" Label="コード" Width="80"/></igDP:FieldLayout>). An UnboundField shows
+// the value at its BindingPath (for example a property of a property) under its own Name.
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -82,6 +83,12 @@ namespace Infragistics.Windows.DataPresenter
 
         /// <summary>The name of the data items' property this field shows.</summary>
         public string Name { get; set; }
+
+        /// <summary>The path, from the data item, of the value the field shows: its Name (an UnboundField's BindingPath).</summary>
+        internal virtual string ValuePath
+        {
+            get { return Name; }
+        }
 
         /// <summary>The header text; the Name when not set.</summary>
         public object Label
@@ -192,6 +199,20 @@ namespace Infragistics.Windows.DataPresenter
         private void OnPropertyChanged(string name)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+    }
+
+    /// <summary>
+    /// A field that is not a property of the data items by its Name: it shows the value at BindingPath
+    /// (<igDP:UnboundField Name="FormType" BindingPath="Item.ListFormType" Label="種別"/>).
+    /// </summary>
+    public class UnboundField : Field
+    {
+        public PropertyPath BindingPath { get; set; }
+
+        internal override string ValuePath
+        {
+            get { return BindingPath == null ? Name : BindingPath.Path; }
         }
     }
 

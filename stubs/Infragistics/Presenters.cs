@@ -83,12 +83,11 @@ namespace Infragistics.Windows.DataPresenter
         /// <summary>Replaces the shown value by a TextBox that writes to the data item as it is typed in.</summary>
         internal void ShowEditor()
         {
-            var property = FindProperty();
-            _originalValue = property == null ? null : property.GetValue(Record.DataItem);
+            _originalValue = XamDataGrid.GetPathValue(Record.DataItem, Field.ValuePath);
             var box = new TextBox { BorderThickness = new Thickness(0), Padding = new Thickness(0) };
             if (Record.DataItem != null)
             {
-                box.SetBinding(TextBox.TextProperty, new Binding(Field.Name)
+                box.SetBinding(TextBox.TextProperty, new Binding(Field.ValuePath)
                 {
                     Source = Record.DataItem,
                     Mode = BindingMode.TwoWay,
@@ -106,10 +105,11 @@ namespace Infragistics.Windows.DataPresenter
         /// <summary>Writes back the value the data item had when editing started.</summary>
         internal void RestoreValue()
         {
-            var property = FindProperty();
+            object owner;
+            var property = XamDataGrid.FindPathProperty(Record.DataItem, Field.ValuePath, out owner);
             if (property != null && !property.IsReadOnly)
             {
-                property.SetValue(Record.DataItem, _originalValue);
+                property.SetValue(owner, _originalValue);
             }
         }
 
@@ -118,7 +118,7 @@ namespace Infragistics.Windows.DataPresenter
             var text = new TextBlock();
             if (Record.DataItem != null)
             {
-                text.SetBinding(TextBlock.TextProperty, new Binding(Field.Name) { Source = Record.DataItem, Mode = BindingMode.OneWay });
+                text.SetBinding(TextBlock.TextProperty, new Binding(Field.ValuePath) { Source = Record.DataItem, Mode = BindingMode.OneWay });
             }
             Child = text;
         }
@@ -126,12 +126,6 @@ namespace Infragistics.Windows.DataPresenter
         internal void Detach()
         {
             if (Cell.Presenter == this) Cell.Presenter = null;
-        }
-
-        private PropertyDescriptor FindProperty()
-        {
-            if (Record.DataItem == null || Field.Name == null) return null;
-            return TypeDescriptor.GetProperties(Record.DataItem).Find(Field.Name, false);
         }
     }
 

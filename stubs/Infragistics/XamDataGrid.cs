@@ -36,6 +36,9 @@ namespace Infragistics.Windows.DataPresenter
         private Cell _editCell;
         private bool _preparingLayout;
 
+        /// <summary>The layout whose fields the grid took from the items' properties (none declared).</summary>
+        private FieldLayout _generatedLayout;
+
         static XamDataGrid()
         {
             RegisterCommand(DataPresenterCommands.StartEditMode, g => g.StartEditing());
@@ -284,7 +287,7 @@ namespace Infragistics.Windows.DataPresenter
             {
                 // OrderBy is stable: records with equal keys keep their data source order.
                 ordered = _sourceOrder
-                    .Select(r => new KeyValuePair<DataRecord, object[]>(r, keys.Select(k => GetPropertyValue(r.DataItem, k.FieldName)).ToArray()))
+                    .Select(r => new KeyValuePair<DataRecord, object[]>(r, keys.Select(k => GetPathValue(r.DataItem, SortPath(layout, k))).ToArray()))
                     .OrderBy(p => p.Value, new SortKeyComparer(keys))
                     .Select(p => (Record)p.Key)
                     .ToList();
@@ -315,7 +318,18 @@ namespace Infragistics.Windows.DataPresenter
             if (oldItems != null) oldItems.CollectionChanged -= grid.OnDataSourceCollectionChanged;
             var newItems = e.NewValue as INotifyCollectionChanged;
             if (newItems != null) newItems.CollectionChanged += grid.OnDataSourceCollectionChanged;
+            // Fields taken from the old items' properties give way to those of the new items (another table, other columns).
+            var generated = grid._generatedLayout;
+            if (generated != null && e.OldValue != null)
+            {
+                grid.EndEditing(true, true);
+                generated.SortedFields.Clear();
+                generated.Fields.Clear();
+                generated.IsInitialized = false;
+                grid._generatedLayout = null;
+            }
             grid.RebuildRecords();
+            if (generated != null && !generated.IsInitialized) grid.RebuildHeader();
         }
 
         private void OnDataSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -399,6 +413,7 @@ namespace Infragistics.Windows.DataPresenter
                 {
                     if (property.IsBrowsable) layout.Fields.Add(new Field { Name = property.Name, Label = property.DisplayName });
                 }
+                _generatedLayout = layout;
             }
             layout.IsInitialized = true;
             RebuildHeader();
@@ -519,11 +534,34 @@ namespace Infragistics.Windows.DataPresenter
             OnSorted(new SortedEventArgs(field));
         }
 
-        private static object GetPropertyValue(object item, string name)
+        /// <summary>The value path a sort key sorts by: that of its field (or of the layout's field of its name), else its name.</summary>
+        private static string SortPath(FieldLayout layout, FieldSortDescription key)
         {
-            if (item == null) return null;
-            var property = TypeDescriptor.GetProperties(item).Find(name, false);
-            return property == null ? null : property.GetValue(item);
+            var field = key.Field ?? layout.Fields.FirstOrDefault(f => f.Name == key.FieldName);
+            return field == null ? key.FieldName : field.ValuePath;
+        }
+
+        /// <summary>The value at a property path ("Total", "Item.FormDate") of a data item; null when a step is missing or null.</summary>
+        internal static object GetPathValue(object item, string path)
+        {
+            object owner;
+            var property = FindPathProperty(item, path, out owner);
+            return property == null ? null : property.GetValue(owner);
+        }
+
+        /// <summary>The property at the end of a property path of a data item, and the object that holds it.</summary>
+        internal static PropertyDescriptor FindPathProperty(object item, string path, out object owner)
+        {
+            owner = item;
+            if (item == null || string.IsNullOrEmpty(path)) return null;
+            var steps = path.Split('.');
+            for (var i = 0; ; i++)
+            {
+                var property = TypeDescriptor.GetProperties(owner).Find(steps[i], false);
+                if (property == null || i == steps.Length - 1) return property;
+                owner = property.GetValue(owner);
+                if (owner == null) return null;
+            }
         }
 
         private static T FindAncestor<T>(DependencyObject element) where T : DependencyObject

@@ -30,12 +30,105 @@ namespace Obtato.Seikyu.Presentation.Menu
             BaseNavi.SetCatgoryMenu(null, new SolidColorBrush(Color.FromArgb(255, 233, 84, 107)));
 
             BaseNavi.InitGuideContents(new IntPtr(0), 3, Properties.Resources.URL_SupportTop, "");
+
+            // 分類の見出しはビューモデルの分類の並びから作り、選ばれた分類をビューモデルに伝える。
+            BaseNavi.SendSelectCategoryEventHandle_Parent += new BaseNaviControl.SendSelectCategoryEventHandler(SelectCategory);
+            DataContextChanged += MenuView_DataContextChanged;
 		}
 
 		private void MenuView_Loaded(object sender, RoutedEventArgs e)
 		{
 			PerformanceLogger.EndTime("起動");
 		}
+
+        private void MenuView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var oldMenu = e.OldValue as MenuViewModel;
+            if (oldMenu != null)
+            {
+                oldMenu.PropertyChanged -= Menu_PropertyChanged;
+                WatchCategories(oldMenu.CategoryMenuItems, false);
+            }
+            var newMenu = e.NewValue as MenuViewModel;
+            if (newMenu != null)
+            {
+                newMenu.PropertyChanged += Menu_PropertyChanged;
+                WatchCategories(newMenu.CategoryMenuItems, true);
+            }
+            _watchedCategories = newMenu == null ? null : newMenu.CategoryMenuItems;
+            RebuildNavigationItems();
+        }
+
+        private System.Collections.ObjectModel.ObservableCollection<ViewModels.ChildViewModelBase> _watchedCategories;
+
+        private void Menu_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            var menu = (MenuViewModel)sender;
+            if (e.PropertyName == "CategoryMenuItems")
+            {
+                WatchCategories(_watchedCategories, false);
+                _watchedCategories = menu.CategoryMenuItems;
+                WatchCategories(_watchedCategories, true);
+                RebuildNavigationItems();
+            }
+            else if (e.PropertyName == "CurrentContent")
+            {
+                ShowSelectedCategory();
+            }
+        }
+
+        private void WatchCategories(System.Collections.ObjectModel.ObservableCollection<ViewModels.ChildViewModelBase> categories, bool watch)
+        {
+            if (categories == null)
+                return;
+            if (watch)
+                categories.CollectionChanged += Categories_CollectionChanged;
+            else
+                categories.CollectionChanged -= Categories_CollectionChanged;
+        }
+
+        private void Categories_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            RebuildNavigationItems();
+        }
+
+        /// <summary>
+        /// 分類ごとに見出し (NaviControl) を作って並べ直す。
+        /// </summary>
+        private void RebuildNavigationItems()
+        {
+            BaseNavi.NavigationItems.Clear();
+            var menu = DataContext as MenuViewModel;
+            if (menu == null || menu.CategoryMenuItems == null)
+                return;
+            foreach (var category in menu.CategoryMenuItems)
+            {
+                BaseNavi.NavigationItems.Add(new NaviControl { DataContext = category });
+            }
+            ShowSelectedCategory();
+        }
+
+        /// <summary>
+        /// 表示中の分類の見出しを濃く、ほかを薄く表示する。
+        /// </summary>
+        private void ShowSelectedCategory()
+        {
+            var menu = DataContext as MenuViewModel;
+            if (menu == null || menu.CategoryMenuItems == null || BaseNavi.NavigationItems.Count == 0)
+                return;
+            ChangeCategory(BaseNavi, new SendSelectCategoryEventArgs(menu.CategoryMenuItems.IndexOf(menu.CurrentContent)));
+        }
+
+        /// <summary>
+        /// 選ばれた分類を表示する。
+        /// </summary>
+        private void SelectCategory(object sender, SendSelectCategoryEventArgs e)
+        {
+            var menu = DataContext as MenuViewModel;
+            if (menu == null || menu.CategoryMenuItems == null || e.categoryNo < 0 || e.categoryNo >= menu.CategoryMenuItems.Count)
+                return;
+            menu.CurrentContent = menu.CategoryMenuItems[e.categoryNo];
+        }
 
         private void ChangeCategory(object sender, SendSelectCategoryEventArgs e)
         {

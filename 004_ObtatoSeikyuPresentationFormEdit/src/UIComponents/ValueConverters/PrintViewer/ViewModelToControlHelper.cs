@@ -498,6 +498,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 		private string CreateStringText(object dataContext)
 		{
 			var data = dataContext as IStringFormat;
+			// 書式 (前後の文字) を持たない見出し (固定の文字、データの文字のラベル) は表示用の文字列をそのまま使う
+			if (data == null)
+			{
+				var iData = dataContext as IData;
+				return iData == null ? string.Empty : iData.DisplayString;
+			}
             var value = (string)GetValue(dataContext);
 
             return FormatHelper.StringFormatToDisplayString(value, data.StringPrefix, data.StringSuffix);
