@@ -120,7 +120,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents
             var move = new FrameworkElementFactory(typeof(MoveThumb));
             move.SetBinding(FrameworkElement.DataContextProperty, self);
             move.SetValue(FrameworkElement.CursorProperty, Cursors.SizeAll);
-            move.SetValue(Control.TemplateProperty, CreateThumbTemplate(Brushes.Transparent));
+            // 表と左詰めパネルは中のセルや部品をクリック、ドロップできるように、縁だけを移動用のつまみにする
+            move.SetBinding(Control.TemplateProperty, new Binding("Content")
+            {
+                RelativeSource = RelativeSource.TemplatedParent,
+                Converter = new MoveThumbTemplateConverter(),
+            });
             grid.AppendChild(move);
 
             var resizeTemplate = CreateThumbTemplate(Brushes.DodgerBlue);
@@ -165,6 +170,36 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents
             rectangle.SetValue(System.Windows.Shapes.Shape.FillProperty, fill);
             template.VisualTree = rectangle;
             return template;
+        }
+
+        /// <summary>
+        /// 移動用のつまみのテンプレート。中身が表か左詰めパネルなら縁 (透明な線) だけ、それ以外は全面 (透明な塗り)
+        /// </summary>
+        private class MoveThumbTemplateConverter : IValueConverter
+        {
+            private static readonly ControlTemplate WholeTemplate = CreateThumbTemplate(Brushes.Transparent);
+            private static readonly ControlTemplate EdgeTemplate = CreateEdgeTemplate();
+
+            public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
+            {
+                return value is TableViewModel || value is LeftAlignPanelViewModel ? EdgeTemplate : WholeTemplate;
+            }
+
+            public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            private static ControlTemplate CreateEdgeTemplate()
+            {
+                // 塗りの無い Shape は線の上だけが当たり判定になる。線は 8 (選択中は外側の 5 がサイズ変更のつまみ)
+                var template = new ControlTemplate(typeof(System.Windows.Controls.Primitives.Thumb));
+                var rectangle = new FrameworkElementFactory(typeof(System.Windows.Shapes.Rectangle));
+                rectangle.SetValue(System.Windows.Shapes.Shape.StrokeProperty, Brushes.Transparent);
+                rectangle.SetValue(System.Windows.Shapes.Shape.StrokeThicknessProperty, 8d);
+                template.VisualTree = rectangle;
+                return template;
+            }
         }
     }
 }

@@ -61,6 +61,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
         {
             InitializeComponent();
 
+            // 明細表 (テンプレートの中の DetailsTablePanel) の行選択は上がってくるイベントで受ける
+            this.AddHandler(DetailsTablePanel.RowSelectedEvent, new RoutedEventHandler(PART_CustomDataControl_RowSelected));
+
             this.Loaded += DetailsTableControl_Loaded;
             this.Unloaded += DetailsTableControl_Unloaded;
             // Value-changed handlers are attached only here. Unloaded removes them together with
