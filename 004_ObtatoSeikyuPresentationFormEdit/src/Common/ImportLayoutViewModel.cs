@@ -274,7 +274,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
         }
 
         /// <summary>
-        /// 開いている帳票編集のレイアウト一覧を読み込み直す
+        /// 開いている帳票編集のレイアウト一覧 (帳票編集か印刷プレビューのレイアウトタブ) を読み込み直す
         /// </summary>
         private void RefreshOwnerLayoutList()
         {
@@ -283,7 +283,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             {
                 return;
             }
-            var optionPanel = formEdit.TopOptionAreaViewModel as PrintOptionViewModel;
+            var optionPanel = formEdit.TopOptionAreaViewModel as OptionPanelViewModel;
             if (optionPanel == null)
             {
                 return;
@@ -291,6 +291,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             foreach (var tab in optionPanel.LayoutOptionTabs.OfType<LayoutTabViewModel>())
             {
                 tab.RefreshDisplayProperty();
+                // 非表示のレイアウトを出さない設定なら、読み込み直しで戻ったものをまた除く
+                if (!tab.ShowAllItem)
+                {
+                    tab.RemoveNonDisplayLayout();
+                }
             }
         }
 

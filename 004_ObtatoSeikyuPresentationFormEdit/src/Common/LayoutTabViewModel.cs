@@ -565,7 +565,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 		private bool _isAllItemDisplay;
 		private static PropertyChangedEventArgs _isAllItemDisplayChangeArg = ObservableHelper.CreateArgs<LayoutTabViewModel>(o => o.IsAllItemDisplay);
 
-		private void RemoveNonDisplayLayout()
+		internal void RemoveNonDisplayLayout()
 		{
 			// コレクションを舐めるけど、ゴミを消す
 			foreach (var category in LayoutCategories)
