@@ -51,6 +51,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents
             this.Background = Brushes.Transparent;
             this.Focusable = true;
             this.Loaded += (s, e) => this.UpdateGridLine();
+            // コントロールの上の移動用のつまみ (Thumb) は押下を処理済みにするので、処理済みの押下も受ける
+            this.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.OnDoubleClick), true);
         }
 
         #region 依存関係プロパティ
@@ -357,9 +359,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents
         {
             base.OnMouseLeftButtonDown(e);
 
+            // ダブルクリックは OnDoubleClick が扱う
             if (e.ClickCount == 2)
             {
-                ExecuteCommand(this.DoubleClickCommand, new EventToCommandArgs(this, this.DoubleClickCommand, null, e));
                 e.Handled = true;
                 return;
             }
@@ -376,6 +378,19 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents
                 }
                 e.Handled = true;
             }
+        }
+
+        /// <summary>
+        /// キャンバスやコントロールのダブルクリック。左詰めパネルの中のキャンバスで起きたものは、そのキャンバスだけが扱う
+        /// </summary>
+        private void OnDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ClickCount != 2 || GetCanvasFrom(e.OriginalSource as DependencyObject) != this)
+            {
+                return;
+            }
+            ExecuteCommand(this.DoubleClickCommand, new EventToCommandArgs(this, this.DoubleClickCommand, null, e));
+            e.Handled = true;
         }
 
         protected override void OnDragOver(DragEventArgs e)
