@@ -642,6 +642,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
                     UpdatePrintFlag();
                     ClosePrevicew();
                 }
+                catch (NotSupportedException e)
+                {
+                    // 出力先が出力できない時 (PDF 出力エンジンなど): 印刷の経路のメッセージを出し、プレビューを開いたまま続ける
+                    this.Founder.Logger.Error(e, "印刷できませんでした。");
+                    this.PrintCommandButtonViewModel.IsPrinting = false;
+                    this.PrintCommandButtonViewModel.Refresh();
+                    UnitySingleton.Instance.Container.Resolve<IDialogService>().Show(e.Message, MessageBoxButton.OK, MessageBoxImage.Error);
+                }
                 finally
                 {
                     var preview = this.PreviewViewModel as PrintPreviewModel;
