@@ -230,6 +230,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         {
             save.Add(factory =>
             {
+                UpdateSalesPersonSeal(factory);
             });
         }
 
@@ -241,47 +242,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         {
             save.Add(factory =>
             {
-                var form = this.Model as FormBase;
-
-                if (form == null)
-                {
-                    return;
-                }
-
-                var dao = factory.GetDao<ICustomerDao>();
-                // A customer matches by name, or by code when the stored code is non-empty; the
-                // empty-code check keeps forms with a blank code from matching every customer that
-                // also has a blank code.
-                var serched = dao.GetQuery().FirstOrDefault(x => x.CustomerName == form.CustomerName || 
-                x.CustomerCode != "" && x.CustomerCode == form.CustomerCode);
-
-                bool createFlg = serched == null;
-                if (createFlg) serched = new Model.Customer();
-                // A match is overwritten with this form's customer fields, so the latest form
-                // wins.
-                FillCustomer(serched, form);
-                if (createFlg) dao.Create(serched); else dao.Update(serched);
+                UpdateCustomer(factory);
             });
-        }
-
-        /// <summary>
-        /// 帳票の顧客欄の値を取引先に設定します。
-        /// </summary>
-        /// <param name="customer">設定先の取引先</param>
-        /// <param name="form">帳票</param>
-        private void FillCustomer(Model.Customer customer, FormBase form)
-        {
-            customer.CustomerCode = form.CustomerCode;
-            customer.CustomerName = form.CustomerName;
-            customer.Zip = form.CustomerZip;
-            customer.Address1 = form.CustomerAddress1;
-            customer.Address2 = form.CustomerAddress2;
-            customer.Tel = form.CustomerTel;
-            customer.Fax = form.CustomerFax;
-            customer.Position = form.CustomerPosition;
-            customer.Department = form.CustomerDepartment;
-            customer.ContactPerson = form.CustomerContactPerson;
-            customer.Title = form.CustomerTitle;
         }
 
         /// <summary>
@@ -290,56 +252,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
         /// <param name="save"></param>
         private void UpdateProductRepository(List<Action<IDaoFactory>> save)
         {
-            // These values are read once when the action is queued, and taxDB is reused by every
-            // item in the lambda.
+            // This value is read once when the action is queued.
             var exemptTaxId = TaxRateTypeUtility.GetExemptionTaxRateTypeId();
-            var taxDB = TaxRateTypeUtility.CachedTaxRateTypeList;
 
             save.Add(factory =>
             {
-                // Only quote, delivery and invoice style forms have item lines to record as
-                // products.
-                var form = this.Model as FormQuoteDeliveryInvoice;
-
-                if (form == null)
-                {
-                    return;
-                }
-
-                var dao = factory.GetDao<IProductDao>();
-
-                foreach (var x in form.Items)
-                {
-                    // Products are matched by exact name, and the first match is used; each item
-                    // runs a separate query.
-                    var serched = dao.GetQuery().Where(y => y.ProductName == x.ProductName).ToList().FirstOrDefault();
-
-                    if (serched == null)
-                    {
-                        serched = new Product();
-                        serched.ProductName = x.ProductName;
-                        serched.Memo = x.Note;
-                        // A missing price is stored as 0.
-                        serched.EachWithoutTax = x.Each ?? 0;
-
-                        // The product keeps the tax type (課税・非課税) of the line's tax rate type.
-                        serched.TaxTypeID = TaxRateTypeUtility.GetTaxRateTypeID(x.TaxRateTypeID);
-                        Logger.Write("新規商品データの登録 " + serched.ProductName + " " + serched.TaxTypeID.ToString());
-                        dao.Create(serched);
-                    }
-                    else
-                    {
-                        // An existing product keeps its name and cost price; only the detail, the
-                        // sales price and the tax rate follow the latest form.
-                        serched.Memo = x.Note;
-                        serched.EachWithoutTax = x.Each ?? 0;
-
-                        // The product keeps the tax type (課税・非課税) of the line's tax rate type.
-                        serched.TaxTypeID = TaxRateTypeUtility.GetTaxRateTypeID(x.TaxRateTypeID);
-                        Logger.Write("更新 " + serched.ProductName + " " + serched.TaxTypeID.ToString());
-                        dao.Update(serched);
-                    }
-                }
+                RegisterProducts(factory, exemptTaxId);
             });
         }
 
