@@ -6,6 +6,7 @@ using Microsoft.Win32;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSource.Core;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
+using Obtato.Seikyu.Model.Helpers;
 using Obtato.Seikyu.PresentationCore.DataConvert;
 using Unity;
 using Xunit;
@@ -118,7 +119,7 @@ namespace Obtato.Seikyu.Tests
             var setting = new S20.Model.Setting
             {
                 UserInfo = new S20.Model.UserInfo { BusinessName = "テスト事業所", Tel = "03-0000" },
-                FormOption = new S20.Model.FormOption { TaxFractionHandling = S20.Model.FractionHandling.RoundUp },
+                FormOption = new S20.Model.FormOption { TaxFractionHandling = S20.Model.FractionHandling.RoundUp, PrintPreviewPageCount = S20.Model.PrintPreviewPageCount.HighSize },
                 DataManagement = new S20.Model.DataManagementSetting { Password = "pw" },
                 AccountInfo = new S20.Model.AccountInfo { BankName = "二十銀行" },
             };
@@ -153,6 +154,7 @@ namespace Obtato.Seikyu.Tests
             Assert.Equal("テスト事業所", newSetting.UserInfo.BusinessName);
             Assert.Equal("二十銀行", newSetting.AccountInfo.BankName);
             Assert.Equal(Cur.FractionHandling.Ceiling, newSetting.FormOption.TaxFractionHandling);
+            Assert.Equal(30, newSetting.FormOption.PrintPreviewPageCount.ToPageCount());
         }
 
         [Fact]

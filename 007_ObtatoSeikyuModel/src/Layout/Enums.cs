@@ -90,6 +90,8 @@ namespace Obtato.Seikyu.Model
     public enum PrintPreviewPageCount
     {
         OnePage,
+        LowSize,
+        HighSize,
     }
 
     /// <summary>
