@@ -74,6 +74,12 @@ namespace Obtato.Seikyu.Tests
             return S20.Data.DataSource.Core.IUnityContainerExtensions.ResolveDaoManager(container, new S20.Data.DataSource.DataBaseEngine(file));
         }
 
+        private static void AssertHasTheSystemFavorites(IDaoManager converted)
+        {
+            var expected = new[] { Cur.SystemID.FavoriteIDViewQuote, Cur.SystemID.FavoriteIDViewDeliveryInvoice, Cur.SystemID.FavoriteIDViewReciept };
+            Assert.Equal(expected.OrderBy(x => x), converted.GetDao<IFavoriteDao>().GetQuery().ToList().Select(x => x.ID).OrderBy(x => x));
+        }
+
         [Fact]
         public void Version21IsConvertedTo22()
         {
@@ -91,6 +97,8 @@ namespace Obtato.Seikyu.Tests
             var converted = Convert(file);
 
             Assert.Equal("二十一商店", converted.GetDao<ICustomerDao>().GetQuery().ToList().Single().CustomerName);
+            // The data already holds the favourite searches of the default menu, so none is added twice.
+            AssertHasTheSystemFavorites(converted);
         }
 
         [Fact]
@@ -153,6 +161,8 @@ namespace Obtato.Seikyu.Tests
             Assert.Equal("テスト事業所", newSetting.UserInfo.BusinessName);
             Assert.Equal("二十銀行", newSetting.AccountInfo.BankName);
             Assert.Equal(Cur.FractionHandling.Ceiling, newSetting.FormOption.TaxFractionHandling);
+            // The old data had no favourite searches; those of the default menu come from the template.
+            AssertHasTheSystemFavorites(converted);
         }
 
         [Fact]

@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
+using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Model.Helpers;
+using Obtato.Seikyu.Presentation.FormList.DetailList;
 using Unity;
 using Xunit;
 using StandardLayout = Obtato.Seikyu.Presentation.Dialog.FormTypeHelper;
@@ -44,6 +46,38 @@ namespace Obtato.Seikyu.Tests
             invoice.Format = new Format { ShowConsumptionTax = true, ShowTotalWithoutTax = true };
             Assert.True(invoice.IsConsumptionTaxControlVisible());
             Assert.True(invoice.IsTotalWithoutTaxControlVisible());
+        }
+
+        [Fact]
+        public void TheListItemsOfTheDefaultMenuFindTheFormsOfTheirType()
+        {
+            var dataFile = Path.Combine(TestEnvironment.NewDirectory(), "Company.SD22");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "template.SD22"), dataFile);
+            var container = TestEnvironment.Container;
+            DataBaseEngine.ChangeCurrentDataSource(dataFile);
+            var daoManager = container.Resolve<IDaoManager>();
+            var utility = container.Resolve<IFormBaseUtility>();
+            var formTypes = new[] { FormType.Quote, FormType.DeliveryInvoice, FormType.Detailed, FormType.Receipt };
+            daoManager.Transaction(factory =>
+            {
+                foreach (var formType in formTypes)
+                {
+                    utility.CreateForm((FormBase)formType.CreateIForm(Guid.NewGuid()), factory);
+                }
+            });
+
+            // The menu of new data, each list item opened as MenuItemViewModel.ExecuteFormList opens it, its forms queried as the list does.
+            var items = daoManager.GetDao<ISettingDao>().GetQuery().Single().UserSetting.Menu.MenuCategories.OfType<CommandMenuCategory>()
+                .SelectMany(x => x.MenuItems).Where(x => x.ActionType == MenuActionType.FormList).ToList();
+            var helper = new DetailListViewModel.DetailListViewModelHelper();
+            var found = items.Select(item =>
+            {
+                var favoriteID = ((FormListActionArgument)item.Args).FavoriteID;
+                var favorite = daoManager.GetDao<IFavoriteDao>().GetQuery().Where(f => f.ID == favoriteID).AsEnumerable().Take(1).FirstOrDefault();
+                Assert.NotNull(favorite);
+                return Assert.Single(helper.FilterByFormType(favorite, daoManager.GetDao<IFormInfoDao>().GetQuery()).ToList()).FormType;
+            });
+            Assert.Equal(new[] { FormType.Quote, FormType.DeliveryInvoice, FormType.Receipt }, found.ToArray());
         }
 
         private static void Check<TLayout>(FormType formType, System.Collections.Generic.IEnumerable<string> boundFields) where TLayout : LayoutBase

@@ -135,6 +135,15 @@ namespace Obtato.Seikyu.Converter.DataConvert
                 Seikyu22TemplateDataAccess = this.Seikyu22TemplateDataAccess,
                 Seikyu22TemplateDBConnection = templateConnection
             }.Convert();
+
+            // お気に入り検索
+            new ConvertFavorite
+            {
+                Seikyu22DataAccess = this.Seikyu22DataAccess,
+                Seikyu22DBConnection = connection,
+                Seikyu22TemplateDataAccess = this.Seikyu22TemplateDataAccess,
+                Seikyu22TemplateDBConnection = templateConnection
+            }.Convert();
         }
 
         /// <summary>

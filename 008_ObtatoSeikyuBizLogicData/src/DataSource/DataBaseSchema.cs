@@ -61,7 +61,7 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource
 
         /// <summary>
         /// 新しいデータのひな形 (Template.SD22) を作成します。既にあるファイルは上書きします。
-        /// テーブルと、新しいデータが最初から持つ行 (バージョン、設定、統計、税区分、税率区分、帳票の種類ごとの標準レイアウト) を書き込みます。
+        /// テーブルと、新しいデータが最初から持つ行 (バージョン、設定、統計、税区分、税率区分、帳票の種類ごとの標準レイアウト、既定のメニューが開くお気に入り検索) を書き込みます。
         /// </summary>
         /// <param name="dataSource">作成するデータファイルのパス</param>
         public static void CreateDataBase(string dataSource)
@@ -80,6 +80,11 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource
                 foreach (var layout in StandardLayouts.Create())
                 {
                     layoutDao.Create(layout);
+                }
+                var favoriteDao = new FavoriteDao(connection, null, false);
+                foreach (var favorite in SystemFavorites())
+                {
+                    favoriteDao.Create(favorite);
                 }
             });
         }
@@ -131,6 +136,17 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource
             yield return new TaxRateType { ID = TaxID.TaxRateTypeKazei8, TaxRate = 8, OrderNo = 3, Visibility = true, TaxTypeID = TaxID.TaxTypeKazei, FromDate = new DateTime(2014, 4, 1), ReductionType = 0 };
             yield return new TaxRateType { ID = TaxID.TaxRateTypeKazei10, TaxRate = 10, OrderNo = 1, Visibility = true, TaxTypeID = TaxID.TaxTypeKazei, FromDate = new DateTime(2019, 10, 1), ReductionType = 0 };
             yield return new TaxRateType { ID = TaxID.TaxRateTypeKeigen8, TaxRate = 8, OrderNo = 2, Visibility = true, TaxTypeID = TaxID.TaxTypeKeigen, FromDate = new DateTime(2019, 10, 1), ReductionType = 1 };
+        }
+
+        /// <summary>
+        /// 既定のメニューの「…の一覧」が開くお気に入り検索 (帳票の種類ごとに一つ)。
+        /// 利用者が保存したものではないので、お気に入り検索の一覧には出しません。
+        /// </summary>
+        private static IEnumerable<Favorite> SystemFavorites()
+        {
+            yield return new Favorite { ID = SystemID.FavoriteIDViewQuote, FavoriteName = "見積書の一覧", FormTypeCriteria = FormType.Quote };
+            yield return new Favorite { ID = SystemID.FavoriteIDViewDeliveryInvoice, FavoriteName = "納品書・請求書の一覧", FormTypeCriteria = FormType.DeliveryInvoice };
+            yield return new Favorite { ID = SystemID.FavoriteIDViewReciept, FavoriteName = "領収証の一覧", FormTypeCriteria = FormType.Receipt };
         }
 
         private static void Insert<T>(SQLiteConnection connection, string table, T row)
