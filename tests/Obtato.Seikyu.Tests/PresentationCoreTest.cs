@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using Obtato.Seikyu.Presentation.Dialog;
+using Obtato.Seikyu.Presentation.ViewModels;
 using Obtato.Seikyu.PresentationCore.Commands;
 using Xunit;
 
@@ -32,6 +34,36 @@ namespace Obtato.Seikyu.Tests
             Assert.Equal(new[] { "form-1" }, first.Received);
             Assert.Equal(new[] { "form-1" }, second.Received);
             Assert.Empty(other.Received);
+        }
+
+        private class Workspace : WorkspaceViewModelBase
+        {
+            public int Asked;
+
+            public Workspace()
+            {
+                Mediator.Instance.RegisterHandler<string>("MediatorTest.CheckDuplicate", CheckDuplicate);
+            }
+
+            private void CheckDuplicate(string args)
+            {
+                Asked++;
+            }
+        }
+
+        [Fact]
+        public void AClosedWorkspaceNoLongerReceivesMessages()
+        {
+            var open = new Workspace();
+            var closed = new Workspace();
+
+            // The main window disposes a workspace when it removes its tab.
+            closed.Dispose();
+            Mediator.Instance.NotifyColleagues("MediatorTest.CheckDuplicate", "customer-list");
+
+            Assert.Equal(1, open.Asked);
+            Assert.Equal(0, closed.Asked);
+            GC.KeepAlive(closed);
         }
 
         [Fact]

@@ -46,6 +46,20 @@ namespace Obtato.Seikyu.Presentation.Dialog
             }
         }
 
+        /// <summary>
+        /// 持ち主が target のハンドラをすべて取り除く。取り除いたハンドラには、通知の途中でももう届けない。
+        /// </summary>
+        public void UnregisterHandlers(object target)
+        {
+            lock (_syncRoot)
+            {
+                foreach (var list in _handlers.Values)
+                {
+                    list.RemoveAll(x => x.Release(target));
+                }
+            }
+        }
+
         /// <summary>メッセージに登録されたハンドラへ引数付きで通知する。</summary>
         public void NotifyColleagues<T>(string message, T parameter)
         {
@@ -91,6 +105,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
             private readonly MethodInfo _method;
             private readonly Type _delegateType;
             private readonly bool _isStatic;
+            private bool _released;
 
             public WeakHandler(Delegate callback)
             {
@@ -102,11 +117,21 @@ namespace Obtato.Seikyu.Presentation.Dialog
 
             public bool IsAlive
             {
-                get { return _isStatic || _target.IsAlive; }
+                get { return !_released && (_isStatic || _target.IsAlive); }
+            }
+
+            /// <summary>持ち主が target なら、以後届けないようにして true を返す。</summary>
+            public bool Release(object target)
+            {
+                if (_isStatic || !ReferenceEquals(_target.Target, target)) return false;
+                _released = true;
+                return true;
             }
 
             public void Invoke(object parameter, bool hasParameter)
             {
+                if (_released) return;
+
                 object target = null;
                 if (!_isStatic)
                 {

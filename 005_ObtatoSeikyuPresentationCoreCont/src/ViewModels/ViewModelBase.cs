@@ -98,9 +98,10 @@ namespace Obtato.Seikyu.Presentation.ViewModels
         {
         }
 
-        /// <summary>破棄する。</summary>
+        /// <summary>破棄する。破棄したビューモデルには、Mediator のメッセージはもう届かない。</summary>
         public void Dispose()
         {
+            Mediator.Instance.UnregisterHandlers(this);
             OnDispose();
         }
 
