@@ -6,9 +6,9 @@ using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 namespace Obtato.Seikyu.OnlineServices
 {
     /// <summary>
-    /// The online drive stand-in: no login is ever set, so backups stay local; sending and
-    /// starting the drive throw NotSupportedException (their callers show their own error). The
-    /// read-only warning is a plain message box.
+    /// The online drive stand-in: no login is ever set, so backups stay local; sending throws
+    /// NotSupportedException (its callers show their own error). Starting the drive and the
+    /// read-only warning are plain message boxes.
     /// </summary>
     public class DBSService : IDBSService
     {
@@ -16,9 +16,10 @@ namespace Obtato.Seikyu.OnlineServices
         private const string READ_ONLY_WARNING = "データファイルが読み取り専用のため、操作できません。";
         private const string CAPTION = "警告";
 
+        /// <summary> Not every caller catches an error here, so the drive's absence is told by a plain message box. </summary>
         public void StartObtatoDrive()
         {
-            throw new System.NotSupportedException(NOT_AVAILABLE);
+            MessageBox.Show(NOT_AVAILABLE, CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
         public bool CheckLoginSetting()
