@@ -257,8 +257,8 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
                 (x => !this.IsDisableCommand,
                  parameter =>
                  {
-                     // The flag is read before the toggle has flipped it: true means the panel is
-                     // about to be hidden.
+                     // The toggle button has already flipped the flag: true means the panel has
+                     // just been shown.
                      if (_isShowSearchPanel)         // 非表示時に実行
                      {
                          this.SearchPanel.ClearButtonFocus = true;
