@@ -585,6 +585,20 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 
             this.IsInvoiceFamily = isInvoiceFamily;
             this.IsShowCopyCommand = isEstimateOrDelivery;
+
+            // 一覧 (内容一覧・表形式) の右クリックメニューにも同じ状態を渡す
+            var contentsList = this.ListViewModel as ContentsListViewModel;
+            if (contentsList != null)
+            {
+                contentsList.IsInvoiceFamily = isInvoiceFamily;
+                contentsList.IsShowCopyCommand = isEstimateOrDelivery;
+            }
+            var gridList = this.ListViewModel as GridListViewModel;
+            if (gridList != null)
+            {
+                gridList.IsInvoiceFamily = isInvoiceFamily;
+                gridList.IsShowCopyCommand = isEstimateOrDelivery;
+            }
         }
         #endregion
 

@@ -67,7 +67,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             }
         }
 
-        /// <summary>選ばれた帳票が見積書・納品書だけか (請求明細書・領収証を作れないとき true)</summary>
+        /// <summary>見積書に複製・納品書・請求書に複製を表示するか (選ばれた1件が見積書・納品書のとき true)</summary>
         public bool IsInvoiceFamily
         {
             get { return _isInvoiceFamily; }
@@ -81,7 +81,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             }
         }
 
-        /// <summary>見積書・納品書への複製を表示するか</summary>
+        /// <summary>複製を表示するか (選ばれた1件が請求明細書・領収証のとき true)</summary>
         public bool IsShowCopyCommand
         {
             get { return _isShowCopyCommand; }
