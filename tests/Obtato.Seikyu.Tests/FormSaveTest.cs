@@ -46,13 +46,16 @@ namespace Obtato.Seikyu.Tests
             var utility = TestEnvironment.Container.Resolve<IFormBaseUtility>();
             var form = (FormQuoteDeliveryInvoice)FormType.Quote.CreateIForm(Guid.NewGuid());
             form.FormNo = 1;
+            form.FormDate = new DateTime(2024, 5, 1);
             form.CustomerName = "山田商店";
+            form.DateUpdated = new DateTime(2024, 5, 1, 10, 0, 0);
             form.Items.Add(new FormItem { ItemType = ItemType.Product, ProductName = "ボルト", Quantity = 10, Each = 30, Price = 300 });
             form.Total = 300;
 
             Save(form, utility);
             form.Items.Add(new FormItem { ItemType = ItemType.Product, ProductName = "ナット", Quantity = 10, Each = 20, Price = 200 });
             form.Total = 500;
+            form.DateUpdated = new DateTime(2024, 5, 2, 9, 0, 0);
             Save(form, utility);
 
             var stored = (FormQuoteDeliveryInvoice)utility.GetForm(form.ID);
@@ -60,8 +63,12 @@ namespace Obtato.Seikyu.Tests
             Assert.Equal(500m, TestEnvironment.Container.Resolve<IDaoManager>().GetDao<IFormInfoDao>().GetQuery().Single(x => x.ID == form.ID).Total);
 
             var history = TestEnvironment.Container.Resolve<IDaoManager>().GetDao<IFormHistoryInfoDao>().GetQuery().Where(x => x.FormID == form.ID).ToList();
-            var previous = (FormQuoteDeliveryInvoice)utility.GetFormHistory(Assert.Single(history).ID);
+            var row = Assert.Single(history);
+            var previous = (FormQuoteDeliveryInvoice)utility.GetFormHistory(row.ID);
             Assert.Equal(new[] { "ボルト" }, previous.Items.Select(x => x.ProductName).ToArray());
+            // The history row tells the saved version apart: what the history dialog shows, and when that version was saved.
+            Assert.Equal(new object[] { "山田商店", new DateTime(2024, 5, 1), FormType.Quote, 1, 300m, new DateTime(2024, 5, 1, 10, 0, 0) },
+                new object[] { row.CustomerName, row.FormDate, row.FormType, row.FormNo, row.Total, row.DateUpdated });
         }
     }
 }

@@ -278,10 +278,10 @@ namespace Obtato.Seikyu.Presentation.FormList.History
 			this.HistoryItemCollection.Clear();
 
 			var daoMgr = UnityContainerExtensions.Resolve<IDaoManager>(UnitySingleton.Instance.Container);
-			// Only history rows whose FormID matches the target form are loaded. If none match,
-			// the list stays empty.
+			// Only history rows whose FormID matches the target form are loaded, the most recently
+			// saved version first. If none match, the list stays empty.
 			List<FormHistoryInfo> list = daoMgr.GetDao<IFormHistoryInfoDao>().GetQuery()
-				.Where(x => x.FormID == this.specifiedId).ToList();
+				.Where(x => x.FormID == this.specifiedId).OrderByDescending(x => x.DateUpdated).ToList();
 
 			foreach (var item in list)
 			{

@@ -85,12 +85,21 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource.DaoImpl
 
         protected override FormHistoryInfo CreateInfo(FormHistory model)
         {
-            return new FormHistoryInfo
+            var info = new FormHistoryInfo
             {
                 ID = model.ID,
                 FormID = model.Form == null ? Guid.Empty : model.Form.ID,
                 Total = FormInfoBuilder.GetTotal(model.Form),
             };
+            if (model.Form != null)
+            {
+                info.FormType = model.Form.FormType;
+                info.FormNo = model.Form.FormNo;
+                info.FormDate = model.Form.FormDate;
+                info.CustomerName = model.Form.CustomerName;
+                info.DateUpdated = model.Form.DateUpdated;
+            }
+            return info;
         }
     }
 
