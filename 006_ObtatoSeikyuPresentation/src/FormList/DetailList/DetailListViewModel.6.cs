@@ -267,18 +267,19 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 
 			// 作成された明細書件数保持
 			var updateForms = new List<Guid>();
-			// 作成された明細書の番号
+			// 作成された領収証の番号
 			var createdFormNo = 0;
-			// 作成された明細書の取引件数
+			// 作成された領収証の件数
 			var createFormCount = 0;
 
-			// 請求日が一致する場合は明細書に作成する
 			try
 			{
 				// The lookup, grouping and creation run in one transaction. A DataAccessException
 				// from it ends the command quietly, with no refresh and no message.
 				Context.Transaction(x =>
 				{
+					// 作成元は下で選び直す (確認のために読んだ帳票は入れない)
+					formCollection.Clear();
 					foreach (var form in this.SelectedItemCollection)
 					{
 						// 印刷対象の帳票情報を取得
@@ -301,6 +302,12 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 						}
 					}
 
+					// 作成元が無ければ作成しない
+					if (formCollection.Count == 0)
+					{
+						return;
+					}
+
 					// 取引先もしくは作成完了日が別の場合はわける
 					var formData = (from form in formCollection.AsQueryable<FormBase>()
 									orderby form.CustomerCode,
@@ -319,7 +326,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 									select form);
 
 					{
-						// 取引先ごとに作成
+						// 取引先ごとに作成 (確認で「いいえ」ならすべてで1枚)
 						List<List<FormBase>> collection = new List<List<FormBase>>();
 						List<FormBase> unit = new List<FormBase>();
 						// This uses the same grouping as the statement command: sorted by the
@@ -328,7 +335,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 						foreach (var form in formData)
 						{
 							// 作成年月日が違った場合は別の塊にする
-							if (!IsSameCustomer(form, prev))
+							if (messageResult == MessageBoxResult.Yes && !IsSameCustomer(form, prev))
 							{
 								collection.Add(unit);
 								unit = new List<FormBase>();
@@ -338,10 +345,15 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
 						}
 						collection.Add(unit);
 
-						createdFormNo = collection.Count();
 						foreach (var list in collection)
 						{
-							MakeFormDetailed(list, list.AsEnumerable().First(), ref createdFormNo);
+							// 塊の合計金額と消費税額で領収証を1枚作成する
+							var price = list.Sum(f => ((FormBillingBase)f).Total);
+							var tax = list.Sum(f => ((FormBillingBase)f).ConsumptionTax);
+							if (CreateNewFormRecipt(list.AsEnumerable().First(), price, tax, ref createdFormNo, x))
+							{
+								createFormCount++;
+							}
 						}
 					}
 				});
