@@ -364,7 +364,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         }
 
         /// <summary>
-        /// 「<対象項目>の新規作成に失敗しました。」メッセージボックスを表示する。
+        /// 「<対象項目>を書き込めませんでした。<詳細メッセージ>」メッセージボックスを表示する。
         /// </summary>
         /// <returns>選択結果</returns>
         public MessageBoxResult ShowG903(string errorItem, string errorDetail)
@@ -374,7 +374,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         }
 
         /// <summary>
-        /// 指定した親ウィンドウで、「<対象項目>の新規作成に失敗しました。」メッセージボックスを表示する。
+        /// 指定した親ウィンドウで、「<対象項目>を書き込めませんでした。<詳細メッセージ>」メッセージボックスを表示する。
         /// </summary>
         /// <param name="owner">所有するビュー</param>
         /// <returns>選択結果</returns>
@@ -437,7 +437,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         }
 
         /// <summary>
-        /// 「<対象項目>に不正な文字が含まれています。」メッセージボックスを表示する
+        /// 「<対象項目>を入力してください。」メッセージボックスを表示する
         /// </summary>
         /// <returns>選択結果</returns>
         public MessageBoxResult ShowG906(string errorItem)
@@ -447,7 +447,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         }
 
         /// <summary>
-        /// 「<対象項目>を編集中です。\r\n編集を終了しますか?」メッセージボックスを表示する
+        /// 「<対象項目>を編集中です。\r\n変更を保存しますか?」メッセージボックスを表示する
         /// </summary>
         /// <returns>選択結果</returns>
         public MessageBoxResult ShowG907(string item)
