@@ -7,6 +7,7 @@ using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.Model;
+using Obtato.Seikyu.Presentation.FormList.DetailList;
 using Unity;
 using Xunit;
 
@@ -117,6 +118,33 @@ namespace Obtato.Seikyu.Tests
 
             Assert.Empty(DaoManager.GetDao<ICustomerDao>().GetQuery().ToList());
             Assert.Empty(DaoManager.GetDao<ICustomerInfoDao>().GetQuery().ToList());
+        }
+
+        [Fact]
+        public void ListFiltersLeaveOutFormsWithANullMemoOrContact()
+        {
+            TestEnvironment.NewDataFile();
+            var utility = TestEnvironment.Container.Resolve<IFormBaseUtility>();
+            var kept = NewInvoice(1, "山田商店", "ボルト");
+            kept.Memo = "再発行";
+            kept.CustomerContactPerson = "田中";
+            var blank = NewInvoice(2, "佐藤工業", "ナット");
+            blank.Memo = null;
+            blank.CustomerContactPerson = null;
+            DaoManager.Transaction(factory =>
+            {
+                utility.CreateForm(kept, factory);
+                utility.CreateForm(blank, factory);
+            });
+
+            // The form list's own filters, over the rows the list reads.
+            var helper = new DetailListViewModel.DetailListViewModelHelper();
+            var rows = DaoManager.GetDao<IFormInfoDao>().GetQuery();
+            Assert.Equal(kept.ID, Assert.Single(helper.FilterByMemo(new Favorite { MemoCriteria = "再" }, rows).ToList()).ID);
+            Assert.Equal(kept.ID, Assert.Single(helper.FilterByCutomerPerson(new Favorite { ContactPersonCriteria = "田" }, rows).ToList()).ID);
+            // As in a database, a condition that reads a member of a null column does not match, negated or not.
+            Assert.Equal(kept.ID, Assert.Single(rows.Where(x => !x.Memo.Contains("無")).ToList()).ID);
+            Assert.Equal(blank.ID, Assert.Single(rows.Where(x => x.Memo == null).ToList()).ID);
         }
 
         private class TestRegistoryService : RegistoryService

@@ -9,6 +9,7 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource.DaoImpl.Linq
     /// <summary>
     /// DAO の行を読むクエリ。実行するときに行を読み込み、LINQ to Objects で絞り込みます。
     /// 最初の Where が「x.ID == 値」のときは、その ID の行だけを読み込みます。
+    /// データベースと同じく、行の null の値のメンバーを読む条件には合いません。
     /// </summary>
     public class Query<T> : IOrderedQueryable<T>
     {
@@ -98,7 +99,7 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource.DaoImpl.Linq
         internal object Run(Expression expression)
         {
             var rows = Load(expression).ToList().AsQueryable();
-            var rewritten = new RootReplacer(rows).Visit(expression);
+            var rewritten = new NullToNoMatch().Visit(new RootReplacer(rows).Visit(expression));
             if (typeof(IQueryable).IsAssignableFrom(expression.Type))
             {
                 return rows.Provider.CreateQuery(rewritten);
@@ -221,6 +222,66 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource.DaoImpl.Linq
             }
         }
 
+        /// <summary>
+        /// 行の値 (ラムダの引数から読む値) が null のときにそのメンバーを読むと、データベースの NULL と同じく
+        /// 条件に合わないものにします (条件でないラムダではメンバーの既定値)。引数を使わない値はそのままです。
+        /// </summary>
+        private class NullToNoMatch : ExpressionVisitor
+        {
+            private ParameterExpression _isNull;
+            private bool _guarded;
+
+            protected override Expression VisitLambda<TDelegate>(Expression<TDelegate> node)
+            {
+                var outer = _isNull;
+                var outerGuarded = _guarded;
+                _isNull = Expression.Variable(typeof(bool), "isNull");
+                _guarded = false;
+                var body = Visit(node.Body);
+                if (_guarded)
+                {
+                    body = Expression.Block(new[] { _isNull }, Expression.Assign(_isNull, Expression.Constant(false)),
+                        node.ReturnType == typeof(bool) ? Expression.AndAlso(body, Expression.Not(_isNull)) : body);
+                }
+                _isNull = outer;
+                _guarded = outerGuarded;
+                return Expression.Lambda<TDelegate>(body, node.Name, node.TailCall, node.Parameters);
+            }
+
+            protected override Expression VisitMember(MemberExpression node)
+            {
+                var instance = Visit(node.Expression);
+                return Guard(instance, x => node.Update(x), Nullable.GetUnderlyingType(node.Member.DeclaringType) == null || node.Member.Name == "Value");
+            }
+
+            protected override Expression VisitMethodCall(MethodCallExpression node)
+            {
+                var instance = Visit(node.Object);
+                var arguments = Visit(node.Arguments);
+                return Guard(instance, x => node.Update(x, arguments), Nullable.GetUnderlyingType(node.Method.DeclaringType) == null);
+            }
+
+            /// <summary>
+            /// instance が行から読んだ値 (行そのものは null にならない) なら「null なら isNull を立てて既定値、でなければ access」にします。
+            /// </summary>
+            private Expression Guard(Expression instance, Func<Expression, Expression> access, bool throwsOnNull)
+            {
+                if (_isNull == null || instance == null || !throwsOnNull || instance.NodeType == ExpressionType.Parameter
+                    || (instance.Type.IsValueType && Nullable.GetUnderlyingType(instance.Type) == null)
+                    || !new ParameterFinder(null).Find(instance))
+                {
+                    return access(instance);
+                }
+                _guarded = true;
+                var value = Expression.Variable(instance.Type, "value");
+                var read = access(value);
+                return Expression.Block(read.Type, new[] { value }, Expression.Assign(value, instance),
+                    Expression.Condition(Expression.Equal(value, Expression.Constant(null, instance.Type)),
+                        Expression.Block(Expression.Assign(_isNull, Expression.Constant(true)), Expression.Default(read.Type)),
+                        read));
+            }
+        }
+
         private class ParameterFinder : ExpressionVisitor
         {
             private readonly ParameterExpression _parameter;
@@ -239,7 +300,7 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource.DaoImpl.Linq
 
             protected override Expression VisitParameter(ParameterExpression node)
             {
-                if (node == _parameter)
+                if (node == _parameter || _parameter == null)
                 {
                     _found = true;
                 }
