@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Win32;
 using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
+using Obtato.Seikyu.BizLogic.Data.DataSource.Core;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.Model;
@@ -145,6 +146,48 @@ namespace Obtato.Seikyu.Tests
             // As in a database, a condition that reads a member of a null column does not match, negated or not.
             Assert.Equal(kept.ID, Assert.Single(rows.Where(x => !x.Memo.Contains("無")).ToList()).ID);
             Assert.Equal(blank.ID, Assert.Single(rows.Where(x => x.Memo == null).ToList()).ID);
+        }
+
+        [Fact]
+        public void ANestedTransactionJoinsTheOuterOne()
+        {
+            TestEnvironment.NewDataFile();
+            var outer = new Customer { ID = Guid.NewGuid(), CustomerName = "外側" };
+            var inner = new Customer { ID = Guid.NewGuid(), CustomerName = "内側" };
+            DaoManager.Transaction(factory =>
+            {
+                factory.GetDao<ICustomerDao>().Create(outer);
+                DaoManager.Transaction(nested => nested.GetDao<ICustomerDao>().Create(inner));
+            });
+            Assert.Equal(2, DaoManager.GetDao<ICustomerDao>().GetQuery().Count());
+
+            // A nested failure that the outer action catches and goes past still rolls both back.
+            var outer2 = new Customer { ID = Guid.NewGuid(), CustomerName = "外側2" };
+            var inner2 = new Customer { ID = Guid.NewGuid(), CustomerName = "内側2" };
+            Assert.Throws<DataAccessException>(() => DaoManager.Transaction(factory =>
+            {
+                factory.GetDao<ICustomerDao>().Create(outer2);
+                try
+                {
+                    DaoManager.Transaction(nested =>
+                    {
+                        nested.GetDao<ICustomerDao>().Create(inner2);
+                        throw new InvalidOperationException("stop");
+                    });
+                }
+                catch (InvalidOperationException)
+                {
+                }
+            }));
+            Assert.Equal(new[] { outer.ID, inner.ID }.OrderBy(x => x), DaoManager.GetDao<ICustomerDao>().GetQuery().Select(x => x.ID).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void ASQLiteErrorInATransactionIsADataAccessException()
+        {
+            var missing = Path.Combine(TestEnvironment.NewDirectory(), "Missing.SD22");
+            var daoManager = TestEnvironment.Container.ResolveDaoManager(new DataBaseEngine(missing));
+            Assert.Throws<DataAccessException>(() => daoManager.Transaction(factory => { }));
         }
 
         private class TestRegistoryService : RegistoryService

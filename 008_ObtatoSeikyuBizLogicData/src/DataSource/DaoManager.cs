@@ -1,4 +1,6 @@
 using System;
+using System.Data.SQLite;
+using Slf;
 using Unity;
 using Obtato.Seikyu.BizLogic.Data.DataSource.Core;
 
@@ -42,29 +44,100 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource
         }
 
         /// <summary>
+        /// 同じスレッドで実行中のトランザクション (入れ子のトランザクションはこれに加わる)
+        /// </summary>
+        [ThreadStatic]
+        private static SQLiteTransaction _current;
+
+        [ThreadStatic]
+        private static string _currentDataSource;
+
+        /// <summary>
+        /// 入れ子のトランザクションが失敗した (外側もロールバックする)
+        /// </summary>
+        [ThreadStatic]
+        private static bool _rollbackOnly;
+
+        /// <summary>
+        /// ログ出力に使用するILogger。
+        /// </summary>
+        [Dependency]
+        public ILogger Logger { get; set; }
+
+        /// <summary>
+        /// データアクセスのエラーを利用者に知らせるメッセージ
+        /// </summary>
+        [Dependency]
+        public IDataAccessErrorMessage Message { get; set; }
+
+        /// <summary>
         /// トランザクション処理を実行します。処理が例外を投げるとロールバックして投げ直します。
+        /// 同じデータソースのトランザクションの中から呼ばれたときは、その接続とトランザクションで実行し、
+        /// コミットとロールバックは外側に任せます (失敗すれば外側もロールバックします)。
+        /// SQLite のエラーはデータアクセス例外にして投げます。
         /// </summary>
         /// <param name="action">処理</param>
         public void Transaction(Action<IDaoFactory> action)
         {
+            if (_current != null && _currentDataSource == _dbEngine.DataSource)
+            {
+                try
+                {
+                    action.Invoke(_container.ResolveDaoFactory(_current.Connection, _current));
+                }
+                catch
+                {
+                    _rollbackOnly = true;
+                    throw;
+                }
+                return;
+            }
             lock (_lockObject)
             {
-                using (var connection = _dbEngine.CreateConnection())
+                try
                 {
-                    connection.Open();
-                    using (var transaction = connection.BeginTransaction())
+                    using (var connection = _dbEngine.CreateConnection())
                     {
-                        try
+                        connection.Open();
+                        using (var transaction = connection.BeginTransaction())
                         {
-                            action.Invoke(_container.ResolveDaoFactory(connection, transaction));
-                            transaction.Commit();
-                        }
-                        catch
-                        {
-                            transaction.Rollback();
-                            throw;
+                            _current = transaction;
+                            _currentDataSource = _dbEngine.DataSource;
+                            _rollbackOnly = false;
+                            try
+                            {
+                                action.Invoke(_container.ResolveDaoFactory(connection, transaction));
+                                if (_rollbackOnly)
+                                {
+                                    throw new DataAccessException("入れ子のトランザクションが失敗したため、ロールバックしました。");
+                                }
+                                transaction.Commit();
+                            }
+                            catch
+                            {
+                                transaction.Rollback();
+                                throw;
+                            }
+                            finally
+                            {
+                                _current = null;
+                                _currentDataSource = null;
+                                _rollbackOnly = false;
+                            }
                         }
                     }
+                }
+                catch (SQLiteException ex)
+                {
+                    if (Logger != null)
+                    {
+                        Logger.Error(ex, "DB エラー: ");
+                    }
+                    if (Message != null)
+                    {
+                        Message.Show();
+                    }
+                    throw new DataAccessException(ex.Message, ex);
                 }
             }
         }
