@@ -149,6 +149,22 @@ namespace Obtato.Seikyu.Tests
         }
 
         [Fact]
+        public void AFormWithAReducedRateItemStaysListed()
+        {
+            TestEnvironment.NewDataFile();
+            var utility = TestEnvironment.Container.Resolve<IFormBaseUtility>();
+            var reduced = DaoManager.GetDao<ITaxRateTypeDao>().GetQuery().First(x => x.ReductionType == 1);
+            var invoice = NewInvoice(3, "山田商店", "お茶");
+            invoice.Items[0].TaxRateTypeID = reduced.ID;
+            DaoManager.Transaction(factory => utility.CreateForm(invoice, factory));
+
+            // The condition DetailListViewModel.FilterQueryResult puts on every list query (that view model
+            // holds WPF types, so it can't be loaded here).
+            var listed = DaoManager.GetDao<IFormInfoDao>().GetQuery().Where(x => x.ReductionUseFlag == false).ToList();
+            Assert.Equal(invoice.ID, Assert.Single(listed).ID);
+        }
+
+        [Fact]
         public void ANestedTransactionJoinsTheOuterOne()
         {
             TestEnvironment.NewDataFile();

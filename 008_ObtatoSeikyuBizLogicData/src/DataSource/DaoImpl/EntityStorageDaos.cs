@@ -198,12 +198,8 @@ namespace Obtato.Seikyu.BizLogic.Data.DataSource.DaoImpl
 
             var items = GetItems(model).ToList();
             info.ProductName = string.Join(ProductNameSeparator, items.Where(x => !string.IsNullOrEmpty(x.ProductName)).Select(x => x.ProductName));
-            if (items.Any(x => x.TaxRateTypeID != Guid.Empty))
-            {
-                var reductionIds = TableRowMapper.Select<TaxRateType>("TaxRateType", null, con, tran)
-                    .Where(x => x.ReductionType == 1).Select(x => x.ID).ToList();
-                info.ReductionUseFlag = items.Any(x => reductionIds.Contains(x.TaxRateTypeID));
-            }
+            // ReductionUseFlag は帳票一覧に出さない帳票の印 (一覧は立っている行を除く。列の既定は FALSE)。
+            // 軽減税率の明細があっても普通の帳票なので立てない。立てる帳票はこの版にはない。
             return info;
         }
 
