@@ -4,47 +4,36 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Unity;
-using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
-using Obtato.Seikyu.BizLogic.DI;
 using Obtato.Seikyu.Model;
 
 namespace Obtato.Seikyu.BizLogic.Data.ServiceAgent
 {
     /// <summary>
-    /// 得意先台帳、商品台帳を CSV ファイル (Shift_JIS、1 行目は見出し) に書き出します。
-    /// CSV の取り込みと同じ文字コードです。
+    /// 得意先台帳、商品台帳を CSV ファイル (Shift_JIS、見出しなし、1 列目は {ID}) に書き出します。
+    /// CSV の取り込みの「このソフトで書き出した CSV」(商品は「単価だけを更新する」) の列の並びです。
     /// </summary>
     public class CsvService : ICsvService
     {
-        private static readonly string[] CustomerHeaders =
-        {
-            "得意先コード", "得意先名", "フリガナ", "郵便番号", "住所1", "住所2", "電話番号", "FAX番号", "部署名", "役職", "担当者名", "敬称", "メモ",
-        };
-
-        private static readonly string[] ProductHeaders =
-        {
-            "商品コード", "商品名", "フリガナ", "単位", "税込単価", "税抜単価", "税区分", "メモ",
-        };
-
+        /// <summary>
+        /// 得意先ID、コード、名、カナ、郵便番号、住所1、住所2、TEL、FAX、部署、役職、担当者、敬称、メモ
+        /// </summary>
         public void OutputCustomerCsv(string filePath, List<Customer> customers)
         {
-            Write(filePath, CustomerHeaders, customers.Select(x => new[]
+            Write(filePath, customers.Select(x => new[]
             {
-                x.CustomerCode, x.CustomerName, x.CustomerKana, x.Zip, x.Address1, x.Address2, x.Tel, x.Fax,
+                x.ID.ToString("B"), x.CustomerCode, x.CustomerName, x.CustomerKana, x.Zip, x.Address1, x.Address2, x.Tel, x.Fax,
                 x.Department, x.Position, x.ContactPerson, x.Title, x.Memo,
             }));
         }
 
+        /// <summary>
+        /// 商品ID、コード、名、税抜単価、税込単価
+        /// </summary>
         public void OutputProductUnitUpdateCsv(string filePath, List<Product> products)
         {
-            var taxTypeUtility = UnitySingleton.Instance.Container.Resolve<ITaxTypeUtility>();
-            var taxTypeNames = taxTypeUtility.GetTaxType().Concat(taxTypeUtility.GetLogicalDeletedTaxType())
-                .GroupBy(x => x.ID).ToDictionary(g => g.Key, g => g.First().Name);
-            Write(filePath, ProductHeaders, products.Select(x => new[]
+            Write(filePath, products.Select(x => new[]
             {
-                x.ProductCode, x.ProductName, x.ProductKana, x.Unit, ToText(x.EachWithTax), ToText(x.EachWithoutTax),
-                taxTypeNames.ContainsKey(x.TaxTypeID) ? taxTypeNames[x.TaxTypeID] : string.Empty, x.Memo,
+                x.ID.ToString("B"), x.ProductCode, x.ProductName, ToText(x.EachWithoutTax), ToText(x.EachWithTax),
             }));
         }
 
@@ -53,11 +42,10 @@ namespace Obtato.Seikyu.BizLogic.Data.ServiceAgent
             return value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
         }
 
-        private static void Write(string filePath, string[] headers, IEnumerable<string[]> rows)
+        private static void Write(string filePath, IEnumerable<string[]> rows)
         {
             using (var writer = new StreamWriter(filePath, false, Encoding.GetEncoding("Shift_JIS")))
             {
-                writer.WriteLine(string.Join(",", headers.Select(Quote)));
                 foreach (var row in rows)
                 {
                     writer.WriteLine(string.Join(",", row.Select(Quote)));
