@@ -4,9 +4,11 @@ using System.Linq;
 using Microsoft.Win32;
 using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
+using Obtato.Seikyu.BizLogic.Data.DataSource.Core;
 using Obtato.Seikyu.BizLogic.Data.DataSourceUtlities;
 using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.Model;
+using Obtato.Seikyu.Presentation.FormList.DetailList;
 using Unity;
 using Xunit;
 
@@ -117,6 +119,91 @@ namespace Obtato.Seikyu.Tests
 
             Assert.Empty(DaoManager.GetDao<ICustomerDao>().GetQuery().ToList());
             Assert.Empty(DaoManager.GetDao<ICustomerInfoDao>().GetQuery().ToList());
+        }
+
+        [Fact]
+        public void ListFiltersLeaveOutFormsWithANullMemoOrContact()
+        {
+            TestEnvironment.NewDataFile();
+            var utility = TestEnvironment.Container.Resolve<IFormBaseUtility>();
+            var kept = NewInvoice(1, "山田商店", "ボルト");
+            kept.Memo = "再発行";
+            kept.CustomerContactPerson = "田中";
+            var blank = NewInvoice(2, "佐藤工業", "ナット");
+            blank.Memo = null;
+            blank.CustomerContactPerson = null;
+            DaoManager.Transaction(factory =>
+            {
+                utility.CreateForm(kept, factory);
+                utility.CreateForm(blank, factory);
+            });
+
+            // The form list's own filters, over the rows the list reads.
+            var helper = new DetailListViewModel.DetailListViewModelHelper();
+            var rows = DaoManager.GetDao<IFormInfoDao>().GetQuery();
+            Assert.Equal(kept.ID, Assert.Single(helper.FilterByMemo(new Favorite { MemoCriteria = "再" }, rows).ToList()).ID);
+            Assert.Equal(kept.ID, Assert.Single(helper.FilterByCutomerPerson(new Favorite { ContactPersonCriteria = "田" }, rows).ToList()).ID);
+            // As in a database, a condition that reads a member of a null column does not match, negated or not.
+            Assert.Equal(kept.ID, Assert.Single(rows.Where(x => !x.Memo.Contains("無")).ToList()).ID);
+            Assert.Equal(blank.ID, Assert.Single(rows.Where(x => x.Memo == null).ToList()).ID);
+        }
+
+        [Fact]
+        public void AFormWithAReducedRateItemStaysListed()
+        {
+            TestEnvironment.NewDataFile();
+            var utility = TestEnvironment.Container.Resolve<IFormBaseUtility>();
+            var reduced = DaoManager.GetDao<ITaxRateTypeDao>().GetQuery().First(x => x.ReductionType == 1);
+            var invoice = NewInvoice(3, "山田商店", "お茶");
+            invoice.Items[0].TaxRateTypeID = reduced.ID;
+            DaoManager.Transaction(factory => utility.CreateForm(invoice, factory));
+
+            // The condition DetailListViewModel.FilterQueryResult puts on every list query (that view model
+            // holds WPF types, so it can't be loaded here).
+            var listed = DaoManager.GetDao<IFormInfoDao>().GetQuery().Where(x => x.ReductionUseFlag == false).ToList();
+            Assert.Equal(invoice.ID, Assert.Single(listed).ID);
+        }
+
+        [Fact]
+        public void ANestedTransactionJoinsTheOuterOne()
+        {
+            TestEnvironment.NewDataFile();
+            var outer = new Customer { ID = Guid.NewGuid(), CustomerName = "外側" };
+            var inner = new Customer { ID = Guid.NewGuid(), CustomerName = "内側" };
+            DaoManager.Transaction(factory =>
+            {
+                factory.GetDao<ICustomerDao>().Create(outer);
+                DaoManager.Transaction(nested => nested.GetDao<ICustomerDao>().Create(inner));
+            });
+            Assert.Equal(2, DaoManager.GetDao<ICustomerDao>().GetQuery().Count());
+
+            // A nested failure that the outer action catches and goes past still rolls both back.
+            var outer2 = new Customer { ID = Guid.NewGuid(), CustomerName = "外側2" };
+            var inner2 = new Customer { ID = Guid.NewGuid(), CustomerName = "内側2" };
+            Assert.Throws<DataAccessException>(() => DaoManager.Transaction(factory =>
+            {
+                factory.GetDao<ICustomerDao>().Create(outer2);
+                try
+                {
+                    DaoManager.Transaction(nested =>
+                    {
+                        nested.GetDao<ICustomerDao>().Create(inner2);
+                        throw new InvalidOperationException("stop");
+                    });
+                }
+                catch (InvalidOperationException)
+                {
+                }
+            }));
+            Assert.Equal(new[] { outer.ID, inner.ID }.OrderBy(x => x), DaoManager.GetDao<ICustomerDao>().GetQuery().Select(x => x.ID).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void ASQLiteErrorInATransactionIsADataAccessException()
+        {
+            var missing = Path.Combine(TestEnvironment.NewDirectory(), "Missing.SD22");
+            var daoManager = TestEnvironment.Container.ResolveDaoManager(new DataBaseEngine(missing));
+            Assert.Throws<DataAccessException>(() => daoManager.Transaction(factory => { }));
         }
 
         private class TestRegistoryService : RegistoryService
