@@ -12,8 +12,20 @@ namespace Obtato.Seikyu.Presentation.AttachedBehaviours
             DependencyProperty.RegisterAttached("Password", typeof(string), typeof(PasswordBoxBinding),
                 new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnPasswordChanged));
 
-        private static readonly DependencyProperty IsAttachedProperty =
-            DependencyProperty.RegisterAttached("IsAttached", typeof(bool), typeof(PasswordBoxBinding), new PropertyMetadata(false));
+        static PasswordBoxBinding()
+        {
+            // 入力は表示した時点から渡す (初期値が既定値と同じでも PasswordChanged をつなぐ)
+            EventManager.RegisterClassHandler(typeof(PasswordBox), PasswordBox.PasswordChangedEvent, new RoutedEventHandler(OnBoxPasswordChanged));
+        }
+
+        private static void OnBoxPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var box = (PasswordBox)sender;
+            if (box.ReadLocalValue(PasswordProperty) != DependencyProperty.UnsetValue)
+            {
+                SetPassword(box, box.Password);
+            }
+        }
 
         public static string GetPassword(DependencyObject obj)
         {
@@ -31,11 +43,6 @@ namespace Obtato.Seikyu.Presentation.AttachedBehaviours
             if (box == null)
             {
                 return;
-            }
-            if (!(bool)box.GetValue(IsAttachedProperty))
-            {
-                box.SetValue(IsAttachedProperty, true);
-                box.PasswordChanged += (s, args) => SetPassword(box, box.Password);
             }
             var value = (string)e.NewValue ?? string.Empty;
             if (box.Password != value)
