@@ -40,7 +40,8 @@ namespace Obtato.Seikyu.Presentation.DataManagement
         {
             DisplayName = "事業所データの選択";
             LoadedCommand = new SimpleCommand<object, object>(x => OnWindowLoaded());
-            DataKindSelectionChangedCommand = new SimpleCommand<object, object>(x => DataKindSelectionChanged());
+            // 読み込み前の選択変更 (バインドでの初期化) では前回の種類を上書きしない
+            DataKindSelectionChangedCommand = new SimpleCommand<object, object>(x => IsLoaded, x => DataKindSelectionChanged());
             OkCommand = new SimpleCommand<object, object>(x => EnterpriseNameList.Any(y => y.IsSelected), x =>
             {
                 if (Execute())
