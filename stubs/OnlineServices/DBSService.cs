@@ -6,7 +6,7 @@ using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 namespace Obtato.Seikyu.OnlineServices
 {
     /// <summary>
-    /// The online drive stand-in: no login is ever set, so backups stay local; sending and
+    /// The online drive stand-in: the login check passes (see CheckLoginSetting); sending and
     /// starting the drive throw NotSupportedException (their callers show their own error). The
     /// read-only warning is a plain message box.
     /// </summary>
@@ -21,9 +21,14 @@ namespace Obtato.Seikyu.OnlineServices
             throw new System.NotSupportedException(NOT_AVAILABLE);
         }
 
+        /// <summary>
+        /// Passes, so an online backup goes on as the program runs it: the backup is made in the
+        /// online backup work folder, sending it fails, and the backup shows its own message that
+        /// the operation can't be done.
+        /// </summary>
         public bool CheckLoginSetting()
         {
-            return false;
+            return true;
         }
 
         public void SendBackupFile(string fileName)
