@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Resources;
 using Microsoft.Win32;
 using Obtato.Seikyu.BizLogic.Data;
 using Obtato.Seikyu.BizLogic.Data.DataSource;
 using Obtato.Seikyu.BizLogic.Data.DataSource.Core;
+using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 using Obtato.Seikyu.Model;
 using Obtato.Seikyu.Presentation.DataManagement.Common;
 using Unity;
@@ -33,6 +35,61 @@ namespace Obtato.Seikyu.Tests
             Assert.Equal("Shop.SB22", DataFileHelper.GetBackupFileName("Shop"));
             Assert.Equal(string.Empty, DataFileHelper.GetDataFileName(null));
             Assert.Equal("abc", FileNameCheckCommon.TrimEndPeriod("abc..."));
+        }
+
+        /// <summary>The program's own resources, read as its Resources class reads them.</summary>
+        private static readonly ResourceManager Texts = new ResourceManager("Obtato.Seikyu.Presentation.Properties.Resources", typeof(DataFileHelper).Assembly);
+
+        [Fact]
+        public void BackupDialogsOfferBackupFilesAndNameThemOnce()
+        {
+            // Restore's 参照 joins these filters: each pattern names a file that restore takes for a backup.
+            var all = Texts.GetString("FileDialogFilter_ALLExtensions");
+            foreach (var version in new[] { "ALLExtensions", "SB22", "SB21", "SB20", "SB19", "SB18", "SB17", "SB16", "SB15" })
+            {
+                var pair = Texts.GetString("FileDialogFilter_" + version).Split('|');
+                Assert.Equal(2, pair.Length);
+                Assert.All(pair[1].Split(';'), x => Assert.True(DataFileHelper.IsBackupFile("Shop" + x.TrimStart('*')), x));
+            }
+            Assert.All(DataFileHelper.BACKUP_EXTENSIONS, x => Assert.Contains("*" + x, all.Split('|')[1].Split(';')));
+
+            // Backup's 参照 saves the current kind with its default extension, and the backup keeps that name.
+            Assert.Equal("*" + DataFileHelper.BACKUP_EXTENSION, Texts.GetString("FileDialogFilter_SB22").Split('|')[1]);
+            var saved = "Shop." + Texts.GetString("EnterpriseDataExtension").Replace(".", "");
+            Assert.Equal("Shop" + DataFileHelper.BACKUP_EXTENSION, DataFileHelper.GetBackupFileName(saved));
+        }
+
+        private class WorkDirectory : IEnvironmentImpl
+        {
+            public string SeikyuWorkDirectory { get; set; }
+            public string Version { get { return "22.0"; } }
+        }
+
+        [Fact]
+        public void TheRecentDataListHoldsOnlyDataWithAPath()
+        {
+            var container = TestEnvironment.Container;
+            container.RegisterInstance<IEnvironmentImpl>(new WorkDirectory { SeikyuWorkDirectory = TestEnvironment.NewDirectory() });
+            ElvevioEnvironment.Initialize(container);
+            try
+            {
+                // A conversion at the start on a machine with no registry yet: the data open before is
+                // unknown (null), the converted data becomes current.
+                var history = container.Resolve<IFileHistoryService>();
+                var folder = TestEnvironment.NewDirectory();
+                history.UpdateFileHistory(null, null, false);
+                history.UpdateFileHistory(folder, "Shop.SD22", true);
+
+                // Select's recent data list builds a path from each entry.
+                var files = container.Resolve<IFileSystemService>();
+                var paths = history.GetFileHistoryListWithVersion(22).Select(x => files.GetFileFullPath(x.Folder, x.FileName));
+                Assert.Equal(new[] { Path.Combine(folder, "Shop.SD22") }, paths);
+            }
+            finally
+            {
+                container.RegisterType<IEnvironmentImpl, EnvironmentImpl>();
+                ElvevioEnvironment.Initialize(container);
+            }
         }
 
         private static DataFile Open(string path)

@@ -36,6 +36,13 @@ namespace Obtato.Seikyu.BizLogic.Data.ServiceAgent
 
         public void UpdateFileHistory(string folder, string fileName, bool isCurrent)
         {
+            // Without a folder and a file name there is no file to keep (for example the previous
+            // data at a conversion on a machine with no registry yet), so nothing is stored.
+            if (string.IsNullOrEmpty(folder) || string.IsNullOrEmpty(fileName))
+            {
+                return;
+            }
+
             var histories = this.Read(CURRENT_VERSION);
             var item = Find(histories, folder, fileName);
             if (item == null)
