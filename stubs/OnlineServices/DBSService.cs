@@ -6,7 +6,7 @@ using Obtato.Seikyu.BizLogic.Data.ServiceAgent;
 namespace Obtato.Seikyu.OnlineServices
 {
     /// <summary>
-    /// The online drive stand-in: no login is ever set, so backups stay local; sending throws
+    /// The online drive stand-in: the login check passes (see CheckLoginSetting); sending throws
     /// NotSupportedException (its callers show their own error). Starting the drive and the
     /// read-only warning are plain message boxes.
     /// </summary>
@@ -22,9 +22,14 @@ namespace Obtato.Seikyu.OnlineServices
             MessageBox.Show(NOT_AVAILABLE, CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
+        /// <summary>
+        /// Passes, so an online backup goes on as the program runs it: the backup is made in the
+        /// online backup work folder, sending it fails, and the backup shows its own message that
+        /// the operation can't be done.
+        /// </summary>
         public bool CheckLoginSetting()
         {
-            return false;
+            return true;
         }
 
         public void SendBackupFile(string fileName)
