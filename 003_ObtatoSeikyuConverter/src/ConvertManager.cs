@@ -305,7 +305,10 @@ namespace Obtato.Seikyu.Converter
             this.RegistryConvertExecute(baseVersion);
 
             // 中間バージョンで作られたレジストリは削除しておく
-            this.DeleteRegistry(baseVersion, ElvevioEnvironment.Version);
+            if (!string.IsNullOrEmpty(baseVersion))
+            {
+                this.DeleteRegistry(baseVersion, ElvevioEnvironment.Version);
+            }
         }
 
         /// <summary>
