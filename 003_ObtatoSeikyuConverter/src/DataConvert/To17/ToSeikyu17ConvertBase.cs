@@ -525,7 +525,7 @@ namespace Obtato.Seikyu.Converter.DataConvert.To17
         {
             // 帳票情報を一旦Seikyu16から取得する
             var formQuery16
-                = Seikyu16DataAccess.GetQuery<Seikyu16Model.FormBase, Seikyu16DataSource.IFormDao>(Seikyu17DBConnection);
+                = Seikyu16DataAccess.GetQuery<Seikyu16Model.FormBase, Seikyu16DataSource.IFormDao>(Seikyu16DBConnection);
 
             try
             {
