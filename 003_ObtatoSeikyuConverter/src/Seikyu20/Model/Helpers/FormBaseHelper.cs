@@ -137,9 +137,8 @@ namespace Obtato.Seikyu.Converter.Seikyu20.Model.Helpers
             }
 
             var sectionLayout = layoutBase as SectionLayout;
-            // RestPage is read without a null check, so a section layout reaching this line is
-            // expected to have one.
-            if (sectionLayout != null && sectionLayout.RestPage.IsEnable)
+            // The rest page is read only when the section layout has one and it is enabled.
+            if (sectionLayout != null && sectionLayout.RestPage != null && sectionLayout.RestPage.IsEnable)
             {
                 var restPageControls = GetSecondPageControls(layoutBase).OfType<TablePanel>();
                 if (restPageControls.Any(x => x.ItemFooterRows.Any(f => f.ItemFooterType == footerType)))
