@@ -77,14 +77,14 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             }
 
             // The culture-aware match runs in memory after ToList over every non-empty row,
-            // ignoring case, kana type and width. Rows are sorted by text, then by frecency,
+            // ignoring case, kana type and width. Rows are sorted by frecency, then by text,
             // before the first eight matches are kept.
             _generalInputCandidateList.Clear();
 
             //Frecency最大8行表示用
             _generalInputCandidateList = query.Where(x => x.Text != string.Empty)
-                                              .OrderBy(x => x.Text)
-                                              .ThenByDescending(x => x.FrecencyScore)
+                                              .OrderByDescending(x => x.FrecencyScore)
+                                              .ThenBy(x => x.Text)
                                               .ToList().FindAll(x => ci.IndexOf(x.Text, searchText, option) >= 0)
                                               .Take(8).ToList();
 
