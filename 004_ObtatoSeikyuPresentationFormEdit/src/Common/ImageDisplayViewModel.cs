@@ -345,11 +345,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                     string extension = System.IO.Path.GetExtension(fileName);
                     if (fileName.Length > FileNameLimit)
                     {
-                        // Replace removes every occurrence of the extension text, not only the
-                        // last one.
+                        // Only the trailing extension is removed; other occurrences of the same
+                        // text stay in the stem.
                         if (extension.Length != 0)
                         {
-                            fileName = fileName.Replace(extension, "");
+                            fileName = fileName.Substring(0, fileName.Length - extension.Length);
                         }
                         fileName = fileName.Substring(0, FileNameLimit - extension.Length) + extension;
                     }
