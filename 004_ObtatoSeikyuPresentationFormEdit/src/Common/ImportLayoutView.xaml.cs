@@ -97,24 +97,24 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             // サムネイルサイズを計算する
             // (サムネイルのサイズは150x120以下で縦または横が最大)
             //
-            if (printRoot.Width > printRoot.Height)
+            if (printRoot.Width * IMAGE_HEIGHT > printRoot.Height * IMAGE_WIDTH)
             {
                 // 横長の書式
                 thumWidth = IMAGE_WIDTH;
                 // Landscape case: the width is fixed and the height follows the page's aspect
-                // ratio. For example, with 600x400, (int)(120 * 0.666...) = 80, since the cast
+                // ratio. For example, with 600x400, (int)(150 * 0.666...) = 100, since the cast
                 // truncates.
-                thumHeight = (int)(120 * (printRoot.Height / printRoot.Width));
+                thumHeight = (int)(150 * (printRoot.Height / printRoot.Width));
             }
             else
             {
                 // 縦長の書式
-                thumWidth = (int)(150 * (printRoot.Width / printRoot.Height));
+                thumWidth = (int)(120 * (printRoot.Width / printRoot.Height));
                 thumHeight = IMAGE_HEIGHT;
             }
 
             // Multiply by FACTOR to render at four times the pixel count. For example, a 600x400
-            // page gives 150x80, which is then rendered at 600x320 at 96 DPI.
+            // page gives 150x100, which is then rendered at 600x400 at 96 DPI.
             thumWidth *= FACTOR;
             thumHeight *= FACTOR;
 
