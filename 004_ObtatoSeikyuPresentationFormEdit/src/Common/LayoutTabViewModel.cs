@@ -245,6 +245,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 				}
 			}
 
+			if (selectedLayout != null)
 			{
 				// Edits work on a deep copy so the stored template stays unchanged until the
 				// editor saves; the copy is forced editable, not marked as usually used, and
