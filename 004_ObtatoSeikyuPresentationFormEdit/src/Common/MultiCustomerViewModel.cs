@@ -379,8 +379,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 
             // ページ遷移
             Pages = item;
-            // Pages[0] throws when the list is empty, as happens when no customer has a tile page.
-            CurrentPage = Pages[0];
+            // CurrentPage is null when the list is empty, as happens when no customer has a tile page.
+            CurrentPage = Pages.Count > 0 ? Pages[0] : null;
             // PageCount is set after CurrentPage, so it always reflects the new list.
             PageCount = Pages.Count;
         }
