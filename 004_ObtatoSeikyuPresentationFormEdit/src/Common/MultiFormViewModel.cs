@@ -391,9 +391,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 
             // ページ遷移
             Pages = item;
-            // Pages[0] throws when the list is empty; the section version guards against this but
-            // this one does not.
-            CurrentPage = Pages[0];
+            // As in the section version, CurrentPage is cleared when the list is empty.
+            CurrentPage = Pages.Count == 0 ? null : Pages[0];
             PageCount = Pages.Count;
         }
 
