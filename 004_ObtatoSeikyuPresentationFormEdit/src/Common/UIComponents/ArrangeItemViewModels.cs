@@ -359,6 +359,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 				if (_data != value)
 				{
 					_data = value;
+					OnDataChanged();
 					NotifyPropertyChanged(_dataChangeArgs);
 				}
 			}
@@ -374,6 +375,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 				if (_formatString != value)
 				{
 					_formatString = value;
+					OnFormatStringChanged();
 					NotifyPropertyChanged(_formatStringChangeArgs);
 				}
 			}
