@@ -51,6 +51,15 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// Initialize can set Data.Value directly.
         /// </summary>
         private ValueWrapper<DateTime?> _data = new ValueWrapper<DateTime?>();
+
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public DateInputItemBaseViewModel()
+        {
+            _data.ValueChanged += DataValueChanged;
+        }
+
         static readonly System.ComponentModel.PropertyChangedEventArgs _dataChangeArgs =
             ObservableHelper.CreateArgs<DateInputItemBaseViewModel>(x => x.Data);
 
@@ -66,6 +75,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 {
                     _formatString = value;
                     NotifyPropertyChanged(_formatStringChangeArgs);
+                    OnFormatStringChanged();
                 }
             }
         }

@@ -53,6 +53,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             // 保持している情報から詳細を取得
             LayoutControlType = Seikyu.Model.LayoutControlType.DateTextbox;
             DataType = LayoutControlTypeHelper.ToDisplayString(LayoutControlType);
+            // The format comes first: setting the date rebuilds the display text with it.
+            FormatString = textBox.Data.FormatString;
             // The stored text is parsed with the en-US culture; if it cannot be parsed, Data keeps
             // the value it had before.
             if (DateTime.TryParse(
@@ -63,8 +65,6 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             {
                 Data.Value = dateTime;
             }
-
-            FormatString = textBox.Data.FormatString;
         }
 
         #endregion
