@@ -55,13 +55,18 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             DataType = LayoutControlTypeHelper.ToDisplayString(LayoutControlType);
             // The format comes first: setting the date rebuilds the display text with it.
             FormatString = textBox.Data.FormatString;
-            // The stored text is parsed with the en-US culture; if it cannot be parsed, Data keeps
-            // the value it had before.
+            // The stored text is parsed with the en-US culture, then with the current culture that
+            // Save formats it in; if neither can parse it, Data keeps the value it had before.
             if (DateTime.TryParse(
                 textBox.Data.Data,
                 new CultureInfo("en-US"),
                 DateTimeStyles.None,
-                out DateTime dateTime))
+                out DateTime dateTime)
+                || DateTime.TryParse(
+                textBox.Data.Data,
+                CultureInfo.CurrentCulture,
+                DateTimeStyles.None,
+                out dateTime))
             {
                 Data.Value = dateTime;
             }
