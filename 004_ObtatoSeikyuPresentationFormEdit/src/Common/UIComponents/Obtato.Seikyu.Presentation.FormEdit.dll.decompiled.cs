@@ -175,12 +175,15 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 			set
 			{
 				// Assigning a different model reloads every view-model value from it before Model
-				// itself is raised, so listeners see consistent state. Setting null reaches Load,
-				// which dereferences Model.
+				// itself is raised, so listeners see consistent state. Setting null skips Load and
+				// leaves the view-model values as they were.
 				if (this._model != value)
 				{
 					this._model = value;
-					this.Load();
+					if (value != null)
+					{
+						this.Load();
+					}
 					this.NotifyPropertyChanged(LayoutControlViewModel._modelChangeArgs);
 				}
 			}
