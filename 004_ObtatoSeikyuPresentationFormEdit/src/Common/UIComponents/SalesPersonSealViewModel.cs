@@ -219,6 +219,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
         protected void Load()
         {
+            if (Model == null)
+                return;
+
             // Id is set first; its change handler clears SealString, so SealString must be
             // assigned after it or it would be lost.
             this.Id = Model.ImageID;
