@@ -46,6 +46,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         private static PropertyChangedEventArgs _dataChangeArgs = ObservableHelper.CreateArgs<StringInputItemBaseViewModel>(x => x.Data);
         private ValueWrapper<string> _data = new ValueWrapper<string>();
 
+        public StringInputItemBaseViewModel()
+        {
+            this._data.ValueChanged += DataValueChanged;
+        }
+
         private string _stringPrefix;
 
         /// <summary>
@@ -64,6 +69,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                     _stringPrefix = value;
 
                     NotifyPropertyChanged(_stringPrefixChangeArgs);
+                    OnStringPrefixChanged();
                 }
             }
         }
@@ -87,6 +93,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                     _stringSuffix = value;
 
                     NotifyPropertyChanged(_stringSuffixChangeArgs);
+                    OnStringSuffixChanged();
                 }
             }
         }
@@ -176,7 +183,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             }
 
             // A field whose related visibility option is off shows nothing, so the layout matches
-            // the printed form; ParentContent must not be null here.
+            // the printed form; ParentContent is read only for these fields, which need it set.
             if (
                 //流し込みフィールドが非表示設定の場合は表示しない
                 LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.CustomerCode
@@ -200,13 +207,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 && !ParentContent.IsTaxTypeStringVisible
 
                 //送付先が非表示の場合は送付先情報を表示しない
-                || (!ParentContent.IsMailingHouseVisible &&
-                (LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.MailingHouseName
+                || ((LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.MailingHouseName
                 || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.MailingHouseTel
                 || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.MailingHouseFAX
                 || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.MailingHouseDepartment
                 || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.MailingHousePosition
-                || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.MailingHouseAddress))
+                || LayoutControlType == Obtato.Seikyu.Model.LayoutControlType.MailingHouseAddress)
+                && !ParentContent.IsMailingHouseVisible)
                 )
             {
                 DisplayString = string.Empty;
