@@ -1473,6 +1473,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
             if (model == null)
             {
+                this.IsLoading = false;
                 return;
             }
 
