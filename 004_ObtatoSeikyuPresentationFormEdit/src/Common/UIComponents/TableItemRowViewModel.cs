@@ -231,12 +231,17 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// </summary>
         protected override void OnDispose()
         {
+            // The table is read first, because base.OnDispose clears it.
+            var table = Table;
             base.OnDispose();
-            // Dispose is called on the stripe even when it came from the table through
-            // OnTableChanged.
+            // Dispose is not called on the stripe when it is the table's own object taken over
+            // through OnTableChanged; the reference is only cleared.
             if (BackgroundStripe != null)
             {
-                BackgroundStripe.Dispose();
+                if (table == null || !ReferenceEquals(BackgroundStripe, table.BackgroundStripe))
+                {
+                    BackgroundStripe.Dispose();
+                }
                 BackgroundStripe = null;
             }
         }
