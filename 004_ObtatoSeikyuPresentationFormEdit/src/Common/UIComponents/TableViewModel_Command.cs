@@ -96,7 +96,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         private void DetailFooterAdd(object param)
         {
             // The new row copies the item row's height and section count and one cell per layout
-            // cell. Each cell gets its own column object holding the same index and width.
+            // cell. Each cell shares the column object of its layout cell.
             TableLayout.ItemFooterRowCount += 1;
             TableItemFooterRowViewModel newRow = this.CreateChild<TableItemFooterRowViewModel>();
             newRow.TableRowLayout.SectionCount = this.TableItemRowLayout.TableRowLayout.SectionCount;
@@ -105,7 +105,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             {
                 TableCellViewModel newCell = new TableCellViewModel();
                 InitializeRowChild(newRow, newCell);
-                newCell.Column = new TableColumnViewModel() { ColumnIndex = cell.Column.ColumnIndex, ColumnWidth = cell.Column.ColumnWidth };
+                newCell.Column = cell.Column;
                 newCell.ColumnWidth = cell.ColumnWidth;
                 newCell.SectionIndex = cell.SectionIndex;
                 newCell.IsInItemRowFooter = true;
