@@ -2156,12 +2156,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit
         /// <param name="forms"></param>
         public void InitializePrintForms(IEnumerable<FormBase> forms)
         {
-            // Disposal waits on this flag, so it is cleared before any early return and set again
-            // only when the worker has finished.
+            // Disposal waits on this flag, so it is cleared first and set again when the worker
+            // has finished or when initialization returns early.
             isFinishedInitForm = false;
             
             if (!IsRegisterPrinterDriver())
             {
+                isFinishedInitForm = true;
                 return;
             }
 
@@ -2372,8 +2373,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                 return;
             }
 
-            // This assumes at least one form view model whenever the data editor flag is set.
-            if ((ViewScreen & ViewScreen.DataEditor) == ViewScreen.DataEditor && FormViewModels[0].IsDisplayErrorPopup)
+            // The popup check is skipped while the form view models are still being loaded.
+            if ((ViewScreen & ViewScreen.DataEditor) == ViewScreen.DataEditor && FormViewModels.Count > 0 && FormViewModels[0].IsDisplayErrorPopup)
             {
                 FormViewModels[0].CloseErrorPopup(FormViewModels[0].IsTaxWarning ? PopupErrorType.TaxError : PopupErrorType.ChangeLayoutError);
             }
@@ -2788,7 +2789,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                 formViewModel.Model = form;
                 // The form view model takes the inverse of the tax-warning setting.
                 formViewModel.DisableTaxWaring = !ShowTaxWarning;
-                FormViewModels.Add(formViewModel);
+                Application.Current.Dispatcher.Invoke(new Action(() => FormViewModels.Add(formViewModel)));
             }
         }
 
@@ -3320,6 +3321,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                           ), System.Windows.Threading.DispatcherPriority.Background);
                       }
                   });
+            thread.Start();
         }
     }
 }
