@@ -47,7 +47,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Helpers
         /// </summary>
         private static string FormatComma(decimal d)
         {
-            string result = String.Format("{0:#,0.####}", Math.Abs(d));
+            string result = String.Format("{0:#,0.####}", Math.Truncate(Math.Abs(d)));
 
             // Drops the rounded fraction from the pattern, since the raw fraction is appended
             // below.
