@@ -46,7 +46,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 左線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, LeftLineBrush as SolidColorBrush) == true && LineType.Equals(LeftLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, LeftLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(LeftLineType))
 				{
 					// A cleared side is reset to black with style No, which is the same state the
 					// other sides use as "no line".
@@ -124,7 +124,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 上線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, TopLineBrush as SolidColorBrush) == true && LineType.Equals(TopLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, TopLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(TopLineType))
 				{
 					TopLineBrush = Brushes.Black;
 					TopLineType = Model.LineType.No;
@@ -180,7 +180,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 右線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, RightLineBrush as SolidColorBrush) == true && LineType.Equals(RightLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, RightLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(RightLineType))
 				{
 					RightLineBrush = Brushes.Black;
 					RightLineType = Model.LineType.No;
@@ -236,7 +236,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 下線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomLineBrush as SolidColorBrush) == true && LineType.Equals(BottomLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(BottomLineType))
 				{
 					BottomLineBrush = Brushes.Black;
 					BottomLineType = Model.LineType.No;
@@ -293,7 +293,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 左上の線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, TopLeftCornerLineBrush as SolidColorBrush) == true && LineType.Equals(TopLeftCornerLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, TopLeftCornerLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(TopLeftCornerLineType))
 				{
 					TopLeftCornerLineBrush = Brushes.Black;
 					TopLeftCornerLineType = Model.LineType.No;
@@ -350,7 +350,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 右上の線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, TopRightCornerLineBrush as SolidColorBrush) == true && LineType.Equals(TopRightCornerLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, TopRightCornerLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(TopRightCornerLineType))
 				{
 					TopRightCornerLineBrush = Brushes.Black;
 					TopRightCornerLineType = Model.LineType.No;
@@ -407,7 +407,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 右下の線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomRightCornerLineBrush as SolidColorBrush) == true && LineType.Equals(BottomRightCornerLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomRightCornerLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(BottomRightCornerLineType))
 				{
 					BottomRightCornerLineBrush = Brushes.Black;
 					BottomRightCornerLineType = Model.LineType.No;
@@ -464,7 +464,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 左下の線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomLeftCornerLineBrush as SolidColorBrush) == true && LineType.Equals(BottomLeftCornerLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomLeftCornerLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(BottomLeftCornerLineType))
 				{
 					BottomLeftCornerLineBrush = Brushes.Black;
 					BottomLeftCornerLineType = Model.LineType.No;
@@ -522,7 +522,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 縦線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, VerticalLineBrush as SolidColorBrush) == true && LineType.Equals(VerticalLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, VerticalLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(VerticalLineType))
 				{
 					VerticalLineBrush = Brushes.Black;
 					VerticalLineType = Model.LineType.No;
