@@ -85,7 +85,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        IsLoading = true;
                         IsSetHeaderBottomLine = true;
+                        IsLoading = false;
                     }));
                     return;
                 }
