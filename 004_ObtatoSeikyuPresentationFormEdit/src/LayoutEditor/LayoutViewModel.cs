@@ -68,6 +68,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
         private LayoutBase _oldLayout;
 
         /// <summary>
+        /// Set to true by SaveLayout once the layout has been written and the editor is left.
+        /// </summary>
+        private bool _isLayoutSaved;
+
+        /// <summary>
         /// ID the layout had when it was loaded. OnModelChanged gives the edited layout a new ID,
         /// and InputLayoutName uses this one to find the original record as the overwrite target.
         /// </summary>
@@ -293,6 +298,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             }
 
             //保存が成功したら帳票タブへ戻る（この辺もParentViewからでないと戻れない）
+            _isLayoutSaved = true;
             this.Founder.AfterTheLayoutIsSavedCommand.Execute(Layout);
         }
 
@@ -1054,8 +1060,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                         _enteredLayoutName = name;
                         _oldInfo = oldInfo;
                         _oldLayout = oldLayout;
+                        _isLayoutSaved = false;
                         this.SaveLayout(null);
-                        return true;
+                        _enteredLayoutName = null;
+                        return _isLayoutSaved;
                     }
                     // Returns false when the name prompt is cancelled, so the editor stays open.
                     return false;//キャンセル
