@@ -68,8 +68,17 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.Behaviors
             int col = GetCols(target);
 
             // Returns null when the element has no adorner layer above it, for example before it
-            // is in the visual tree; the code below does not check for that.
+            // is in the visual tree; the adorner is then placed once the element has loaded.
             AdornerLayer layer = AdornerLayer.GetAdornerLayer(target);
+            if (layer == null)
+            {
+                target.Loaded -= OnTargetLoaded;
+                if (!target.IsLoaded)
+                {
+                    target.Loaded += OnTargetLoaded;
+                }
+                return;
+            }
             var adorners = layer.GetAdorners(target);
             if (adorners != null)
             {
@@ -88,6 +97,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.Behaviors
             mask.IsHitTestVisible = false;
 
             layer.Add(mask);
+        }
+
+        private static void OnTargetLoaded(object sender, RoutedEventArgs e)
+        {
+            FrameworkElement target = (FrameworkElement)sender;
+            target.Loaded -= OnTargetLoaded;
+            SetAdorner(target);
         }
 
 
