@@ -1402,9 +1402,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.DetailsTable
             }
 
             var isSet = false;
-            // The search stops at grid row RowCount. If no row below takes focus, all four indices
+            // The search goes up to grid row RowCount, the footer row, when the footer is shown,
+            // and stops before it otherwise. If no row below takes focus, all four indices
             // are restored and Rest re-focuses the original cell.
-            while (this.gridRowIndex < this.TableInfo.TableLayout.RowCount)
+            while (this.gridRowIndex < this.TableInfo.TableLayout.RowCount ||
+                    (this.TableInfo.TableLayout.IsShowFooter &&
+                    this.gridRowIndex == this.TableInfo.TableLayout.RowCount))
             {
                 isSet = SetCurrentFocus(Direction.Down);
                 if (isSet)
