@@ -329,10 +329,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable {
         /// 表示用のカラム定義を除去
         /// </summary>
         private void RemoveChildren() {
-            // The loop removes definitions from the end down to index TableColumns.Count. Because
+            // The loop removes definitions from the end down to index TableColumns.Count + 1. Because
             // the dummy was already removed, this leaves index 0 plus one per table column; e.g. 5
             // built and 3 remaining removes indexes 5 and 4.
-            for (int columnIndex = CustomBaseGrid.ColumnDefinitions.Count - 1; columnIndex >= TableInfo.TableColumns.Count; columnIndex--) { // 最後のカラムはダミーのため引かない
+            for (int columnIndex = CustomBaseGrid.ColumnDefinitions.Count - 1; columnIndex > TableInfo.TableColumns.Count; columnIndex--) { // 最後のカラムはダミーのため引かない
                 // 表示用のカラム定義を削除
                 for (int childrenCount = CustomBaseGrid.Children.Count - 1; childrenCount >= 0; childrenCount--) {
                     if (columnIndex == Grid.GetColumn(CustomBaseGrid.Children[childrenCount])) {
