@@ -1066,12 +1066,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
                 double left = 0;
 
                 var columnInfo = TableRowInfo.TableCells.
-                    Where(cell => cell.SectionIndex == 0).ToList();
+                    Where(cell => cell.SectionIndex == 0).
+                    OrderBy(col => col.Column.ColumnIndex).ToList();
                 // 縦線
                 for (int i = 0; i < CustomBaseGrid.ColumnDefinitions.Count - 1; i++)
                 {
-                    // The x position is a running sum of section-0 cell widths in collection
-                    // order, not ColumnIndex order. For example, with widths 100 and 80, the lines
+                    // The x position is a running sum of section-0 cell widths in ColumnIndex
+                    // order. For example, with widths 100 and 80, the lines
                     // sit at 100 and 180.
                     left += columnInfo[i].ColumnWidth;
 
