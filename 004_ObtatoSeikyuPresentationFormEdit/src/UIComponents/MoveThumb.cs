@@ -105,6 +105,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents
 
         private void MoveThumb_DragCompleted(object sender, DragCompletedEventArgs e)
         {
+            if (this._item == null || this._canvas == null)
+            {
+                return;
+            }
             // A click without movement leaves positions unsnapped.
             if (e.VerticalChange != 0 || e.HorizontalChange != 0)
             {
