@@ -105,6 +105,11 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents
 
         private void ResizeThumb_DragCompleted(object sender, DragCompletedEventArgs e)
         {
+            if (this._item == null)
+            {
+                return;
+            }
+
             // Unlike MoveThumb, this snaps position and size even when the drag did not move.
             foreach (LayoutItem item in this._canvas.Selection)
             {
