@@ -80,7 +80,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents
                 }
 
                 // A whole value such as 150.00 is written as 150.0.
-                string value = uc.CustomNumBox.Value.ToString().Replace(".00", "").Replace(".0", "") + ".0";
+                string value = uc.CustomNumBox.Value % 1 == 0
+                    ? uc.CustomNumBox.Value.ToString().Replace(".00", "").Replace(".0", "") + ".0"
+                    : uc.CustomNumBox.Value.ToString();
                 uc.CustomNumBox.Text = value;
                 uc.CustomNumBox.BackupText = value;
             }
