@@ -365,11 +365,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 			{
 				// Table cells are not collapsed; a false visibility flag turns the text
 				// transparent instead, so the cell keeps its row slot. The text is also cleared
-				// here whenever either display-setting check returns true, and that check runs
+				// here when a form item fails either display-setting check, and that check runs
 				// after SetDisplayText, so clearing overwrites any literal value already assigned.
 				AddVisibleFormatStyle(style, result.DataContext);
-				if (IsVisibleGensenZeigakuTypeStyle(dataContext as FormItemViewModel) ||
-					IsVisiblePageOnlyStyle(dataContext as FormItemViewModel)
+				if (dataContext is FormItemViewModel &&
+					(!IsVisibleGensenZeigakuTypeStyle(dataContext as FormItemViewModel) ||
+					!IsVisiblePageOnlyStyle(dataContext as FormItemViewModel))
 					)
 				{
 					//テキストをクリア
@@ -513,7 +514,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 		private string CreateFormNoText(object dataContext)
 		{
 			var data = dataContext as IStringFormat;
-			var value = GetValue(dataContext).ToString();
+			var value = Convert.ToString(GetValue(dataContext));
 			string text;
 
 			// Null prefix or suffix are treated as empty so concatenation does not add text for
