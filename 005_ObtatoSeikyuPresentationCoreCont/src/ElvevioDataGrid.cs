@@ -113,7 +113,8 @@ namespace Obtato.Seikyu.PresentationCore.Controls
             {
                 if (!dataGrid._isEditing)
                 {
-                    dataGrid.SetActiveCell();
+                    if (dataGrid.SelectedItems.Records.Count != 0 && dataGrid.FieldLayouts[0].Fields.Where(x => x.AllowEditResolved && x.Visibility == Visibility.Visible).Any())
+                        dataGrid.SetActiveCell();
                     dataGrid.StartEditMode();
                 }
             }
@@ -264,6 +265,7 @@ namespace Obtato.Seikyu.PresentationCore.Controls
             var labelPresenter = ((DependencyObject)(e.OriginalSource)).GetParentObject<LabelPresenter>();
             if (labelPresenter != null && IsFieldHeaderContextMenuEnabled)
             {
+                if (_fieldHeaderContextMenu == null) _fieldHeaderContextMenu = this.CreateFieldHeaderContextMenu();
                 ContextMenu = _fieldHeaderContextMenu;
                 // The header menu is shared by all columns, so the resize item is pointed at the
                 // right-clicked field each time.
