@@ -575,6 +575,8 @@ namespace Obtato.Seikyu.Presentation.CsvImport
             try
             {
                 this.CSVField = new ObservableCollection<FinalConfirmModel>();
+                this._dataErrors.Clear();
+                SetRecordDataError(null, true);
                 // The typed parent is cached here because the row checks below read
                 // parent.IsProductUnitUpdateChecked through it.
                 this.parent = (CsvImportPopupViewModel)base.Parent;
@@ -1325,7 +1327,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
             var item = row.ItemArray;
 
             //商品名更新ありの場合に商品IDで更新するためstring入れておく
-            var productId = (string)item[(int)productComboIndex.ProductId];
+            var productId = ConvertDBNull(item[(int)productComboIndex.ProductId]);
             string ProductIdStr = string.IsNullOrEmpty(productId) ? AddUpdateListResource.ProductError : GuidCheck("ProductId", ref productId, csvIdDic, idDic);
 
             FinalConfirmModel shohinModel = null;
@@ -1366,6 +1368,10 @@ namespace Obtato.Seikyu.Presentation.CsvImport
                     shohinModel.ProductTaxClass = this.TaxTypeUtility.GetTaxType(lowCollection.TaxTypeID).Name;
                     shohinModel.ProductTaxId = lowCollection.TaxTypeID.ToString();
                     shohinModel.ProductMemo = lowCollection.Memo;
+
+                    // Code and name also come from the database, so their errors are cleared too.
+                    SetFieldDataError("ProductCode", string.Empty, false);
+                    SetFieldDataError("ProductName", string.Empty, false);
 
                     // The tax class comes from the database here, so any tax-class error left by
                     // an earlier row is cleared before the consistency check runs.
@@ -1869,7 +1875,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
                 string erromsg = string.Empty;
 
                 // 空の時はGuidがないので抜ける
-                if (checkStr != string.Empty)
+                if (!string.IsNullOrEmpty(checkStr))
                 {
                     // 一度null不許可のGuidに代入すると例外が発生する
                     Guid checkGuid = new Guid(checkStr);
@@ -1882,7 +1888,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
                 // CSVに重複がないかチェック
                 var duplicateFlag = ValidateDuplicate(columnName, checkStr, csvIdDic);
                 // 重複エラー用
-                csvIdDic[checkStr] = checkStr;
+                csvIdDic[checkStr ?? string.Empty] = checkStr;
 
                 // ValidateDuplicate returns true when there is no repeat, so true here means the
                 // row can be added. An empty ID is never reported as a repeat, so a blank ID still
@@ -1898,7 +1904,7 @@ namespace Obtato.Seikyu.Presentation.CsvImport
 
                 // The Guid constructor above also accepts forms without braces, such as 32 hex
                 // digits. This check makes the braced form "{...}" the only one accepted.
-                if (checkStr != string.Empty)
+                if (!string.IsNullOrEmpty(checkStr))
                 {
                     //GUIDの先頭文字が{末尾文字が}でない場合エラー
                     if (checkStr.Substring(0, 1) != "{" || checkStr.Substring(checkStr.Length - 1, 1) != "}")
