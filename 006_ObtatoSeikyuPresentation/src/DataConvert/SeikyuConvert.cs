@@ -104,6 +104,7 @@ namespace Obtato.Seikyu.Presentation.DataConvert
                 try
                 {
                     var oldPath = this.ConvertManager.MoveFiles(targetpath);
+                    this._oldFilePath = oldPath;
                     fileMoveEnd = true;
                     return oldPath;
                 }
@@ -148,6 +149,7 @@ namespace Obtato.Seikyu.Presentation.DataConvert
                 try
                 {
                     string f = this.ConvertManager.DataConvert(path, pass);
+                    this._convertedPath = f;
                     convertEnd = true;
                     return f;
                 }
