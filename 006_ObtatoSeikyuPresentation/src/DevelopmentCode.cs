@@ -50,10 +50,9 @@ namespace Obtato.Seikyu.Presentation
                     try
                     {
                         var deliveryDueDate = DateTime.Parse(form.QuoteDeliveryDueDate);
-                        // The year comes from the current clock plus one, not from the stored
-                        // date, so only month and day are kept. A due date of 2010-05-03 shifted
-                        // in 2024 becomes 2025年5月3日.
-                        form.QuoteDeliveryDueDate = new DateTime(DateTime.Now.AddYears(1).Year, deliveryDueDate.Month, deliveryDueDate.Day)
+                        // The stored date is shifted by one year like the other dates, so a due
+                        // date of 2010-05-03 becomes 2011年5月3日.
+                        form.QuoteDeliveryDueDate = incrementOneYear(deliveryDueDate)
                             .ToString("yyyy年M月d日");
                     }
                     catch(FormatException)
@@ -69,7 +68,7 @@ namespace Obtato.Seikyu.Presentation
                     try
                     {
                         var expirationDate = DateTime.Parse(form.QuoteExpirationDate);
-                        form.QuoteExpirationDate = new DateTime(DateTime.Now.AddYears(1).Year, expirationDate.Month, expirationDate.Day)
+                        form.QuoteExpirationDate = incrementOneYear(expirationDate)
                             .ToString("yyyy年M月d日");
                     }
                     catch (FormatException)
