@@ -50,10 +50,11 @@ namespace Obtato.Seikyu.Presentation.Dialog
             catch (ResolutionFailedException exp)
             {
                 // Only a resolution failure caused by a data-access error is absorbed; the method
-                // then returns early, so the closing modal-state message below is not sent. Any
+                // then lowers the modal state and returns early. Any
                 // other resolution failure is rethrown.
                 if (exp.InnerException is Obtato.Seikyu.BizLogic.Data.DataSource.DataAccessException)
                 {
+                    Mediator.Instance.NotifyColleagues("SetModalStateMessage", false);
                     return;
                 }
                 throw;
