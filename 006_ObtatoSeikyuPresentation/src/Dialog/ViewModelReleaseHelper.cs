@@ -33,7 +33,7 @@ namespace Obtato.Seikyu.Presentation.Dialog
         }
 
         /// <summary>
-        /// Visits each element; stops as soon as the application has shut down, since clearing then
+        /// Visits each screen-model element; stops as soon as the application has shut down, since clearing then
         /// has nothing left to release.
         /// </summary>
         private static void RemoveCollection<T>(ViewModelReleaseHelper thisObject, IEnumerable<T> collection)
@@ -44,7 +44,8 @@ namespace Obtato.Seikyu.Presentation.Dialog
                 {
                     return;
                 }
-                thisObject.RemoveField(item);
+                if (item is ViewModels.ViewModelBaseEX)
+                    thisObject.RemoveField(item);
             }
         }
 
