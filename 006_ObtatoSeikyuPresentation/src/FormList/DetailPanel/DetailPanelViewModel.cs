@@ -1574,7 +1574,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
                     if (form == null)
                     {
                         // A form that cannot be found raises DataAccessException. The catch below
-                        // returns quietly, so the pane keeps whatever it showed before.
+                        // leaves edit mode and clears the pane, so no earlier form stays shown.
                         throw new DataAccessException("対象の ID が見つかりませんでした。");
                     }
 
@@ -1764,6 +1764,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
                 }
                 catch (DataAccessException)
                 {
+                    IsEditMode = false;
+                    CurrentItem = new DetailPanelViewSelectZero();
                     return;
                 }
             }
