@@ -42,6 +42,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailPanel
                 // Parent must be a UIElement; otherwise objectArg is null and RaiseEvent throws.
                 UIElement objectArg = ((Control)sender).Parent as UIElement;
                 objectArg.RaiseEvent(eventArg);
+                e.Handled = true;
             }
         }
     }
