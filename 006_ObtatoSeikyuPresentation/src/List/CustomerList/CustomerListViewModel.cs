@@ -1560,7 +1560,9 @@ namespace Obtato.Seikyu.Presentation.List.CustomerList
             FrecencyManager.SetFrecencyWithRating(_modelList);
             foreach (var item in addList)
             {
-                CustomerList.Add(CreateListItem(item));
+                var newItem = CreateListItem(item);
+                CustomerList.Add(newItem);
+                _allCustomerList.Add(newItem);
             }
 
             OnRefreshRating(null, null);
