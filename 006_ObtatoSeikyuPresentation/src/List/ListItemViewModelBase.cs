@@ -263,9 +263,11 @@ namespace Obtato.Seikyu.Presentation.List
                 // エラーダイアログ表示は呼出し側で行っている為、
                 // ここでは例外をキャッチして元の値に戻す。
                 Restore();
-                // This raises RefreshRatingEvent with no null check; if no handler is attached,
-                // the call throws from inside the catch block.
-                RefreshRatingEvent(this, EventArgs.Empty);
+                // RefreshRatingEvent is raised only when a handler is attached.
+                if (RefreshRatingEvent != null)
+                {
+                    RefreshRatingEvent(this, EventArgs.Empty);
+                }
             }
         }
 
