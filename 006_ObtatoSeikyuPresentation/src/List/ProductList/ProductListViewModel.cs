@@ -1280,9 +1280,11 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
 
             foreach (Product model in addList)
             {
-                // The new rows go into the filtered view but not into _allProductList, so the next
-                // search drops them until the list is reloaded.
-                this.ProductList.Add(CreateListItem(model));
+                // The new rows go into both the filtered view and _allProductList, so the next
+                // search keeps them.
+                ProductViewModel item = CreateListItem(model);
+                this.ProductList.Add(item);
+                this._allProductList.Add(item);
             }
             OnRefreshRating(null, null);
             IsReSort = true;
