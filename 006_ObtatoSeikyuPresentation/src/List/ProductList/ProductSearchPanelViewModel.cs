@@ -26,7 +26,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
 		/// The clear button starts out enabled.
 		/// </summary>
 		private bool _isEnableClear = true;
-		private static readonly System.ComponentModel.PropertyChangedEventArgs _isEnableClearChangedEventArgs = ObservableHelper.CreateArgs<ProductSearchPanelViewModel>(x => x.ClearButtonFocus);
+		private static readonly System.ComponentModel.PropertyChangedEventArgs _isEnableClearChangedEventArgs = ObservableHelper.CreateArgs<ProductSearchPanelViewModel>(x => x.IsEnableClear);
 		/// <summary>
 		/// クリアボタン配置を取得、設定します
 		/// </summary>
