@@ -174,8 +174,8 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
                 };
                 // Passing the delegate as state lets the callback end the call;
                 // CallbackAfterUpdate closes the waiting dialog and restores the cursor even when
-                // SaveExecute logged an error, but the window then stays open with IsEnableCommand
-                // still false.
+                // SaveExecute logged an error; the window then stays open with IsEnableCommand
+                // set back to true.
                 action.BeginInvoke(CallbackAfterUpdate, action);
             }
             else
@@ -240,7 +240,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
                 });
 
                 // The close and re-enable are handed to the product list as a callback, so they
-                // only run once that list has refreshed; on an exception they never run.
+                // only run once that list has refreshed; on an exception the catch re-enables.
                 Mediator.Instance.NotifyColleagues("RefreshProductMessageInSync", (Action)(() =>
                 {
                     //処理に成功したので単価一括変更ボタンをenableに戻す
@@ -255,6 +255,8 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
             {
                 // 想定外エラーログ出力
                 Logger.Error(ex, "非同期処理でエラーが発生しました。");
+                // 操作を再度可能にする (エラーメッセージはデータアクセス層が表示済み)
+                IsEnableCommand = true;
             }
         }
 
