@@ -268,10 +268,12 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
         {
             base.BeginEdit();
 
+            if (_isEditMode) return;
+
             _isEditMode = true;
 
             // Snapshots the values at the start of the edit so CancelEdit can put them back; a
-            // second BeginEdit without an end overwrites this snapshot.
+            // second BeginEdit before the edit ends keeps this snapshot.
             beforeCorrectAfterEachWithoutTax = this.AfterProductEachWithoutTax;
             beforeCorrectAfterEachWithTax = this.AfterProductEachWithTax;
 
@@ -283,6 +285,8 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
         public override void CancelEdit()
         {
             base.CancelEdit();
+
+            if (!_isEditMode) return;
 
             _isEditMode = false;
 
