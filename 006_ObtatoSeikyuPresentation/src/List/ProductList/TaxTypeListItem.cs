@@ -176,7 +176,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
         public void SetTaxType(Guid newValue, bool isRaseEvent)
         {
             
-            // Unlike the setter, this path does not update the editable flag for the tax-inclusive
+            // Like the setter, this path also updates the editable flag for the tax-inclusive
             // price.
             if (_taxTypeId == newValue)
             {
@@ -189,6 +189,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
             // The field is written directly so the setter's side effects run only as coded here,
             // and the change event fires only when isRaseEvent is true.
             _taxTypeId = newValue;
+            IsEditableEachWithTax = _taxTypeId != UnitySingleton.Instance.Container.Resolve<ITaxTypeUtility>().GetTaxExemptionTaxType().ID;
             if (string.IsNullOrEmpty(oldSelectedItem.DisplayName) && oldSelectedItem.Model.Deleted)
             {
                 if (Application.Current != null)
