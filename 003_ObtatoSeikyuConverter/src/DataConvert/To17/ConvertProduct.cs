@@ -19,9 +19,7 @@ namespace Obtato.Seikyu.Converter.DataConvert.To17
 
         internal override void Convert()
         {
-            // The query is given the newer database connection while every other converter here
-            // reads from Seikyu16DBConnection.
-            var productsQuery = Seikyu16DataAccess.GetQuery<Seikyu16.Model.Product, IProductDao>(Seikyu17DBConnection);
+            var productsQuery = Seikyu16DataAccess.GetQuery<Seikyu16.Model.Product, IProductDao>(Seikyu16DBConnection);
             try
             {
                 foreach (var product16 in productsQuery)
