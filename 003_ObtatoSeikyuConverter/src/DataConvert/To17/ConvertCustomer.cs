@@ -10,13 +10,12 @@ namespace Obtato.Seikyu.Converter.DataConvert.To17
     internal class ConvertCustomer : To17ConvertBasicBase
     {
         /// <summary>
-        /// Both queries use the Seikyu17 connection, so customers are read and updated in the same
-        /// database.
+        /// Customers are read from the Seikyu16 connection and updated in the Seikyu17 database.
         /// </summary>
         internal override void Convert()
         {
             // 顧客
-            var list1 = this.Seikyu16DataAccess.GetQuery<Seikyu16.Model.Customer, Seikyu16.Data.DataSource.ICustomerDao>(this.Seikyu17DBConnection);
+            var list1 = this.Seikyu16DataAccess.GetQuery<Seikyu16.Model.Customer, Seikyu16.Data.DataSource.ICustomerDao>(this.Seikyu16DBConnection);
             // Any failure is rethrown as ConverterException with the same message, and the
             // original is kept as the inner exception.
             try
