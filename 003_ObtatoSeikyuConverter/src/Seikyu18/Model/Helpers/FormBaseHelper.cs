@@ -98,9 +98,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
                 return true;
 
             var sectionLayout = layoutBase as SectionLayout;
-            // Unlike IsVisibleControl, RestPage is not null-checked here, so a SectionLayout must
-            // always carry a RestPage.
-            if (sectionLayout != null && sectionLayout.RestPage.IsEnable)
+            if (sectionLayout != null && sectionLayout.RestPage != null && sectionLayout.RestPage.IsEnable)
             {
                 var tables2 = GetSecondPageControls(layoutBase).OfType<TablePanel>();
                 if (tables2.Any(x => x.ItemFooterRows.Any(f => f.ItemFooterType == footerType)))
