@@ -1709,16 +1709,16 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 int imageSourceWidth = 0;
                 int imageSourceHeight = 0;
 
-                // The longer side gets the full preview size. Example: an 800x600 canvas gives
-                // 150x90, and a 600x800 canvas gives 112x120, truncated to whole pixels.
-                if (cvs.Width > cvs.Height)
+                // The side that reaches the preview size first gets it in full. Example: an 800x600
+                // canvas gives 150x112, and a 600x800 canvas gives 90x120, truncated to whole pixels.
+                if (cvs.Width * IMAGE_HEIGHT > cvs.Height * IMAGE_WIDTH)
                 {
                     imageSourceWidth = IMAGE_WIDTH;
-                    imageSourceHeight = (int)(IMAGE_HEIGHT * (cvs.Height / cvs.Width));
+                    imageSourceHeight = (int)(IMAGE_WIDTH * (cvs.Height / cvs.Width));
                 }
                 else
                 {
-                    imageSourceWidth = (int)(IMAGE_WIDTH * (cvs.Width / cvs.Height));
+                    imageSourceWidth = (int)(IMAGE_HEIGHT * (cvs.Width / cvs.Height));
                     imageSourceHeight = IMAGE_HEIGHT;
                 }
 
