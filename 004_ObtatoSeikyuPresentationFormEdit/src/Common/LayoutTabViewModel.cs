@@ -298,9 +298,10 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 				return;
 			}
 
-			// Unlike Edit, nothing here guards against no selection; if no panel is selected,
-			// selectedLayout is null and this throws.
-			selectedLayout.ExportLayoutCommand.Execute(null);
+			if (selectedLayout != null)
+			{
+				selectedLayout.ExportLayoutCommand.Execute(null);
+			}
 		}
 
 		private void ImportSelectedLayout(object args)
