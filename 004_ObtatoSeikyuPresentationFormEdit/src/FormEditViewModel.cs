@@ -2211,14 +2211,13 @@ namespace Obtato.Seikyu.Presentation.FormEdit
 
                 vm.Model = forms;
 
-                FormViewModels.Add(vm);
-
                 if (Application.Current != null)
                 {
                     // Invoke blocks the worker until the preview content has been queued on the UI
                     // thread. Only after that is the flag set that disposal waits for.
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
+                        FormViewModels.Add(vm);
                         if (Layout != threadBackup)
                         {
                             SelectLayoutCommand.Execute(Layout);
