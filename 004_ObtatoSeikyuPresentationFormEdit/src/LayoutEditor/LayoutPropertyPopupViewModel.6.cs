@@ -135,7 +135,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        IsLoading = true;
                         IsSetItemHorizontalLine = true;
+                        IsLoading = false;
                     }));
                     return;
                 }
@@ -182,7 +184,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        IsLoading = true;
                         IsSetFooterTopLine = true;
+                        IsLoading = false;
                     }));
                     return;
                 }
