@@ -63,10 +63,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 																// restored after the current change notification
 																// finishes; setting it inline would re-enter this
 																// handler while the unticked value is still being
-																// processed. When it runs, this handler fires again
-																// with the flag true and reapplies the current
-																// colour and style to this side.
+																// processed. IsLoading keeps this handler from
+																// running again, so the side keeps its own colour
+																// and style.
+																IsLoading = true;
 																IsSetLeftLine = true;
+																IsLoading = false;
 															}));
 					// Returning here leaves the selected controls untouched, so a side whose
 					// colour or style differs from the popup's current settings is never cleared
@@ -135,7 +137,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 					Application.Current.Dispatcher.BeginInvoke(new Action(
 															() =>
 															{
+																IsLoading = true;
 																IsSetTopLine = true;
+																IsLoading = false;
 															}));
 					return;
 				}
@@ -191,7 +195,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 					Application.Current.Dispatcher.BeginInvoke(new Action(
 															() =>
 															{
+																IsLoading = true;
 																IsSetRightLine = true;
+																IsLoading = false;
 															}));
 					return;
 				}
@@ -247,7 +253,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 					Application.Current.Dispatcher.BeginInvoke(new Action(
 															() =>
 															{
+																IsLoading = true;
 																IsSetBottomLine = true;
+																IsLoading = false;
 															}));
 					return;
 				}
@@ -304,7 +312,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 					Application.Current.Dispatcher.BeginInvoke(new Action(
 															() =>
 															{
+																IsLoading = true;
 																IsSetTopLeftCornerLine = true;
+																IsLoading = false;
 															}));
 					return;
 				}
@@ -361,7 +371,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 					Application.Current.Dispatcher.BeginInvoke(new Action(
 															() =>
 															{
+																IsLoading = true;
 																IsSetTopRightCornerLine = true;
+																IsLoading = false;
 															}));
 					return;
 				}
@@ -418,7 +430,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 					Application.Current.Dispatcher.BeginInvoke(new Action(
 															() =>
 															{
+																IsLoading = true;
 																IsSetBottomRightCornerLine = true;
+																IsLoading = false;
 															}));
 					return;
 				}
@@ -475,7 +489,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 					Application.Current.Dispatcher.BeginInvoke(new Action(
 															() =>
 															{
+																IsLoading = true;
 																IsSetBottomLeftCornerLine = true;
+																IsLoading = false;
 															}));
 					return;
 				}
@@ -533,7 +549,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 					Application.Current.Dispatcher.BeginInvoke(new Action(
 															() =>
 															{
+																IsLoading = true;
 																IsSetVerticalLine = true;
+																IsLoading = false;
 															}));
 					return;
 				}
