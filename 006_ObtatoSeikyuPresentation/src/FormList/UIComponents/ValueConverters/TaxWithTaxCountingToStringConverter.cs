@@ -57,7 +57,7 @@ namespace Obtato.Seikyu.Presentation.FormList.UIComponents.ValueConverters
         /// </summary>
         private static string FormatComma(decimal d)
         {
-            string numeric = string.Format("{0:#,0.####}", Math.Abs(d));
+            string numeric = string.Format("{0:#,0.####}", Math.Truncate(Math.Abs(d)));
 
             // The rounded fractional part is dropped; the exact one is taken from the plain string
             // below.
