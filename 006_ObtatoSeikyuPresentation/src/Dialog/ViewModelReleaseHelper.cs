@@ -60,8 +60,10 @@ namespace Obtato.Seikyu.Presentation.Dialog
                 {
                     return;
                 }
-                thisObject.RemoveField(keyValuePair.Key);
-                thisObject.RemoveField(keyValuePair.Value);
+                if (keyValuePair.Key is ViewModels.ViewModelBaseEX)
+                    thisObject.RemoveField(keyValuePair.Key);
+                if (keyValuePair.Value is ViewModels.ViewModelBaseEX)
+                    thisObject.RemoveField(keyValuePair.Value);
             }
         }
 
