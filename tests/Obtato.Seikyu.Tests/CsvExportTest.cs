@@ -118,5 +118,29 @@ namespace Obtato.Seikyu.Tests
             Assert.Equal(1234.5m, decimal.Parse(row.ProductEach));
             Assert.Equal(1357.95m, decimal.Parse(row.ProductEachWith));
         }
+
+        [Fact]
+        public void AnEmptyLineBeforeAnExportedProductDoesNotStopItsUnitUpdate()
+        {
+            TestEnvironment.NewDataFile();
+            var product = new Product
+            {
+                ID = Guid.NewGuid(), ProductCode = "P001", ProductName = "ボルト", ProductKana = "ボルト", Unit = "個",
+                EachWithoutTax = 100m, EachWithTax = 110m, TaxTypeID = TestEnvironment.Container.Resolve<ITaxTypeUtility>().GetDefaultTaxType().ID, Memo = "",
+            };
+            TestEnvironment.Container.Resolve<IDaoManager>().Transaction(f => f.GetDao<IProductDao>().Create(product));
+            var file = NewFile();
+            TestEnvironment.Container.Resolve<ICsvService>().OutputProductUnitUpdateCsv(file, new List<Product> { product });
+            // A spreadsheet writes an emptied row as a line of commas.
+            File.WriteAllText(file, ",,,,\r\n" + File.ReadAllText(file, Encoding.GetEncoding("shift_jis")), Encoding.GetEncoding("shift_jis"));
+
+            var wizard = new CsvImportPopupViewModel { IsShohinChecked = true };
+            wizard.DefaultProductDataTable = ReadAsTheImportDoes(file);
+            var rows = Check(wizard, true);
+
+            Assert.Equal(CsvImportPopupPage3ViewModel.AddUpdateListResource.ProductError, rows[0].ProductStatus);
+            Assert.Null(rows[1]._dataError);
+            Assert.Equal(CsvImportPopupPage3ViewModel.AddUpdateListResource.ProductUpdate, rows[1].ProductStatus);
+        }
     }
 }
