@@ -11,28 +11,28 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static decimal Round(this FractionHandling fraction, decimal dec)
 		{
-			bool flag = dec < 0m;
-			decimal num = flag ? Math.Abs(dec) : dec;
-			decimal d;
+			bool minus = dec < 0m;
+			decimal value = minus ? Math.Abs(dec) : dec;
+			decimal roundDec;
 			switch (fraction)
 			{
 			case FractionHandling.RoundDown:
-				d = Math.Floor(num);
+				roundDec = Math.Floor(value);
 				break;
 			case FractionHandling.RoundUp:
-				d = Math.Ceiling(num);
+				roundDec = Math.Ceiling(value);
 				break;
 			case FractionHandling.RoundOff:
-				d = Math.Round(num, MidpointRounding.AwayFromZero);
+				roundDec = Math.Round(value, MidpointRounding.AwayFromZero);
 				break;
 			default:
 				throw new NotSupportedException();
 			}
-			if (!flag)
+			if (!minus)
 			{
-				return d;
+				return roundDec;
 			}
-			return d * -1m;
+			return roundDec * -1m;
 		}
 
 		/// <summary>
@@ -42,10 +42,10 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static decimal Round(this FractionHandling fraction, decimal dec, int digits)
 		{
-			decimal num = (decimal)Math.Pow(10.0, (double)digits);
-			dec *= num;
-			decimal d = fraction.Round(dec);
-			return d / num;
+			decimal multiplier = (decimal)Math.Pow(10.0, (double)digits);
+			dec *= multiplier;
+			decimal roundDec = fraction.Round(dec);
+			return roundDec / multiplier;
 		}
 
 		/// <summary>
@@ -90,13 +90,13 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static int NumberDecimalPlaces(string str)
 		{
-			string[] array = str.Split(new char[]
+			string[] tokens = str.Split(new char[]
 			{
 				'.'
 			});
-			if (array.Length == 2)
+			if (tokens.Length == 2)
 			{
-				return array[1].Length;
+				return tokens[1].Length;
 			}
 			return 0;
 		}
