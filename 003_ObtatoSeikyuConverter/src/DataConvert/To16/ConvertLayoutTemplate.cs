@@ -21,43 +21,43 @@ namespace Obtato.Seikyu.Converter.DataConvert.To16
         internal override void Convert()
         {
             // 標準テンプレート
-            var list1 = Seikyu16TemplateDataAccess
+            var standardLayouts = Seikyu16TemplateDataAccess
                         .GetQuery<LayoutBase, ILayoutTemplateDao>(Seikyu16TemplateDBConnection);
 
             // 標準テンプレートOrderNo
-            var list2 = Seikyu16TemplateDataAccess
+            var standardLayoutInfos = Seikyu16TemplateDataAccess
                         .GetQuery<LayoutTemplateInfo, ILayoutTemplateInfoDao>(Seikyu16TemplateDBConnection);
 
             // テンプレートをOrderNoの順番に並べて、予備テンプレートを取得
-            var list = (from layout in list1
-                        join info in list2 on layout.ID equals info.ID
+            var standardTemplates = (from layout in standardLayouts
+                        join info in standardLayoutInfos on layout.ID equals info.ID
                         orderby info.OrderNo
                         select new { layout, info }).Select(y => y.layout).ToList();
 
 
             // 特品テンプレート
-            var list3 = Seikyu16DataAccess.GetQuery<LayoutBase, ILayoutTemplateDao>(Seikyu16DBConnection);
+            var localLayouts = Seikyu16DataAccess.GetQuery<LayoutBase, ILayoutTemplateDao>(Seikyu16DBConnection);
 
             // 特品テンプレートOrderNo
-            var list4 = Seikyu16DataAccess.GetQuery<LayoutTemplateInfo, ILayoutTemplateInfoDao>(Seikyu16DBConnection);
+            var localLayoutInfos = Seikyu16DataAccess.GetQuery<LayoutTemplateInfo, ILayoutTemplateInfoDao>(Seikyu16DBConnection);
 
             // テンプレートをOrderNoの順番に並べて、特品テンプレートを取得
-            var list_804 = (from layout in list3
-                            join info in list4 on layout.ID equals info.ID
+            var localTemplates = (from layout in localLayouts
+                            join info in localLayoutInfos on layout.ID equals info.ID
                             orderby info.OrderNo
                             select new { layout, info }).Select(y => y.layout).ToList();
 
             // Deep copies are taken before the rows are deleted, so the later re-creation does not
             // depend on the deleted entities.
             List<LayoutBase> templates = new List<LayoutBase>();
-            foreach (var tmpl in list_804)
+            foreach (var tmpl in localTemplates)
             {
                 templates.Add(DeepCopyHelper.DeepCopy(tmpl));
             }
 
             // Each template is deleted in its own ExecuteAction call, so a failure partway leaves
             // the earlier deletions in place.
-            foreach (var item in list_804)
+            foreach (var item in localTemplates)
             {
                 Seikyu16DataAccess
                     .ExecuteAction(Seikyu16DBConnection,
@@ -81,11 +81,11 @@ namespace Obtato.Seikyu.Converter.DataConvert.To16
             }
 
             // 予備テンプレート(登録)
-            if (list != null && list.Count > 0)
+            if (standardTemplates != null && standardTemplates.Count > 0)
             {
                 // Only standard templates whose name starts with "振込先あり" are added, in their
                 // OrderNo order from the template database.
-                ExecuteCreate(list.Where(x => x.LayoutName.StartsWith("振込先あり")));
+                ExecuteCreate(standardTemplates.Where(x => x.LayoutName.StartsWith("振込先あり")));
             }
 
             // 特品テンプレート(登録)
