@@ -200,20 +200,20 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 				// Types are tried in order string, number, date; the first interface the context
 				// implements supplies the value.
 				default:
-					// stringFormatger型で取得できない型を除外
+					// IStringFormat型で取得できない型を除外
 					//文字列 
-					var stringFormatger = dataContext as IStringFormat;
-					if (stringFormatger != null) return stringFormatger.Data.Value;
+					var stringFormat = dataContext as IStringFormat;
+					if (stringFormat != null) return stringFormat.Data.Value;
 
 					//数値
-					var numFormatger = dataContext as INumFormat;
-					if (numFormatger != null)
-						return numFormatger.Data.Value;
+					var numFormat = dataContext as INumFormat;
+					if (numFormat != null)
+						return numFormat.Data.Value;
 
 					//日付
-					var dateGormatger = dataContext as IDateFormat;
-					if (dateGormatger != null)
-						return dateGormatger.Data.Value;
+					var dateFormat = dataContext as IDateFormat;
+					if (dateFormat != null)
+						return dateFormat.Data.Value;
 					break;
 			}
 			// Null is returned for non-layout contexts and for types with no matching format
