@@ -531,10 +531,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             {
                 control3.Table = param.Table;
             }
-            FormChildViewModel control4 = control3;
-            if (control4 != null)
+            if (control3 != null)
             {
-                control4.ParentContent = param.ParentContent;
+                control3.ParentContent = param.ParentContent;
             }
 
             param.InputControl = control;
