@@ -523,17 +523,17 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             param.InputControl = null;
 
             StaticLabelViewModel control = Helpers.LayoutControlTypeHelper.ToViewModel(LayoutControlType.Label) as StaticLabelViewModel;
-            FormEditChildViewModel control2 = control;
-            control2.Parent = param.Parent;
-            control2.Founder = param.Founder;
-            TableContentViewModel control3 = control2 as TableContentViewModel;
-            if (control3 != null)
+            FormEditChildViewModel child = control;
+            child.Parent = param.Parent;
+            child.Founder = param.Founder;
+            TableContentViewModel tableContent = child as TableContentViewModel;
+            if (tableContent != null)
             {
-                control3.Table = param.Table;
+                tableContent.Table = param.Table;
             }
-            if (control3 != null)
+            if (tableContent != null)
             {
-                control3.ParentContent = param.ParentContent;
+                tableContent.ParentContent = param.ParentContent;
             }
 
             param.InputControl = control;
