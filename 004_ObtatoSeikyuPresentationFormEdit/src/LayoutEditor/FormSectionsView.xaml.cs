@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obtato.Seikyu.PresentationCore;
-using InformatixControls = Infragistics.Windows.Controls;
 using Obtato.Seikyu.Presentation.FormEdit.UIComponents;
 using Obtato.Common.Core;
 
