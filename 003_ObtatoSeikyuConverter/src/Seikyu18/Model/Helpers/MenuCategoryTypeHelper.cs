@@ -13,9 +13,8 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static string ToDisplayString(this MenuCategoryType type)
 		{
-			MenuCategoryType menuCategoryType = type;
 			string result;
-			switch (menuCategoryType)
+			switch (type)
 			{
 			case MenuCategoryType.Normal:
 				result = "日常業務";
@@ -50,8 +49,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static MenuCategoryBase CreateMenuCategory(this MenuCategoryType categoryType)
 		{
-			MenuCategoryType menuCategoryType = categoryType;
-			switch (menuCategoryType)
+			switch (categoryType)
 			{
 			case MenuCategoryType.Normal:
 				return new CommandMenuCategory
@@ -107,8 +105,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static MenuCategoryBase RestoreDefaultMenuCategory(this MenuCategoryType categoryType)
 		{
-			MenuCategoryType menuCategoryType = categoryType;
-			switch (menuCategoryType)
+			switch (categoryType)
 			{
 			case MenuCategoryType.Normal:
 				return MenuCategoryTypeHelper.RestoreDefaultNormalMenuCategory();

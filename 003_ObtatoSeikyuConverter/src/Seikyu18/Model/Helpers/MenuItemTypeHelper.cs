@@ -14,9 +14,8 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static string ToDisplayString(this MenuItemType type)
 		{
-			MenuItemType menuItemType = type;
 			string result;
-			switch (menuItemType)
+			switch (type)
 			{
 			case MenuItemType.CreateQuote:
 				result = "見積書の作成";
@@ -89,8 +88,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static MenuItem CreateMenuItem(this MenuItemType itemType)
 		{
-			MenuItemType menuItemType = itemType;
-			switch (menuItemType)
+			switch (itemType)
 			{
 			case MenuItemType.CreateQuote:
 				return new MenuItem

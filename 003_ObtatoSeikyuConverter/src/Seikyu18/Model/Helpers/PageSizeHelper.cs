@@ -10,8 +10,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static Size ToSize(this PageSize size)
 		{
-			PageSize pageSize = size;
-			switch (pageSize)
+			switch (size)
 			{
 			case PageSize.A4:
 				return new Size(793.7, 1122.52);
@@ -28,8 +27,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 
 		public static string ToDisplayString(this PageSize size)
 		{
-			PageSize pageSize = size;
-			switch (pageSize)
+			switch (size)
 			{
 			case PageSize.A4:
 				return "A4縦";

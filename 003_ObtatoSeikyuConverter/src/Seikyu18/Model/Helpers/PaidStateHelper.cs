@@ -9,8 +9,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static string ToDisplayString(this PaidState state)
 		{
-			PaidState paidState = state;
-			switch (paidState)
+			switch (state)
 			{
 			case PaidState.Paid:
 				return "入金済";

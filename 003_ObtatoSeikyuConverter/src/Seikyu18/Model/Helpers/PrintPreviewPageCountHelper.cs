@@ -9,12 +9,11 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static int ToPageCount(this PrintPreviewPageCount printPreviewPageCount)
 		{
-			PrintPreviewPageCount printPreviewPageCount2 = printPreviewPageCount;
-			if (printPreviewPageCount2 == PrintPreviewPageCount.HighSize)
+			if (printPreviewPageCount == PrintPreviewPageCount.HighSize)
 			{
 				return 30;
 			}
-			if (printPreviewPageCount2 == PrintPreviewPageCount.LowSize)
+			if (printPreviewPageCount == PrintPreviewPageCount.LowSize)
 			{
 				return 10;
 			}

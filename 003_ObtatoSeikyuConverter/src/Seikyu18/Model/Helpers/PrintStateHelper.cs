@@ -8,8 +8,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static string ToDisplayString(this PrintState state)
 		{
-			PrintState printState = state;
-			switch (printState)
+			switch (state)
 			{
 			case PrintState.Printed:
 				return "印刷済";

@@ -9,8 +9,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static string ToDisplayString(this TaxCounting tax)
 		{
-			TaxCounting taxCounting = tax;
-			switch (taxCounting)
+			switch (tax)
 			{
 			case TaxCounting.Included:
 				return "内税";
