@@ -13,30 +13,22 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static string ToDisplayString(this MenuCategoryType type)
 		{
-			string result;
 			switch (type)
 			{
 			case MenuCategoryType.Normal:
-				result = "日常業務";
-				return result;
+				return "日常業務";
 			case MenuCategoryType.Control:
-				result = "得意先・商品・設定";
-				return result;
+				return "得意先・商品・設定";
 			case MenuCategoryType.FormTemplate:
-				result = "帳票テンプレート";
-				return result;
+				return "帳票テンプレート";
 			case MenuCategoryType.FavoriteSearch:
-				result = "お気に入り検索";
-				return result;
+				return "お気に入り検索";
 			case MenuCategoryType.DataManagement:
-				result = "事業所データ";
-				return result;
+				return "事業所データ";
 			case MenuCategoryType.SupportAndService:
-				result = "サポート ・ サービス";
-				return result;
+				return "サポート ・ サービス";
 			case MenuCategoryType.Custom:
-				result = "カスタム";
-				return result;
+				return "カスタム";
 			default:
 				throw new NotSupportedException(type.ToString());
 			}

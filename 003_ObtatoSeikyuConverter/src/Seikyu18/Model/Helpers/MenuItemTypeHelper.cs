@@ -14,66 +14,46 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static string ToDisplayString(this MenuItemType type)
 		{
-			string result;
 			switch (type)
 			{
 			case MenuItemType.CreateQuote:
-				result = "見積書の作成";
-				return result;
+				return "見積書の作成";
 			case MenuItemType.CreateDeliveryInvoice:
-				result = "納品書・請求書の作成";
-				return result;
+				return "納品書・請求書の作成";
 			case MenuItemType.CreateReciept:
-				result = "領収証の作成";
-				return result;
+				return "領収証の作成";
 			case MenuItemType.ViewQuote:
-				result = "見積書の一覧";
-				return result;
+				return "見積書の一覧";
 			case MenuItemType.ViewDeliveryInvoice:
-				result = "納品書・請求書の一覧";
-				return result;
+				return "納品書・請求書の一覧";
 			case MenuItemType.ViewReciept:
-				result = "領収証の一覧";
-				return result;
+				return "領収証の一覧";
 			case MenuItemType.Customers:
-				result = "得意先台帳";
-				return result;
+				return "得意先台帳";
 			case MenuItemType.Products:
-				result = "商品台帳";
-				return result;
+				return "商品台帳";
 			case MenuItemType.Setting:
-				result = "設定";
-				return result;
+				return "設定";
 			case MenuItemType.CSVImport:
-				result = "CSVインポート";
-				return result;
+				return "CSVインポート";
 			case MenuItemType.DataManagementCreate:
-				result = "新規作成";
-				return result;
+				return "新規作成";
 			case MenuItemType.DataManagementBackup:
-				result = "バックアップ";
-				return result;
+				return "バックアップ";
 			case MenuItemType.DataManagementSelect:
-				result = "データの選択";
-				return result;
+				return "データの選択";
 			case MenuItemType.DataManagementRestore:
-				result = "データの復元";
-				return result;
+				return "データの復元";
 			case MenuItemType.FormTemplateList:
-				result = "帳票テンプレート";
-				return result;
+				return "帳票テンプレート";
 			case MenuItemType.FavoriteSearchList:
-				result = "お気に入り検索";
-				return result;
+				return "お気に入り検索";
 			case MenuItemType.Custom:
-				result = "カスタム";
-				return result;
+				return "カスタム";
 			case MenuItemType.VersionInfo:
-				result = "バージョン情報";
-				return result;
+				return "バージョン情報";
 			case MenuItemType.InvokeObtatoDrive:
-				result = "弥生ドライブを開く";
-				return result;
+				return "弥生ドライブを開く";
 			default:
 				throw new NotSupportedException(type.ToString());
 			}
