@@ -66,9 +66,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 		/// </summary>
 		public static bool EqualExactly(this decimal? d1, decimal? d2)
 		{
-			decimal? num = d1;
-			decimal? num2 = d2;
-			if ((num.GetValueOrDefault() != num2.GetValueOrDefault() | (num.HasValue != num2.HasValue)) != false)
+			if (d1 != d2)
 			{
 				return false;
 			}
@@ -80,8 +78,7 @@ namespace Obtato.Seikyu.Converter.Seikyu18.Model.Helpers
 			{
 				return false;
 			}
-			decimal? num3 = d1;
-			return num3.GetValueOrDefault().ToString(CultureInfo.InvariantCulture) == d2.Value.ToString(CultureInfo.InvariantCulture);
+			return d1.GetValueOrDefault().ToString(CultureInfo.InvariantCulture) == d2.Value.ToString(CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
