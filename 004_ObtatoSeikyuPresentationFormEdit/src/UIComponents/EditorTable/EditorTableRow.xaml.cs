@@ -1282,10 +1282,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
             // 明細以下のフッタ部の場合、親のTableRow
             else
             {
-                TableCellViewModel footerCellInfo = cellInfo;
-                if (footerCellInfo != null)
+                if (cellInfo != null)
                 {
-                    TableRowViewModel row = footerCellInfo.Row;
+                    TableRowViewModel row = cellInfo.Row;
                     LayoutViewModel layout = row.Table.ParentContent as LayoutViewModel;
                     if (layout != null)
                     {
