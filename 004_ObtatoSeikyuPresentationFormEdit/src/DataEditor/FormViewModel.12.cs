@@ -58,7 +58,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 data.UsedCount++;
                 // UsedDates keeps at most the ten latest uses; the oldest is dropped before the
                 // new one is added, so a list at 10 stays at 10.
-                if (data.UsedDates.Count == 10)
+                if (data.UsedDates.Count == UsedDatesMax)
                     data.UsedDates.RemoveAt(0);
                 data.UsedDates.Add(DateTime.Now);
                 if (isNew)
@@ -75,7 +75,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 data.IsImage = false;
                 data.SealString = seal;
                 data.UsedCount++;
-                if (data.UsedDates.Count == 10)
+                if (data.UsedDates.Count == UsedDatesMax)
                     data.UsedDates.RemoveAt(0);
                 data.UsedDates.Add(DateTime.Now);
                 if (isNew)
@@ -136,7 +136,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
                 data.DateCreated = data.DateUpdated;
             }
             data.UsedCount++;
-            if (data.UsedDates.Count == 10)
+            if (data.UsedDates.Count == UsedDatesMax)
                 data.UsedDates.RemoveAt(0);
             data.UsedDates.Add(DateTime.Now);
             // The score is recomputed after the count and dates change, so it reflects this use.
