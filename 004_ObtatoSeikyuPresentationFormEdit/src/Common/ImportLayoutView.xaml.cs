@@ -104,12 +104,12 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                 // Landscape case: the width is fixed and the height follows the page's aspect
                 // ratio. For example, with 600x400, (int)(150 * 0.666...) = 100, since the cast
                 // truncates.
-                thumHeight = (int)(150 * (printRoot.Height / printRoot.Width));
+                thumHeight = (int)(IMAGE_WIDTH * (printRoot.Height / printRoot.Width));
             }
             else
             {
                 // 縦長の書式
-                thumWidth = (int)(120 * (printRoot.Width / printRoot.Height));
+                thumWidth = (int)(IMAGE_HEIGHT * (printRoot.Width / printRoot.Height));
                 thumHeight = IMAGE_HEIGHT;
             }
 
