@@ -40,11 +40,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             DisplayName = FormatChangeItemTypeHelper.ToDisplayString(FormatChangeItemType);
         }
 
-        /// <summary>
-        /// The cast to object lets the expression accept the enum-typed property, which would
-        /// otherwise be wrapped in a conversion node.
-        /// </summary>
-        private static PropertyChangedEventArgs _formatChangeItemTypeChangeArgs = ObservableHelper.CreateArgs<FormatChangeItemViewModel>(x => (object)x.FormatChangeItemType);
+        private static PropertyChangedEventArgs _formatChangeItemTypeChangeArgs = ObservableHelper.CreateArgs<FormatChangeItemViewModel>(x => x.FormatChangeItemType);
         /// <summary>
         /// Starting at None means a DisplayName is only set once a different type is assigned.
         /// </summary>

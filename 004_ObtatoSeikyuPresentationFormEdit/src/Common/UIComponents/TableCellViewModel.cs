@@ -16,7 +16,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsLoading プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsLoadingChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsLoading));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsLoading);
 
         /// <summary>
         /// ロード中フラグ
@@ -114,7 +114,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUseHideIfGensenEmpty プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUseHideIfGensenEmptyChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUseHideIfGensenEmpty));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUseHideIfGensenEmpty);
 
         /// <summary>
         /// 源泉が０の時に非表示を切り取るか
@@ -146,7 +146,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUseColumnHideIfGensenEmpty プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUseColumnHideIfGensenEmptyChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUseColumnHideIfGensenEmpty));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUseColumnHideIfGensenEmpty);
 
         /// <summary>
         /// 源泉が０の時に非表示を切り取るか
@@ -177,7 +177,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsInFooter プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsInFooterChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsInFooter));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsInFooter);
 
         /// <summary>
         /// 明細内フッターにあるフラグ
@@ -212,7 +212,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsInItemRowFooter プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsInItemRowFooterArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsInItemRowFooter));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsInItemRowFooter);
 
         /// <summary>
         /// 明細内フッターにあるフラグ
@@ -279,7 +279,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// SectionIndex プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs SectionIndexChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.SectionIndex));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.SectionIndex);
 
         /// <summary>
         /// 配下セクション番号
@@ -342,7 +342,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsEditable プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsEditableChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsEditable));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsEditable);
 
         /// <summary>
         /// 編集可能か
@@ -373,7 +373,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsEditing プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsEditingChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsEditing));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsEditing);
 
         /// <summary>
         /// 編集中
@@ -404,7 +404,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUseTableRowPanel プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUseTableRowPanelChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUseTableRowPanel));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUseTableRowPanel);
 
         /// <summary>
         /// テーブル行パネルのレイアウトを使用するか
@@ -435,7 +435,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// HideIfGensenEmpty プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs HideIfGensenEmptyChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.HideIfGensenEmpty));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.HideIfGensenEmpty);
 
         /// <summary>
         /// 源泉が０の時に非表示
@@ -500,7 +500,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// ColumnWidth プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs ColumnWidthChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.ColumnWidth));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.ColumnWidth);
 
         /// <summary>
         /// 配置列の幅を取得または設定します。
@@ -528,7 +528,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// ColumnHideIfGensenEmpty プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs ColumnHideIfGensenEmptyChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.ColumnHideIfGensenEmpty));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.ColumnHideIfGensenEmpty);
 
         /// <summary>
         /// 配置列入りの源泉が０の時に非表示を取得または設定します。
@@ -722,7 +722,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// FontSize プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs FontSizeChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.FontSize));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.FontSize);
 
         /// <summary>
         /// 文字フォントサイズ
@@ -752,7 +752,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsBold プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsBoldChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsBold));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsBold);
 
         /// <summary>
         /// 太字フラグ
@@ -782,7 +782,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsItalic プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsItalicChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsItalic));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsItalic);
 
         /// <summary>
         /// 斜体フラグ
@@ -812,7 +812,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUnderline プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUnderlineChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUnderline));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUnderline);
 
         /// <summary>
         /// 下線フラグ
@@ -842,7 +842,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// VerticalAlignment プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs VerticalAlignmentChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.VerticalAlignment));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.VerticalAlignment);
 
         /// <summary>
         /// 垂直揃え設定
@@ -872,7 +872,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// HorizontalAlignment プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs HorizontalAlignmentChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.HorizontalAlignment));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.HorizontalAlignment);
 
         /// <summary>
         /// 水平揃え設定
@@ -932,7 +932,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUseLayout プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUseLayoutChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUseLayout));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUseLayout);
 
         /// <summary>
         /// レイアウト設定使用フラグ
@@ -963,7 +963,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUseCoordinate プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUseCoordinateChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUseCoordinate));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUseCoordinate);
 
         /// <summary>
         /// 座標使用フラグ
@@ -994,7 +994,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUseHeight プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUseHeightChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUseHeight));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUseHeight);
 
         /// <summary>
         /// 高さ使用フラグ
@@ -1025,7 +1025,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUseWidth プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUseWidthChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUseWidth));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUseWidth);
 
         /// <summary>
         /// 幅使用フラグ
@@ -1056,7 +1056,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUsePageOnly プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUsePageOnlyChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUsePageOnly));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUsePageOnly);
 
         /// <summary>
         /// 複数ページ設定使用フラグ
@@ -1206,7 +1206,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsFirstPageOnly プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsFirstPageOnlyChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsFirstPageOnly));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsFirstPageOnly);
 
         /// <summary>
         /// 1ページのみかどうか
@@ -1239,7 +1239,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsLastPageOnly プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsLastPageOnlyChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsLastPageOnly));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsLastPageOnly);
 
         /// <summary>
         /// 最終ページのみかどうか
@@ -1269,7 +1269,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUseBackgroundTheme プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUseBackgroundThemeChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUseBackgroundTheme));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUseBackgroundTheme);
 
         /// <summary>
         /// 背景色にテーマを使用するかどうか
@@ -1298,7 +1298,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
         /// IsUseFontTheme プロパティ変更通知引数
         /// </summary>
         private static System.ComponentModel.PropertyChangedEventArgs IsUseFontThemeChangeArgs
-            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => ((object)x.IsUseFontTheme));
+            = Obtato.Seikyu.Presentation.Dialog.ObservableHelper.CreateArgs<TableCellViewModel>(x => x.IsUseFontTheme);
 
         /// <summary>
         /// フォントにテーマを使用するかどうか
