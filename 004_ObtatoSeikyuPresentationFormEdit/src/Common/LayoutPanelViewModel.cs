@@ -1114,7 +1114,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             get { return _imageUrl; }
             set
             {
-                if ((object)_imageUrl != (object)value)
+                if (_imageUrl != value)
                 {
                     _imageUrl = value;
                     this.NotifyPropertyChanged(_imageUrlChangeArgs);

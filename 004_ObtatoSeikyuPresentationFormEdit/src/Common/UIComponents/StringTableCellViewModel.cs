@@ -58,7 +58,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
       {
         // Reference comparison, so assigning a different wrapper that holds an equal string still
         // counts as a change and is pushed to the control.
-        if((object)_data != (object)value)
+        if(_data != value)
         {
           OnDataChanging(_data, value);
           _data = value;
