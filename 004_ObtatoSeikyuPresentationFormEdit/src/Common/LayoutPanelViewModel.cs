@@ -532,7 +532,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
 
             // This assumes the bound event carries KeyEventArgs. A different event type makes the
             // cast null and throws.
-            Key key = ((((object)args as EventToCommandArgs).EventArgs as System.Windows.Input.KeyEventArgs).Key);
+            Key key = (((args as EventToCommandArgs).EventArgs as System.Windows.Input.KeyEventArgs).Key);
 
             switch (key)
             {
@@ -558,7 +558,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             // パラメータがnullもしくはLayoutPanelKeyDownイベント以外の時はメソッドを抜ける。
             if (!(args is EventToCommandArgs)) return;
 
-            System.Windows.Input.KeyEventArgs eventArgs = (((object)args as EventToCommandArgs).EventArgs as System.Windows.Input.KeyEventArgs);
+            System.Windows.Input.KeyEventArgs eventArgs = ((args as EventToCommandArgs).EventArgs as System.Windows.Input.KeyEventArgs);
             Key key = eventArgs.Key;
 
             // Enterキーが押下されたら。 
@@ -603,7 +603,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             // コンテキストメニューでマウスクリックイベントをキャンセルをする
             if (args is EventToCommandArgs)
             {
-                (((object)args as EventToCommandArgs).EventArgs as MouseButtonEventArgs).Handled = true;
+                ((args as EventToCommandArgs).EventArgs as MouseButtonEventArgs).Handled = true;
             }
 
             // レイアウトの選択から呼ばれた時
