@@ -885,7 +885,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                 if (result == null)
                 {
                     Logger.Error("レジストリが読み込めませんでした。");
-                    initialDirectory = RegistoryKey.StateExchangePath.Default as string;
+                    initialDirectory = RegistoryKey.StateExchangePath.Default;
                 }
                 else
                 {

@@ -88,7 +88,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
                     if (!RegistryHelper.TryReadStringEx(RegistryService, RegistoryKey.SettingBackupDirectory, out backupDirectory))
                     {
                         //ディレクトリを作成
-                        Directory.CreateDirectory(RegistoryKey.SettingBackupDirectory.Default as string);
+                        Directory.CreateDirectory(RegistoryKey.SettingBackupDirectory.Default);
                     }
                 }
                 catch
@@ -101,7 +101,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
                     if (!RegistryHelper.TryReadStringEx(RegistryService, RegistoryKey.StateExchangePath, out stateExchangePath))
                     {
                         //ディレクトリを作成
-                        Directory.CreateDirectory(RegistoryKey.StateExchangePath.Default as string);
+                        Directory.CreateDirectory(RegistoryKey.StateExchangePath.Default);
                     }
                 }
                 catch

@@ -675,7 +675,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
                     if (!RegistryHelper.TryReadStringEx(this.RegistryService, RegistoryKey.SettingBackupDirectory, out sb))
                     {
                         // 取れなかった場合デフォルトを使うので何かとってみること
-                        Directory.CreateDirectory(RegistoryKey.SettingBackupDirectory.Default as string);
+                        Directory.CreateDirectory(RegistoryKey.SettingBackupDirectory.Default);
                     }
                 }
                 catch
@@ -689,7 +689,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
                     if (!RegistryHelper.TryReadStringEx(this.RegistryService, RegistoryKey.StateExchangePath, out sc))
                     {
                         // 取れなかった場合デフォルトを使うので何かとってみること
-                        Directory.CreateDirectory(RegistoryKey.StateExchangePath.Default as string);
+                        Directory.CreateDirectory(RegistoryKey.StateExchangePath.Default);
                     }
                 }
                 catch

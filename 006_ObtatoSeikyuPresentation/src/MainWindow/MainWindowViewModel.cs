@@ -1763,7 +1763,7 @@ namespace Obtato.Seikyu.Presentation.MainWindow
 
                 Directory.CreateDirectory(directoryName);
 
-                string fileName2 = RegistoryKey.DataDataSource.Default as string;
+                string fileName2 = RegistoryKey.DataDataSource.Default;
                 string filePath = Path.Combine(directoryName, fileName2);
 
                 // The template is copied only when no data file exists yet, so an existing data
@@ -1778,13 +1778,13 @@ namespace Obtato.Seikyu.Presentation.MainWindow
                 // the main setup shows a message and is rethrown.
                 try
                 {
-                    string dirPath = RegistoryKey.SettingBackupDirectory.Default as string;
+                    string dirPath = RegistoryKey.SettingBackupDirectory.Default;
                     Directory.CreateDirectory(dirPath);
                 }
                 catch { }
                 try
                 {
-                    string dirPath = RegistoryKey.StateExchangePath.Default as string;
+                    string dirPath = RegistoryKey.StateExchangePath.Default;
                     Directory.CreateDirectory(dirPath);
                 }
                 catch { }
@@ -1929,7 +1929,7 @@ namespace Obtato.Seikyu.Presentation.MainWindow
 
             try
             {
-                string dirPath = RegistoryKey.StateExchangePath.Default as string;
+                string dirPath = RegistoryKey.StateExchangePath.Default;
                 FileSystemService.DirectoryCreateDirectory(dirPath);
             }
             catch { }
@@ -2061,10 +2061,10 @@ namespace Obtato.Seikyu.Presentation.MainWindow
 
         private void SetDefaultWindowState()
         {
-            WindowHeight = (int)RegistoryKey.WindowGeneralWindowHeight.Default;
-            WindowWidth = (int)RegistoryKey.WindowGeneralWindowWidth.Default;
-            WindowLeftPosition = (int)RegistoryKey.WindowGeneralWindowPosX.Default;
-            WindowTopPosition = (int)RegistoryKey.WindowGeneralWindowPosY.Default;
+            WindowHeight = RegistoryKey.WindowGeneralWindowHeight.Default;
+            WindowWidth = RegistoryKey.WindowGeneralWindowWidth.Default;
+            WindowLeftPosition = RegistoryKey.WindowGeneralWindowPosX.Default;
+            WindowTopPosition = RegistoryKey.WindowGeneralWindowPosY.Default;
             WindowState = (System.Windows.WindowState)RegistoryKey.WindowGeneralWindowState.Default;
         }
 
