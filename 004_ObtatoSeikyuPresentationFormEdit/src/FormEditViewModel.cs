@@ -2618,7 +2618,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                     // visible.
                     bool hasWithholdingForm =
                         FormViewModels.OfType<FormViewModel>().Any(f => f.GensenZeigakuType.Value == GensenZeigakuType.Calc && f.TaxCounting.Value == TaxCounting.TaxExcluded) ||
-                        FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.GensenZeigakuType.Value == GensenZeigakuType.Calc && f2.TaxCounting.Value == TaxCounting.TaxExcluded));
+                        FormViewModels.OfType<MultiFormViewModel>().Any(f => f.Forms.Any(f2 => f2.GensenZeigakuType.Value == GensenZeigakuType.Calc && f2.TaxCounting.Value == TaxCounting.TaxExcluded));
 
                     if (hasWithholdingForm)
                     {
@@ -2688,7 +2688,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                 {
                     bool hasWithholdingForm =
                         FormViewModels.OfType<FormViewModel>().Any(f => f.GensenZeigakuType.Value == GensenZeigakuType.Calc && f.TaxCounting.Value == TaxCounting.TaxExcluded) ||
-                        FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.GensenZeigakuType.Value == GensenZeigakuType.Calc && f2.TaxCounting.Value == TaxCounting.TaxExcluded));
+                        FormViewModels.OfType<MultiFormViewModel>().Any(f => f.Forms.Any(f2 => f2.GensenZeigakuType.Value == GensenZeigakuType.Calc && f2.TaxCounting.Value == TaxCounting.TaxExcluded));
 
                     if (hasWithholdingForm)
                     {
@@ -3162,7 +3162,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                 // excluded disables both tax total toggles for every form.
                 bool hasTaxIncludedForm =
                     FormViewModels.OfType<FormViewModel>().Any(f => f.TaxCounting.Value != TaxCounting.TaxExcluded) ||
-                    FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.TaxCounting.Value != TaxCounting.TaxExcluded));
+                    FormViewModels.OfType<MultiFormViewModel>().Any(f => f.Forms.Any(f2 => f2.TaxCounting.Value != TaxCounting.TaxExcluded));
 
                 if (hasTaxIncludedForm)
                 {
@@ -3182,7 +3182,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit
                 // lock the toggles. Other row types are ignored.
                 bool hasTaxIncludedItem =
                     FormViewModels.OfType<FormViewModel>().Any(f => f.FormItems.OfType<FormDetailedItemRowDataViewModel>().Any(r => r.ItemType == ItemType.Product && r.TaxCounting == TaxCounting.TaxIncluded)) ||
-                    FormViewModels.OfType<MultiFormViewModel>().Any(f => ((IEnumerable<FormViewModel>)f.Forms).Any(f2 => f2.FormItems.OfType<FormDetailedItemRowDataViewModel>().Any(r => r.ItemType == ItemType.Product && r.TaxCounting == TaxCounting.TaxIncluded)));
+                    FormViewModels.OfType<MultiFormViewModel>().Any(f => f.Forms.Any(f2 => f2.FormItems.OfType<FormDetailedItemRowDataViewModel>().Any(r => r.ItemType == ItemType.Product && r.TaxCounting == TaxCounting.TaxIncluded)));
 
                 if (hasTaxIncludedItem)
                 {

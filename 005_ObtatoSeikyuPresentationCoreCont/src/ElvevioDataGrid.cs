@@ -269,13 +269,13 @@ namespace Obtato.Seikyu.PresentationCore.Controls
                 ContextMenu = _fieldHeaderContextMenu;
                 // The header menu is shared by all columns, so the resize item is pointed at the
                 // right-clicked field each time.
-                foreach (var item in ((System.Collections.IEnumerable)this.ContextMenu.Items))
+                foreach (var item in this.ContextMenu.Items)
                 {
                     var menuItem = item as MenuItem;
 
                     if (menuItem != null && menuItem.Command == ResizeColumnCommand)
                     {
-                        menuItem.CommandParameter = ((DataItemPresenter)labelPresenter).Field.Name;
+                        menuItem.CommandParameter = labelPresenter.Field.Name;
                     }
                 }
             }

@@ -363,7 +363,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.DataEditor
             IDaoManager dmanager = UnitySingleton.Instance.Container.Resolve<IDaoManager>();
             this.SetAutoCompletePanelList(dmanager);
 
-            ((Obtato.Seikyu.BizLogic.Undo.ICommand)this.IManager).End();
+            this.IManager.End();
             // The new form gets a fresh Guid, the founder's FormType and the current layout. Every
             // other field starts as FormTypeHelper creates it, plus the owner details below.
             FormBase form = FormTypeHelper.CreateIForm(this.Founder.FormType, Guid.NewGuid());

@@ -535,8 +535,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             var childs = new List<LayoutControlViewModel>();
             if (control != null)
             {
-                // The cast assumes every FormItemViewModel passed in is a LayoutControlViewModel.
-                childs.Add((LayoutControlViewModel)control);
+                childs.Add(control);
             }
             else
             {

@@ -334,7 +334,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
                 // Queued at ApplicationIdle so pending UI work finishes before the dialog opens,
                 // stopping other windows or buttons from being used while it shows.
                 var operation = dispatcher.BeginInvoke(
-                    (Delegate)func, DispatcherPriority.ApplicationIdle);
+                    func, DispatcherPriority.ApplicationIdle);
                 // Waits synchronously for the queued call and returns its result; a null or
                 // non-bool result becomes null.
                 operation.Wait();

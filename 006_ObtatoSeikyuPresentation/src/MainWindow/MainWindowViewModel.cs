@@ -2811,7 +2811,7 @@ namespace Obtato.Seikyu.Presentation.MainWindow
                 }
                 else if (ws is IFormEdit)
                 {
-                    ((IWorkspace)(ws as IFormEdit)).CloseWorkSpaceCommand.Execute(null);
+                    (ws as IFormEdit).CloseWorkSpaceCommand.Execute(null);
                 }
                 else if (!(ws is MenuViewModel) || !appClosing)
                 {

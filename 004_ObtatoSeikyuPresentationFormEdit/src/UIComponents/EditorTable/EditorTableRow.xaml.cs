@@ -952,7 +952,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.EditorTable
 
                         if (label is TableContentViewModel)
                         {
-                            ((FormChildViewModel)label).ParentContent = cell.ParentContent;
+                            label.ParentContent = cell.ParentContent;
                         }
 
                         cell.InputControl = label;
