@@ -62,7 +62,7 @@ namespace Obtato.Seikyu.Tests
             {
                 foreach (var formType in formTypes)
                 {
-                    utility.CreateForm((FormBase)formType.CreateIForm(Guid.NewGuid()), factory);
+                    utility.CreateForm(formType.CreateIForm(Guid.NewGuid()), factory);
                 }
             });
 

@@ -632,7 +632,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             FormItemRowDataViewModel rowData = row.Data as FormItemRowDataViewModel;
             
             // 選択行から税基準日を得る
-            DateTime taxBaseDate = (rowData != null) ? (DateTime)rowData.TaxBaseDateTime : FormTaxBaseDate;
+            DateTime taxBaseDate = (rowData != null) ? rowData.TaxBaseDateTime : FormTaxBaseDate;
 
             // Detailed estimates take the tax counting from the row. With no row data they fall
             // back to the enum default rather than the slip's value.

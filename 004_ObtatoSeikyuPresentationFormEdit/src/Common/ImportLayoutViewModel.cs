@@ -283,7 +283,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             {
                 return;
             }
-            var optionPanel = formEdit.TopOptionAreaViewModel as OptionPanelViewModel;
+            var optionPanel = formEdit.TopOptionAreaViewModel;
             if (optionPanel == null)
             {
                 return;

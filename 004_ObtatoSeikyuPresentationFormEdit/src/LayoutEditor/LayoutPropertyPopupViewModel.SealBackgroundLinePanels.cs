@@ -26,7 +26,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
             var sealCount = seals[0].SealCount;
             if (seals.All(c => c.SealCount == sealCount))
             {
-                SealCount = (int)sealCount;
+                SealCount = sealCount;
             }
             else
             {

@@ -1190,7 +1190,7 @@ namespace Obtato.Seikyu.Presentation.DataManagement
                                                                                {
                                                                                    return e;
                                                                                }
-                                                                           })) as Exception;
+                                                                           }));
             if (ex != null) throw ex;
         }
 

@@ -1428,7 +1428,7 @@ namespace Obtato.Seikyu.Presentation.MainWindow
 
             // The current data source is detached before the registry file is checked, so that
             // file is not left open while the new one is chosen.
-            DataBaseEngine.ChangeCurrentDataSource((string)null);
+            DataBaseEngine.ChangeCurrentDataSource(null);
             // When the file named in the registry is gone, the requested file is selected without
             // the data name check.
             if (EnterpriseDataFile.GetErrorType(currentEnterpriseDataFullPath) == EnterpriseDataFile.ErrorType.NotFound)

@@ -359,7 +359,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                      // several invoices merge into one row.
                      if (talliedTaxRates.Where<TallyTaxRate>(m => m.TaxRate == taxTarget.TaxRate && m.ReductionType == taxTarget.ReductionType).Count() > 0)
                      {
-                         var formTaxItem = talliedTaxRates.Where<TallyTaxRate>(m => m.TaxRate == taxTarget.TaxRate && m.ReductionType == taxTarget.ReductionType).Single() as TallyTaxRate;
+                         var formTaxItem = talliedTaxRates.Where<TallyTaxRate>(m => m.TaxRate == taxTarget.TaxRate && m.ReductionType == taxTarget.ReductionType).Single();
                          this.MakeTallyType(settings, formTaxItem, consumptionTax, taxTarget.Price, invoice.TaxCounting);
                      }
                      else
@@ -399,7 +399,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                 decimal consumptionTax = NumberHelper.Round(this.TaxFractionHandling, (taxTarget.Price * taxTarget.TaxRate / 100));
                 if (tallyTaxRates.Where<TallyTaxRate>(m => m.TaxRate == taxTarget.TaxRate && m.ReductionType == taxTarget.ReductionType).Count() > 0)
                 {
-                    var tallyTaxRate = tallyTaxRates.Where<TallyTaxRate>(m => m.TaxRate == taxTarget.TaxRate && m.ReductionType == taxTarget.ReductionType).Single() as TallyTaxRate;
+                    var tallyTaxRate = tallyTaxRates.Where<TallyTaxRate>(m => m.TaxRate == taxTarget.TaxRate && m.ReductionType == taxTarget.ReductionType).Single();
                     this.MakeTallyType(settings, tallyTaxRate, consumptionTax, taxTarget.Price, TaxCounting.DontAlwaysFractionCalculate);
                 }
                 else

@@ -165,7 +165,7 @@ namespace Obtato.Seikyu.Presentation.List.ProductList
             // The copy keeps every field of the original product except the two prices and the
             // update date set below; the original instance stays untouched, so HasChange and the
             // Before* properties keep comparing against the pre-update values.
-            Obtato.Seikyu.Model.Product updatedProduct = DeepCopyHelper.DeepCopy(_originalProduct) as Product;
+            Obtato.Seikyu.Model.Product updatedProduct = DeepCopyHelper.DeepCopy(_originalProduct);
 
             updatedProduct.EachWithoutTax = this.AfterProductEachWithoutTax;
             updatedProduct.EachWithTax = this.AfterProductEachWithTax;
