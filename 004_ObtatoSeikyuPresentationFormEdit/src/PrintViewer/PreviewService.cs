@@ -717,7 +717,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.PrintViewer
             pageCount = (pageCount == 0) ? 1 : pageCount;
             // Number of jobs, where a zero page total is counted as one page. For example, 250
             // pages at 100 per job gives Ceiling(2.5) = 3 jobs, and 0 pages gives 1 job.
-            return (int)Math.Ceiling((double)pageCount / (double)PageMaxCountInJob);
+            return (int)Math.Ceiling((double)pageCount / PageMaxCountInJob);
         }
 
         private void UpdatePrintFlag()
