@@ -12,7 +12,7 @@ using StandardLayout = Obtato.Seikyu.Presentation.Dialog.FormTypeHelper;
 
 namespace Obtato.Seikyu.Tests
 {
-    /// <summary>The template.SD22 shipped with the program (006 Templates), as new data is made from it.</summary>
+    /// <summary>The template.SD22 shipped with the program (Obtato.Seikyu.Presentation/Templates), as new data is made from it.</summary>
     public class ShippedTemplateTest
     {
         private static readonly string[] Header = { "No", "Date", "CustomerName", "CustomerAddress1", "OwnCorpName", "OwnCorpAddress1", "Abstract" };
