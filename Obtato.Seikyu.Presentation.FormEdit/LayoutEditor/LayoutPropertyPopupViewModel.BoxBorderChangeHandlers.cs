@@ -18,6 +18,15 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 	{
 		#region プロパティ
 
+		/// <summary>
+		/// The style a ticked line is drawn in: a style of No draws Solid. Unticking compares a line
+		/// with this, so a line the tick drew can be cleared again.
+		/// </summary>
+		private LineType? TickedLineType
+		{
+			get { return LineType == Model.LineType.No ? Model.LineType.Solid : LineType; }
+		}
+
 		#region 左線セット変更時処理
 		/// <summary>
 		/// Runs when the left-line tick changes. It is skipped while loading, so filling the popup
@@ -46,7 +55,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 左線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, LeftLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(LeftLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, LeftLineBrush as SolidColorBrush) == true && TickedLineType.Equals(LeftLineType))
 				{
 					// A cleared side is reset to black with style No, which is the same state the
 					// other sides use as "no line".
@@ -126,7 +135,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 上線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, TopLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(TopLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, TopLineBrush as SolidColorBrush) == true && TickedLineType.Equals(TopLineType))
 				{
 					TopLineBrush = Brushes.Black;
 					TopLineType = Model.LineType.No;
@@ -184,7 +193,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 右線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, RightLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(RightLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, RightLineBrush as SolidColorBrush) == true && TickedLineType.Equals(RightLineType))
 				{
 					RightLineBrush = Brushes.Black;
 					RightLineType = Model.LineType.No;
@@ -242,7 +251,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 下線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(BottomLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomLineBrush as SolidColorBrush) == true && TickedLineType.Equals(BottomLineType))
 				{
 					BottomLineBrush = Brushes.Black;
 					BottomLineType = Model.LineType.No;
@@ -301,7 +310,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 左上の線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, TopLeftCornerLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(TopLeftCornerLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, TopLeftCornerLineBrush as SolidColorBrush) == true && TickedLineType.Equals(TopLeftCornerLineType))
 				{
 					TopLeftCornerLineBrush = Brushes.Black;
 					TopLeftCornerLineType = Model.LineType.No;
@@ -360,7 +369,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 右上の線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, TopRightCornerLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(TopRightCornerLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, TopRightCornerLineBrush as SolidColorBrush) == true && TickedLineType.Equals(TopRightCornerLineType))
 				{
 					TopRightCornerLineBrush = Brushes.Black;
 					TopRightCornerLineType = Model.LineType.No;
@@ -419,7 +428,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 右下の線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomRightCornerLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(BottomRightCornerLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomRightCornerLineBrush as SolidColorBrush) == true && TickedLineType.Equals(BottomRightCornerLineType))
 				{
 					BottomRightCornerLineBrush = Brushes.Black;
 					BottomRightCornerLineType = Model.LineType.No;
@@ -478,7 +487,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 左下の線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomLeftCornerLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(BottomLeftCornerLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, BottomLeftCornerLineBrush as SolidColorBrush) == true && TickedLineType.Equals(BottomLeftCornerLineType))
 				{
 					BottomLeftCornerLineBrush = Brushes.Black;
 					BottomLeftCornerLineType = Model.LineType.No;
@@ -538,7 +547,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
 			else
 			{
 				// 縦線をクリアする
-				if (IsBrushEquals(lineBrush as SolidColorBrush, VerticalLineBrush as SolidColorBrush) == true && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(VerticalLineType))
+				if (IsBrushEquals(lineBrush as SolidColorBrush, VerticalLineBrush as SolidColorBrush) == true && TickedLineType.Equals(VerticalLineType))
 				{
 					VerticalLineBrush = Brushes.Black;
 					VerticalLineType = Model.LineType.No;

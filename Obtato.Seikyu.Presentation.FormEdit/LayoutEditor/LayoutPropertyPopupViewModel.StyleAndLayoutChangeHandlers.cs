@@ -81,7 +81,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 // table-wide line brush and type, so a custom header line is never silently
                 // discarded. The checkbox is flipped back to true through the dispatcher because
                 // setting it inside its own change handler would not reach the bound control.
-                if (!(IsBrushEquals(headerBrush as SolidColorBrush, HeaderBottomLineBrush as SolidColorBrush) && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(HeaderBottomLineType)))
+                if (!(IsBrushEquals(headerBrush as SolidColorBrush, HeaderBottomLineBrush as SolidColorBrush) && TickedLineType.Equals(HeaderBottomLineType)))
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -131,7 +131,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 // table-wide line brush and type, so a custom item line is never discarded. The
                 // checkbox is set back to true through the dispatcher rather than inside this
                 // change handler.
-                if (!(IsBrushEquals(lineBrush as SolidColorBrush, ItemHorizontalLineBrush as SolidColorBrush) && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(ItemHorizontalLineType)))
+                if (!(IsBrushEquals(lineBrush as SolidColorBrush, ItemHorizontalLineBrush as SolidColorBrush) && TickedLineType.Equals(ItemHorizontalLineType)))
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -180,7 +180,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.LayoutEditor
                 // table-wide line brush and type, so a custom footer line is never discarded. The
                 // checkbox is set back to true through the dispatcher rather than inside this
                 // change handler.
-                if (!(IsBrushEquals(footerBrush as SolidColorBrush, FooterTopLineBrush as SolidColorBrush) && (LineType == Model.LineType.No ? Model.LineType.Solid : LineType).Equals(FooterTopLineType)))
+                if (!(IsBrushEquals(footerBrush as SolidColorBrush, FooterTopLineBrush as SolidColorBrush) && TickedLineType.Equals(FooterTopLineType)))
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
