@@ -113,7 +113,7 @@ namespace Obtato.Seikyu.PresentationCore.Controls
             {
                 if (!dataGrid._isEditing)
                 {
-                    if (dataGrid.SelectedItems.Records.Count != 0 && dataGrid.FieldLayouts[0].Fields.Where(x => x.AllowEditResolved && x.Visibility == Visibility.Visible).Any())
+                    if (dataGrid.CanEdit)
                         dataGrid.SetActiveCell();
                     dataGrid.StartEditMode();
                 }
@@ -199,15 +199,22 @@ namespace Obtato.Seikyu.PresentationCore.Controls
 
         #region 保護メソッド定義
 
+        /// <summary>
+        /// Editing needs at least one selected record and at least one visible editable field in
+        /// the first layout.
+        /// </summary>
+        private bool CanEdit
+        {
+            get { return SelectedItems.Records.Count != 0 && FieldLayouts[0].Fields.Where(x => x.AllowEditResolved && x.Visibility == Visibility.Visible).Any(); }
+        }
+
         /// <summary>編集を開始する。</summary>
         public void StartEditMode()
         {
             if (_isEditing) return;
 
-            // Editing needs at least one selected record and at least one visible editable field
-            // in the first layout. Otherwise IsEditing is pushed back to false, so a binding that
-            // set it true is reset.
-            if (SelectedItems.Records.Count != 0 && FieldLayouts[0].Fields.Where(x => x.AllowEditResolved && x.Visibility == Visibility.Visible).Any())
+            // Otherwise IsEditing is pushed back to false, so a binding that set it true is reset.
+            if (CanEdit)
             {
                 if (ActiveCell == null)
                 {
