@@ -530,9 +530,6 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
             if (tableContent != null)
             {
                 tableContent.Table = param.Table;
-            }
-            if (tableContent != null)
-            {
                 tableContent.ParentContent = param.ParentContent;
             }
 
