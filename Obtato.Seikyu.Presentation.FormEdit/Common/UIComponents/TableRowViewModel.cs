@@ -126,7 +126,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
                 // The row reports a colour only when every cell has the same solid colour. For
                 // example, three white cells give white, and two white cells with one black cell
                 // give the transparent default.
-                bool exist = TableCells.Any(x => !(x.Background is SolidColorBrush) || !Color.Equals(backgroundColor, (x.Background as SolidColorBrush).Color));
+                bool exist = TableCells.Any(x => !(x.Background is SolidColorBrush brush && Color.Equals(backgroundColor, brush.Color)));
 
                 if (!exist)
                 {
@@ -318,7 +318,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common.UIComponents
 
                 // Cells with no foreground are skipped here. So if the first cell is black and the
                 // other cells are black or unset, the row still reports black.
-                bool exist = TableCells.Where(x => x.Foreground != null).Any(x => !(x.Foreground is SolidColorBrush) || !Color.Equals(ForegroundColor, (x.Foreground as SolidColorBrush).Color));
+                bool exist = TableCells.Where(x => x.Foreground != null).Any(x => !(x.Foreground is SolidColorBrush brush && Color.Equals(ForegroundColor, brush.Color)));
 
                 if (!exist)
                 {

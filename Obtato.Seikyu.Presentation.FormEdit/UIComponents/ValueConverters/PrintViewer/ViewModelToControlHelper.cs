@@ -368,9 +368,9 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters.Print
 				// here when a form item fails either display-setting check, and that check runs
 				// after SetDisplayText, so clearing overwrites any literal value already assigned.
 				AddVisibleFormatStyle(style, result.DataContext);
-				if (dataContext is FormItemViewModel &&
-					(!IsVisibleGensenZeigakuTypeStyle(dataContext as FormItemViewModel) ||
-					!IsVisiblePageOnlyStyle(dataContext as FormItemViewModel))
+				if (dataContext is FormItemViewModel formItem &&
+					(!IsVisibleGensenZeigakuTypeStyle(formItem) ||
+					!IsVisiblePageOnlyStyle(formItem))
 					)
 				{
 					//テキストをクリア
