@@ -380,7 +380,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             // ページ遷移
             Pages = item;
             // CurrentPage is null when the list is empty, as happens when no customer has a tile page.
-            CurrentPage = Pages.Count > 0 ? Pages[0] : null;
+            CurrentPage = Pages.Count == 0 ? null : Pages[0];
             // PageCount is set after CurrentPage, so it always reflects the new list.
             PageCount = Pages.Count;
         }
