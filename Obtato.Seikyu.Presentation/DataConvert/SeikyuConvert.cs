@@ -117,8 +117,8 @@ namespace Obtato.Seikyu.Presentation.DataConvert
                 }
             };
 
-            // Runs on a thread-pool thread; the callback stores the moved folder path and closes
-            // the dialog.
+            // Runs on a thread-pool thread; the worker stores the moved folder path before it sets
+            // the flag, and the callback closes the dialog.
             move.BeginInvoke(targetpath, this.CallbackMoveFilesMethod, move);
             
             // Invoke blocks until the modal dialog closes. If the move already finished the dialog
@@ -174,7 +174,7 @@ namespace Obtato.Seikyu.Presentation.DataConvert
 
             if (excepiton != null) throw new ConverterException(excepiton.Message, excepiton);
 
-            // Set by CallbackMethod when conversion succeeds.
+            // Set by the worker before convertEnd when conversion succeeds.
             return this._convertedPath;
         }
 
