@@ -870,8 +870,8 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
             }
             catch ( DataAccessException )
             {
-                // If the default tax type cannot be read, the row is left unchanged. IsLoading is
-                // still true on this path.
+                // If the default tax type cannot be read, the row is left unchanged.
+                this.IsLoading = false;
                 return;
             }
             this.ProductCode = this.ProductInputSupported.ProductCode;
@@ -962,6 +962,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.Common
                         // 既定値が取れなかったのならそのまま。
                         // 取れたがそれが万が一にも業務的に間違ってるとき
                         // BizLogic.TaxRateTypeBizLogicで例外が出るので間違っていると判断できる。
+                        this.IsLoading = false;
                         return;
                     }
 
