@@ -224,7 +224,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters
                 case LayoutControlType.PartTotalAmount:
                 case LayoutControlType.LastInvoiceDetailedNumber:
                 case LayoutControlType.LastInvoiceDetailedDate:
-                    return IMEType.Hiragana;
+                    return IMEType.Alphabet;
                 case LayoutControlType.InvoiceHeaderStaffName1:
                 case LayoutControlType.LastInvoiceHeaderStaffName1:
                 case LayoutControlType.InvoiceHeaderStaffName2:
@@ -248,7 +248,7 @@ namespace Obtato.Seikyu.Presentation.FormEdit.UIComponents.ValueConverters
                 case LayoutControlType.PartDetailedWork:
                 case LayoutControlType.LastInvoiceCustomerNumber:
                 case LayoutControlType.LastInvoiceCustomerName:
-                    return IMEType.Alphabet;
+                    return IMEType.Hiragana;
             }
             return IMEType.None;
         }
