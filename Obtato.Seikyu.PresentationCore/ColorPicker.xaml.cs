@@ -106,6 +106,9 @@ namespace Obtato.Seikyu.PresentationCore.Controls
                             {
                                 c.BorderBrush = System.Windows.Media.Brushes.Transparent;
                             }
+                            // A cleared selection set the thickness to zero; it is restored so the
+                            // red border shows again.
+                            c.ClearValue(Control.BorderThicknessProperty);
                         }
                     }
 
@@ -505,9 +508,16 @@ namespace Obtato.Seikyu.PresentationCore.Controls
         {
             if (!string.IsNullOrEmpty(ColorText.Text))
             {
-                // The text must parse as a colour; slider changes write it in #AARRGGBB form, so
-                // sliders at 255, 255, 0, 0 give "#FFFF0000" and an opaque red brush.
-                this.SelectedBrush = new SolidColorBrush((Color)System.Windows.Media.ColorConverter.ConvertFromString(ColorText.Text));
+                // Slider changes write the text in #AARRGGBB form, so sliders at 255, 255, 0, 0
+                // give "#FFFF0000" and an opaque red brush. Typed text that is not yet a colour
+                // leaves the selection as it is.
+                try
+                {
+                    this.SelectedBrush = new SolidColorBrush((Color)System.Windows.Media.ColorConverter.ConvertFromString(ColorText.Text));
+                }
+                catch (System.FormatException)
+                {
+                }
             }
             else
             {
