@@ -61,7 +61,7 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
             List<FormQuoteDeliveryInvoice> formInvoiceTax = new List<FormQuoteDeliveryInvoice>();
             List<FormBase> formQuoteDelivery = new List<FormBase>();
             bool hasExclusionTax = this.SelectInvoiceForm(collection, formInvoiceTaxBilling, formInvoiceTax, formQuoteDelivery);
-            // Invoices that are excluded from tax prevent per-rate totals later on. The user is
+            // Invoices with withholding lines prevent per-rate totals later on. The user is
             // warned here, and the statement is still created without totals.
             if (hasExclusionTax && settings.FormOption.PrintByTaxRate_Detailed && !errorDetalied)
             {

@@ -297,8 +297,8 @@ namespace Obtato.Seikyu.Presentation.FormList.DetailList
                     continue;
                 }
 
-                // Only Total lines are counted here.
-                gensenItemCount += tmpInvoiceForm.Items.Where(r => r.ItemType == ItemType.BillTax).Count();
+                // Only withholding lines are counted here.
+                gensenItemCount += tmpInvoiceForm.Items.Where(r => r.ItemType == ItemType.BillGensen).Count();
 
                 switch (tmpInvoiceForm.GensenZeigakuType)
                 {
