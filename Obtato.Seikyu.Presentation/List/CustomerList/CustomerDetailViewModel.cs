@@ -1170,11 +1170,11 @@ namespace Obtato.Seikyu.Presentation.List.CustomerList
             // returns the result instead of changing edit mode.
             Logger.Info("得意先台帳 詳細保存");
 
-            // 入力値の正規化(得意先)
-            GetInputData();
-
             // バックアップ
             CreateBackup();
+
+            // 入力値の正規化(得意先)
+            GetInputData();
 
             // With no subscriber the save counts as successful and the model keeps the copied
             // input.
