@@ -398,6 +398,7 @@ namespace Obtato.Seikyu.PresentationCore.Controls
                         {
                             c.BorderBrush = System.Windows.Media.Brushes.Transparent;
                         }
+                        c.ClearValue(Control.BorderThicknessProperty);
                     }
                     else
                     {
